@@ -1,0 +1,4 @@
+namespace UnityEngine.AI
+{
+    public enum CollectObjects { All, Volume, Children }
+}

@@ -1,0 +1,20 @@
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class QuestRewardItem : MonoBehaviour
+{
+    [SerializeField] private Image _rewardItemImage;
+    [SerializeField] private TextMeshProUGUI _rewardItemCounter;
+
+    public void SetQuestReward(Sprite image, int count)
+    {
+        _rewardItemImage.sprite = image;
+        _rewardItemCounter.text = string.Format("{0}", count);
+    }
+    public void SetQuestReward(Sprite image, string count)
+    {
+        _rewardItemImage.sprite = image;
+        _rewardItemCounter.text = count;
+    }
+}

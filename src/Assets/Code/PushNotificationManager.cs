@@ -1,0 +1,4 @@
+public class PushNotificationManager
+{
+    public static IPushNotification IPush = new LocalNotification();
+}

@@ -1,0 +1,11 @@
+using ExportLib;
+
+namespace SharedLogic.ConcreteSharedLogic.src.Items
+{
+    [GooglePageRef("XP")]
+    public class ExperienceDef
+    {
+        public int Lvl;
+        public int XpAbs;
+    }
+}

@@ -1,0 +1,15 @@
+using System.Collections.Generic;
+using ExportLib;
+namespace SharedLogic.ConcreteSharedLogic.src.Items
+{
+    [GooglePageRef("RECIPES")]
+    public class FabriqueReciepes
+    {
+        public string RecipeId;
+        public string ProductId;
+        public string FactoryID;
+        public int Count;
+        public Dictionary<string, int> Requirements;
+        public int CraftTimeInSeconds;
+    }
+}

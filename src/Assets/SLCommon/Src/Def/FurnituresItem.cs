@@ -1,0 +1,13 @@
+using ExportLib;
+
+namespace SharedLogic.ConcreteSharedLogic.src.Items
+{
+    [GooglePageRef("FURNITURES")]
+    public class FurnituresItems : global::ConcreteSharedLogic.src.Items.GameItem
+    {
+        public FurnitureType Type;
+        public int Floor;
+        public int Slots;
+        public float BurningSpeed;
+    }
+}

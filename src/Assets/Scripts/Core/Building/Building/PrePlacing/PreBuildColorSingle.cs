@@ -1,0 +1,23 @@
+using UnityEngine;
+using UnityEngine.Serialization;
+
+namespace Core.Building
+{
+    [System.Serializable]
+    public class PreBuildColorUnit
+    {
+        [SerializeField] private string _name;
+        [SerializeField] private GameObject _colorObject;
+        [SerializeField] private float _minStability;
+        [SerializeField] private float _maxStability;
+
+        public void Hide() {
+            _colorObject.SetActive(false);
+        }
+        
+        public void ShowIfCan(float stability) {
+            bool flag = stability >= _minStability && stability <= _maxStability;
+            _colorObject.SetActive(flag);
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using UnityEngine;
+using UnityEngine.Events;
+
+namespace Core.Stats
+{
+    [RequireComponent(typeof(GameStats))]
+    public class DurabilityManager : MonoBehaviour
+    {
+        GameStats _gameStats;
+        public UnityEvent OnDestroy;
+        public UnityEvent OnDamaged;
+
+        private void Start() {
+            _gameStats = GetComponent<GameStats>();
+        }
+
+        public void ReduceDurability(float value) {
+        }
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace IslandGeneration {
+    [System.Serializable]
+    public class ChainUnit {
+        public virtual void Generate() {
+        }
+    }
+}

@@ -1,0 +1,31 @@
+using UnityEngine;
+using System.Collections.Generic;
+ 
+public class IslandObjectsConfig : MonoBehaviour, ISerializationCallbackReceiver
+{
+	public List<string> _keys = new List<string>();
+
+	public List<string> _values = new List<string>();
+   
+	public List<KeyValuePair<string, string>> Objects = new List<KeyValuePair<string, string>>();
+
+	public void OnBeforeSerialize()
+	{
+		_keys.Clear();
+		_values.Clear();
+
+		foreach(var kvp in Objects)
+		{
+			_keys.Add(kvp.Key);
+			_values.Add(kvp.Value);
+		}
+	}
+ 
+	public void OnAfterDeserialize()
+	{
+		Objects = new List<KeyValuePair<string, string>>();
+
+		for(int i = 0; i != System.Math.Min(_keys.Count, _values.Count); i++)
+			Objects.Add(new KeyValuePair<string, string>(_keys[i], _values[i]));
+	}
+}

@@ -1,0 +1,187 @@
+using LibNoise.Unity;
+using LibNoise.Unity.Generator;
+using LibNoise.Unity.Operator;
+using PG.Patterns.Chain;
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Threading;
+using UnityEngine;
+
+namespace IslandGeneration
+{
+    [Serializable]
+    public class HeightsGenerator : AbstractHandler<HeightsGenerator>
+    {
+        [SerializeField]
+        private int _seed = 1;
+        [SerializeField]
+        private float _frequency = 1;
+        [SerializeField]
+        private float _lacunarity = 1;
+        [SerializeField]
+        private float _persistance = 0.25f;
+        [SerializeField]
+        private int _octaves = 2;
+        [SerializeField]
+        private float _displacement = 1f;
+        [SerializeField]
+        private int _smooth = 3;
+        [SerializeField]
+        private Texture2D _islandForm;
+
+        private float[,] _heights;
+
+        public float[,] GetHeights()
+        {
+            return _heights;
+        }
+
+        public IEnumerator Calculating()
+        {
+            float[,] heights = new float[0, 0];
+            float[,] forms = null;
+
+            forms = GetIslandForm(_islandForm);
+            var worker = new Thread(() => Calculate(out heights));
+            worker.Priority = System.Threading.ThreadPriority.Lowest;
+            worker.Start();
+            while (true)
+            {
+                if(worker.ThreadState == System.Threading.ThreadState.Running)
+                {
+                    
+                    yield return null;                   
+                }                    
+                else
+                    break;
+            }
+            var worker1 = new Thread(() => Multiply(heights, forms, out heights));
+            worker1.Priority = System.Threading.ThreadPriority.Lowest;
+            worker1.Start();
+            while (true)
+            {
+                if (worker1.ThreadState == System.Threading.ThreadState.Running)                
+                    yield return null;                
+                else
+                    break;
+            }
+
+            bool smooth = false;
+            for (int i = 0; i < _smooth; i++)
+            {
+                smooth = !smooth;                
+                heights = Smooth(heights, smooth);
+            }            
+            _heights = heights;
+
+            
+        }
+
+        private float[,] GetIslandForm(Texture2D islandForm)
+        {
+            float[,] forms = new float[islandForm.width, islandForm.height];
+            for (int i = 0; i < islandForm.height; i++)
+            {
+                for (int j = 0; j < islandForm.width; j++)
+                {
+                    forms[j, i] = islandForm.GetPixel(j, i).r;
+                }
+            }
+            return forms;
+        }
+
+        private void Calculate(out float[,] heightsOut)
+        {
+            Noise2D noiseMap = GetNoizeMap(256, _seed, _frequency, _lacunarity, _persistance, _octaves, _displacement);            
+            heightsOut = CalculateHeights(noiseMap);
+        }
+
+        private float[,] CalculateHeights(Noise2D noiseMap)
+        {
+            float[,] heightsOut = new float[noiseMap.Width, noiseMap.Height];
+            noiseMap.GeneratePlanar(-1, 1, -1, 1);
+            var min = float.PositiveInfinity;
+            var max = float.NegativeInfinity;
+
+            for (int i = 0; i < noiseMap.Width; i++)
+            {
+                for (int j = 0; j < noiseMap.Height; j++)
+                {
+                    if (noiseMap[i, j] < min)
+                        min = noiseMap[i, j];
+                    if (noiseMap[i, j] > max)
+                        max = noiseMap[i, j];
+                }
+            }
+            var offset = min < 0 ? Mathf.Abs(min) : -min;
+            var height = max + offset;
+
+            for (int i = 0; i < noiseMap.Width; i++)
+            {
+                for (int j = 0; j < noiseMap.Height; j++)
+                {
+                    heightsOut[i, j] = noiseMap[i, j] + offset;
+                    heightsOut[i, j] /= height;
+                }
+            }
+
+            return heightsOut;
+        }
+
+        private void Multiply(float[,] a, float[,] b, out float[,] result)
+        {
+            float[,] aclone = a.Clone() as float[,];
+            float[,] bclone = b.Clone() as float[,];
+            if (aclone.GetLength(0) != bclone.GetLength(0) || aclone.GetLength(1) != bclone.GetLength(1))
+            {
+                result = aclone;
+                return;
+            }
+            float[,] temp = new float[aclone.GetLength(0), aclone.GetLength(1)];
+            for (int y = 0; y < aclone.GetLength(1); y++)
+            {
+                for (int x = 0; x < aclone.GetLength(0); x++)
+                {
+                    temp[x, y] = aclone[x, y] * bclone[x, y];
+                }
+            }
+            result = temp;
+        }
+        private float[,] Smooth(float[,] values, bool isSmooth)
+        {
+            float[,] temp = values.Clone() as float[,];
+            for (int y = 1; y < temp.GetLength(1) - 1; y++)
+            {
+                isSmooth = !isSmooth;
+                for (int x = 1; x < temp.GetLength(0) - 1; x++)
+                {
+                    if (isSmooth)
+                    {
+                        temp[x, y] = (temp[x - 1, y] + temp[x + 1, y] + temp[x, y] + temp[x, y + 1] + temp[x, y - 1]) / 5;
+                    }
+                    isSmooth = !isSmooth;
+                }
+            }
+            return temp;
+        }
+
+        private Noise2D GetNoizeMap(int width, int seed, float frequency, float lacunarity, float persistance, int octaves, float displacements)
+        {
+            Voronoi voroni = new Voronoi((double)frequency, (double)displacements, seed, false);
+            Perlin perlin = new Perlin((double)frequency, (double)lacunarity, (double)persistance, octaves, seed, QualityMode.High);
+            Add add = new Add(perlin, voroni);
+            Noise2D noiseMap = new Noise2D(width, width, add);
+            return noiseMap;
+        }
+
+        protected override void Execute(HeightsGenerator obj)
+        {
+        }
+
+        protected override bool CanHandle(HeightsGenerator obj)
+        {
+            return false;
+        }
+    }
+}

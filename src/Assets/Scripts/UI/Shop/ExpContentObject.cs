@@ -1,0 +1,81 @@
+using System;
+using ConcreteSharedLogic.Modules;
+using ConcreteSharedLogic.src;
+using ConcreteSharedLogic.src.Items;
+using DarkTonic.MasterAudio;
+using SharedLogic.ConcreteSharedLogic.src.Modules;
+using Store;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class ExpContentObject : MonoBehaviour
+{
+    [SerializeField] private TextMeshProUGUI _name;
+    [SerializeField] private TextMeshProUGUI _description;
+    [SerializeField] private TextMeshProUGUI _counter;
+    [SerializeField] private GameObject _ribbonObject;
+    [SerializeField] private TextMeshProUGUI _ribbonText;
+    [SerializeField] private Image _ribbonImage;
+    [SerializeField] private Image _itemImage;
+    [SerializeField] private TextMeshProUGUI _timer;
+    [SerializeField] private GameObject _timerGameObject;
+    [SerializeField] private Text _buttonTitle;
+    [SerializeField] private Button _button;
+
+    public void InitExpResource(ShopResource resource)
+    {
+        _name.text = GameLocalization.Localize($"{resource.id}_nameKey");
+        _description.text = GameLocalization.Localize($"{resource.id}_descriptionKey");
+        _itemImage.sprite = GameItem.LoadShopSprite($"{resource.ImageName}");
+
+        ShopContentObject.SpecialOffer specialOffer =
+            (ShopContentObject.SpecialOffer) Enum.Parse(typeof(ShopContentObject.SpecialOffer), resource.SpecialOffer);
+        switch (specialOffer)
+        {
+            case ShopContentObject.SpecialOffer.NEW:
+            case ShopContentObject.SpecialOffer.SALE:
+            case ShopContentObject.SpecialOffer.HOT:
+                _ribbonImage.sprite = GameItem.LoadShopSprite($"{resource.SpecialOffer}_ribbon");
+                break;
+            case ShopContentObject.SpecialOffer.None:
+                _ribbonObject.gameObject.SetActive(false);
+                break;
+            default:
+                throw new ArgumentOutOfRangeException();
+        }
+
+        var count = UnitySharedLogic.Instance.SharedLogic.Get<DropModule>().GetAllPossibleDrop(resource.DropId[0])[0]
+            .Count;
+
+        _ribbonText.text = GameLocalization.Localize($"{specialOffer}_key");
+        _counter.text = $"{count} {GameLocalization.Localize("exp_key")}";
+        _buttonTitle.text = resource.Ads
+            ? GameLocalization.Localize("for_free")
+            : StoreManager.Instance.GetLocalizedPriceString($"{resource.InappID.ToLower()}");
+
+        _button.onClick.RemoveAllListeners();
+        _button.onClick.AddListener(() =>
+        {
+            ShopManagerUI.Instance.Purchase(resource, () => { BuyItem(resource); });
+        });
+        _button.onClick.AddListener(PlayGUISound);
+        _timerGameObject.SetActive(false);
+    }
+
+    private void BuyItem(ShopResource shopRes)
+    {
+        var expCount = 0;
+        var dropObjects = UnitySharedLogic.Instance.SharedLogic.Get<DropModule>().GetAllPossibleDrop(shopRes.DropId[0]);
+        foreach (DropModule.DropObject dropObject in dropObjects)
+        {
+            expCount += dropObject.Count;
+        }
+        UnitySharedLogic.Instance.SharedLogic.Get<ExperienceModule>().AddExp(expCount);
+    }
+
+    private void PlayGUISound()
+    {
+        MasterAudio.PlaySound("GUI (1)");
+    }
+}

@@ -1,0 +1,52 @@
+using DG.Tweening;
+using UnityEngine;
+
+namespace Utils
+{
+    public class Timer
+    {
+        private Tween _transferingTween;
+        private System.Action _onAchive;
+
+        public Timer() => Progress = 0;
+
+        public float Progress { get; private set; }
+
+        public float PassedTime => Progress * _transferingTween.Duration();
+
+        public float LostTime => (1 - Progress) * _transferingTween.Duration();
+
+        public void Begin(float time, System.Action onComplete)
+        {
+            _onAchive = onComplete;
+
+            _transferingTween = DOTween
+                .To(() => Progress, (x) => Progress = x, 1, time)
+                .OnComplete(CompleteHandler)
+                .OnKill(() => _transferingTween = null)
+                .SetEase(Ease.Linear);
+        }
+
+        public void ForceComplete()
+        {
+            _transferingTween.Complete();
+        }
+
+        public void Abort() => _transferingTween.Kill();
+
+        private void CompleteHandler()
+        {
+            _transferingTween.Kill();
+
+            _onAchive?.Invoke();
+        }
+
+        public static Timer GetTimerWithProgress(float progress)
+        {
+            progress = Mathf.Clamp01(progress);
+            Timer timer = new Timer();
+            timer.Progress = progress;
+            return timer;
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using ConcreteSharedLogic;
+using ConcreteSharedLogic.Ataraxy;
+using ConcreteSharedLogic.src.Items;
+using UnityEngine;
+
+namespace SimpleUI.Inventory
+{
+    public class PlayerPocketStorageProxy
+    {
+
+    }
+}

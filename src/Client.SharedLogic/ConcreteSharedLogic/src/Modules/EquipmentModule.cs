@@ -1,0 +1,28 @@
+using MessagePack;
+using SharedLogic.SharedLogic.ShareData;
+using ConcreteSharedLogic.src.PlayerModel;
+using ConcreteSharedLogic.src.Items;
+using SharedLogic.Core;
+using SharedLogic.ConcreteSharedLogic.Items;
+using SharedLogic;
+using ConcreteSharedLogic.src.ClientServerSnapshot;
+using ConcreteSharedLogic.src.Data;
+using SharedLogic.ClientServerCommandData;
+using SharedLogic.ConcreteSharedLogic.src.Items;
+
+namespace SharedLogic.ConcreteSharedLogic.src.Modules
+{
+    [MessagePackObject()]
+    public class EquipmentModuleState
+    {
+        public EquipmentModuleState() { }
+
+        [Key(0)]
+        public GameItemStorage Equips;
+
+        public GameItemsStack GetEquip(EquipType type)
+        {
+            return Equips.Stacks[(byte)type];
+        }
+    }
+}

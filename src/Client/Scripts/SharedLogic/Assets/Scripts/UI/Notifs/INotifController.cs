@@ -1,0 +1,13 @@
+using UnityEngine.Assertions;
+
+namespace UI
+{
+    public interface INotifController
+    {
+        NotifType NotifType { get; }
+        bool ShowsAny { get; }
+
+        bool Show(NotifSettings settings);
+        void CancelAll();
+    }
+}

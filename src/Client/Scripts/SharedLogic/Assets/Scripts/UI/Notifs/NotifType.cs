@@ -1,0 +1,10 @@
+namespace UI
+{
+    public enum NotifType
+    {
+        Default,
+        Small,
+        Big,
+        QuestCompleted
+    }
+}

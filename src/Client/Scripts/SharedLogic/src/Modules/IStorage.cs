@@ -1,0 +1,26 @@
+using System.Collections.Generic;
+using SharedLogic.ConcreteSharedLogic.Items;
+
+namespace SharedLogic.ConcreteSharedLogic.src.Modules
+{
+    public interface IStorage
+    {
+        void SetAt(int index, string item, byte count, byte collectedCount = 0, int durability = 0);
+        int Count(string id);
+        List<GameItemsStack> GetAllElements();
+        GameItemsStack GetAt(int index);
+        void RemoveAt(int index, bool silence = false);
+        void RemoveOneAt(int index);
+        int GetFreeStacksCount();
+        int Add(string item, int count, int collectedCount = 0, float durabilityMult = 1f);
+        void AddListener(System.Action action);
+        void RemoveListener(System.Action action);
+        void InvokeChange();
+        void Separate(int index);
+        void Remove(string id, int count);
+
+        int GetMaxCapacity();
+        int GetFreeStackIndex();
+        int FreeCountFor(string id);
+    }
+}

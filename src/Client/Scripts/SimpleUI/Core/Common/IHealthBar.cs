@@ -1,0 +1,10 @@
+using Abstraction;
+
+namespace SimpleUI
+{
+    public enum EnemyType
+    {
+        Neutral,
+        Aggressive,
+    }
+}

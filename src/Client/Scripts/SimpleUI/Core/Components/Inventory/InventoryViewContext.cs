@@ -1,0 +1,11 @@
+namespace SimpleUI.Inventory
+{
+    public enum InventoryViewContext
+    {
+        None,
+        PlayerDoll,
+        OtherStorage,
+        Fabrique,
+        TradingView,
+    }
+}

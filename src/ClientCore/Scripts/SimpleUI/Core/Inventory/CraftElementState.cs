@@ -1,0 +1,11 @@
+namespace SimpleUI.Craft
+{
+    public enum CraftElementState : byte
+    {
+        Unavailable,
+        Opened,
+        CanOpen,
+        CantOpen,
+        Empty,
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+namespace GALMEZA
+{
+	public class AsyncProcessor : MonoBehaviour {
+}
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class LightHouseIsland : MonoBehaviour
+{
+    void Start()
+    {
+        
+    }
+
+    void Update()
+    {
+        
+    }
+}

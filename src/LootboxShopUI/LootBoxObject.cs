@@ -1,0 +1,55 @@
+using System;
+using System.Linq;
+using ConcreteSharedLogic.Modules;
+using ConcreteSharedLogic.src.Items;
+using ConcreteSharedLogic.src.UnitySharedLogic;
+using SharedLogic.ConcreteSharedLogic.src.Modules;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class LootBoxObject: MonoBehaviour
+{
+    [SerializeField] private TextMeshProUGUI _counter;
+    [SerializeField] private Text _cost;
+    [SerializeField] private Image _itemIcon;
+    [SerializeField] private Button _buyButton;
+    
+    [SerializeField] private Action _endAction;
+	
+    private string _nedeedInappID;
+
+    public void InitLootboxObject(LootboxConfig lootboxConfig, Action endAction)
+    {
+        ShopResource shopResource = Definitions.GetAll<ShopResource>().First(x => x.id == lootboxConfig.Id);
+        _counter.text = $"{lootboxConfig.Counter}";
+        _nedeedInappID = lootboxConfig.InappID;
+        _cost.text = $"{Store.StoreManager.Instance.GetLocalizedPriceString(lootboxConfig.InappID.ToLower())}";
+        _itemIcon.sprite = GameItem.LoadIcon($"{lootboxConfig.ResID}_icon");
+        _endAction = endAction;
+        _buyButton.onClick.RemoveAllListeners();
+        _buyButton.onClick.AddListener(() =>
+        {
+            ShopManagerUI.Instance.Purchase(_nedeedInappID, () =>
+            {
+                BuyItem(lootboxConfig);
+                UnitySharedLogicBehaviour.Instance.SharedLogic.Get<ShopModule>().PurchaseElement(shopResource);
+                if (UnitySharedLogicBehaviour.Instance.SharedLogic.Get<ShopModule>().BuyCounterLeft(shopResource) <= 0)
+                {
+                    ShopManagerUI.Instance.UpdateShop();
+                }
+                    
+                UnitySharedLogicBehaviour.Instance.SharedLogic.Get<StatisticModule>().StoreStatitic(ActionType.ItemBought, shopResource.id, 1);
+            });
+        });
+    }
+
+    private void BuyItem(LootboxConfig lootbox)
+    {
+        var mailStorage = UnitySharedLogicBehaviour.Instance.SharedLogic.Get<MailStorageModule>();
+        mailStorage.AddLootbox(lootbox.ResID, lootbox.Counter, "LootboxFromShop", true, -1);
+        
+        Anal.AnalManager.LootboxGet("Shop",lootbox.Id,lootbox.Counter,mailStorage.GetItemCountByID(lootbox.ResID));
+        _endAction?.Invoke();
+    }
+}

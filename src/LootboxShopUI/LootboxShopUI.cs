@@ -1,0 +1,47 @@
+using System;
+using System.Linq;
+using ConcreteSharedLogic.src.Items;
+using ConcreteSharedLogic.src.UnitySharedLogic;
+using TMPro;
+using UnityEngine;
+
+public class LootboxShopUI : PopUp
+{
+    [SerializeField] private TextMeshProUGUI _windowTitle;
+    [SerializeField] private TextMeshProUGUI _windowDescription;
+    
+    [SerializeField] private Transform _lootboxContent;
+    [SerializeField] private GameObject _lootboxGameObject;
+
+    public void InitWindow(ShopResource resource, Action onBuyAction)
+    {
+        _windowTitle.text = GameLocalization.Localize(resource.id + "_nameKey");
+        _windowDescription.text = GameLocalization.Localize("choose_lootbox_count_key");
+        
+        var allLootboxesConfig = Definitions.GetAll<LootboxConfig>().Where(x => x.Id == resource.id);
+
+        for (int i = 0; i < _lootboxContent.childCount; i++)
+        {
+            Destroy(_lootboxContent.GetChild(i).gameObject);
+        }
+
+        foreach (var lootboxConfig in allLootboxesConfig)
+        {
+            GameObject lootbox = Instantiate(_lootboxGameObject, _lootboxContent, false);
+            
+            lootbox.GetComponent<LootBoxObject>()
+                .InitLootboxObject(lootboxConfig, () =>
+                {
+                    DisableWindow();
+                    onBuyAction();
+                });
+        }
+
+        ShowWindow();
+    }
+
+    private void DisableWindow()
+    {
+        base.DisableWindow();
+    }
+}

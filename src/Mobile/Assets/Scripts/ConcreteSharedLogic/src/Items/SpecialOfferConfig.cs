@@ -1,0 +1,24 @@
+using ExportLib;
+
+namespace SharedLogic.ConcreteSharedLogic.src.Items
+{
+    [GooglePageRef("SPECIALOFFER")]
+    public class SpecialOfferConfig
+    {
+        public string Id;
+        public string IllustrationName;
+        public string IconName;
+        public int Discount;
+
+        public string InappID;
+        public string[] DropId;
+
+        public int ShowItems;
+        public int PossibleBuyCounter;
+        public bool InShop;
+        public bool Enabled;
+        public long Timer;
+        public long CooldownTimer;
+        public long DelayTimer;
+    }
+}

@@ -1,0 +1,11 @@
+using ExportLib;
+
+namespace SharedLogic.ConcreteSharedLogic.src.Items
+{
+    [GooglePageRef("PUSH")]
+    public class PushConfig
+    {
+        public string Id;
+        public long Offset;
+    }
+}

@@ -1,0 +1,23 @@
+using System;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+[RequireComponent(typeof(Image))]
+public class CustomButtonTouchHandler : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
+{
+    public event Action PointerDownEvent;
+    
+    public event Action PointerUpEvent;
+    
+    public void OnPointerDown(PointerEventData eventData)
+    {
+        PointerDownEvent?.Invoke();
+    }
+
+    public void OnPointerUp(PointerEventData eventData)
+    {
+        PointerUpEvent?.Invoke();
+    }
+
+}

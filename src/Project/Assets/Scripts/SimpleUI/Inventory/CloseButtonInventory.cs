@@ -1,0 +1,10 @@
+using SimpleUI;
+using UnityEngine;
+using UnityEngine.EventSystems;
+
+namespace SimpleUI.Inventory
+{
+    public class CloseButtonInventory : MonoBehaviour
+    {
+    }
+}

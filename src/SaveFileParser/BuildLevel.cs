@@ -1,0 +1,30 @@
+using UnityEngine;
+
+namespace Core.Building
+{
+    [System.Serializable]
+    public class BuildLevel
+    {
+        [SerializeField]
+        private string _name;
+        [SerializeField]
+        private GameObject _buildBody;
+        [SerializeField]
+        private GameObject _preBuildBody;
+
+        public void SetBuildBody(bool state)
+        {
+            _buildBody.SetActive(state);
+        }
+
+        public MeshRenderer GetPreBuildRend()
+        {
+            return _preBuildBody.GetComponent<MeshRenderer>();
+        }
+
+        public void SetPreBuildBody(bool state)
+        {
+            _preBuildBody.SetActive(state);
+        }
+    }
+}

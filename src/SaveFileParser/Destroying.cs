@@ -1,0 +1,46 @@
+using UnityEngine;
+using System.Collections;
+
+namespace Core.Building
+{
+    [RequireComponent(typeof(Stability))]
+    public class Destroying : MonoBehaviour
+    {
+        [SerializeField]
+        private GameObject _destroyPref;
+        [SerializeField]
+        private float _destroyObjLifeTime = 5;
+
+        private Stability _stability;
+        private IEnumerator _destroyAfterFrame;
+
+        private void Start()
+        {
+            _stability = GetComponent<Stability>();
+        }
+
+        [ContextMenu("Destroy")]
+        public void Destroy()
+        {
+            if (_destroyAfterFrame != null)
+                return;
+
+            _destroyAfterFrame = DestroyAfterFrame();
+            StartCoroutine(_destroyAfterFrame);
+        }
+
+        public IEnumerator DestroyAfterFrame()
+        {
+            if(_stability != null)
+                _stability.Remove();
+
+            GameObject _destroyObject = Instantiate(_destroyPref);
+            _destroyObject.transform.position = transform.position;
+            _destroyObject.transform.rotation = transform.rotation;
+
+            Destroy(this.gameObject);
+            Destroy(_destroyObject, _destroyObjLifeTime);
+            yield return null;
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using CustomInput;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+public class PanelHolder : MonoBehaviour
+{
+    [SerializeField] private GameObject _panel;
+
+    private void Update()
+    {
+        if (CustomButton.AllButtons1["Build"].GetButtonUp())
+        {
+            _panel.SetActive(!_panel.activeSelf);
+        }
+    }
+}

@@ -1,0 +1,34 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class ScrollRectMover : MonoBehaviour
+{
+    private ScrollRect _scrollRect;
+    private int _value;
+    private int _maxValue;
+
+    private void Start()
+    {
+        _scrollRect = GetComponent<ScrollRect>();
+        var dropDown = GetComponentInParent<Dropdown>();
+        _value = dropDown.value;
+        _maxValue = dropDown.options.Count;
+
+        StartCoroutine(ScrollAfterFrame(1));
+    }
+
+    private IEnumerator ScrollAfterFrame(int frames)
+    {
+        for (int i = 0; i < frames; i++)
+        {
+            yield return null;
+        }
+
+        if (_maxValue > 0)
+        {
+            _scrollRect.verticalNormalizedPosition = 1 - (float)_value / _maxValue;
+        }
+    }
+}

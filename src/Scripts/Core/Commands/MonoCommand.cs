@@ -1,0 +1,11 @@
+using UnityEngine;
+
+
+namespace Core.Commands
+{
+	public abstract class MonoCommand : MonoBehaviour, ICommand
+	{
+		public abstract void Execute();
+		public abstract void Undo();
+	}
+}

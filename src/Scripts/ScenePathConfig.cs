@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class ScenePathConfig
+{
+    public const string TestScene = "TestScene";
+    public const string WorldMapScene = "WorldMapScene";
+
+    public const string SceneLoader = "SceneLoader";
+}

@@ -1,0 +1,73 @@
+using UnityEngine;
+using TMPro;
+using UnityEngine.UI;
+
+namespace Localization
+{
+    public class LocalizedLabel : MonoBehaviour
+    {
+        [SerializeField]
+        private TextMeshProUGUI _tmLabel;
+        [SerializeField]
+        private Text _uLabel;
+
+        private string _cachedKey = null;
+
+        private void Start()
+        {
+            CacheKey();
+        }
+
+        public void CacheKey()
+        {
+            if (_tmLabel == null)
+                _tmLabel = GetComponent<TextMeshProUGUI>();
+            if (_tmLabel != null)
+                _cachedKey = _tmLabel.text;
+
+            if (_uLabel == null)
+                _uLabel = GetComponent<Text>();
+            if (_uLabel != null)
+                _cachedKey = _uLabel.text;
+
+            Localize();
+        }
+
+        private void OnEnable()
+        {
+            GameLocalization.OnLocalizationChanged += OnLanguageChanged;
+            OnLanguageChanged();
+        }
+
+        private void OnDisable()
+        {
+            GameLocalization.OnLocalizationChanged -= OnLanguageChanged;
+        }
+
+        private void OnLanguageChanged()
+        {
+            Localize();
+        }
+
+        public void Localize()
+        {
+            if (_cachedKey == null)
+            {
+                return;
+            }
+
+            string localizedText = GameLocalization.Localize(_cachedKey);
+
+            if (_tmLabel != null)
+            {
+                localizedText = localizedText.Replace("\\n", "\n");
+
+                _tmLabel.text = localizedText;
+            }
+            if(_uLabel)
+            {
+                _uLabel.text = localizedText;
+            }
+        }
+    }
+}

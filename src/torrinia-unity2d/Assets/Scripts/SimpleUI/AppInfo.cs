@@ -1,0 +1,19 @@
+using SimpleUI.Inventory;
+using SimpleUI.Inventory.View;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace SimpleUI
+{
+    public class AppInfo : MonoBehaviour
+    {
+        [SerializeField] private TextMeshProUGUI _text;
+
+        private void Start()
+        {
+            _text.text = ($"V.{Application.version}") + $"({SystemInfo.deviceModel})";
+        }
+
+    }
+}
