@@ -1,0 +1,220 @@
+// Engine stand-in: the uGUI controls (UnityEngine.UI): Selectable, Button, Toggle, ToggleGroup, Slider and Dropdown keep
+// their values; their events are invoked by code (a test or the host clicks a button with onClick.Invoke()), and
+// setting Toggle.isOn, Slider.value or Dropdown.value to a new value invokes onValueChanged, as in Unity.
+using System;
+using System.Collections.Generic;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    public class Selectable : UIBehaviour
+    {
+        [SerializeField]
+        private bool _interactable = true;
+
+        [SerializeField]
+        private Graphic _targetGraphic;
+
+        public bool interactable
+        {
+            get { return _interactable; }
+            set { _interactable = value; }
+        }
+
+        public Graphic targetGraphic
+        {
+            get { return _targetGraphic; }
+            set { _targetGraphic = value; }
+        }
+    }
+
+    public class Button : Selectable
+    {
+        [SerializeField]
+        private ButtonClickedEvent _onClick = new ButtonClickedEvent();
+
+        public ButtonClickedEvent onClick
+        {
+            get { return _onClick; }
+            set { _onClick = value; }
+        }
+
+        [Serializable]
+        public class ButtonClickedEvent : UnityEvent
+        {
+        }
+    }
+
+    public class Toggle : Selectable
+    {
+        public ToggleEvent onValueChanged = new ToggleEvent();
+
+        [SerializeField]
+        private bool _isOn = true;
+
+        /// <summary>The group the toggle was registered with (ToggleGroup.RegisterToggle).</summary>
+        internal ToggleGroup Group;
+
+        /// <summary>A new value invokes onValueChanged; turning on a toggle of a group first turns the others off.</summary>
+        public bool isOn
+        {
+            get { return _isOn; }
+            set
+            {
+                if (_isOn == value)
+                {
+                    return;
+                }
+
+                _isOn = value;
+                if (value && Group != null && isActiveAndEnabled)
+                {
+                    Group.NotifyToggleOn(this);
+                }
+
+                onValueChanged.Invoke(value);
+            }
+        }
+
+        [Serializable]
+        public class ToggleEvent : UnityEvent<bool>
+        {
+        }
+    }
+
+    public class ToggleGroup : UIBehaviour
+    {
+        [SerializeField]
+        private List<Toggle> _toggles = new List<Toggle>();
+
+        public void RegisterToggle(Toggle toggle)
+        {
+            if (toggle == null)
+            {
+                return;
+            }
+
+            if (!_toggles.Contains(toggle))
+            {
+                _toggles.Add(toggle);
+            }
+
+            toggle.Group = this;
+        }
+
+        internal void NotifyToggleOn(Toggle toggle)
+        {
+            foreach (var other in _toggles.ToArray())
+            {
+                if (other != null && !ReferenceEquals(other, toggle))
+                {
+                    other.isOn = false;
+                }
+            }
+        }
+    }
+
+    public class Slider : Selectable
+    {
+        [SerializeField]
+        private SliderEvent _onValueChanged = new SliderEvent();
+
+        [SerializeField]
+        private float _value;
+
+        public SliderEvent onValueChanged
+        {
+            get { return _onValueChanged; }
+            set { _onValueChanged = value; }
+        }
+
+        /// <summary>Kept in the default range 0..1; a new value invokes onValueChanged.</summary>
+        public float value
+        {
+            get { return _value; }
+            set
+            {
+                var clamped = Mathf.Clamp01(value);
+                if (_value == clamped)
+                {
+                    return;
+                }
+
+                _value = clamped;
+                _onValueChanged.Invoke(clamped);
+            }
+        }
+
+        [Serializable]
+        public class SliderEvent : UnityEvent<float>
+        {
+        }
+    }
+
+    public class Dropdown : Selectable
+    {
+        [SerializeField]
+        private List<OptionData> _options = new List<OptionData>();
+
+        [SerializeField]
+        private DropdownEvent _onValueChanged = new DropdownEvent();
+
+        [SerializeField]
+        private int _value;
+
+        public List<OptionData> options
+        {
+            get { return _options; }
+            set { _options = value; }
+        }
+
+        public DropdownEvent onValueChanged
+        {
+            get { return _onValueChanged; }
+            set { _onValueChanged = value; }
+        }
+
+        /// <summary>An index into options; a new value invokes onValueChanged. Ignored while there is no option.</summary>
+        public int value
+        {
+            get { return _value; }
+            set
+            {
+                if (_options == null || _options.Count == 0)
+                {
+                    return;
+                }
+
+                var clamped = Mathf.Clamp(value, 0, _options.Count - 1);
+                if (_value == clamped)
+                {
+                    return;
+                }
+
+                _value = clamped;
+                _onValueChanged.Invoke(clamped);
+            }
+        }
+
+        public void AddOptions(List<OptionData> options)
+        {
+            _options.AddRange(options);
+        }
+
+        /// <summary>Nothing is shown.</summary>
+        public void RefreshShownValue()
+        {
+        }
+
+        [Serializable]
+        public class OptionData
+        {
+        }
+
+        [Serializable]
+        public class DropdownEvent : UnityEvent<int>
+        {
+        }
+    }
+}
