@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using ConcreteSharedLogic.Modules;
 using ConcreteSharedLogic.src;
-using PG.Plugins.Unity;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

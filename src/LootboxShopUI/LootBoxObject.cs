@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using ConcreteSharedLogic.Modules;
 using ConcreteSharedLogic.src.Items;
-using ConcreteSharedLogic.src.UnitySharedLogic;
+using ConcreteSharedLogic.src;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using TMPro;
 using UnityEngine;
@@ -33,20 +33,20 @@ public class LootBoxObject: MonoBehaviour
             ShopManagerUI.Instance.Purchase(_nedeedInappID, () =>
             {
                 BuyItem(lootboxConfig);
-                UnitySharedLogicBehaviour.Instance.SharedLogic.Get<ShopModule>().PurchaseElement(shopResource);
-                if (UnitySharedLogicBehaviour.Instance.SharedLogic.Get<ShopModule>().BuyCounterLeft(shopResource) <= 0)
+                UnitySharedLogic.Instance.SharedLogic.Get<ShopModule>().PurchaseElement(shopResource);
+                if (UnitySharedLogic.Instance.SharedLogic.Get<ShopModule>().BuyCounterLeft(shopResource) <= 0)
                 {
                     ShopManagerUI.Instance.UpdateShop();
                 }
                     
-                UnitySharedLogicBehaviour.Instance.SharedLogic.Get<StatisticModule>().StoreStatitic(ActionType.ItemBought, shopResource.id, 1);
+                UnitySharedLogic.Instance.SharedLogic.Get<StatisticModule>().StoreStatitic(ActionType.ItemBought, shopResource.id, 1);
             });
         });
     }
 
     private void BuyItem(LootboxConfig lootbox)
     {
-        var mailStorage = UnitySharedLogicBehaviour.Instance.SharedLogic.Get<MailStorageModule>();
+        var mailStorage = UnitySharedLogic.Instance.SharedLogic.Get<MailStorageModule>();
         mailStorage.AddLootbox(lootbox.ResID, lootbox.Counter, "LootboxFromShop", true, -1);
         
         Anal.AnalManager.LootboxGet("Shop",lootbox.Id,lootbox.Counter,mailStorage.GetItemCountByID(lootbox.ResID));

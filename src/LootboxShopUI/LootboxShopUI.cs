@@ -1,7 +1,7 @@
 using System;
 using System.Linq;
 using ConcreteSharedLogic.src.Items;
-using ConcreteSharedLogic.src.UnitySharedLogic;
+using ConcreteSharedLogic.src;
 using TMPro;
 using UnityEngine;
 

@@ -3,7 +3,7 @@ using System.Linq;
 using ConcreteSharedLogic.Modules;
 using ConcreteSharedLogic.src.Items;
 using ConcreteSharedLogic.src.Modules;
-using ConcreteSharedLogic.src.UnitySharedLogic;
+using ConcreteSharedLogic.src;
 using DarkTonic.MasterAudio;
 using SimpleUI.YesNoDialog;
 using TMPro;
@@ -26,7 +26,7 @@ public class MailShopObject: MonoBehaviour
 
     public void InitItem(MailObject mailObject, Action takeAction)
     {
-        _mailStorageModule = UnitySharedLogicBehaviour.Instance.SharedLogic.Get<MailStorageModule>();
+        _mailStorageModule = UnitySharedLogic.Instance.SharedLogic.Get<MailStorageModule>();
         _itemName.text = $"{GameLocalization.Localize($"{mailObject.ItemId}_key")}";
         _itemCounter.text = $"{mailObject.Count.Value}";
         _itemImage.sprite = GameItem.LoadIcon($"{mailObject.ItemId}_icon");
@@ -72,9 +72,9 @@ public class MailShopObject: MonoBehaviour
 
     private void AddItems(MailObject mailObject)
     {
-        PlayerInventoryModule inventoryModule = UnitySharedLogicBehaviour.Instance.SharedLogic.Get<PlayerInventoryModule>();
+        PlayerInventoryModule inventoryModule = UnitySharedLogic.Instance.SharedLogic.Get<PlayerInventoryModule>();
         int count = inventoryModule.Add(mailObject.ItemId, mailObject.Count.Value);
-        Anal.AnalManager.MailObjectGet(mailObject.ItemId,count,mailObject.Count.Value-count,UnitySharedLogicBehaviour.Instance.SharedLogic.Get<ExperienceModule>().GetLvl());
+        Anal.AnalManager.MailObjectGet(mailObject.ItemId,count,mailObject.Count.Value-count,UnitySharedLogic.Instance.SharedLogic.Get<ExperienceModule>().GetLvl());
         if (count != mailObject.Count.Value)
         {
             _mailStorageModule.AddItem(mailObject.ItemId, mailObject.Count.Value - count, "notEnougSpace", false, _mailStorageModule.GetTimeLeft(mailObject));

@@ -1,5 +1,5 @@
 using ConcreteSharedLogic.src.Items;
-using ConcreteSharedLogic.src.UnitySharedLogic;
+using ConcreteSharedLogic.src;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using UnityEngine;
 
@@ -12,7 +12,7 @@ public class ResourceContentObject: MonoBehaviour
 
     public void InitShopResources(ShopResource resource1, ShopResource resource2 = null)
     {
-        ShopModule shopModule = UnitySharedLogicBehaviour.Instance.SharedLogic.Get<ShopModule>();
+        ShopModule shopModule = UnitySharedLogic.Instance.SharedLogic.Get<ShopModule>();
         _resObj1.SetActive(shopModule.CanBuyCounter(resource1));
         _resObj2.SetActive(shopModule.CanBuyCounter(resource2));
         

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using ConcreteSharedLogic.Modules;
 using ConcreteSharedLogic.src.Items;
-using ConcreteSharedLogic.src.UnitySharedLogic;
+using ConcreteSharedLogic.src;
 using DarkTonic.MasterAudio;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using TMPro;
@@ -53,7 +53,7 @@ public class ShopContentObject : MonoBehaviour
     
     public void Init(ShopResource resource, BuyWindowUIBase buyWindowUI,int timeToBuyLeft)
     {
-        _shopModule = UnitySharedLogicBehaviour.Instance.SharedLogic.Get<ShopModule>();
+        _shopModule = UnitySharedLogic.Instance.SharedLogic.Get<ShopModule>();
         _currentResource = resource;
         _currentBuyWindowUI = buyWindowUI;
         
@@ -109,7 +109,7 @@ public class ShopContentObject : MonoBehaviour
             _currentBuyWindowUI.Show(resource, _ribbon.sprite, ribbonText);
             PlayGUISound();
         });
-        var allDropService = UnitySharedLogicBehaviour.Instance.SharedLogic.Get<DropModule>().GetAllPossibleDrop(resource.DropId[0]);
+        var allDropService = UnitySharedLogic.Instance.SharedLogic.Get<DropModule>().GetAllPossibleDrop(resource.DropId[0]);
         _allDrop.Clear();
         _allDrop.AddRange(allDropService);
         _allDrop.Sort((x, y) => GameItem.RarityComparer(Definitions.TryGet<GameItem>(x.Id), Definitions.TryGet<GameItem>(y.Id), -1));    
@@ -133,7 +133,7 @@ public class ShopContentObject : MonoBehaviour
     public void InitAsSpecialOffer(string offerId)
     {
         _timer.transform.parent.gameObject.SetActive(true);
-        _specialOfferModule = UnitySharedLogicBehaviour.Instance.SharedLogic.Get<SpecialOfferModule>();
+        _specialOfferModule = UnitySharedLogic.Instance.SharedLogic.Get<SpecialOfferModule>();
         _buyButton.onClick.AddListener(() =>
         {
             _currentBuyWindowUI.SetEndAction(() =>

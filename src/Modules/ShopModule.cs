@@ -1,10 +1,8 @@
 using System;
-using ConcreteSharedLogic.src.Core;
 using ConcreteSharedLogic.src.Items;
 using MessagePack;
 using SharedLogic.Core;
 using SharedLogic.SharedLogic.src.Core;
-using SharedLogic.SharedLogic.src.Core.MC;
 using SharedLogic.ConcreteSharedLogic.src.Items;
 using SharedLogic.Extensions;
 using System.Collections.Generic;

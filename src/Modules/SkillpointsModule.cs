@@ -2,7 +2,6 @@ using System;
 using MessagePack;
 using ConcreteSharedLogic.Modules;
 using SharedLogic.Core;
-using SharedLogic.Core.MC;
 
 namespace SharedLogic.ConcreteSharedLogic.src.Modules
 {

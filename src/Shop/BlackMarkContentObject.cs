@@ -55,10 +55,10 @@ public class BlackMarkContentObject : MonoBehaviour
         var specialOffer = (ShopContentObject.SpecialOffer) Enum.Parse(typeof(ShopContentObject.SpecialOffer),resource.SpecialOffer);
         switch (specialOffer)
         {
-            case ShopContentObject.SpecialOffer.RIB_New:
-            case ShopContentObject.SpecialOffer.RIB_Hot:
-            case ShopContentObject.SpecialOffer.RIB_Sale:
-            case ShopContentObject.SpecialOffer.RIB_TryIt:
+            case ShopContentObject.SpecialOffer.Profit:
+            case ShopContentObject.SpecialOffer.Hot:
+            case ShopContentObject.SpecialOffer.Sale:
+            case ShopContentObject.SpecialOffer.Limited:
                 _ribbonImage.sprite = GameItem.LoadShopSprite(string.Format("{0}_ribbon",resource.SpecialOffer));
                 break;
             case ShopContentObject.SpecialOffer.None:

@@ -208,12 +208,22 @@ namespace UnityEngine
             return Values.TryGetValue(key, out var value) ? System.Convert.ToInt32(value) : defaultValue;
         }
 
+        public static string GetString(string key, string defaultValue)
+        {
+            return Values.TryGetValue(key, out var value) ? System.Convert.ToString(value) : defaultValue;
+        }
+
         public static void SetFloat(string key, float value)
         {
             Set(key, value);
         }
 
         public static void SetInt(string key, int value)
+        {
+            Set(key, value);
+        }
+
+        public static void SetString(string key, string value)
         {
             Set(key, value);
         }

@@ -104,5 +104,8 @@ namespace UnityEngine
         {
             name = string.Empty;
         }
+
+        /// <summary>A clip has no samples: it lasts no time.</summary>
+        public float length => 0f;
     }
 }

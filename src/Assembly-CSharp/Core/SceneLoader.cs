@@ -104,9 +104,9 @@ namespace Core
                 yield return null;
             }
 
-            if(!NotificationsManager.HasInstance)
+            if(!NotifyController.HasInstance)
             {
-                NotificationsManager.Instance.Setup();
+                NotifyController.Instance.Setup();
             }
             if(!AggroMobManager.HasInstance)
             {
@@ -197,7 +197,7 @@ namespace Core
         /// <summary>
         /// Сохранение прогресса и запуск загрузчика
         /// </summary>
-        public static void Load(string sceneName)
+        public static void Load(string sceneName = null)
         {
             if (SimpleUI.SimpleUI.HasInstance)
             {

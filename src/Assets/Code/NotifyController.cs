@@ -16,7 +16,7 @@ public class NotifyController : SingletonMonoBehaviour<NotifyController>
     private SharedLogic.ConcreteSharedLogic.src.Modules.ShopModule _shopModule;
     private long TIME_SINCE_START_TO_SHOW_EVENT_NOTIF = 5184;
 
-    private void Start()
+    public void Setup()
     {
         _foodEventShopRes = (Definitions.GetAll<ShopResource>()).First(x => x.id == FOOD_EVENT_SHOP_RES_ID);
         var pushConfigs = Definitions.GetAll<SharedLogic.ConcreteSharedLogic.src.Items.PushConfig>();

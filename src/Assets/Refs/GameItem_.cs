@@ -3,8 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using ConcreteSharedLogic.src.Items;
-using ConcreteSharedLogic.src.Modules.ChatModule;
-using NetSyncModule;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

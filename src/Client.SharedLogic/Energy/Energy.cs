@@ -3,6 +3,7 @@ using SharedLogic;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using SharedLogic.Core;
 using SharedLogic.SharedLogic.src.Core;
+using UnityEngine;
 
 namespace ConcreteSharedLogic.Modules {
 [MessagePackObject]

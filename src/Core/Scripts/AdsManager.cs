@@ -4,14 +4,10 @@ using ConcreteSharedLogic.src;
 using ConcreteSharedLogic.src.Modules;
 using ConcreteSharedLogic.Modules;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
-using SimpleUI.Inventory.Slots;
-using SimpleUI.Inventory.TradeUI;
 using UI.PlayerControls;
 using UnityEngine;
 using UnityEngine.Advertisements;
-using UnityShared;
 using Debug = UnityEngine.Debug;
-using SoundManager = Sound.SoundManager;
 
 public class AdsManager : SingletonMonoBehaviour<AdsManager>
 {

@@ -4,7 +4,6 @@ using System.Linq;
 using ConcreteSharedLogic;
 using ConcreteSharedLogic.src;
 using SharedLogic.ConcreteSharedLogic.src.Items;
-using SharedLogic.SharedLogic.src.Core.MC;
 using MessagePack;
 
 namespace SharedLogic.ConcreteSharedLogic.src.Modules.SavesMigrationsData
@@ -72,17 +71,17 @@ namespace SharedLogic.ConcreteSharedLogic.src.Modules.SavesMigrationsData
 
                 if(oldState.FastUsagSlot != null && !string.IsNullOrEmpty(oldState.FastUsagSlot.Id))
                 {
-                    newState.Equips.SetAt((int)SlotType.Flask, oldState.FastUsagSlot.Id, oldState.FastUsagSlot.Count, oldState.FastUsagSlot.Count, oldState.FastUsagSlot.Durability);
+                    newState.Equips.SetAt((int)EquipType.fastslot, oldState.FastUsagSlot.Id, oldState.FastUsagSlot.Count, oldState.FastUsagSlot.Count, oldState.FastUsagSlot.Durability);
                 }
 
                 if (oldState.MainWeapon != null && !string.IsNullOrEmpty(oldState.MainWeapon.Id) && oldState.MainWeapon.Id != "weapon_hand")
                 {
-                    newState.Equips.SetAt((int)EquipType.MainHand, oldState.MainWeapon.Id, 1, 1, oldState.MainWeapon.Durability);
+                    newState.Equips.SetAt((int)EquipType.weapon, oldState.MainWeapon.Id, 1, 1, oldState.MainWeapon.Durability);
                 }
 
                 if (!string.IsNullOrEmpty(oldState.BugSlot))
                 {
-                    newState.Equips.SetAt((int)SlotType.Bug, oldState.BugSlot, 1, 1, 0);
+                    newState.Equips.SetAt((int)EquipType.bag, oldState.BugSlot, 1, 1, 0);
                 }
 
                 foreach (var kvp in oldState.Equips)

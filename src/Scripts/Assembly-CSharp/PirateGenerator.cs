@@ -39,12 +39,12 @@ public class PirateGenerator : MonoBehaviour
         agent.enabled = true;
 
         var FSM = gameObject.AddComponent<CharacterMover>();
-        var membersMover = gameObject.AddComponent<CharacterStats>();
+        var membersMover = gameObject.AddComponent<Core.Stats.MobStats>();
         var attacker = gameObject.AddComponent<CharacterAttacker>();
 
         var humanoidInput = gameObject.AddComponent<HumanoidInput>();
         var weaponChanger = gameObject.AddComponent<WeaponChanger>();
-        var dieController = gameObject.AddComponent<DieController>();
+        var dieController = gameObject.AddComponent<BoarDieContorller>();
         var enemyWeapon = gameObject.AddComponent<EnemyWeapon>();
         var moveStyleManager = gameObject.AddComponent<MoveStyleManager>();
 

@@ -9,7 +9,6 @@ using DarkTonic.MasterAudio;
 using SharedLogic.ConcreteSharedLogic.src.Items;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using SimpleUI;
-using SnapshotTestingView;
 using Store;
 using TMPro;
 using UnityEngine;
@@ -141,7 +140,7 @@ public class SpecialOfferUI : PopUp
                 var gameItem = Definitions.Get<GameItem>(obj.Id);
 
                 go.GetComponentsInChildren<Image>()[1].sprite = gameItem.LoadIcon();
-                    go.GetComponent<HintShower.ImmediateHintTouch>().Setup(gameItem, 1);
+                    go.GetComponent<SimpleUI.HintShower.ImmediateHintTouch>().Setup(gameItem, 1);
                 go.GetComponentInChildren<TextMeshProUGUI>().text = obj.Count.ToString();
 
                 _gameItems.Add(go);

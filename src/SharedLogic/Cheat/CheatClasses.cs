@@ -195,11 +195,31 @@ namespace SharedLogic
                 Crypto.Get(ref _array);
                 return ToSingle(_array);
             }
+            set
+            {
+                var bits = (uint)BitConverter.ToInt32(BitConverter.GetBytes(value), 0);
+                _array[0] = (byte)(bits);
+                _array[1] = (byte)(bits >> 8);
+                _array[2] = (byte)(bits >> 16);
+                _array[3] = (byte)(bits >> 24);
+
+                Crypto.Set(ref _array);
+
+                _array[0] = 0;
+                _array[1] = 0;
+                _array[2] = 0;
+                _array[3] = 0;
+            }
         }
 
         static uint ToUInt32(byte[] value)
         {
             return (uint)(value[0] << 0) | (uint)(value[1] << 8) | (uint)(value[2] << 16) | (uint)(value[3] << 24);
+        }
+
+        static float ToSingle(byte[] value)
+        {
+            return BitConverter.ToSingle(BitConverter.GetBytes(ToUInt32(value)), 0);
         }
     }
 

@@ -2,9 +2,9 @@ using UnityEngine;
 
 namespace Core.Character
 {
-    public class AnimContainParam
+    public static class AnimContainParam
     {
-        public static bool ContainsParam(Animator anim, int paramID)
+        public static bool ContainsParam(this Animator anim, int paramID)
         {
             foreach (var t in anim.parameters)
                 if (t.nameHash == paramID)

@@ -97,7 +97,7 @@ namespace Core.Character
             _useID = useID;
         }
         
-        public void SetHandPos(Vector3 handPos, Vector3 handRot, Vector3 handHipPos, float weight, bool isRightHand)
+        public void SetHandPos(Vector3 handPos, Vector3 handRot, Vector3 handHipPos, float weight, bool isRightHand = true)
         {
             if (isRightHand)
             {

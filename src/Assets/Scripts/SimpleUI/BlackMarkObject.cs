@@ -2,7 +2,6 @@ using System;
 using ConcreteSharedLogic.src;
 using ConcreteSharedLogic.src.Items;
 using ConcreteSharedLogic.src.Modules;
-using Core.Character.UnitProperty;
 using DarkTonic.MasterAudio;
 using SharedLogic.ConcreteSharedLogic.src;
 using SharedLogic.ConcreteSharedLogic.src.Modules;

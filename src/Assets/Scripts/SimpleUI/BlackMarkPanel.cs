@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ConcreteSharedLogic.src.Items;
-using ConcreteSharedLogic.src.Items.ShopResources;
 using Core.Character;
 using Core.Interactions;
 using UnityEngine;

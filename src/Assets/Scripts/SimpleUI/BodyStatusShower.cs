@@ -1,6 +1,5 @@
 using Core.Building;
 using SharedLogic.Core;
-using SharedLogic.Core.Items;
 using ConcreteSharedLogic.src;
 using ConcreteSharedLogic.src.Items;
 using ConcreteSharedLogic.src.Modules;

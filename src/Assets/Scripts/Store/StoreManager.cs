@@ -11,7 +11,6 @@ using UnityEngine.Purchasing;
 using UnityEngine.Purchasing.Extension;
 using Newtonsoft.Json;
 using MessagePack;
-using ConcreteSharedLogic.Tutorials;
 using SharedLogic.ConcreteSharedLogic.src.Items;
 
 namespace Store
@@ -380,7 +379,7 @@ namespace Store
                 return;
             }
 
-            if (type == ShopManagerUI.ShopType.Resource || type == ShopManagerUI.ShopType.Czech ||
+            if (type == ShopManagerUI.ShopType.Resource ||
                 type == ShopManagerUI.ShopType.Equipment)
             {
                 if (shopResource.DropId.Length > 0)

@@ -1,5 +1,4 @@
 using FSM;
-using SharedLogic.Items.Fruits;
 using UnityEngine;
 
 [System.Serializable]

@@ -1,7 +1,6 @@
 using ConcreteSharedLogic.Modules;
 using Core.Settings;
 using DarkTonic.MasterAudio;
-using Logic;
 using SimpleUI;
 using TMPro;
 using UnityEngine;

@@ -1,7 +1,6 @@
 using System;
 using ConcreteSharedLogic.Modules;
 using DarkTonic.MasterAudio;
-using Logic;
 using SimpleUI;
 using TMPro;
 using UnityEngine;
@@ -26,7 +25,7 @@ public class QuestItem : MonoBehaviour
 
     public bool IsChosenQuest => _highlightFrame.isActiveAndEnabled;
     
-    public void SetQuest(string questImageName, string questName, bool isSeen, Action[] buttonAction)
+    public void SetQuest(string questImageName, string questName, bool isSeen, params Action[] buttonAction)
     {
         _questImage.sprite = ConcreteSharedLogic.src.Items.GameItem.LoadIcon(questImageName);
         _questName.text = GameLocalization.Localize(questName);

@@ -5,7 +5,6 @@ using Core.Interactions.Concrete;
 using SharedLogic.ConcreteSharedLogic.src.Items;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using UnityEngine;
-using Item = ConcreteSharedLogic.src.Items.Item;
 
 namespace Core.Building
 {

@@ -2,6 +2,7 @@ using SharedLogic.ConcreteSharedLogic.src.Items;
 using UnityEngine;
 using MasterAudio = DarkTonic.MasterAudio.MasterAudio;
 using System;
+using ConcreteSharedLogic.Modules;
 using ConcreteSharedLogic.src;
 using ConcreteSharedLogic.src.Items;
 using ConcreteSharedLogic.src.Modules;
@@ -230,7 +231,7 @@ namespace Core.Building
                     throw new ArgumentOutOfRangeException("furnitureItem.Type");
             }
                      
-            UnitySharedLogic.Instance.SharedLogic.Get<PlayerInventoryModule>().Add(GetID());
+            UnitySharedLogic.Instance.SharedLogic.Get<PlayerInventoryModule>().Add(GetID(), 1);
             MasterAudio.PlaySound3DFollowTransform("Build_Remove", transform);
             Destroy(gameObject);
             Anal.AnalManager.OnRemove(GetID(), UnitySharedLogic.Instance.SharedLogic.Get<ExperienceModule>().GetLvl(), SceneNames.CurrentScene);

@@ -64,7 +64,7 @@ namespace Core.Environments
             SimpleUI.DamageShower.Notify(GameLocalization.Localize(_def.GetNameKey()),
                 Health / _def.HP,
                 realDmg,
-                _def.DMG > 0 ? SimpleUI.EnemyType.Aggro : SimpleUI.EnemyType.Simple
+                _def.DMG > 0 ? SimpleUI.EnemyType.Aggressive : SimpleUI.EnemyType.Neutral
                 );
 
             if (Health <= 0 && !IsDead)

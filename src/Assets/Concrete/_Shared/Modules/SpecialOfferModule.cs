@@ -1,4 +1,3 @@
-using ConcreteSharedLogic.src.Config;
 using ConcreteSharedLogic.src.Items;
 using SharedLogic;
 using SharedLogic.ConcreteSharedLogic.src.Items;

@@ -1,4 +1,5 @@
 using ExportLib;
+using UnityEngine;
 
 namespace SharedLogic.ConcreteSharedLogic.src.Items
 {

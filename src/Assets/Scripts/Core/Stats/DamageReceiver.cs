@@ -1,4 +1,3 @@
-using Core.Inputs;
 using SimpleUI;
 using UnityEngine;
 

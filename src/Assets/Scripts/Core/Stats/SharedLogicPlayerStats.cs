@@ -1,9 +1,7 @@
 using Anal;
 using Core.Environments;
-using Core.Inputs;
-using Items.Usable;
+using ConcreteSharedLogic.src;
 using SharedLogic.ConcreteSharedLogic.src.Items;
-using SharedLogic.ConcreteSharedLogic.src.Items.Rarity;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using SimpleUI;
 using SimpleUI.YesNoDialog;

@@ -1,4 +1,5 @@
 using ConcreteSharedLogic.Modules;
+using ConcreteSharedLogic.src;
 using UnityEngine;
 using UnityEngine.Events;
 

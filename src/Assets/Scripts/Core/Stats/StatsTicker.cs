@@ -4,6 +4,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using Anal;
 using ConcreteSharedLogic.Modules;
+using ConcreteSharedLogic.src;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 
 namespace Core.Stats

@@ -5,8 +5,6 @@ using FSM;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using SimpleUI;
 using UnityEngine;
-using Tutorial.TutorialStartStages;
-using Tutorial.TutorialSteps;
 using UnityEngine.UI;
 using Random = UnityEngine.Random;
 

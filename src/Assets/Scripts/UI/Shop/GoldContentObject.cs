@@ -38,9 +38,10 @@ public class GoldContentObject : MonoBehaviour
             (ShopContentObject.SpecialOffer) Enum.Parse(typeof(ShopContentObject.SpecialOffer), resource.SpecialOffer);
         switch (specialOffer)
         {
-            case ShopContentObject.SpecialOffer.NEW:
-            case ShopContentObject.SpecialOffer.SALE:
-            case ShopContentObject.SpecialOffer.HOT:
+            case ShopContentObject.SpecialOffer.Profit:
+            case ShopContentObject.SpecialOffer.Limited:
+            case ShopContentObject.SpecialOffer.Sale:
+            case ShopContentObject.SpecialOffer.Hot:
                 _ribbonImage.sprite = GameItem.LoadShopSprite($"{resource.SpecialOffer}_ribbon");
                 break;
             case ShopContentObject.SpecialOffer.None:

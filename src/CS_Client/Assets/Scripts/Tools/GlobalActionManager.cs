@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using SharedLogic.SharedLogic.src.Core;
-using SharedLogic.SharedLogic.src.Player;
 using UnityEngine;
 
 public class DelayedAction

@@ -1,13 +1,8 @@
 using MessagePack;
-using SharedLogic.SharedLogic.ShareData;
-using ConcreteSharedLogic.src.PlayerModel;
 using ConcreteSharedLogic.src.Items;
 using SharedLogic.Core;
 using SharedLogic.ConcreteSharedLogic.Items;
 using SharedLogic;
-using ConcreteSharedLogic.src.ClientServerSnapshot;
-using ConcreteSharedLogic.src.Data;
-using SharedLogic.ClientServerCommandData;
 using SharedLogic.ConcreteSharedLogic.src.Items;
 
 namespace SharedLogic.ConcreteSharedLogic.src.Modules

@@ -1,13 +1,15 @@
 using System;
 using System.IO;
 using System.Collections;
-using ConcreteSharedLogic.src.Core;
+using ConcreteSharedLogic.Modules;
+using Core;
 using LiteNetLib;
 using LiteNetLib.Utils;
 using MessagePack;
 using MessagePack.Resolvers;
 using Networking;
 using SharedLogic;
+using SharedLogic.Core;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using SharedLogic.Extensions;
 using SharedLogic.SharedLogic.src.Core;

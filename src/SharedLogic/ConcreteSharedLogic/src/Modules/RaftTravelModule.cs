@@ -5,7 +5,6 @@ using ConcreteSharedLogic.src.Items;
 using ConcreteSharedLogic.src.Modules;
 using SharedLogic;
 using SharedLogic.ConcreteSharedLogic.src.Items;
-using SharedLogic.ConcreteSharedLogic.src.Models;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using SharedLogic.Core;
 using SharedLogic.SharedLogic.src.Core;

@@ -12,7 +12,7 @@ using Random = System.Random;
 using ConcreteSharedLogic.src.Items;
 using SharedLogic.ConcreteSharedLogic.src.Items;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
-using StartTripUI;
+using static StartTripUI;
 
 namespace ConcreteSharedLogic.Modules {
 	[MessagePackObject]

@@ -8,6 +8,7 @@ using ConcreteSharedLogic.src.Modules;
 using SharedLogic.ConcreteSharedLogic.src.Items;
 using SharedLogic.Core;
 using SharedLogic.Extensions;
+using UnityEngine;
 
 namespace SharedLogic.ConcreteSharedLogic.src.Modules
 {

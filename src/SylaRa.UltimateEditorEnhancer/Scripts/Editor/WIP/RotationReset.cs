@@ -7,6 +7,7 @@ using SharedLogic;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using SharedLogic.Core;
 using SharedLogic.Extensions;
+using UnityEngine;
 using Items = ConcreteSharedLogic.src.Items;
 namespace ConcreteSharedLogic.Modules
 {

@@ -1,5 +1,4 @@
 using SimpleUI.Inventory;
-using SimpleUI.Inventory.View;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -7,7 +7,6 @@ using CustomInput;
 using JetBrains.Annotations;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using SimpleUI.Inventory;
-using SimpleUI.Inventory.ItemHelpers;
 using UnityEngine;
 using Core.Character;
 using Core.Character.InputSpace;

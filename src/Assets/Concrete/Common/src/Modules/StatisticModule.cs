@@ -4,6 +4,7 @@ using SharedLogic.Core;
 using SharedLogic.Extensions;
 using System;
 using System.Collections.Generic;
+using UnityEngine;
 
 
 namespace SharedLogic.ConcreteSharedLogic.src.Modules
@@ -34,7 +35,7 @@ namespace SharedLogic.ConcreteSharedLogic.src.Modules
         }
 
         [SharedLogicCommand]
-        public void StoreStatitic(ActionType type, string itemId, int count)
+        public void StoreStatitic(ActionType type, string itemId, int count = 1)
         {
             int itemHash = itemId?.ComputeHash() ?? 0;
             Debug.Log($"Store Stats Type = {type.ToString()}");

@@ -1,13 +1,10 @@
 using System.Collections.Generic;
 using ConcreteSharedLogic.src.Items;
-using ConcreteSharedLogic.src.Items.Rewards;
 using MessagePack;
 using SharedLogic;
 using SharedLogic.ConcreteSharedLogic.Items;
-using SharedLogic.ConcreteSharedLogic.Player;
 using SharedLogic.ConcreteSharedLogic.src;
 using SharedLogic.ConcreteSharedLogic.src.Items;
-using SharedLogic.ConcreteSharedLogic.src.Items.Rewards;
 using SharedLogic.Core;
 using SharedLogic.Extensions;
 

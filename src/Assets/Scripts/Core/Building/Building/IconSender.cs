@@ -1,6 +1,5 @@
 using ConcreteSharedLogic.Modules;
 using ConcreteSharedLogic.src;
-using ConcreteSharedLogic.src.Managers;
 using ConcreteSharedLogic.src.Modules;
 using SharedLogic.ConcreteSharedLogic.src.Items;
 using UI.PlayerControls;

@@ -8,7 +8,7 @@ namespace CustomInput
     public class CustomJoyStick : MonoBehaviour, IDragHandler, IPointerUpHandler, IPointerDownHandler
     {
         [SerializeField]
-        private JoystickType[] _joystickType;
+        private JoystickPreset[] _joystickType;
         private int _actualType;
 
         [SerializeField] private RectTransform _joystickBase;
@@ -23,6 +23,27 @@ namespace CustomInput
         private CustomAxis _horAxis;
 
         private bool _isPressed;
+
+        /// <summary>
+        /// Индексы пресетов в _joystickType.
+        /// </summary>
+        public enum JoystickType
+        {
+            Default = 0,
+            ForCreationMode = 1
+        }
+
+        public enum ChildStickForceSpeedType
+        {
+            Regulated = 0,
+            Constant = 1
+        }
+
+        public void SetNewType(System.Enum type)
+        {
+            SetNewType(System.Convert.ToInt32(type));
+        }
+
         public void SetNewType(int type)
         {
             _actualType = type;
@@ -117,7 +138,7 @@ namespace CustomInput
         }
 
         [System.Serializable]
-        private class JoystickType
+        private class JoystickPreset
         {
             public string Name;
             public bool HideOnRelease;

@@ -1,5 +1,4 @@
 using ConcreteSharedLogic;
-using ConcreteSharedLogic.Ataraxy;
 using ConcreteSharedLogic.src.Items;
 using UnityEngine;
 

@@ -1,6 +1,5 @@
 using ConcreteSharedLogic;
 using ConcreteSharedLogic.src;
-using ConcreteSharedLogic.src.BaseAdds;
 using ConcreteSharedLogic.src.Items;
 using UnityEngine;
 using UnityEngine.UI;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using ConcreteSharedLogic.src.Modules;
 using SimpleUI.Inventory;
 using TMPro;
-using UI.AnimationControl;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,4 +1,3 @@
-using Abstraction;
 using SharedLogic;
 using SharedLogic.ConcreteSharedLogic.Items;
 using UI;
@@ -15,6 +14,7 @@ namespace SimpleUI
     public enum BuildingUIState
     {
         Show,
-        Hide
+        Hide,
+        Home
     }
 }

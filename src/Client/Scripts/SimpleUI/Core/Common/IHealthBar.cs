@@ -1,4 +1,3 @@
-using Abstraction;
 
 namespace SimpleUI
 {

@@ -3,7 +3,6 @@ using ConcreteSharedLogic.Modules;
 using ConcreteSharedLogic.src;
 using ConcreteSharedLogic.src.Items;
 using ConcreteSharedLogic.src.Modules;
-using ConcreteSharedLogic.src.Objects;
 using DarkTonic.MasterAudio;
 using SimpleUI;
 using SimpleUI.Inventory;

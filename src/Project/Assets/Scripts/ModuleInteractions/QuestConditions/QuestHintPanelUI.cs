@@ -1,5 +1,5 @@
 using System;
-using ConcreteSharedLogic.Modules.QuestModule;
+using static ConcreteSharedLogic.Modules.QuestModule;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,5 +1,3 @@
-using SharedLogic.ConcreteSharedLogic.src.GameTrigger;
-
 public class ConfigUtils
 {
     public enum CompareType

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using SharedLogic.ConcreteSharedLogic.src.Items.IslandChests;
+using static SharedLogic.ConcreteSharedLogic.src.Items.IslandChests;
 using UnityEngine;
 
 public class ChestVFX: MonoBehaviour

@@ -6,7 +6,6 @@ using Core.Interactions;
 using Core.Interactions.Concrete;
 using FSM;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
-using SharedLogic.Sources.ConcreteSharedLogic.Tutorial;
 using UnityEngine;
 using Debug = UnityEngine.Debug;
 

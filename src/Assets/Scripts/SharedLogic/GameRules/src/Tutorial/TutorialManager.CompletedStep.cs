@@ -1,7 +1,6 @@
 using ConcreteSharedLogic.Modules;
 using ConcreteSharedLogic.src;
 using ConcreteSharedLogic.src.Modules;
-using Core.Translations;
 using FSM;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using SimpleUI;

@@ -1,9 +1,8 @@
+using ConcreteSharedLogic.Modules;
 using ConcreteSharedLogic.src.Items;
 using ConcreteSharedLogic.src.Modules;
 using DarkTonic.MasterAudio;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
-using SimpleUI.Daily;
-using SimpleUI.FactionPvP;
 using SimpleUI.Inventory;
 using TMPro;
 using UnityEngine;

@@ -2,8 +2,6 @@ using System;
 using Core;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using SimpleUI;
-using SimpleUI.Achievements;
-using SimpleUI.BlackMark;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -33,7 +33,7 @@ namespace Core.Interactions.Concrete
         
         public override void Run(GameObject interactor)
         {
-            if (Id < 0 || (Id <= 0 && FurnitureType == FurnitureType.none))
+            if (Id < 0)
             {
                 Debug.LogError("Try to use non inited box interaction");
                 return;

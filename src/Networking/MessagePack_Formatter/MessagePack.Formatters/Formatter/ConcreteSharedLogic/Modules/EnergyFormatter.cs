@@ -7,7 +7,7 @@ namespace MessagePack.Formatters.ConcreteSharedLogic.Modules
 {
     using MessagePack;
 
-    public sealed class EnergyFormatter : global::MessagePack.IMessagePackFormatter<global::ConcreteSharedLogic.Modules.Energy>
+    public sealed class EnergyFormatter : global::MessagePack.Formatters.IMessagePackFormatter<global::ConcreteSharedLogic.Modules.Energy>
     {
         
 

@@ -6,7 +6,7 @@ namespace MessagePack.Formatters.ConcreteSharedLogic.Modules
 {
     using MessagePack;
 
-    public sealed class ExampleStateFormatter : global::MessagePack.IMessagePackFormatter<global::ConcreteSharedLogic.Modules.ExampleState>
+    public sealed class ExampleStateFormatter : global::MessagePack.Formatters.IMessagePackFormatter<global::ConcreteSharedLogic.Modules.ExampleState>
     {
 
         public ExampleStateFormatter()

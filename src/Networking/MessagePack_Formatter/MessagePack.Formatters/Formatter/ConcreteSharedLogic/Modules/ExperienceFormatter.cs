@@ -6,7 +6,7 @@ namespace MessagePack.Formatters.ConcreteSharedLogic.Modules
 {
     using MessagePack;
 
-    public sealed class ExperienceFormatter : global::MessagePack.IMessagePackFormatter<global::ConcreteSharedLogic.Modules.Experience>
+    public sealed class ExperienceFormatter : global::MessagePack.Formatters.IMessagePackFormatter<global::ConcreteSharedLogic.Modules.Experience>
     {
         public ExperienceFormatter()
         {

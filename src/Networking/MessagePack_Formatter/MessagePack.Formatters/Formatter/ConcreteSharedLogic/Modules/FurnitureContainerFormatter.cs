@@ -6,7 +6,7 @@ namespace MessagePack.Formatters.ConcreteSharedLogic.Modules
 {
     using MessagePack;
 
-    public sealed class FurnitureContainerFormatter : global::MessagePack.IMessagePackFormatter<global::ConcreteSharedLogic.Modules.FurnitureContainer>
+    public sealed class FurnitureContainerFormatter : global::MessagePack.Formatters.IMessagePackFormatter<global::ConcreteSharedLogic.Modules.FurnitureContainer>
     {
         
 

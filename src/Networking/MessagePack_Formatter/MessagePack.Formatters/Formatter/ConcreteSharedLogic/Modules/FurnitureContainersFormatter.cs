@@ -5,7 +5,7 @@ namespace MessagePack.Formatters.ConcreteSharedLogic.Modules
 {
     using MessagePack;
 
-    public sealed class FurnitureContainersFormatter : global::MessagePack.IMessagePackFormatter<global::ConcreteSharedLogic.Modules.FurnitureContainers>
+    public sealed class FurnitureContainersFormatter : global::MessagePack.Formatters.IMessagePackFormatter<global::ConcreteSharedLogic.Modules.FurnitureContainers>
     {
 
         public FurnitureContainersFormatter()

@@ -6,7 +6,7 @@ namespace MessagePack.Formatters.ConcreteSharedLogic.Modules
 {
     using MessagePack;
 
-    public sealed class GlobalMapRegionModuleObjFormatter : global::MessagePack.IMessagePackFormatter<global::ConcreteSharedLogic.Modules.GlobalMapRegionModuleObj>
+    public sealed class GlobalMapRegionModuleObjFormatter : global::MessagePack.Formatters.IMessagePackFormatter<global::ConcreteSharedLogic.Modules.GlobalMapRegionModuleObj>
     {
         public GlobalMapRegionModuleObjFormatter()
         {

@@ -8,7 +8,7 @@ namespace MessagePack.Formatters.ConcreteSharedLogic.Modules
     using System;
     using MessagePack;
 
-    public sealed class MailObjectFormatter : global::MessagePack.IMessagePackFormatter<global::ConcreteSharedLogic.Modules.MailObject>
+    public sealed class MailObjectFormatter : global::MessagePack.Formatters.IMessagePackFormatter<global::ConcreteSharedLogic.Modules.MailObject>
     {
         
 

@@ -6,7 +6,7 @@ namespace MessagePack.Formatters.ConcreteSharedLogic.Modules
 {
     using MessagePack;
 
-    public sealed class MailStorageObjectFormatter : global::MessagePack.IMessagePackFormatter<global::ConcreteSharedLogic.Modules.MailStorageObject>
+    public sealed class MailStorageObjectFormatter : global::MessagePack.Formatters.IMessagePackFormatter<global::ConcreteSharedLogic.Modules.MailStorageObject>
     {
 
         public MailStorageObjectFormatter()

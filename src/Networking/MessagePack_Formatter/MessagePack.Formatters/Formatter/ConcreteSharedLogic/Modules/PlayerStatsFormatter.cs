@@ -6,7 +6,7 @@ namespace MessagePack.Formatters.ConcreteSharedLogic.Modules
 {
     using MessagePack;
 
-    public sealed class PlayerStatsFormatter : global::MessagePack.IMessagePackFormatter<global::ConcreteSharedLogic.Modules.PlayerStats>
+    public sealed class PlayerStatsFormatter : global::MessagePack.Formatters.IMessagePackFormatter<global::ConcreteSharedLogic.Modules.PlayerStats>
     {
         public PlayerStatsFormatter()
         {

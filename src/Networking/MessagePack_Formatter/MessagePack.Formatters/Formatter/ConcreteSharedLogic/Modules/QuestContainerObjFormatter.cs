@@ -6,7 +6,7 @@ namespace MessagePack.Formatters.ConcreteSharedLogic.Modules
 {
     using MessagePack;
 
-    public sealed class QuestContainerObjFormatter : global::MessagePack.IMessagePackFormatter<global::ConcreteSharedLogic.Modules.QuestContainerObj>
+    public sealed class QuestContainerObjFormatter : global::MessagePack.Formatters.IMessagePackFormatter<global::ConcreteSharedLogic.Modules.QuestContainerObj>
     {
         public QuestContainerObjFormatter()
         {

@@ -5,7 +5,7 @@ namespace MessagePack.Formatters.ConcreteSharedLogic.Modules
 {
     using MessagePack;
 
-    public sealed class RegionFormatter : global::MessagePack.IMessagePackFormatter<global::ConcreteSharedLogic.Modules.Region>
+    public sealed class RegionFormatter : global::MessagePack.Formatters.IMessagePackFormatter<global::ConcreteSharedLogic.Modules.Region>
     {
 
         public RegionFormatter()

@@ -1,4 +1,4 @@
-using Core.FSM;
+using FSM;
 using UnityEngine;
 using UnityEngine.AI;
 

@@ -5,9 +5,10 @@ using SharedLogic.ConcreteSharedLogic.src.Modules;
 using ConcreteSharedLogic.src.Modules;
 using MessagePack;
 using SharedLogic;
-using SharedLogic.ConcreteSharedLogic.src.Core;
+using ConcreteSharedLogic.Modules;
 using SharedLogic.Core;
 using SharedLogic.SharedLogic.src.Core;
+using UnityEngine;
 
 namespace SharedLogic.ConcreteSharedLogic.src.Modules
 {

@@ -5,7 +5,6 @@ using ConcreteSharedLogic.src.Items;
 using ConcreteSharedLogic.Modules;
 using MessagePack;
 using SharedLogic;
-using SharedLogic.ConcreteSharedLogic.src.Core;
 using SharedLogic.Core;
 
 namespace SharedLogic.ConcreteSharedLogic.src.Modules

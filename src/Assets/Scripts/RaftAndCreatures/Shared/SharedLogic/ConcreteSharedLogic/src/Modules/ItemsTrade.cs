@@ -1,13 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using SharedLogic.ConcreteSharedLogic.src.Core;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using MessagePack;
 using SharedLogic;
 using SharedLogic.ConcreteSharedLogic.Items;
 using SharedLogic.Core;
 using SharedLogic.Extensions;
+using UnityEngine;
 
 namespace ConcreteSharedLogic.src.Modules
 {

@@ -5,7 +5,6 @@ using SharedLogic.ConcreteSharedLogic.src.Modules;
 using Anal;
 using MessagePack;
 using SharedLogic;
-using SharedLogic.ConcreteSharedLogic.src.Core;
 using SharedLogic.ConcreteSharedLogic.src.Items;
 using SharedLogic.Core;
 using SharedLogic.SharedLogic.src.Core;

@@ -1,7 +1,6 @@
 using System;
 using MessagePack;
 using SharedLogic;
-using SharedLogic.ConcreteSharedLogic.src.Core;
 using SharedLogic.Core;
 
 namespace SharedLogic.ConcreteSharedLogic.src.Modules

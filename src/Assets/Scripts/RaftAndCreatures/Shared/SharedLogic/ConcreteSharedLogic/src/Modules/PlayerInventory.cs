@@ -3,7 +3,6 @@ using ConcreteSharedLogic.Modules;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using MessagePack;
 using SharedLogic;
-using SharedLogic.ConcreteSharedLogic.src.Core;
 using SharedLogic.ConcreteSharedLogic.src.Items;
 using SharedLogic.Core;
 using ConcreteSharedLogic.src.Items;

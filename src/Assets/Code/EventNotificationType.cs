@@ -1,0 +1,9 @@
+/// <summary>
+/// Уведомления о событиях игры.
+/// </summary>
+public enum EventNotificationType
+{
+    EnergyRecovery,
+    EndTravel,
+    FoodChest
+}

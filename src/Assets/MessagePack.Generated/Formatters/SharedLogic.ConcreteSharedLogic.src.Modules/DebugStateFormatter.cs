@@ -1,0 +1,85 @@
+using MessagePack;
+
+#pragma warning disable 618
+#pragma warning disable 612
+#pragma warning disable 414
+#pragma warning disable 168
+
+namespace MessagePack.Formatters.SharedLogic.ConcreteSharedLogic.src.Modules
+{
+    using global::MessagePack;
+    using global::SharedLogic.ConcreteSharedLogic.src.Modules;
+
+    public sealed class DebugStateFormatter : global::MessagePack.Formatters.IMessagePackFormatter<global::SharedLogic.ConcreteSharedLogic.src.Modules.DebugState>
+    {
+        public DebugStateFormatter()
+        {
+        }
+
+        public int Serialize(ref byte[] bytes, int offset, global::SharedLogic.ConcreteSharedLogic.src.Modules.DebugState value, global::MessagePack.IFormatterResolver formatterResolver)
+        {
+            if (value == null)
+            {
+                return global::MessagePack.MessagePackBinary.WriteNil(ref bytes, offset);
+            }
+
+            var startOffset = offset;
+            offset += global::MessagePack.MessagePackBinary.WriteFixedArrayHeaderUnsafe(ref bytes, offset, 3);
+            offset += global::MessagePack.MessagePackBinary.WriteInt32(ref bytes, offset, value.DebugBoxId);
+            offset += global::MessagePack.MessagePackBinary.WriteInt32(ref bytes, offset, value.DebugOvenId);
+            offset += global::MessagePack.MessagePackBinary.WriteInt32(ref bytes, offset, value.DebugFactorieId);
+            return offset - startOffset;
+        }
+
+        public global::SharedLogic.ConcreteSharedLogic.src.Modules.DebugState Deserialize(byte[] bytes, int offset, global::MessagePack.IFormatterResolver formatterResolver, out int readSize)
+        {
+            if (global::MessagePack.MessagePackBinary.IsNil(bytes, offset))
+            {
+                readSize = 1;
+                return null;
+            }
+
+            var startOffset = offset;
+            var length = global::MessagePack.MessagePackBinary.ReadArrayHeader(bytes, offset, out readSize);
+            offset += readSize;
+
+            int __DebugBoxId__ = default(int);
+            int __DebugOvenId__ = default(int);
+            int __DebugFactorieId__ = default(int);
+
+            for (int i = 0; i < length; i++, offset += readSize)
+            {
+                var key = i;
+
+                switch (key)
+                {
+                    case 0:
+                        __DebugBoxId__ = global::MessagePack.MessagePackBinary.ReadInt32(bytes, offset, out readSize);
+                        break;
+                    case 1:
+                        __DebugOvenId__ = global::MessagePack.MessagePackBinary.ReadInt32(bytes, offset, out readSize);
+                        break;
+                    case 2:
+                        __DebugFactorieId__ = global::MessagePack.MessagePackBinary.ReadInt32(bytes, offset, out readSize);
+                        break;
+                    default:
+                        readSize = global::MessagePack.MessagePackBinary.ReadNextBlock(bytes, offset);
+                        break;
+                }
+            }
+
+            readSize = offset - startOffset;
+
+            var ____result = new global::SharedLogic.ConcreteSharedLogic.src.Modules.DebugState();
+            ____result.DebugBoxId = __DebugBoxId__;
+            ____result.DebugOvenId = __DebugOvenId__;
+            ____result.DebugFactorieId = __DebugFactorieId__;
+            return ____result;
+        }
+    }
+}
+
+#pragma warning restore 168
+#pragma warning restore 414
+#pragma warning restore 618
+#pragma warning restore 612

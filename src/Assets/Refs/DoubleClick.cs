@@ -1,0 +1,6 @@
+using ConcreteSharedLogic.src.Items;
+
+/// <summary>
+/// Двойное нажатие на предмет (UIGameItemTouchHandler.DoubleClickEvent).
+/// </summary>
+public delegate void DoubleClick(IGameItemReciever owner, GameItem item);

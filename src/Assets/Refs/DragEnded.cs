@@ -1,0 +1,4 @@
+/// <summary>
+/// Конец перетаскивания предмета (UIGameItemTouchHandler.DragEndedEvent).
+/// </summary>
+public delegate void DragEnded(IGameItemReciever owner);

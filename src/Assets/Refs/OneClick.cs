@@ -1,0 +1,6 @@
+using ConcreteSharedLogic.src.Items;
+
+/// <summary>
+/// Нажатие на предмет (UIGameItemTouchHandler.OneClickEvent).
+/// </summary>
+public delegate void OneClick(IGameItemReciever owner, GameItem item);

@@ -1,0 +1,10 @@
+namespace Core
+{
+    /// <summary>
+    /// Объект, из которого добывают ресурсы.
+    /// </summary>
+    public interface IExtractable
+    {
+        void Extract();
+    }
+}

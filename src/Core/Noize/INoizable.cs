@@ -1,0 +1,10 @@
+namespace Core.Noize
+{
+    /// <summary>
+    /// Слышит шум.
+    /// </summary>
+    public interface INoizable
+    {
+        void Listen();
+    }
+}

@@ -1,0 +1,10 @@
+namespace Core
+{
+    /// <summary>
+    /// Источник данных конфигурации.
+    /// </summary>
+    public interface IDataService<T>
+    {
+        T GetData();
+    }
+}

@@ -1,0 +1,9 @@
+namespace Core.Stats
+{
+    /// <summary>
+    /// За что начисляется опыт.
+    /// </summary>
+    public enum XPReason
+    {
+    }
+}

@@ -1,0 +1,18 @@
+using System.Collections.Generic;
+
+namespace GALMEZA
+{
+    /// <summary>
+    /// Таблица взвешенных исходов, из которой бросок выбирает один.
+    /// </summary>
+    public interface IDiceTable<T> where T : IDiceUnit
+    {
+        IEnumerable<T> Units { get; }
+
+        T Dice();
+
+        void AddUnit(T unit);
+
+        void RemoveUnit(T unit);
+    }
+}
