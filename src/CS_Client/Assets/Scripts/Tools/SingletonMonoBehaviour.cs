@@ -3,7 +3,8 @@ using UnityEngine;
 /// <summary>
 /// Базовый класс синглтона-компонента. Instance находит объект на сцене или создаёт его:
 /// из префаба Resources "Singletones/ИмяТипа", если он есть, иначе пустой объект с компонентом.
-/// Созданный объект переживает загрузку сцен; SingletonMonoBehaviours.DestroyAll() уничтожает все.
+/// Синглтон переживает загрузку сцен, повторный экземпляр со сцены уничтожается;
+/// SingletonMonoBehaviours.DestroyAll() уничтожает все.
 /// </summary>
 public abstract class SingletonMonoBehaviour<T> : MonoBehaviour where T : SingletonMonoBehaviour<T>
 {
@@ -45,13 +46,20 @@ public abstract class SingletonMonoBehaviour<T> : MonoBehaviour where T : Single
         var prefab = Resources.Load<GameObject>(PrefabPath + typeof(T).Name);
         var gameObject = prefab != null ? Instantiate(prefab) : new GameObject(typeof(T).Name, typeof(T));
         gameObject.name = typeof(T).Name;
-        DontDestroyOnLoad(gameObject);
         return gameObject.GetComponent<T>();
     }
 
     private void Awake()
     {
+        var registered = GetRegistered();
+        if (registered != null && registered != this)
+        {
+            Destroy(gameObject);
+            return;
+        }
+
         SingletonMonoBehaviours.Instances[typeof(T)] = this;
+        DontDestroyOnLoad(gameObject);
         OnAwake();
     }
 

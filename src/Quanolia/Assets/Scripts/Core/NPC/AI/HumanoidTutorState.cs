@@ -28,6 +28,7 @@ namespace Core.Character.AI.Tutorial
         public override void Execute()
         {
             Vector2 input = Vector2.zero;
+            _navMeshAgent.SetDestination(_targetTrans.position);
 
             var localVelocity = _selfTrans.InverseTransformDirection(_navMeshAgent.velocity);
             input.x = localVelocity.x;
