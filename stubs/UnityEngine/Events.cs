@@ -1,7 +1,10 @@
-// Engine stand-in: UnityEngine.Events. Listeners added at run time are called in order by Invoke; they are not
-// serialized, so a clone made by Instantiate starts with none, as in Unity.
+// Engine stand-in: UnityEngine.Events. Invoke calls the persistent calls (set in a prefab, as the inspector does),
+// then the listeners added at run time, in order. Run-time listeners are not serialized, so a clone made by Instantiate
+// starts with none, as in Unity.
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 
 namespace UnityEngine.Events
 {
@@ -11,9 +14,32 @@ namespace UnityEngine.Events
 
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
+    /// <summary>A call set in the inspector: a method of a target object, with a fixed argument or the event's own.</summary>
+    [Serializable]
+    internal sealed class PersistentCall
+    {
+        public Object target;
+        public string method;
+        public string argument;
+
+        internal void Invoke(object[] eventArgs)
+        {
+            var methodInfo = target.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
+                .First(m => m.Name == method && m.GetParameters().Length <= 1);
+            var parameters = methodInfo.GetParameters();
+            var args = parameters.Length == 0 ? new object[0]
+                : argument != null ? new[] { Convert.ChangeType(argument, parameters[0].ParameterType) }
+                : eventArgs;
+            methodInfo.Invoke(target, args);
+        }
+    }
+
     [Serializable]
     public abstract class UnityEventBase
     {
+        [SerializeField]
+        private List<PersistentCall> calls = new List<PersistentCall>();
+
         [NonSerialized]
         private List<Delegate> _listeners;
 
@@ -38,8 +64,13 @@ namespace UnityEngine.Events
             }
         }
 
-        protected Delegate[] Snapshot()
+        protected Delegate[] Snapshot(params object[] args)
         {
+            foreach (var call in calls)
+            {
+                call.Invoke(args);
+            }
+
             return Listeners.ToArray();
         }
     }
@@ -81,7 +112,7 @@ namespace UnityEngine.Events
 
         public void Invoke(T0 arg0)
         {
-            foreach (UnityAction<T0> call in Snapshot())
+            foreach (UnityAction<T0> call in Snapshot(arg0))
             {
                 call(arg0);
             }
@@ -103,7 +134,7 @@ namespace UnityEngine.Events
 
         public void Invoke(T0 arg0, T1 arg1)
         {
-            foreach (UnityAction<T0, T1> call in Snapshot())
+            foreach (UnityAction<T0, T1> call in Snapshot(arg0, arg1))
             {
                 call(arg0, arg1);
             }

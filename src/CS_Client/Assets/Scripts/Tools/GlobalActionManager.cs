@@ -19,7 +19,7 @@ public class DelayedActionManager : SingletonMonoBehaviour<DelayedActionManager>
     private float _currentTimer;
     private float _repeatTime = 5f;
 
-    private void Start()
+    protected override void OnAwake()
     {
         _actionsToDelay = new List<DelayedAction>();
     }

@@ -134,7 +134,7 @@ namespace SimpleUI.Craft
         private void OnCompleteCraft()
         {
             MasterAudio.PlaySound("Craft_Stuk_stuk");
-            AnalManager.OnCraft(_actualModel.ProductId,1,SingletonMonoBehaviour<ConcreteSharedLogic.src.UnitySharedLogic>.Instance.SharedLogic.Get<ExperienceModule>().GetLvl(), SceneNames.CurrentScene);
+            AnalManager.OnCraft(_actualModel?.ProductId,1,SingletonMonoBehaviour<ConcreteSharedLogic.src.UnitySharedLogic>.Instance.SharedLogic.Get<ExperienceModule>().GetLvl(), SceneNames.CurrentScene);
             Draw();
         }
 
