@@ -66,7 +66,7 @@ public class RaftMover : MonoBehaviour
 
 	public IEnumerator MoveRaft(long timeAlreadyTravelled, bool resumeTravel) {
 		int n = 0;
-		int time = _travelModule.TravelRoute().Distance;
+		int time = _travelModule.GetTotalTime();
 
 		Debug.Log($"travel time {time} and overral distance {OverralDistance()}");
 		
@@ -87,7 +87,7 @@ public class RaftMover : MonoBehaviour
 				}
 			}
 
-			if (n != _path.corners.Length) {
+			if (n < _path.corners.Length - 1) {
 				transform.position = _path.corners[n];
 				transform.LookAt(_path.corners[n + 1]);
 				transform.position += transform.forward * remainingDistance;

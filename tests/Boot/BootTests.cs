@@ -1,4 +1,6 @@
+using System.Reflection;
 using ConcreteSharedLogic.src;
+using Core;
 using Host;
 using ConcreteSharedLogic.src.Modules;
 using UnityEngine;
@@ -11,6 +13,8 @@ namespace Tests.Boot
     {
         private static void BootToNextScene()
         {
+            // A new process starts with no scene asked for.
+            typeof(SceneLoader).GetField("_sceneToLoad", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
             Program.Boot();
             for (var frame = 0; frame < 600 && SceneManager.GetActiveScene().name == SceneNames.LoadingScene; frame++)
             {

@@ -147,7 +147,7 @@ public class NotifyController : SingletonMonoBehaviour<NotifyController>
 
         var timeModule = SingletonMonoBehaviour<UnitySharedLogic>.Instance.SharedLogic.Get<TimeModule>();
 
-        if (timeModule.GetTimeSinceStart() + TIME_SINCE_START_TO_SHOW_EVENT_NOTIF * 1000 <= SharedTime.GetTimestamp())
+        if (timeModule.GetStartTime() + TIME_SINCE_START_TO_SHOW_EVENT_NOTIF * 1000 <= SharedTime.GetTimestamp())
         {
             var t = (int)_energyModule.GetTimeToRefreshAllEnergy();
             if (t > 0)

@@ -163,6 +163,7 @@ namespace SharedLogic.ConcreteSharedLogic.src.Modules
                 case EquipType.boots:
                     {
                         State.Equips.RemoveAt((byte)type);
+                        RecalcStats();
                         OnArmorChange();
                         break;
                     }
@@ -245,6 +246,7 @@ namespace SharedLogic.ConcreteSharedLogic.src.Modules
                 if (!State.GetEquip(EquipType.weapon).IsEmpty())
                 {
                     SharedLogic.Get<StoragesModule>().Swap(EquipModuleStorageIndex, EquipModuleStorageIndex, (byte)EquipType.weapon, (byte)EquipType.fastslot);
+                    RecalcStats();
                     OnFastUsageSlotChanged();
                     OnWeaponChange();
                 }

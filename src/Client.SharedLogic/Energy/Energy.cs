@@ -115,7 +115,7 @@ public class EnergyModule : ModuleBase<Energy> {
         long eachEnergyTime  = State.TimeToGetEnergy / 1000;
 
         if (timeTillRefreshAll == 0) return 0;
-        for (; eachEnergyTime <= timeTillRefreshAll; timeTillRefreshAll -= eachEnergyTime)
+        for (; eachEnergyTime < timeTillRefreshAll; timeTillRefreshAll -= eachEnergyTime)
         {
         }
 

@@ -115,7 +115,7 @@ public class IslandTexturesGenerator : MonoBehaviour
 
     private float[,] GetDeltaHeights(float[,] values)
     {
-        var delta = values.Clone() as float[,];
+        var delta = new float[values.GetLength(0), values.GetLength(1)];
 
         for (int y = 1; y < values.GetLength(1) - 1; y++)
         {

@@ -371,8 +371,8 @@ namespace Store
                     mailStorage.AddLootbox(lootboxConfig.ResID, lootboxConfig.Counter, "LootboxFromShop", true, -1);
                 }
 
-                UnitySharedLogic.Instance.SharedLogic.Get<SpecialOfferModule>().BuyOffer(productId);
-                UnitySharedLogic.Instance.SharedLogic.Get<SpecialOfferModule>().StopOffer(productId);
+                UnitySharedLogic.Instance.SharedLogic.Get<SpecialOfferModule>().BuyOffer(specialOffer.Id);
+                UnitySharedLogic.Instance.SharedLogic.Get<SpecialOfferModule>().StopOffer(specialOffer.Id);
                 UnitySharedLogic.Instance.SharedLogic.Get<StatisticModule>()
                     .StoreStatitic(ActionType.ItemBought, specialOffer.Id, 1);
 

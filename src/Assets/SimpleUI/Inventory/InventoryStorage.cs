@@ -55,7 +55,8 @@ namespace SimpleUI.Inventory {
             _storageModule.Separate(StorageId, index);
         }
         ~InventoryStorage() {
-            _storageModule.UnsubscribeToChange(() => { OnUpdate(); }, StorageId);
+            if (_storageModule.Contains(StorageId))
+                _storageModule.UnsubscribeToChange(() => { OnUpdate(); }, StorageId);
         }
     }
 }

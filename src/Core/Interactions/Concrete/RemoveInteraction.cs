@@ -5,9 +5,10 @@ namespace Core.Interactions.Concrete
 {
 public class RemoveInteraction: AbstractInteraction
 {
-    private void Start()
+    public override void OnEnable()
     {
         _interactionType = InteractionType.Destroy;
+        base.OnEnable();
     }
 
     public override void Run(GameObject interactor)

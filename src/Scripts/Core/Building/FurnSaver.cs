@@ -50,6 +50,7 @@ namespace Core.Building
                 FurnUnit currFurnUnit = furnObj.GetComponentInChildren<FurnUnit>(true);
                 currFurnUnit.SetID(((FurnIDEnum)containers[i].ID).ToString());
                 currFurnUnit.SetupFromSave(containers[i].IntID, ((FurnIDEnum)containers[i].ID).ToString());                
+                currFurnUnit.enabled = false;
             }
         }
     }

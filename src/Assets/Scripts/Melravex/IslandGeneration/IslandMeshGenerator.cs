@@ -85,7 +85,7 @@ namespace IslandGeneration
 
                     int x2 = x + (1 - shift);
 
-                    if (x2 - 1 <= 0) continue;
+                    if (x2 - 1 < 0) continue;
                     if (z <= 0) continue;
                     if (x2 >= width) continue;
 
@@ -93,7 +93,7 @@ namespace IslandGeneration
                     meshTris.Add(x2 + (z - 1) * width);
                     meshTris.Add(x2 - 1 + (z - 1) * width);
 
-                    if (x - 1 <= 0) continue;
+                    if (x - 1 < 0) continue;
                     if (z <= 0) continue;
 
                     meshTris.Add(x + z * width);

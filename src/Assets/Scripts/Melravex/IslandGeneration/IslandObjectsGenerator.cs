@@ -33,7 +33,7 @@ namespace IslandGeneration
         {
             var objectsMap = Calculate();
             objectsMap = GetObjectsMap(objectsMap);
-            objectsMap = GetCuttedMap(objectsMap, map);
+            objectsMap = GetCuttedMap(map, objectsMap);
 
             yield return null;
 

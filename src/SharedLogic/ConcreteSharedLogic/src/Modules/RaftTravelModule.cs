@@ -70,7 +70,7 @@ namespace ConcreteSharedLogic.Modules {
 			if (GetIsTravel()) {
 				var speedTime = (GetRoute(GetFromTravel(), GetToTravel()).Distance - GetTimeLeft()) * 1000L;
 				State.StartTime += speedTime;
-				State.StartTime += speedTime / FAST_TRAVEL_MULTIPLIER;
+				State.StartTime -= speedTime / FAST_TRAVEL_MULTIPLIER;
 			}
 
 			State.IsFastTravel = true;

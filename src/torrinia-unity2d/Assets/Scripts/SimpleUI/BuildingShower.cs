@@ -87,7 +87,7 @@ namespace SimpleUI
             {
                 if (_preFoundationMeshes[i] != null)
                 {
-                    _preFoundationMeshes[i].enabled = false;
+                    _preFoundationMeshes[i].enabled = state;
                 }
             }
 

@@ -98,7 +98,7 @@ namespace CustomInput
                 out localPosition);
             var deltaPosition = localPosition - _joystickBase.position;
             var magnitude = deltaPosition.magnitude;
-            var normalDelta = deltaPosition / magnitude;
+            var normalDelta = deltaPosition.normalized;
             float scale = SimpleUI.SimpleUI.Instance.GetCanvas().scaleFactor;
             magnitude = Mathf.Clamp(magnitude, 0, _movementRange * scale);
             _stick.position = (_joystickBase.position) + normalDelta * magnitude;

@@ -33,7 +33,7 @@ namespace Tutorial
                 YesNoDialog.Show(GameLocalization.Localize("start_gift_title"),
                     GameLocalization.Localize("start_gift_description"), GameLocalization.Localize("ok_key"));
 
-            var storeTab = SingletonMonoBehaviour<SimpleUI.SimpleUI>.Instance.Get<ShopManagerUI>().transform
+            var storeTab = SingletonMonoBehaviour<SimpleUI.SimpleUI>.Instance.GetOrCreate<ShopManagerUI>().transform
                 .GetComponentInChildren<Toggle>(true);
             storeTab?.onValueChanged.Invoke(true);
         }

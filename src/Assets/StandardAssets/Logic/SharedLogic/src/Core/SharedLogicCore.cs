@@ -67,7 +67,7 @@ namespace SharedLogic.Core
 
         internal async void UpdateSerializedState()
         {
-            foreach (var module in _modules)
+            foreach (var module in _modules.ToArray())
             {
                 module.Value.BeforeGetState();
             }

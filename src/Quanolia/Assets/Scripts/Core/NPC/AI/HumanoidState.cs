@@ -122,6 +122,7 @@ namespace Core.Character.AI
             }
 
             _navMeshAgent.SetDestination(_navPoint);
+            _navMeshAgent.isStopped = false;
 
             _entity.GetAnim().SetFloat(AnimatorHashes.MoveSpeed, _moveSpeed);
             _navMeshAgent.speed = _moveSpeed;

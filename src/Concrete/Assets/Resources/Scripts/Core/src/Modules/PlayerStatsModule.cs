@@ -181,7 +181,9 @@ namespace ConcreteSharedLogic.Modules
         [SharedLogicCommand]
         internal void Reset()
         {
+            var name = State.Name;
             MakeDefaultStateProtected();
+            State.Name = name;
         }
 
         public float GetHunger()

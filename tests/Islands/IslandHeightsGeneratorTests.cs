@@ -3,7 +3,7 @@ using IslandGeneration;
 using UnityEngine;
 using Xunit;
 
-namespace Tests.IslandGeneration
+namespace Tests.Islands
 {
     public class IslandHeightsGeneratorTests
     {

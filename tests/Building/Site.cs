@@ -1,0 +1,103 @@
+using CustomInput;
+using SimpleUI;
+using Tests.Controls;
+using UnityEngine;
+
+namespace Tests.Building
+{
+    /// <summary>
+    /// What the home island holds for building: the raft (a Building tagged "BuildingSite": an immortal foundation
+    /// with a wall on it) and the building UI (BuildingShower, its open/close button, the build and furniture managers,
+    /// the upgrade and delete panels), beside the HUD and the player.
+    /// </summary>
+    internal sealed class Site
+    {
+        private const string UiJson = """
+            { "name": "BuildingUI", "rect": true, "active": false,
+              "components": [ { "type": "SimpleUI.BuildingShower", "fields": {
+                "_closeButton": { "ref": "Open" }, "_buildButton": { "ref": "Open" }, "_state": "Hide",
+                "_buildTrans": { "ref": "Panel" }, "_buttonsTrans": { "ref": "Panel" }, "_bottomButtonsTrans": { "ref": "Panel" },
+                "_buildingManagerObj": { "ref": "Builds" }, "_upgradingManagerObj": { "ref": "Upgrades" },
+                "_furnituringManagerObj": { "ref": "Furnitures" }, "_destroyingManagerObj": { "ref": "Removals" },
+                "UpgradeUI": { "ref": "Panel/Upgrade" }, "DeleteUI": { "ref": "Panel/Delete" } } } ],
+              "children": [
+                { "name": "Open", "rect": true, "components": [ { "type": "UnityEngine.UI.Image" }, { "type": "UnityEngine.UI.Button" },
+                  { "type": "ShowHideBuildButton", "fields": { "_buildingShower": { "ref": "" }, "_buildManager": { "ref": "Builds" },
+                    "_furnManager": { "ref": "Furnitures" } } } ] },
+                { "name": "Panel", "rect": true, "children": [
+                  { "name": "Upgrade", "rect": true, "components": [ { "type": "SimpleUI.UpgradeUnitUI", "fields": {
+                    "_mainIcon": { "ref": "Panel/Upgrade/Icon" }, "_textLabel": { "ref": "Panel/Upgrade/Label" } } } ], "children": [
+                    { "name": "Icon", "rect": true, "components": [ { "type": "UnityEngine.UI.Image" } ] },
+                    { "name": "Label", "rect": true, "components": [ { "type": "TMPro.TextMeshProUGUI" } ] } ] },
+                  { "name": "Delete", "rect": true, "components": [ { "type": "SimpleUI.DeleteUnitUI", "fields": {
+                    "_mainIcon": { "ref": "Panel/Delete/Icon" }, "_textLabel": { "ref": "Panel/Delete/Label" } } } ], "children": [
+                    { "name": "Icon", "rect": true, "components": [ { "type": "UnityEngine.UI.Image" } ] },
+                    { "name": "Label", "rect": true, "components": [ { "type": "TMPro.TextMeshProUGUI" } ] } ] } ] },
+                { "name": "Build", "rect": true, "components": [ { "type": "CustomInput.CustomButton", "fields": { "_name": "Build" } } ] },
+                { "name": "Rotate", "rect": true, "components": [ { "type": "CustomInput.CustomButton", "fields": { "_name": "Rotate" } } ] },
+                { "name": "Delete", "rect": true, "components": [ { "type": "CustomInput.CustomButton", "fields": { "_name": "Delete" } } ] },
+                { "name": "Builds", "components": [ { "type": "Core.Building.BuildManager", "enabled": false,
+                  "fields": { "_startPreBuilding": { "ref": "Templates/Ghost" } } } ] },
+                { "name": "Upgrades", "active": false },
+                { "name": "Furnitures", "components": [ { "type": "Core.Building.FurnManager", "enabled": false } ] },
+                { "name": "Removals", "active": false },
+                { "name": "Templates", "active": false, "children": [
+                  { "name": "Ghost", "components": [ { "type": "Core.Building.Stability", "fields": { "_anchorTrans": [], "_stabilityDirections": [], "_isPrebuild": true } },
+                    { "type": "Core.Building.PreBuilding", "fields": { "_nextBuildingLevel": { "ref": "Templates/Floor" } } } ] },
+                  { "name": "Floor", "components": [ { "type": "Core.Building.Stability", "fields": { "_anchorTrans": [], "_stabilityDirections": [], "_buildID": 3 } },
+                    { "type": "Core.Building.BuildUnit" }, { "type": "Core.Building.Destroying", "fields": { "_destroyPref": { "ref": "Templates" } } } ] } ] } ] }
+            """;
+
+        private const string RaftJson = """
+            { "name": "Raft", "tag": "BuildingSite", "components": [ { "type": "Core.Building.Building" } ], "children": [
+              { "name": "Foundation", "components": [ { "type": "Core.Building.Stability", "fields": { "_anchorTrans": [], "_stabilityDirections": [], "_isImmortal": true, "_buildID": 1 } },
+                { "type": "Core.Building.BuildUnit", "fields": { "_level": 1 } },
+                { "type": "Core.Building.Destroying", "fields": { "_destroyPref": { "ref": "Templates/Debris" } } },
+                { "type": "Core.Interactions.Concrete.BuildUpgradeInteraction", "fields": { "_buildType": "floor" } } ], "children": [
+                { "name": "Wall", "position": [0, 1, 0], "components": [
+                  { "type": "Core.Building.Stability", "fields": { "_anchorTrans": [], "_stabilityDirections": [], "_buildID": 2, "_stability": 50, "_minStability": 15 } },
+                  { "type": "Core.Building.BuildUnit", "fields": { "_level": 1 } },
+                  { "type": "Core.Building.Destroying", "fields": { "_destroyPref": { "ref": "Templates/Debris" } } },
+                  { "type": "Core.Interactions.Concrete.BuildRemoveInteraction", "fields": { "_buildType": "wall" } } ] } ] },
+              { "name": "Templates", "active": false, "children": [ { "name": "Debris", "tag": "Debris" } ] } ] }
+            """;
+
+        public readonly BuildingShower Shower;
+        public readonly GameObject Raft;
+        public readonly GameObject Player;
+
+        public Site(Vector3 playerPosition)
+        {
+            var stick = Hud.Show().Joystick.GetComponent<CustomJoyStick>();
+            var ui = Hud.Build(UiJson);
+            Shower = ui.GetComponent<BuildingShower>();
+            Hud.Set(Shower, "_joystick", stick);
+            ui.SetActive(true);
+            Raft = Hud.Build(RaftJson);
+            Player = Hud.Player(playerPosition);
+            World.Frames(2);
+        }
+
+        public Transform Foundation => Raft.transform.GetChild(0);
+
+        public Transform Wall => Foundation.GetChild(0);
+
+        public GameObject Child(string name)
+        {
+            for (var i = 0; i < Shower.transform.childCount; i++)
+            {
+                if (Shower.transform.GetChild(i).name == name)
+                {
+                    return Shower.transform.GetChild(i).gameObject;
+                }
+            }
+
+            return null;
+        }
+
+        public void ClickBuildButton()
+        {
+            Child("Open").GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        }
+    }
+}

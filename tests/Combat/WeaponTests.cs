@@ -1,0 +1,156 @@
+using System.Linq;
+using ConcreteSharedLogic.src.Modules;
+using Core.Character;
+using Core.Environments;
+using Core.Weapons;
+using Core.Weapons.Bullets;
+using SharedLogic.ConcreteSharedLogic.src.Modules;
+using Tests.Interactions;
+using UnityEngine;
+using UnityEngine.Events;
+using Xunit;
+
+namespace Tests.Combat
+{
+    public class WeaponTests
+    {
+        private static void Equip(string id, float durabilityMult = 1f)
+        {
+            var inventory = GameRig.Get<PlayerInventoryModule>();
+            inventory.Add(id, 1, 0, durabilityMult);
+            GameRig.Get<EquipmentModule>().EquipWeapon(0, inventory.GetIndexOf(id));
+        }
+
+        /// <summary>The player with the weapon in hand: equipped, then the change animation's event.</summary>
+        private static AbstractTool InHand(GameObject player, string id, float durabilityMult = 1f)
+        {
+            Equip(id, durabilityMult);
+            player.GetComponent<WeaponChanger>().ChangeWeapon();
+            World.Frames(1);
+            return player.GetComponentsInChildren<AbstractTool>().Single();
+        }
+
+        private static int WeaponDurability()
+        {
+            return GameRig.Get<EquipmentModule>().GetInfo().GetEquip(EquipType.weapon).Durability;
+        }
+
+        [Fact]
+        public void EquippingAWeapon_RaisesTheHandChange_AndTheChangeEventPutsTheNewModelInTheHand()
+        {
+            using (new World())
+            {
+                var player = GameRig.Player(Vector3.zero);
+                var animator = player.GetComponent<Animator>();
+                var changer = player.GetComponent<WeaponChanger>();
+                changer.ChangeWeapon();
+                World.Frames(1);
+                Assert.Equal("weapon_hand(Clone)", player.GetComponentsInChildren<AbstractTool>().Single().name);
+
+                Equip("tool_axe_stone");
+                Assert.Equal(true, GameRig.Param(animator, "IsRightChange"));
+                changer.ChangeWeapon();
+                World.Frames(1);
+
+                Assert.Equal(false, GameRig.Param(animator, "IsRightChange"));
+                var tool = player.GetComponentsInChildren<AbstractTool>().Single();
+                Assert.Equal("tool_axe_stone(Clone)", tool.name);
+                Assert.Same(player.transform, tool.transform.parent);
+            }
+        }
+
+        [Fact]
+        public void TheToolInHand_TakesItsDamageFromTheEquipment_AndWearsWithEveryHitAndExtraction_NotWithMisses()
+        {
+            using (new World())
+            {
+                var player = GameRig.Player(Vector3.zero);
+                var spear = InHand(player, "weapon_spear_wood");
+                var rock = new GameObject("rock").AddComponent<InteractableIslandObject>();
+                rock.SetState(0, 0, "rock_small", "drop_stone", IslandObject.CreateById(0));
+
+                Assert.True(spear.IsPlayer);
+                Assert.Equal(14f, spear.OverridedDamage);
+                Assert.Equal(2f, spear.OverridedGain);
+                GameRig.Send(player.GetComponent<CharacterAttacker>(), "SendEvent");
+                GameRig.Send(player.GetComponent<CharacterAttacker>(), "UseEvent");
+                Assert.Equal(80, WeaponDurability());
+                spear.OnAttack.Invoke(new GameObject("boar"), 14f);
+                Assert.Equal(79, WeaponDurability());
+                spear.OnUse.Invoke(rock.gameObject);
+                Assert.Equal(77, WeaponDurability());
+            }
+        }
+
+        [Fact]
+        public void AWornOutTool_Breaks_AndTheBareHandComesBack()
+        {
+            using (new World())
+            {
+                var player = GameRig.Player(Vector3.zero);
+                var axe = InHand(player, "tool_axe_stone", 1f / 60f);
+
+                axe.OnAttack.Invoke(new GameObject("boar"), 8f);
+                World.Frames(1);
+
+                var equipment = GameRig.Get<EquipmentModule>();
+                Assert.False(equipment.IsWeaponEquiped("tool_axe_stone"));
+                Assert.Equal("weapon_hand", equipment.GetWeaponInfo().Id);
+                Assert.Equal(true, GameRig.Param(player.GetComponent<Animator>(), "IsRightChange"));
+                Assert.Contains(GameLocalization.Localize("broken_key"), GameRig.Notice());
+            }
+        }
+
+        [Fact]
+        public void ABolt_FliesForwardAndFalls_ThenExpires()
+        {
+            using (new World())
+            {
+                var go = new GameObject("bolt");
+                go.SetActive(false);
+                var bolt = go.AddComponent<Bolt>();
+                GameRig.Set(bolt, "_speed", 30f);
+                GameRig.Set(bolt, "_lifeTime", 0.5f);
+                GameRig.Set(bolt, "_gravityForce", new Vector3(0f, -3f, 0f));
+                go.SetActive(true);
+
+                World.Frames(3);
+                Assert.Equal(3f, go.transform.position.z, 1);
+                Assert.True(go.transform.position.y < 0f);
+
+                World.Frames(15);
+                Assert.True(go == null);
+            }
+        }
+
+        [Fact]
+        public void AnNpc_GetsOneRandomWeaponShown_AndItsChangerArmsItAfterASecond()
+        {
+            using (new World())
+            {
+                var npc = new GameObject("pirate");
+                npc.SetActive(false);
+                npc.AddComponent<CharacterMover>();
+                var attacker = npc.AddComponent<CharacterAttacker>();
+                attacker.OnAttack = new UnityEvent();
+                attacker.OnUse = new UnityEvent();
+                npc.AddComponent<WeaponChanger>();
+                GameRig.Set(npc.AddComponent<EnemyWeapon>(), "_weapons", new[] { "weapon_spear_wood" });
+                var rack = new GameObject("rack");
+                rack.transform.SetParent(npc.transform);
+                var sabres = Enumerable.Range(0, 3).Select(i => new GameObject("sabre" + i)).ToArray();
+                GameRig.Set(rack.AddComponent<WeaponRandomizer>(), "_weapons", sabres);
+                npc.SetActive(true);
+
+                World.Frames(1);
+                Assert.Single(sabres, s => s.activeSelf);
+                Assert.Empty(npc.GetComponentsInChildren<MeleeWeapon>());
+
+                World.Frames(40);
+                var spear = npc.GetComponentsInChildren<MeleeWeapon>().Single();
+                Assert.False(spear.IsPlayer);
+                Assert.Same(npc.transform, spear.transform.parent);
+            }
+        }
+    }
+}

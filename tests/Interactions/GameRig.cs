@@ -1,0 +1,103 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using ConcreteSharedLogic.src;
+using SharedLogic.ConcreteSharedLogic.src.Modules;
+using UI.PlayerControls;
+using UnityEngine;
+
+namespace Tests.Interactions
+{
+    /// <summary>
+    /// What a scene holds for the island, interaction, combat and mob tests: the HUD, the player, serialized fields.
+    /// </summary>
+    internal static class GameRig
+    {
+        public static T Get<T>() where T : class, global::SharedLogic.Core.ISharedModule
+        {
+            return UnitySharedLogic.Instance.SharedLogic.Get<T>();
+        }
+
+        /// <summary>The HUD with its buttons (Attack, Interact, Aiming, Sit, AutoHarvest) and the minimap.</summary>
+        public static HUDView Hud()
+        {
+            global::SimpleUI.SimpleUI.Instance.Show<HUDView>();
+            return global::SimpleUI.SimpleUI.Instance.Get<HUDView>();
+        }
+
+        /// <summary>The player as SceneLoader spawns it, over the HUD.</summary>
+        public static GameObject Player(Vector3 position)
+        {
+            Hud();
+            var camera = new GameObject("Main Camera", typeof(Camera));
+            camera.tag = "MainCamera";
+            var player = (GameObject)global::UnityEngine.Object.Instantiate(Resources.Load("Player/Character"));
+            player.transform.position = position;
+            player.SetActive(true);
+            World.Frames(1);
+            return player;
+        }
+
+        /// <summary>The text the HUD's small notification shows.</summary>
+        public static string Notice()
+        {
+            var view = global::UnityEngine.Object.FindObjectsOfType<global::SimpleUI.Craft.CraftNotifications.NotificationView>()
+                .First(v => v.NotifType == global::UI.NotifType.Small);
+            return ((global::TMPro.TMP_Text)Field(view, "_text")).text;
+        }
+
+        public static void CompleteTutorial()
+        {
+            Get<TutorialModule>().SetStep(TutorialStep.Completed);
+        }
+
+        /// <summary>A serialized field, as the inspector or the scene file sets it.</summary>
+        public static void Set(object target, string name, object value)
+        {
+            FieldOf(target.GetType(), name).SetValue(target, value);
+        }
+
+        public static object Field(object target, string name)
+        {
+            return FieldOf(target.GetType(), name).GetValue(target);
+        }
+
+        /// <summary>A message the engine sends (an animation event, the IK pass).</summary>
+        public static void Send(object target, string method, params object[] args)
+        {
+            for (var type = target.GetType(); type != null; type = type.BaseType)
+            {
+                var info = type.GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+                if (info != null)
+                {
+                    info.Invoke(target, args);
+                    return;
+                }
+            }
+
+            throw new MissingMethodException(target.GetType().Name, method);
+        }
+
+        /// <summary>The value an animator parameter was given, or null.</summary>
+        public static object Param(Animator animator, string name)
+        {
+            var values = (Dictionary<int, object>)Field(animator, "_values");
+            return values.TryGetValue(Animator.StringToHash(name), out var value) ? value : null;
+        }
+
+        private static FieldInfo FieldOf(Type type, string name)
+        {
+            for (var t = type; t != null; t = t.BaseType)
+            {
+                var field = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+                if (field != null)
+                {
+                    return field;
+                }
+            }
+
+            throw new MissingFieldException(type.Name, name);
+        }
+    }
+}

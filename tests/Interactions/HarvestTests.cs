@@ -1,0 +1,181 @@
+using System.Linq;
+using ConcreteSharedLogic.Modules;
+using ConcreteSharedLogic.src.Modules;
+using Core.Character;
+using Core.Environments;
+using Core.Interactions.Concrete;
+using SharedLogic.ConcreteSharedLogic.src.Modules;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Tests.Interactions
+{
+    public class HarvestTests
+    {
+        /// <summary>The island as InSphereGenerator leaves it: entered, with sphere 0 holding objects 0..2.</summary>
+        private static void Island()
+        {
+            SceneManager.LoadScene("ForestIsland");
+            World.Frames(1);
+            var islands = GameRig.Get<IslandObjectsModule>();
+            islands.EnterIsland("ForestIsland");
+            islands.RegisterSphereInfo("ForestIsland", 0, 0, Enumerable.Range(0, 3).Select(IslandObject.CreateById).ToArray());
+            GameRig.Hud();
+        }
+
+        private static InteractableIslandObject Spawn(string id, int index, bool alive = true)
+        {
+            var go = new GameObject(id);
+            var islandObject = go.AddComponent<InteractableIslandObject>();
+            islandObject.SetState(index, 0, id, null, new IslandObject { Id = index, IsAlive = alive });
+            return islandObject;
+        }
+
+        private static bool IsAlive(int index)
+        {
+            return GameRig.Get<IslandObjectsModule>().GetIslandInfo("ForestIsland")[0].IslandObjects.Single(o => o.Id == index).IsAlive;
+        }
+
+        [Fact]
+        public void Extract_CountsTheChopsWithXp_ThenSavesThePalmAsFelledAndGivesItsWood()
+        {
+            using (new World())
+            {
+                Island();
+                var palm = Spawn("tree_palm", 2);
+                World.Frames(1);
+                var experience = GameRig.Get<ExperienceModule>();
+
+                palm.Extract();
+                palm.Extract();
+                Assert.Equal(1, palm.GetRemainingChopCount());
+                Assert.Equal(10f, experience.GetXP());
+                Assert.True(IsAlive(2));
+
+                palm.Extract();
+                World.Frames(1);
+
+                Assert.Equal(15f, experience.GetXP());
+                Assert.False(IsAlive(2));
+                Assert.InRange(GameRig.Get<PlayerInventoryModule>().Count("res_wood"), 2, 3);
+                Assert.True(palm == null);
+            }
+        }
+
+        [Fact]
+        public void SetState_TakesChopsAndWearFromTheDefinition_AndRemovesWhatWasAlreadyFelled()
+        {
+            using (new World())
+            {
+                Island();
+                var rock = Spawn("rock_small", 0);
+                var felled = Spawn("tree_palm", 1, false);
+                World.Frames(1);
+
+                Assert.Equal(4, rock.GetRemainingChopCount());
+                Assert.Equal(2, rock.GetDurabilityCost());
+                Assert.True(felled == null);
+            }
+        }
+
+        [Fact]
+        public void OnFinishInteractWith_PutsTheDropInTheInventory_CountsItAndTellsThePlayer()
+        {
+            using (new World())
+            {
+                Island();
+                var resolver = GameRig.Get<IslandObjectsInteractionResolver>();
+                string finished = null;
+                resolver.OnFinishInteractAction += id => finished = id;
+
+                resolver.OnFinishInteractWith("rock_small");
+
+                var stone = GameRig.Get<PlayerInventoryModule>().Count("res_stone");
+                var statistics = GameRig.Get<StatisticModule>();
+                Assert.InRange(stone, 2, 3);
+                Assert.Equal(stone, statistics.GetStatisticCount(ActionType.Harvest, "res_stone"));
+                Assert.Equal(1, statistics.GetStatisticCount(ActionType.Interact, "rock_small"));
+                Assert.Equal("rock_small", finished);
+                Assert.Equal("+" + stone + " Stone", GameRig.Notice());
+            }
+        }
+
+        [Fact]
+        public void AFullInventory_RefusesTheDrop_AndSaysWhatDidNotFit()
+        {
+            using (new World())
+            {
+                Island();
+                var inventory = GameRig.Get<PlayerInventoryModule>();
+                inventory.Add("res_wood", 200);
+                var resolver = GameRig.Get<IslandObjectsInteractionResolver>();
+
+                Assert.False(resolver.CanBeDropPickupedToInventory("rock_small"));
+                resolver.OnFinishInteractWith("rock_small");
+
+                Assert.Equal(0, inventory.Count("res_stone"));
+                Assert.EndsWith(" Stone did not fit", GameRig.Notice());
+            }
+        }
+
+        [Fact]
+        public void PickupInteraction_PicksTheBushOnThePickUpEvent_AndTakesItAway()
+        {
+            using (new World())
+            {
+                Island();
+                var player = GameRig.Player(Vector3.zero);
+                var bush = Spawn("bush_grass", 0);
+                var leaves = new GameObject("leaves");
+                leaves.transform.SetParent(bush.transform);
+                var collider = bush.gameObject.AddComponent<BoxCollider>();
+                var pickup = bush.gameObject.AddComponent<PickupInteraction>();
+                GameRig.Set(pickup, "_objectsToDestroy", new[] { leaves });
+                GameRig.Set(pickup, "_collidersToDeactivate", new Collider[] { collider });
+                var picked = 0;
+                global::System.Action onPickup = () => picked++;
+                PickupInteraction.OnTutorPickup += onPickup;
+                World.Frames(1);
+
+                pickup.Run(player);
+                var animator = player.GetComponent<Animator>();
+                Assert.Equal(true, GameRig.Param(animator, "PickUp"));
+                GameRig.Send(player.GetComponent<CharacterAttacker>(), "PickUp");
+                World.Frames(1);
+
+                Assert.Equal(false, GameRig.Param(animator, "PickUp"));
+                Assert.Equal(2, GameRig.Get<PlayerInventoryModule>().Count("res_grass"));
+                Assert.False(IsAlive(0));
+                Assert.False(collider.enabled);
+                Assert.True(leaves == null);
+                Assert.Equal(1, picked);
+                PickupInteraction.OnTutorPickup -= onPickup;
+            }
+        }
+
+        [Fact]
+        public void TreeBreaker_DissolvesTheFelledPalm_ThenRemovesIt()
+        {
+            using (new World())
+            {
+                Island();
+                var palm = Spawn("tree_palm", 1);
+                var renderer = palm.gameObject.AddComponent<MeshRenderer>();
+                palm.gameObject.AddComponent<TreeBreaker>().TerminateSpeed = 0.5f;
+                World.Frames(1);
+
+                for (var i = 0; i < 3; i++)
+                {
+                    palm.Extract();
+                }
+
+                World.Frames(6);
+                Assert.Equal("SolnoTra/vegetation_Dissolve", renderer.material.shader.name);
+                Assert.InRange(renderer.material.GetFloat("_dissolve"), 0.05f, 0.45f);
+                World.Frames(15);
+                Assert.True(palm == null);
+            }
+        }
+    }
+}

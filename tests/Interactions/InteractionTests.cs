@@ -1,0 +1,99 @@
+using Core.Character.InputSpace;
+using Core.Interactions;
+using Core.Interactions.Concrete;
+using CustomInput;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests.Interactions
+{
+    public class InteractionTests
+    {
+        private static void Click(string button)
+        {
+            CustomButton.AllButtons1[button].Press();
+            CustomButton.AllButtons1[button].Release();
+            World.Frames(1);
+        }
+
+        [Fact]
+        public void ASelectedInteraction_ShowsItsIconAndEmphasis_AndChangingTheModeDropsIt()
+        {
+            using (new World())
+            {
+                var player = GameRig.Player(Vector3.zero);
+                var crate = new GameObject("crate").AddComponent<UseEventInteraction>();
+                crate._currentIconInteraction = (IconInteractionType)1;
+                var icon = new GameObject("Icon").AddComponent<Image>();
+                var switcher = icon.gameObject.AddComponent<InteractionImageSwitcher>();
+                var useSprite = Resources.Load<Sprite>("Atlasses/GameItems/use");
+                var use = new InteractionImage { _interactionSprite = useSprite, _InteractionType = (IconInteractionType)1 };
+                GameRig.Set(switcher, "_interactionImages", new global::System.Collections.Generic.List<InteractionImage> { use });
+                GameRig.Set(switcher, "_defaultInteraction", new InteractionImage());
+                GameRig.Set(switcher, "_interactionImage", icon);
+                World.Frames(2);
+
+                Assert.Same(crate, AbstractInteraction.Interactions[(int)InteractionType.Default][crate.transform]);
+                var detector = player.GetComponent<InteractionDetector>();
+                crate.SetSelected(true);
+                detector.OnInterectionCatch.Invoke(crate);
+                World.Frames(1);
+                Assert.Same(useSprite, icon.sprite);
+                var buttons = Object.FindObjectOfType<HUDCrutch>().transform;
+                Assert.True(buttons.GetChild(1).GetComponent<Image>().raycastTarget);
+                Assert.False(buttons.GetChild(0).GetComponent<Image>().raycastTarget);
+
+                detector.SetInteractionType(InteractionType.Destroy);
+                World.Frames(1);
+                Assert.Null(AbstractInteraction.CurrentSelected);
+                Assert.Null(icon.sprite);
+                Assert.True(crate.CanInteract(InteractionType.Default));
+                Assert.False(crate.CanInteract(InteractionType.Destroy));
+
+                crate.gameObject.SetActive(false);
+                Assert.False(AbstractInteraction.Interactions[(int)InteractionType.Default].ContainsKey(crate.transform));
+            }
+        }
+
+        [Fact]
+        public void UseEventInteraction_Run_PassesTheInteractorToTheInspectorAction()
+        {
+            using (new World())
+            {
+                var lever = new GameObject("lever").AddComponent<UseEventInteraction>();
+                GameObject used = null;
+                var action = new UseActionEvent();
+                action.AddListener(go => used = go);
+                GameRig.Set(lever, "_useAction", action);
+                var player = new GameObject("player");
+
+                lever.Run(player);
+
+                Assert.Same(player, used);
+            }
+        }
+
+        [Fact]
+        public void TheAutoHarvestButton_TurnsTheHarvesterOnAndOff_AndSpinsWhileOn()
+        {
+            using (new World())
+            {
+                var player = GameRig.Player(Vector3.zero);
+                World.Frames(1);
+                var harvester = player.GetComponentInChildren<PlayerAutoHarvester>(true);
+                var spinner = Object.FindObjectOfType<global::SimpleUI.AutoHarvestUI>().transform.GetChild(0);
+                Assert.False(harvester.enabled);
+
+                Click("AutoHarvest");
+                var turned = spinner.localRotation;
+                World.Frames(1);
+                Assert.True(harvester.enabled);
+                Assert.NotEqual(turned, spinner.localRotation);
+
+                Click("AutoHarvest");
+                Assert.False(harvester.enabled);
+            }
+        }
+    }
+}

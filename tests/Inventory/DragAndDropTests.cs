@@ -1,0 +1,167 @@
+using System.Linq;
+using System.Reflection;
+using ConcreteSharedLogic.src;
+using ConcreteSharedLogic.src.Modules;
+using SharedLogic.ConcreteSharedLogic.src.Modules;
+using SimpleUI.HintShower;
+using SimpleUI.Inventory;
+using SimpleUI.Inventory.Fabriques;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests.Inventory
+{
+    /// <summary>J19 (pointer gestures on item slots) and J20 (what a slot does with an item dropped on it).</summary>
+    public class DragAndDropTests
+    {
+        private const int Player = PlayerInventoryModule.PlayerInventoryId;
+
+        private static PointerEventData Pointer(float x, float y)
+        {
+            return new PointerEventData(EventSystem.current) { position = new Vector2(x, y) };
+        }
+
+        /// <summary>What the end of a drag does once the raycast found <paramref name="receiver"/> under the pointer.</summary>
+        private static void DropOn(UIGameItemTouchHandler handler, IGameItemReciever sender, IGameItemReciever receiver)
+        {
+            var hitted = (DragEndHitted)typeof(UIGameItemTouchHandler)
+                .GetField(nameof(UIGameItemTouchHandler.DragEndHitted), BindingFlags.Instance | BindingFlags.NonPublic)
+                .GetValue(handler);
+            hitted(handler.Item, sender, receiver);
+        }
+
+        private static InventoryView ShowInventory(params string[] items)
+        {
+            var storages = UnitySharedLogic.Instance.SharedLogic.Get<StoragesModule>();
+            foreach (var item in items)
+            {
+                storages.Add(Player, item, 1);
+            }
+
+            var view = SimpleUI.SimpleUI.Instance.GetOrCreate<InventoryView>();
+            view.ShowWtihPlayerDoll();
+            World.Frames(1);
+            return view;
+        }
+
+        private static EquipmentSlot Slot(InventoryView view, string name)
+        {
+            return view.GetComponentsInChildren<EquipmentSlot>().Single(s => s.name == name);
+        }
+
+        private static bool Selected(Component cell)
+        {
+            return cell.GetComponentsInChildren<Image>(true).Single(i => i.name == "Selected").enabled;
+        }
+
+        [Fact]
+        public void Click_SelectsTheCellAndASecondClickDeselects_AndALongPressShowsTheHintUntilRelease()
+        {
+            using (new World())
+            {
+                var cell = InventoryViewTests.Cells(ShowInventory("res_wood"), "Pocket")[0];
+                var touch = cell.GetTouchHandler();
+
+                touch.OnPointerDown(Pointer(200, 150));
+                World.Frames(15);
+                Assert.True(SimpleUI.SimpleUI.Instance.Get<HintView>().gameObject.activeSelf);
+                touch.OnPointerUp(Pointer(200, 150));
+
+                Assert.Null(SimpleUI.SimpleUI.Instance.Get<HintView>());
+                Assert.True(Selected(cell));
+
+                touch.OnPointerDown(Pointer(200, 150));
+                touch.OnPointerUp(Pointer(200, 150));
+                Assert.False(Selected(cell));
+            }
+        }
+
+        [Fact]
+        public void Drag_CarriesAGhostOfTheItem_AndADropOnNothingChangesNothing()
+        {
+            using (new World())
+            {
+                var cell = InventoryViewTests.Cells(ShowInventory("tool_axe_stone"), "Pocket")[0];
+                var touch = cell.GetTouchHandler();
+                var canvas = SimpleUI.SimpleUI.Instance.transform;
+                var children = canvas.childCount;
+
+                touch.OnPointerDown(Pointer(200, 150));
+                touch.OnDrag(new PointerEventData(EventSystem.current) { position = new Vector2(260, 150), delta = new Vector2(60, 0) });
+
+                Assert.Equal(children + 1, canvas.childCount);
+                Assert.Equal(new Vector3(260, 150, 0), canvas.GetChild(children).position);
+                Assert.Equal(0f, cell.GetComponent<Image>().color.a);
+
+                touch.OnPointerUp(Pointer(260, 150));
+                World.Frames(1);
+
+                Assert.Equal(children, canvas.childCount);
+                Assert.Equal(1f, cell.GetComponent<Image>().color.a);
+                Assert.Equal("tool_axe_stone", UnitySharedLogic.Instance.SharedLogic.Get<StoragesModule>().GetAt(Player, 0).ItemId);
+            }
+        }
+
+        [Fact]
+        public void Drop_OnACellSwaps_OnAMatchingDollSlotEquips_AndFromTheDollUnequips()
+        {
+            using (new World())
+            {
+                var storages = UnitySharedLogic.Instance.SharedLogic.Get<StoragesModule>();
+                var view = ShowInventory("res_wood", "tool_axe_stone", "armor_boots_leather");
+                var pocket = InventoryViewTests.Cells(view, "Pocket");
+
+                DropOn(pocket[0].GetTouchHandler(), pocket[0], pocket[4]);
+                Assert.Equal("res_wood", storages.GetAt(Player, 4).ItemId);
+                Assert.True(storages.GetAt(Player, 0).IsEmpty());
+
+                DropOn(pocket[2].GetTouchHandler(), pocket[2], Slot(view, "Helm"));
+                Assert.Equal("armor_boots_leather", storages.GetAt(Player, 2).ItemId);
+                DropOn(pocket[2].GetTouchHandler(), pocket[2], Slot(view, "Boots"));
+                Assert.Equal("armor_boots_leather", Slot(view, "Boots").Item.Id);
+
+                DropOn(pocket[1].GetTouchHandler(), pocket[1], Slot(view, "Weapon"));
+                var weapon = Slot(view, "Weapon");
+                Assert.Equal("tool_axe_stone", weapon.Item.Id);
+                Assert.True(storages.GetAt(Player, 1).IsEmpty());
+
+                DropOn(weapon.GetComponent<UIGameItemTouchHandler>(), weapon, pocket[7]);
+                Assert.Null(weapon.Item);
+                Assert.Equal("tool_axe_stone", storages.GetAt(Player, 7).ItemId);
+            }
+        }
+
+        [Fact]
+        public void Drop_FeedsAnOvenSlot_RefusesTheResultSlot_AndTakesTheItemBackIntoAFreeCell()
+        {
+            using (new World())
+            {
+                var core = UnitySharedLogic.Instance.SharedLogic;
+                var storages = core.Get<StoragesModule>();
+                storages.Add(Player, "res_raw_meat", 2);
+                storages.Add(Player, "res_stone", 3);
+                var oven = core.Get<FabriquesModule>().RegisterNew("furniture_campfire");
+                var ovenStorage = core.Get<FabriquesModule>().GetConcreteFabriqueinfo(oven).InventoryId;
+                var view = SimpleUI.SimpleUI.Instance.GetOrCreate<InventoryView>();
+                view.ShowWithFabrique(oven);
+                World.Frames(1);
+                var pocket = InventoryViewTests.Cells(view, "Pocket");
+                FabriqueSlot Part(string name) => view.GetComponentsInChildren<FabriqueSlot>().Single(f => f.name == name);
+
+                DropOn(pocket[1].GetTouchHandler(), pocket[1], Part("ResultSlot"));
+                Assert.Equal(3, storages.Count(Player, "res_stone"));
+                DropOn(pocket[0].GetTouchHandler(), pocket[0], Part("ItemSlot"));
+                Assert.Equal(2, storages.GetAt(ovenStorage, 0).Count);
+                Assert.Equal("res_raw_meat", Part("ItemSlot").ItemId);
+
+                DropOn(Part("ItemSlot").GetTouchHandler(), Part("ItemSlot"), pocket[1]);
+                Assert.Equal(2, storages.GetAt(ovenStorage, 0).Count);
+                DropOn(Part("ItemSlot").GetTouchHandler(), Part("ItemSlot"), pocket[6]);
+                Assert.Equal(2, storages.GetAt(Player, 6).Count);
+                Assert.True(storages.GetAt(ovenStorage, 0).IsEmpty());
+            }
+        }
+    }
+}

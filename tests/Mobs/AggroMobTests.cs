@@ -1,0 +1,109 @@
+using ConcreteSharedLogic.Modules;
+using ConcreteSharedLogic.src.Items;
+using Core.Character.AI;
+using Core.Environments;
+using SharedLogic.ConcreteSharedLogic.src.Items;
+using SharedLogic.ConcreteSharedLogic.src.Modules;
+using Tests.Interactions;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Tests.Mobs
+{
+    public class AggroMobTests
+    {
+        private static void Load(string scene)
+        {
+            SceneManager.LoadScene(scene);
+            World.Frames(1);
+            GameRig.Hud();
+        }
+
+        [Fact]
+        public void TheManager_WaitsTheSpawnTime_ThenSpawnsAtThePointFarthestFromThePlayer()
+        {
+            using (new World())
+            {
+                Load("ForestIsland");
+                MobRig.Target(Vector3.zero);
+                var near = new GameObject("near") { tag = "AggroMobPoint" };
+                near.transform.position = new Vector3(10f, 0f, 0f);
+                var far = new GameObject("far") { tag = "AggroMobPoint" };
+                far.transform.position = new Vector3(0f, 0f, -40f);
+                var manager = AggroMobManager.Instance;
+                manager.Setup();
+
+                for (var second = 0; second < 59; second++)
+                {
+                    Engine.RunFrame(1f);
+                }
+
+                Assert.Null(GameRig.Field(manager, "_farestSpawnPoint"));
+                Engine.RunFrame(3f);
+                Assert.Same(far.transform, GameRig.Field(manager, "_farestSpawnPoint"));
+            }
+        }
+
+        [Fact]
+        public void AnAggressiveWolf_IgnoresMobs_TakesHitsThroughItsArmour_AndDies()
+        {
+            using (new World())
+            {
+                Load("ForestIsland");
+                var go = MobRig.Animal("wolf", Vector3.zero);
+                go.AddComponent<global::Core.Character.CharacterMover>();
+                go.AddComponent<global::Core.Character.CharacterAttacker>();
+                go.AddComponent<global::Core.Character.MoveStyleManager>();
+                go.AddComponent<HumanoidInput>().SetAgression(true);
+                var wolf = go.AddComponent<AggroIslandMob>();
+                go.SetActive(true);
+                wolf.SetMob((MobsDef)Definitions.GetIIslandSpawnable("mob_wolf"));
+                var hunter = MobRig.Target(Vector3.one);
+
+                wolf.Damage(30f, new GameObject("boar") { tag = "Enemy" });
+                wolf.Damage(30f, hunter);
+                wolf.Armor = 0.5f;
+                wolf.Damage(30f, hunter);
+                Assert.Equal(45f, wolf.Health);
+                Assert.Equal(12f, wolf.DamageOfMob);
+                Assert.False(wolf.CanBeCritical());
+
+                wolf.Damage(100f, hunter);
+                Assert.True(wolf.IsDead);
+                Assert.False(wolf.CanBeDamaged());
+                Assert.Equal(1, GameRig.Get<StatisticModule>().GetStatisticCount(ActionType.Kill, "mob_wolf"));
+                Assert.Equal(40f, GameRig.Get<ExperienceModule>().GetXP());
+                World.Frames(1);
+                Assert.Equal(true, GameRig.Param(go.GetComponent<Animator>(), "IsDeath"));
+                Engine.RunFrame(3.5f);
+                World.Frames(1);
+                Assert.True(go == null);
+            }
+        }
+
+        [Fact]
+        public void TheTutorialDummy_LosesHealthPerHit_AndGivesFiftyXpOnce()
+        {
+            using (new World())
+            {
+                Load(SceneNames.HomeScene);
+                var go = MobRig.Animal("dummy", Vector3.zero);
+                var dummy = go.AddComponent<TutorIslandMob>();
+                go.SetActive(true);
+                var player = new GameObject("player");
+
+                dummy.Damage(60f, player);
+                Assert.Equal(40f, dummy.Health);
+                dummy.Damage(60f, player);
+                dummy.Damage(60f, player);
+
+                Assert.Equal(-20f, dummy.Health);
+                Assert.Equal(50f, GameRig.Get<ExperienceModule>().GetXP());
+                Engine.RunFrame(3.5f);
+                World.Frames(1);
+                Assert.True(go == null);
+            }
+        }
+    }
+}

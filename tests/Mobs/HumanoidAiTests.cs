@@ -1,0 +1,135 @@
+using ConcreteSharedLogic.Modules;
+using Core.Character;
+using Core.Character.AI;
+using Core.Environments;
+using SharedLogic.ConcreteSharedLogic.src.Modules;
+using Tests.Interactions;
+using UnityEngine;
+using UnityEngine.AI;
+using Xunit;
+
+namespace Tests.Mobs
+{
+    public class HumanoidAiTests
+    {
+        private static HumanoidInput.States State(HumanoidInput ai)
+        {
+            return MobRig.State<HumanoidInput, HumanoidInput.States>(ai);
+        }
+
+        private static bool Attacking(GameObject mob)
+        {
+            return (bool)GameRig.Field(mob.GetComponent<CharacterAttacker>(), "_isAttack");
+        }
+
+        /// <summary>A boar-strong humanoid looking along +z.</summary>
+        private static HumanoidInput Pirate(Vector3 position)
+        {
+            var go = MobRig.Humanoid("pirate", position);
+            var ai = go.AddComponent<HumanoidInput>();
+            go.AddComponent<IslandMob>().SetState(0, 0, "mob_boar", "drop_boar", IslandObject.CreateById(0));
+            go.SetActive(true);
+            return ai;
+        }
+
+        [Fact]
+        public void AMob_ThatSeesThePlayer_ChasesAndAttacksInReach_AndItsBlowHurts()
+        {
+            using (new World())
+            {
+                GameRig.CompleteTutorial();
+                var player = GameRig.Player(new Vector3(0f, 0f, 30f));
+                var ai = Pirate(Vector3.zero);
+                var agent = ai.GetComponent<NavMeshAgent>();
+                World.Frames(2);
+                Assert.Equal(HumanoidInput.States.Idle, State(ai));
+
+                player.transform.position = new Vector3(0f, 0f, 8f);
+                World.Frames(2);
+                Assert.Equal(HumanoidInput.States.Attack, State(ai));
+                Assert.True(ai.GetIsAgressive());
+                Assert.Equal(new Vector3(0f, 0f, 8f), MobRig.Destination(agent));
+                Assert.False(agent.isStopped);
+                Assert.False(Attacking(ai.gameObject));
+
+                player.transform.position = new Vector3(0f, 0f, 1.5f);
+                World.Frames(1);
+                Assert.True(agent.isStopped);
+                Assert.True(Attacking(ai.gameObject));
+                GameRig.Send(ai, "MobAttackEvent");
+                Assert.Equal(94f, GameRig.Get<PlayerStatsModule>().GetHealth());
+            }
+        }
+
+        [Fact]
+        public void AnIdleMob_SetsOffWalkingAfterTwentySeconds()
+        {
+            using (new World())
+            {
+                GameRig.CompleteTutorial();
+                MobRig.Target(new Vector3(0f, 100f, -40f));
+                var ai = Pirate(new Vector3(0f, 100f, 0f));
+                var agent = ai.GetComponent<NavMeshAgent>();
+                World.Frames(2);
+
+                Engine.RunFrame(21f);
+
+                Assert.Equal(HumanoidInput.States.Walk, State(ai));
+                Assert.InRange(Vector3.Distance(MobRig.Destination(agent).Value, ai.transform.position), 0f, 25f);
+                Assert.False(agent.isStopped);
+            }
+        }
+
+        [Fact]
+        public void TheTutorialPirate_RunsAtThePlayer_AttacksWithinAMetre_AndHitsForEight()
+        {
+            using (new World())
+            {
+                var player = GameRig.Player(new Vector3(0f, 0f, 20f));
+                var go = MobRig.Humanoid("tutor", Vector3.zero);
+                var ai = go.AddComponent<HumanoidTutorInput>();
+                go.SetActive(true);
+                var agent = go.GetComponent<NavMeshAgent>();
+                World.Frames(40);
+                Assert.Equal(HumanoidTutorInput.States.MoveToPlayer, MobRig.State<HumanoidTutorInput, HumanoidTutorInput.States>(ai));
+                Assert.Equal(new Vector3(0f, 0f, 20f), MobRig.Destination(agent));
+                Assert.Equal(2.5f, agent.speed);
+
+                player.transform.position = new Vector3(0f, 0f, 4f);
+                World.Frames(2);
+                Assert.Equal(HumanoidTutorInput.States.AttackPlayer, MobRig.State<HumanoidTutorInput, HumanoidTutorInput.States>(ai));
+                Assert.False(Attacking(go));
+                player.transform.position = new Vector3(0f, 0f, 0.8f);
+                World.Frames(1);
+                Assert.True(Attacking(go));
+
+                GameRig.Send(ai, "MobAttackEvent");
+                Assert.Equal(92f, GameRig.Get<PlayerStatsModule>().GetHealth());
+            }
+        }
+
+        [Fact]
+        public void TheTrader_WavesWhenThePlayerComesNear_AndDancesWhenTheyLeave()
+        {
+            using (new World())
+            {
+                var player = MobRig.Target(new Vector3(0f, 0f, 30f));
+                var trader = new GameObject("trader").AddComponent<TraderAI>();
+                var animator = trader.gameObject.AddComponent<Animator>();
+                World.Frames(1);
+
+                GameRig.Send(trader, "OnAnimatorIK", 0);
+                Assert.Null(GameRig.Param(animator, "Wave"));
+                player.transform.position = new Vector3(0f, 0f, 5f);
+                GameRig.Send(trader, "OnAnimatorIK", 0);
+                Assert.Equal(true, GameRig.Param(animator, "Wave"));
+                Assert.Equal(false, GameRig.Param(animator, "HipHop"));
+                Assert.True((float)GameRig.Field(trader, "_lookAtWeight") > 0f);
+
+                player.transform.position = new Vector3(0f, 0f, 30f);
+                GameRig.Send(trader, "OnAnimatorIK", 0);
+                Assert.Equal(true, GameRig.Param(animator, "HipHop"));
+            }
+        }
+    }
+}

@@ -1,0 +1,185 @@
+using System.IO;
+using System.Reflection;
+using ConcreteSharedLogic;
+using ConcreteSharedLogic.src;
+using ConcreteSharedLogic.src.Modules;
+using Core;
+using Core.Character;
+using Core.Character.InputSpace;
+using Core.Interactions.Concrete;
+using Host;
+using MiniMap;
+using SharedLogic.ConcreteSharedLogic.src.Modules;
+using UI.PlayerControls;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Tests.Plumbing
+{
+    /// <summary>J1–J4: the loader's choice of scene, travel through the loader, the full restart (also after a reset of
+    /// the progress, J5) and the new scene's objects.</summary>
+    public class SceneLoaderTests
+    {
+        private static readonly FieldInfo SceneToLoad = typeof(SceneLoader).GetField("_sceneToLoad", BindingFlags.Static | BindingFlags.NonPublic);
+
+        private static void FramesWhileLoading()
+        {
+            World.Frames(1);
+            for (var frame = 0; frame < 600 && SceneManager.GetActiveScene().name == SceneNames.LoadingScene; frame++)
+            {
+                World.Frames(1);
+            }
+        }
+
+        /// <summary>Boots a new player; the loader's static target of a previous boot in this process is forgotten.</summary>
+        private static void BootNewPlayer()
+        {
+            SceneToLoad.SetValue(null, null);
+            Program.Boot();
+            FramesWhileLoading();
+            Assert.Equal(SceneNames.HomeScene, SceneManager.GetActiveScene().name);
+        }
+
+        [Fact]
+        public void Load_SavesCountsTheTravelAndGoesThroughTheLoaderToTheScene()
+        {
+            using (var world = new World())
+            {
+                try
+                {
+                    BootNewPlayer();
+                    var core = UnitySharedLogic.Instance.SharedLogic;
+                    core.Get<PlayerInventoryModule>().Add("res_stone", 4);
+
+                    SceneLoader.Load(SceneNames.WorldMap);
+                    var saved = ConcreteSLCreater.CreateNewSharedLogic(File.ReadAllBytes(Path.Combine(world.DataPath, "save.bin")));
+                    Assert.Equal(4, saved.Get<StoragesModule>().Count(PlayerInventoryModule.PlayerInventoryId, "res_stone"));
+
+                    FramesWhileLoading();
+                    Assert.Equal(SceneNames.WorldMap, SceneManager.GetActiveScene().name);
+                    Assert.Equal(SceneNames.WorldMap, SceneNames.CurrentScene);
+                    Assert.Equal(1, core.Get<StatisticModule>().GetStatisticCount(ActionType.Travel, SceneNames.WorldMap));
+                }
+                finally
+                {
+                    SceneToLoad.SetValue(null, null);
+                }
+            }
+        }
+
+        [Fact]
+        public void FullReload_RestartsTheClient_AndTheLoaderPicksTheWorldMapOnceTheFirstIslandIsLeft()
+        {
+            using (new World())
+            {
+                try
+                {
+                    BootNewPlayer();
+                    var first = UnitySharedLogic.Instance;
+                    first.SharedLogic.Get<IslandObjectsModule>().ExitIsland(SceneNames.HomeScene);
+                    first.Save();
+                    PlayerInput.IsLockMove = true;
+
+                    SceneLoader.FullReload();
+                    FramesWhileLoading();
+
+                    Assert.Equal(SceneNames.WorldMap, SceneManager.GetActiveScene().name);
+                    Assert.False(first);
+                    Assert.NotSame(first, UnitySharedLogic.Instance);
+                    Assert.False(PlayerInput.IsLockMove);
+                }
+                finally
+                {
+                    SceneToLoad.SetValue(null, null);
+                }
+            }
+        }
+
+        /// <summary>What the scene "HomeLocation" holds for the loader: the spawn points and the main camera.</summary>
+        private static void BuildHomeScene()
+        {
+            var spawn = new GameObject("PlayerSpawn") { tag = "PlayerSpawn" };
+            spawn.transform.position = new Vector3(3, 1, 4);
+            new GameObject("RaftSpawn") { tag = "RaftSpawn" };
+            new GameObject("Camera", typeof(Camera)) { tag = "MainCamera" };
+        }
+
+        [Fact]
+        public void ResetProgress_DeletesTheSave_AndRestartsWithANewPlayer()
+        {
+            using (var world = new World())
+            {
+                BootNewPlayer();
+                UnitySharedLogic.Instance.SharedLogic.Get<PlayerInventoryModule>().Add("res_wood", 5);
+                UnitySharedLogic.Instance.Save();
+
+                UnitySharedLogic.Instance.DeleteSave();
+                Assert.False(File.Exists(Path.Combine(world.DataPath, "save.bin")));
+                FramesWhileLoading();
+
+                Assert.Equal(SceneNames.HomeScene, SceneManager.GetActiveScene().name);
+                Assert.Equal(0, UnitySharedLogic.Instance.SharedLogic.Get<StoragesModule>().Count(PlayerInventoryModule.PlayerInventoryId, "res_wood"));
+            }
+        }
+
+        [Fact]
+        public void NewIslandScene_GetsThePlayerAtItsSpawnPoint_TheRaftTheMinimapOriginAndTheHud()
+        {
+            using (new World())
+            {
+                Engine.AddScene(SceneNames.HomeScene, BuildHomeScene);
+                try
+                {
+                    BootNewPlayer();
+                    var spawn = GameObject.FindWithTag("PlayerSpawn");
+                    var raftRoot = GameObject.FindWithTag("RaftSpawn");
+
+                    var player = Object.FindObjectOfType<PlayerInput>();
+                    Assert.Equal(spawn.transform.position, player.transform.position);
+                    Assert.Equal(1, raftRoot.transform.childCount);
+                    var origin = Camera.main.GetComponent<MiniMapReceiver>();
+                    Assert.True(origin._isOrigin);
+                    Assert.True(SimpleUI.SimpleUI.Instance.Get<HUDView>().gameObject.activeSelf);
+                }
+                finally
+                {
+                    Engine.AddScene(SceneNames.HomeScene, () => { });
+                }
+            }
+        }
+
+        [Fact]
+        public void SceneWhereThePlayerDied_GetsTheCorpseHoldingTheLostInventory()
+        {
+            using (new World())
+            {
+                Engine.AddScene(SceneNames.HomeScene, BuildHomeScene);
+                try
+                {
+                    BootNewPlayer();
+                    var core = UnitySharedLogic.Instance.SharedLogic;
+                    core.Get<PlayerInventoryModule>().Add("res_stone", 9);
+                    var islands = core.Get<IslandObjectsModule>();
+                    islands.RegisterDeath(SharedVector3.FromVector(new Vector3(7, 0, -2)));
+
+                    islands.RessurectForFree();
+                    SceneLoader.Load();
+                    FramesWhileLoading();
+
+                    Assert.Equal(SceneNames.HomeScene, SceneManager.GetActiveScene().name);
+                    var corpse = Object.FindObjectOfType<DeadPlayer>();
+                    Assert.Equal(new Vector3(7, 0, -2), corpse.transform.position);
+                    var box = corpse.GetComponent<BoxInteraction>();
+                    Assert.Equal(islands.GetDieInfo().InventoryId, box.Id);
+                    Assert.Equal(9, core.Get<StoragesModule>().Count(box.Id, "res_stone"));
+                    Assert.Equal(0, core.Get<StoragesModule>().Count(PlayerInventoryModule.PlayerInventoryId, "res_stone"));
+                }
+                finally
+                {
+                    Engine.AddScene(SceneNames.HomeScene, () => { });
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,73 @@
+using System;
+using Localization;
+using TMPro;
+using UnityEngine;
+using Xunit;
+using Language = GameLocalization.LanguageType;
+
+namespace Tests.Settings
+{
+    public class LocalizationTests
+    {
+        // J177: a key gives the text of the chosen language; a change of language is announced.
+        [Fact]
+        public void Localize_GivesTheTextOfTheChosenLanguage_AndAChangeIsAnnounced()
+        {
+            using (new World())
+            {
+                var changes = 0;
+                Action onChanged = () => changes++;
+                GameLocalization.OnLocalizationChanged += onChanged;
+                try
+                {
+                    GameLocalization.ChangeLanguage(Language.ru);
+                    Assert.Equal("ОК", GameLocalization.Localize("ok_key"));
+                    GameLocalization.ChangeLanguage(Language.en);
+                    Assert.Equal("OK", GameLocalization.Localize("ok_key"));
+                    Assert.Equal(2, changes);
+                }
+                finally
+                {
+                    GameLocalization.OnLocalizationChanged -= onChanged;
+                    GameLocalization.ChangeLanguage(Language.en);
+                }
+            }
+        }
+
+        [Fact]
+        public void Localize_GivesTheKeyItselfWhenTheLanguageHasNoText()
+        {
+            using (new World())
+            {
+                GameLocalization.ChangeLanguage(Language.en);
+                Assert.Equal("no_such_key_anywhere", GameLocalization.Localize("no_such_key_anywhere"));
+            }
+        }
+
+        // J178: a label's text is its key; it shows the localized text and follows a change of language.
+        [Fact]
+        public void LocalizedLabel_ShowsTheTextOfItsKey_WithLineBreaks_AndFollowsTheLanguage()
+        {
+            using (new World())
+            {
+                try
+                {
+                    GameLocalization.ChangeLanguage(Language.en);
+                    var label = new GameObject("label", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
+                    label.text = "you_have_key";
+                    label.gameObject.AddComponent<LocalizedLabel>();
+                    World.Frames(1);
+                    Assert.Equal("You have {0} coins.\nBuy {1} coins?", label.text);
+
+                    GameLocalization.ChangeLanguage(Language.ru);
+                    Assert.Equal(GameLocalization.Localize("you_have_key").Replace("\\n", "\n"), label.text);
+                    Assert.StartsWith("У вас", label.text);
+                }
+                finally
+                {
+                    GameLocalization.ChangeLanguage(Language.en);
+                }
+            }
+        }
+    }
+}

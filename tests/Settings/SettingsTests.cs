@@ -1,0 +1,196 @@
+using System;
+using Core.Settings;
+using DarkTonic.MasterAudio;
+using Tests.Interface;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Type = Core.Settings.SettingsController.SettingsType;
+
+namespace Tests.Settings
+{
+    public class SettingsTests
+    {
+        private static int QualityLevel => Fields.GetStatic<int>(typeof(QualitySettings), "Level");
+
+        private static float Get(Type type) => SettingsController.GetSettingsByType(type);
+
+        // J174: the loader sets the defaults once: the preset the device's power picks, applied.
+        [Fact]
+        public void SetDeafultOptions_AppliesThePresetOfTheDevice_OnlyOnce()
+        {
+            using (new World())
+            {
+                MasterAudio.MasterVolumeLevel = 0.3f;
+                SettingsController.SetDeafultOptions();
+
+                // The stand-in device: no Android SDK, shader level 50, a full-HD screen: power 2, the middle preset.
+                Assert.Equal(2f, Get(Type.GlobalSettings));
+                Assert.Equal(2, QualityLevel);
+                Assert.Equal(5f, Get(Type.Sensetivity));
+                Assert.Equal(1f, Get(Type.SoundLevel));
+                Assert.Equal(1f, MasterAudio.MasterVolumeLevel);
+                Assert.Equal((float)GameLocalization.LanguageType.en, Get(Type.LanguageNumber));
+
+                SettingsController.SetSettingsByType(Type.GlobalSettings, 5);
+                SettingsController.ApplySettings();
+                SettingsController.SetDeafultOptions();
+                Assert.Equal(5f, Get(Type.GlobalSettings));
+            }
+        }
+
+        [Fact]
+        public void Getters_GiveTheDefaultsOfANewPlayer_AndRefuseATypeOfTheOtherKind()
+        {
+            using (new World())
+            {
+                Assert.Equal(3f, Get(Type.GlobalSettings));
+                Assert.Equal(5f, Get(Type.Sensetivity));
+                Assert.Equal(1f, Get(Type.SoundLevel));
+                Assert.False(SettingsController.GetSettingsByTypeAsBool(Type.Postprocessing));
+                Assert.False(SettingsController.GetSettingsByTypeAsBool(Type.FpsLock));
+                Assert.Throws<ArgumentOutOfRangeException>(() => Get(Type.FpsLock));
+                Assert.Throws<ArgumentOutOfRangeException>(() => SettingsController.GetSettingsByTypeAsBool(Type.SoundLevel));
+            }
+        }
+
+        [Theory]
+        [InlineData(9f, 5)]
+        [InlineData(-2f, 0)]
+        [InlineData(4f, 4)]
+        public void ApplySettings_KeepsTheQualityBetweenZeroAndFive(float preset, int applied)
+        {
+            using (new World())
+            {
+                SettingsController.SetSettingsByType(Type.GlobalSettings, preset);
+                SettingsController.ApplySettings();
+
+                Assert.Equal(applied, QualityLevel);
+                Assert.Equal(applied, Get(Type.GlobalSettings));
+            }
+        }
+
+        // J175: the settings button opens the screen; its choices are applied when the player leaves it.
+        [Fact]
+        public void SettingsScreen_ChangesGraphicsSoundAndLanguage_AndExitAppliesAndCloses()
+        {
+            using (new World())
+            {
+                try
+                {
+                    SettingsController.SetDeafultOptions();
+                    var button = new GameObject("Settings", typeof(Button)).GetComponent<Button>();
+                    Fields.Set(button.gameObject.AddComponent<SimpleUI.SettingsButton>(), "_button", button);
+                    World.Frames(1);
+
+                    button.onClick.Invoke();
+                    World.Frames(1);
+                    var ui = SimpleUI.SimpleUI.Instance.Get<SettingsUI>();
+                    Assert.True(ui.gameObject.activeInHierarchy);
+                    var title = Fields.Child<TextMeshProUGUI>(ui, "GraphicsTitle");
+                    Assert.Equal("Medium", title.text);
+
+                    Fields.Child<Button>(ui, "GraphicBetter").onClick.Invoke();
+                    Assert.Equal("High", title.text);
+                    Fields.Child<Toggle>(ui, "Sound").isOn = true;
+                    Assert.Equal(0f, MasterAudio.MasterVolumeLevel);
+                    Fields.Child<Slider>(ui, "Sensitivity").value = 0.5f;
+                    Fields.Child<Dropdown>(ui, "Language").value = (int)GameLocalization.LanguageType.ru;
+                    Assert.Equal("Высокое", title.text);
+
+                    Fields.Child<Button>(ui, "Exit").onClick.Invoke();
+                    Assert.False(ui.gameObject.activeSelf);
+                    Assert.Equal(3, QualityLevel);
+                    Assert.Equal(3f, Get(Type.GlobalSettings));
+                    Assert.Equal(0.5f, Get(Type.Sensetivity));
+                    Assert.Equal(0f, Get(Type.SoundLevel));
+                    Assert.Equal((float)GameLocalization.LanguageType.ru, Get(Type.LanguageNumber));
+                }
+                finally
+                {
+                    GameLocalization.ChangeLanguage(GameLocalization.LanguageType.en);
+                }
+            }
+        }
+
+        [Fact]
+        public void GraphicsButtons_StopAtTheLowestAndHighestLevel()
+        {
+            using (new World())
+            {
+                var ui = SimpleUI.SimpleUI.Instance.GetOrCreate<SettingsUI>();
+                ui.gameObject.SetActive(true);
+                World.Frames(1);
+                var title = Fields.Child<TextMeshProUGUI>(ui, "GraphicsTitle");
+
+                for (var i = 0; i < 8; i++)
+                {
+                    Fields.Child<Button>(ui, "GraphicBetter").onClick.Invoke();
+                }
+
+                Assert.Equal(GameLocalization.Localize("unbelivable_key"), title.text);
+                for (var i = 0; i < 8; i++)
+                {
+                    Fields.Child<Button>(ui, "GraphicLower").onClick.Invoke();
+                }
+
+                Assert.Equal("Ultra low", title.text);
+                Fields.Child<Button>(ui, "Apply").onClick.Invoke();
+                Assert.Equal(0, QualityLevel);
+            }
+        }
+
+        [Fact]
+        public void ResetProgress_DeletesTheSave_AndRestartsFromTheLoader()
+        {
+            using (new World())
+            {
+                var sharedLogic = ConcreteSharedLogic.src.UnitySharedLogic.Instance;
+                sharedLogic.SharedLogic.Get<ConcreteSharedLogic.src.Modules.PlayerInventoryModule>().Add("res_stone", 5);
+                sharedLogic.Save();
+                SimpleUI.SimpleUI.Instance.Show<SettingsUI>();
+                World.Frames(1);
+
+                Fields.Child<Button>(SimpleUI.SimpleUI.Instance.Get<SettingsUI>(), "ResetProgress").onClick.Invoke();
+                World.Frames(1);
+
+                Assert.Equal(SceneNames.LoadingScene, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+                Assert.Equal(0, ConcreteSharedLogic.src.UnitySharedLogic.Instance.SharedLogic
+                    .Get<ConcreteSharedLogic.src.Modules.PlayerInventoryModule>().Count("res_stone"));
+            }
+        }
+
+        // J176: components switched on and off by the applied quality level.
+        [Fact]
+        public void SettingsLimiter_EnablesOnlyTheComponentsTheQualityAllows()
+        {
+            using (new World())
+            {
+                SettingsController.SetSettingsByType(Type.GlobalSettings, 2);
+                SettingsController.ApplySettings();
+                var cheap = new GameObject("cheap", typeof(Image)).GetComponent<Image>();
+                var costly = new GameObject("costly", typeof(Image)).GetComponent<Image>();
+                var entries = Array.CreateInstance(typeof(SettingsLimiter).GetNestedType("SettingObj", System.Reflection.BindingFlags.NonPublic), 2);
+                entries.SetValue(Entry(cheap, 1), 0);
+                entries.SetValue(Entry(costly, 4), 1);
+                Fields.Add<SettingsLimiter>("limiter", "counter", entries);
+
+                Assert.True(cheap.enabled);
+                Assert.False(costly.enabled);
+
+                SettingsController.SetSettingsByType(Type.GlobalSettings, 5);
+                SettingsController.ApplySettings();
+                Assert.True(costly.enabled);
+            }
+        }
+
+        private static object Entry(Behaviour component, int level)
+        {
+            var entry = Activator.CreateInstance(typeof(SettingsLimiter).GetNestedType("SettingObj", System.Reflection.BindingFlags.NonPublic));
+            Fields.Set(entry, "Component", component);
+            Fields.Set(entry, "SettingsLevel", level);
+            return entry;
+        }
+    }
+}

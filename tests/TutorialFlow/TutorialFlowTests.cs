@@ -1,0 +1,365 @@
+using ConcreteSharedLogic.Modules;
+using ConcreteSharedLogic.src;
+using ConcreteSharedLogic.src.Modules;
+using Core.Building;
+using Core.Character.InputSpace;
+using Core.Interactions.Concrete;
+using CustomInput;
+using SharedLogic.ConcreteSharedLogic.src.Modules;
+using SimpleUI;
+using SimpleUI.Inventory;
+using Tests.Controls;
+using Tutorial;
+using UnityEngine;
+using System.Linq;
+using Xunit;
+
+namespace Tests.TutorialFlow
+{
+    /// <summary>The tutorial's steps, each reached from the saved step and led on by what the player does.</summary>
+    public class TutorialFlowTests
+    {
+        private static SimpleUI.SimpleUI Ui => SimpleUI.SimpleUI.Instance;
+
+        private static T Module<T>() where T : class, SharedLogic.Core.ISharedModule => UnitySharedLogic.Instance.SharedLogic.Get<T>();
+
+        [Fact]
+        public void SavedStep_IsWhereTheTutorialResumes_WithItsGuidance()
+        {
+            using (new World())
+            using (var tutor = new Tutor(TutorialStep.EyeСontrol, Vector3.zero))
+            {
+                Assert.Equal(TutorialStep.EyeСontrol, Tutor.Step);
+                Assert.True(tutor.Hud.TutorEyeHole.activeSelf);
+                Assert.True(PlayerInput.IsLockMove);
+                Assert.False(tutor.Find("Joystick").activeSelf);
+                Assert.False(tutor.Find("Craft").GetComponent<UnityEngine.UI.Image>().enabled);
+                Assert.Equal(GameLocalization.Localize("tutorial_look"), tutor.Manager.GetTutMessageManager()
+                    .GetComponentInChildren<TMPro.TextMeshProUGUI>(true).text);
+            }
+        }
+
+        [Theory]
+        [InlineData(TutorialStep.Completed, "HomeLocation")]
+        [InlineData(TutorialStep.EyeСontrol, "ForestIsland")]
+        public void Tutorial_WhenCompletedOrAwayFromHome_RemovesItself(TutorialStep step, string scene)
+        {
+            using (new World())
+            using (var tutor = new Tutor(step, Vector3.zero, scene))
+            {
+                Assert.True(tutor.Manager == null);
+                Assert.Equal(step, Tutor.Step);
+                Assert.False(tutor.Hud.TutorEyeHole.activeSelf);
+            }
+        }
+
+        [Fact]
+        public void ChangeStep_SavesTheStep_AndRaisesThatStepsBorders()
+        {
+            using (new World())
+            using (var tutor = new Tutor(TutorialStep.EyeСontrol, Vector3.zero))
+            {
+                var border = tutor.Scene.transform.GetChild(0).gameObject;
+                var borders = tutor.Scene.GetComponent<BorderManager>();
+
+                tutor.Manager.ChangeStep(TutorialStep.OpenShop);
+                Assert.Equal(TutorialStep.OpenShop, Tutor.Step);
+                Assert.True(border.activeSelf);
+                Assert.Same(tutor.Scene.transform.GetChild(1).GetChild(0), borders.GetSpawnPoint(TutorialStep.OpenShop));
+                Assert.Null(borders.GetSpawnPoint(TutorialStep.Chop));
+
+                tutor.Manager.ChangeStep(TutorialStep.OpenMailItems);
+                Assert.False(border.activeSelf);
+            }
+        }
+
+        [Fact]
+        public void LookingAround_ThenMoving_LeadsToTheChest()
+        {
+            using (new World())
+            using (var tutor = new Tutor(TutorialStep.EyeСontrol, Vector3.zero))
+            {
+                var pad = tutor.Hud.Touchpad.GetComponent<CustomTouchPad>();
+                var drag = Hud.Pointer();
+                drag.delta = new Vector2(20, 0);
+                for (var i = 0; i < 8 && Tutor.Step == TutorialStep.EyeСontrol; i++)
+                {
+                    pad.OnDrag(drag);
+                    World.Frames(1);
+                }
+
+                Assert.Equal(TutorialStep.MoveControl, Tutor.Step);
+                Assert.False(PlayerInput.IsLockMove);
+
+                var stick = tutor.Hud.Joystick.GetComponent<CustomJoyStick>();
+                stick.OnPointerDown(Hud.Pointer(300, 200));
+                stick.OnDrag(Hud.Pointer(300, 280));
+                UnityEngine.Input.SetTouches(new Touch());
+                try
+                {
+                    World.Frames(25);
+                    Assert.Equal(TutorialStep.MoveControl, Tutor.Step);
+                    World.Frames(10);
+                    Assert.Equal(TutorialStep.MoveControlToChest, Tutor.Step);
+                }
+                finally
+                {
+                    UnityEngine.Input.SetTouches();
+                }
+            }
+        }
+
+        [Fact]
+        public void AtTheChest_OpeningItTakingAllAndClosingIt_LeadsToTheInventory()
+        {
+            using (new World())
+            using (var tutor = new Tutor(TutorialStep.MoveControlToChest, Vector3.zero))
+            {
+                var storages = Module<StoragesModule>();
+                var chest = storages.RegisterStorage(6);
+                storages.Add(chest, "res_wood", 3);
+                World.Frames(1);
+                Assert.Equal(TutorialStep.MoveControlToChest, Tutor.Step);
+
+                tutor.Player.transform.position = new Vector3(0, 0, 7);
+                World.Frames(1);
+                Assert.Equal(TutorialStep.OpenContainer, Tutor.Step);
+                Assert.True(PlayerInput.IsLockMove);
+
+                tutor.Player.transform.position = Vector3.zero;
+                World.Frames(1);
+                Assert.Equal(TutorialStep.MoveControlToChest, Tutor.Step);
+
+                tutor.Player.transform.position = new Vector3(0, 0, 7);
+                World.Frames(1);
+                Ui.GetOrCreate<InventoryView>().ShowWithOtherStorage(chest, "chest_wood");
+                World.Frames(2);
+                Assert.Equal(TutorialStep.GetItemsFromContainer, Tutor.Step);
+                Assert.True(Ui.Get<ModalBlockerUI>().gameObject.activeSelf);
+
+                storages.TakeAllFromToPlayerInventory(chest);
+                World.Frames(1);
+                Assert.Equal(TutorialStep.CloseContainer, Tutor.Step);
+
+                Ui.Hide<InventoryView>();
+                World.Frames(2);
+                Assert.Equal(TutorialStep.OpenInvetory, Tutor.Step);
+                Assert.Equal(TutorialStep.OpenInvetory, tutor.State);
+            }
+        }
+
+        [Fact]
+        public void OpeningTheInventoryWithTheDoll_ThenClosingIt_LeadsToGathering()
+        {
+            using (new World())
+            using (var tutor = new Tutor(TutorialStep.OpenInvetory, Vector3.zero))
+            {
+                Assert.True(Ui.Get<ModalBlockerUI>().gameObject.activeSelf);
+
+                Ui.GetOrCreate<InventoryView>().ShowWtihPlayerDoll();
+                World.Frames(1);
+                Assert.NotEqual(TutorialStep.OpenInvetory, Tutor.Step);
+
+                tutor.Manager.ChangeStep(TutorialStep.CloseInventory);
+                World.Frames(1);
+                Ui.Hide<InventoryView>();
+                World.Frames(1);
+                Assert.Equal(TutorialStep.ResourceCollection, Tutor.Step);
+            }
+        }
+
+        [Fact]
+        public void PickingSomethingUp_LeadsToTheAxe()
+        {
+            using (new World())
+            using (new Tutor(TutorialStep.ResourceCollection, Vector3.zero))
+            {
+                World.Frames(1);
+                Assert.Equal(TutorialStep.ResourceCollection, Tutor.Step);
+
+                PickupInteraction.OnTutorPickup();
+                World.Frames(1);
+
+                Assert.Equal(1, Tutor.Module.GetTutorialStepCounter(TutorialStep.ResourceCollection));
+                Assert.Equal(TutorialStep.OpenCraftForAxe, Tutor.Step);
+            }
+        }
+
+        [Fact]
+        public void CraftingTheAxe_IsToppedUp_AndClosingCraftLeadsToChopping()
+        {
+            using (new World())
+            using (new Tutor(TutorialStep.OpenCraftForAxe, Vector3.zero))
+            {
+                var inventory = Module<PlayerInventoryModule>();
+                inventory.Add("res_wood", 1);
+
+                Ui.Show<SimpleUI.Craft.CraftView>();
+                World.Frames(1);
+                Assert.Equal(TutorialStep.CraftAxe, Tutor.Step);
+                Assert.Equal(3, inventory.Count("res_wood"));
+                Assert.Equal(1, inventory.Count("res_stone"));
+                Assert.Equal(2, inventory.Count("res_grass"));
+
+                inventory.Add("tool_axe_stone", 1);
+                World.Frames(1);
+                Assert.Equal(TutorialStep.CloseCraftAfterAxe, Tutor.Step);
+
+                var tree = new GameObject("Tree").AddComponent<ChopInteraction>();
+                tree.transform.position = new Vector3(0, 0, 20);
+                Ui.Hide<SimpleUI.Craft.CraftView>();
+                World.Frames(1);
+                Assert.Equal(TutorialStep.Chop, Tutor.Step);
+            }
+        }
+
+        [Fact]
+        public void ChoppingTheTree_LeadsToTheFight()
+        {
+            using (new World())
+            {
+                var tree = new GameObject("Tree").AddComponent<ChopInteraction>();
+                tree.transform.position = new Vector3(0, 0, 20);
+                using (new Tutor(TutorialStep.Chop, Vector3.zero))
+                {
+                    Assert.Contains(GameObject.FindGameObjectsWithTag("TutorTarget"), t => t.transform.parent == tree.transform);
+                    Assert.NotNull(Object.FindObjectOfType<WayNotifier>());
+
+                    ChopInteraction.OnTutorChop();
+                    World.Frames(1);
+
+                    Assert.Equal(TutorialStep.War, Tutor.Step);
+                }
+            }
+        }
+
+        [Fact]
+        public void OpeningTheShop_TakingTheMail_AndClosingIt_LeadsToBuilding()
+        {
+            using (new World())
+            using (new Tutor(TutorialStep.OpenShop, Vector3.zero))
+            {
+                Ui.Show<ShopManagerUI>();
+                World.Frames(1);
+                Assert.Equal(TutorialStep.OpenMailItems, Tutor.Step);
+
+                var mail = Module<MailStorageModule>();
+                foreach (var item in mail.GetAllItems().ToArray())
+                {
+                    mail.RemoveItem(item);
+                }
+
+                Ui.Get<ShopManagerUI>().ShowContent(ShopManagerUI.ShopType.Mail);
+                World.Frames(1);
+                Assert.Equal(TutorialStep.CloseShop, Tutor.Step);
+
+                Ui.Hide<ShopManagerUI>();
+                World.Frames(1);
+                Assert.Equal(TutorialStep.Build, Tutor.Step);
+            }
+        }
+
+        [Fact]
+        public void FourFoundationsBuilt_AndBuildModeClosed_LeadToTheBox()
+        {
+            using (new World())
+            {
+                var site = new Building.Site(new Vector3(0, 0, -20));
+                using (var tutor = new Tutor(TutorialStep.Build, new Vector3(0, 0, -20),
+                           beforeStart: manager => Hud.Set(manager, "_buildingShower", site.Shower)))
+                {
+                    for (var i = 0; i < 3; i++)
+                    {
+                        BuildUnit.OnTutorBuild();
+                    }
+
+                    World.Frames(1);
+                    Assert.Equal(TutorialStep.Build, Tutor.Step);
+                    BuildUnit.OnTutorBuild();
+                    World.Frames(1);
+                    Assert.Equal(TutorialStep.OpenCraftForBox, Tutor.Step);
+                }
+            }
+        }
+
+        [Fact]
+        public void CraftingTheBox_IsToppedUp_AndClosingCraftLeadsToPlacingIt()
+        {
+            using (new World())
+            using (new Tutor(TutorialStep.OpenCraftForBox, Vector3.zero))
+            {
+                var inventory = Module<PlayerInventoryModule>();
+                Ui.Show<SimpleUI.Craft.CraftView>();
+                World.Frames(1);
+                Assert.Equal(TutorialStep.CraftBox, Tutor.Step);
+                Assert.Equal(5, inventory.Count("res_wood"));
+
+                inventory.Add("furniture_box_wood", 1);
+                World.Frames(1);
+                Assert.Equal(TutorialStep.CloseCraftAfterBox, Tutor.Step);
+
+                Ui.Hide<SimpleUI.Craft.CraftView>();
+                World.Frames(1);
+                Assert.Equal(TutorialStep.BuildChest, Tutor.Step);
+            }
+        }
+
+        [Fact]
+        public void PlacingTheChest_AndClosingBuildMode_LeadsToAutoHarvest()
+        {
+            using (new World())
+            {
+                var site = new Building.Site(Vector3.zero);
+                using (new Tutor(TutorialStep.BuildChest, Vector3.zero,
+                           beforeStart: manager => Hud.Set(manager, "_buildingShower", site.Shower)))
+                {
+                    Assert.Equal(1, Module<PlayerInventoryModule>().Count("furniture_box_wood"));
+                    World.Frames(1);
+                    Assert.Equal(TutorialStep.BuildChest, Tutor.Step);
+
+                    FurnUnit.OnTutorBuild();
+                    World.Frames(1);
+                    Assert.Equal(TutorialStep.AutoHarvest, Tutor.Step);
+                }
+            }
+        }
+
+        [Fact]
+        public void ThreeHarvestsWithAutoHarvest_CompleteTheTutorial()
+        {
+            using (new World())
+            using (var tutor = new Tutor(TutorialStep.AutoHarvest, Vector3.zero))
+            {
+                var harvester = tutor.Player.GetComponentInChildren<PlayerAutoHarvester>(true);
+                harvester.enabled = true;
+                ChopInteraction.OnTutorChop();
+                PickupInteraction.OnTutorPickup();
+                World.Frames(1);
+                Assert.Equal(TutorialStep.AutoHarvest, Tutor.Step);
+
+                ChopInteraction.OnTutorChop();
+                World.Frames(1);
+
+                Assert.Equal(TutorialStep.Completed, Tutor.Step);
+                Assert.True(Tutor.Module.IsTutorialCompleted());
+                Assert.False(harvester.enabled);
+                Assert.True(tutor.Manager == null);
+            }
+        }
+
+        [Fact]
+        public void CompletingTheTutorial_WithoutHavingOpenedTheShop_RaisesNoError()
+        {
+            using (new World())
+            using (var log = new ErrorLog())
+            using (var tutor = new Tutor(TutorialStep.AutoHarvest, Vector3.zero))
+            {
+                tutor.Manager.ChangeStep(TutorialStep.Completed);
+                World.Frames(1);
+
+                Assert.True(tutor.Manager == null);
+                Assert.Empty(log.Errors);
+            }
+        }
+    }
+}
