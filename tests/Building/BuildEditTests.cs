@@ -49,7 +49,7 @@ namespace Tests.Building
                 var site = new Site(Vector3.zero);
                 Inventory.Add("res_plank", planks);
                 var unit = site.Foundation.GetComponent<BuildUnit>();
-                Hud.Set(unit, "_level", level);
+                Fields.Set(unit, "_level", level);
 
                 site.Foundation.GetComponent<BuildUpgradeInteraction>().Run(site.Player);
                 World.Frames(2);

@@ -154,7 +154,7 @@ namespace Tests.Building
                 var ghost = site.Child("Builds").GetComponentInChildren<PreBuilding>();
                 ghost.transform.position = new Vector3(3, 0, 0);
                 // What the anchor search found: the anchor's piece, and the stability the ghost would have there.
-                Hud.Set(ghost, "_parentTransform", site.Foundation);
+                Fields.Set(ghost, "_parentTransform", site.Foundation);
                 ghost.GetComponent<Stability>().SetStability(50);
 
                 ghost.Build();

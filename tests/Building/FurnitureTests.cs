@@ -61,7 +61,7 @@ namespace Tests.Building
                 var site = new Site(Vector3.zero);
                 var anchor = new GameObject("Anchor").AddComponent<FurnAnchor>();
                 anchor.transform.SetParent(site.Wall);
-                Hud.Set(site.Wall.GetComponent<BuildUnit>(), "_level", 2);
+                Fields.Set(site.Wall.GetComponent<BuildUnit>(), "_level", 2);
 
                 Assert.Same(anchor, FurnAnchor.Anchors[anchor.transform]);
                 Assert.Equal(2, anchor.GetLevel());

@@ -71,7 +71,7 @@ namespace Tests.Building
             var stick = Hud.Show().Joystick.GetComponent<CustomJoyStick>();
             var ui = Hud.Build(UiJson);
             Shower = ui.GetComponent<BuildingShower>();
-            Hud.Set(Shower, "_joystick", stick);
+            Fields.Set(Shower, "_joystick", stick);
             ui.SetActive(true);
             Raft = Hud.Build(RaftJson);
             Player = Hud.Player(playerPosition);

@@ -34,13 +34,13 @@ namespace Tests.Combat
                 var template = Child<Image>(container, "Minus").gameObject;
                 template.AddComponent<CanvasGroup>();
                 var number = template.AddComponent<FadeOutText>();
-                GameRig.Set(number, "_text", template.AddComponent<TextMeshProUGUI>());
-                GameRig.Set(number, "_speed", 1f);
-                GameRig.Set(shower, "_container", container);
-                GameRig.Set(shower, "_enemyName", Child<TextMeshProUGUI>(container, "Name"));
-                GameRig.Set(shower, "_enemyHealth", health);
-                GameRig.Set(shower, "_backgroundEnemyHealth", Child<Image>(container, "Background"));
-                GameRig.Set(shower, "_fadeOutObject", template);
+                Fields.Set(number, "_text", template.AddComponent<TextMeshProUGUI>());
+                Fields.Set(number, "_speed", 1f);
+                Fields.Set(shower, "_container", container);
+                Fields.Set(shower, "_enemyName", Child<TextMeshProUGUI>(container, "Name"));
+                Fields.Set(shower, "_enemyHealth", health);
+                Fields.Set(shower, "_backgroundEnemyHealth", Child<Image>(container, "Background"));
+                Fields.Set(shower, "_fadeOutObject", template);
                 go.SetActive(true);
                 Assert.False(container.activeSelf);
 
@@ -48,11 +48,11 @@ namespace Tests.Combat
                 World.Frames(1);
 
                 Assert.True(container.activeSelf);
-                Assert.Equal("Wolf", ((TextMeshProUGUI)GameRig.Field(shower, "_enemyName")).text);
+                Assert.Equal("Wolf", ((TextMeshProUGUI)Fields.Get<object>(shower, "_enemyName")).text);
                 Assert.InRange(health.fillAmount, 0.5f, 0.99f);
                 Assert.Equal(global::SimpleUI.Inventory.RaftColors.Red, health.color);
                 var minus = health.GetComponentInChildren<FadeOutText>();
-                Assert.Equal("<color=#FEAE4E>-45", ((TextMeshProUGUI)GameRig.Field(minus, "_text")).text);
+                Assert.Equal("<color=#FEAE4E>-45", ((TextMeshProUGUI)Fields.Get<object>(minus, "_text")).text);
                 World.Frames(3);
                 Assert.InRange(minus.GetComponent<CanvasGroup>().alpha, 0.5f, 0.99f);
 
@@ -75,7 +75,7 @@ namespace Tests.Combat
                 foreach (var name in new[] { "_noActive", "_noTarget", "_getTarget", "_greenAimIcon" })
                 {
                     icons[name] = new GameObject(name);
-                    GameRig.Set(indicators, name, icons[name]);
+                    Fields.Set(indicators, name, icons[name]);
                 }
 
                 hud.SetActive(true);
@@ -107,7 +107,7 @@ namespace Tests.Combat
                 var go = new GameObject("Raft");
                 go.SetActive(false);
                 var stats = go.AddComponent<GameStats>();
-                GameRig.Set(stats, "_defaultStats", new List<GameStats.StatsContainer>
+                Fields.Set(stats, "_defaultStats", new List<GameStats.StatsContainer>
                 {
                     new GameStats.StatsContainer { ID = "STAT_Health", Value = "100" }
                 });
@@ -115,8 +115,8 @@ namespace Tests.Combat
                 var blood = new GameObject("Blood").AddComponent<Image>();
                 blood.color = Color.clear;
                 var indicator = go.AddComponent<ImpactIndicator>();
-                GameRig.Set(indicator, "_bloodImage", blood);
-                GameRig.Set(indicator, "_stats", stats);
+                Fields.Set(indicator, "_bloodImage", blood);
+                Fields.Set(indicator, "_stats", stats);
                 go.SetActive(true);
                 var changed = new List<string>();
                 stats.OnValueChanged.AddListener(changed.Add);

@@ -109,9 +109,9 @@ namespace Tests.Combat
                 var go = new GameObject("bolt");
                 go.SetActive(false);
                 var bolt = go.AddComponent<Bolt>();
-                GameRig.Set(bolt, "_speed", 30f);
-                GameRig.Set(bolt, "_lifeTime", 0.5f);
-                GameRig.Set(bolt, "_gravityForce", new Vector3(0f, -3f, 0f));
+                Fields.Set(bolt, "_speed", 30f);
+                Fields.Set(bolt, "_lifeTime", 0.5f);
+                Fields.Set(bolt, "_gravityForce", new Vector3(0f, -3f, 0f));
                 go.SetActive(true);
 
                 World.Frames(3);
@@ -135,11 +135,11 @@ namespace Tests.Combat
                 attacker.OnAttack = new UnityEvent();
                 attacker.OnUse = new UnityEvent();
                 npc.AddComponent<WeaponChanger>();
-                GameRig.Set(npc.AddComponent<EnemyWeapon>(), "_weapons", new[] { "weapon_spear_wood" });
+                Fields.Set(npc.AddComponent<EnemyWeapon>(), "_weapons", new[] { "weapon_spear_wood" });
                 var rack = new GameObject("rack");
                 rack.transform.SetParent(npc.transform);
                 var sabres = Enumerable.Range(0, 3).Select(i => new GameObject("sabre" + i)).ToArray();
-                GameRig.Set(rack.AddComponent<WeaponRandomizer>(), "_weapons", sabres);
+                Fields.Set(rack.AddComponent<WeaponRandomizer>(), "_weapons", sabres);
                 npc.SetActive(true);
 
                 World.Frames(1);

@@ -30,13 +30,6 @@ namespace Tests.Controls
             return Object.Instantiate((GameObject)LoadPrefab.Invoke(null, new object[] { json, "Scene" }));
         }
 
-        /// <summary>What the scene file holds for a serialized field of another object.</summary>
-        public static void Set(object target, string field, object value)
-        {
-            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public)
-                .SetValue(target, value);
-        }
-
         public static GameObject Player(Vector3 position)
         {
             var player = Object.Instantiate(Resources.Load<GameObject>("Player/Character"));

@@ -36,7 +36,7 @@ namespace Tests.Craft
 
         private static RecipeView Recipe(CraftView view)
         {
-            return Serialized.Get<RecipeView>(view, "_recipeView");
+            return Fields.Get<RecipeView>(view, "_recipeView");
         }
 
         private static void Select(CraftView view, string productId)
@@ -64,7 +64,7 @@ namespace Tests.Craft
                     var view = ShowCraftView();
                     Assert.Equal("tool_axe_stone", view.CurrentSelected);
 
-                    Serialized.Get<Button>(Recipe(view), "_craftButton").onClick.Invoke();
+                    Fields.Get<Button>(Recipe(view), "_craftButton").onClick.Invoke();
                     Assert.Equal("tool_axe_stone", Craft.GetState().ActiveProcess.ResultId);
                     Engine.RunFrame(1f);
                     Assert.Equal(0, inventory.Count("tool_axe_stone"));
@@ -126,7 +126,7 @@ namespace Tests.Craft
                 Logic.Get<ExperienceModule>().AddExp(100);
                 Select(view, "tool_pickaxe_stone");
                 var recipe = Recipe(view);
-                var open = Serialized.Get<Button>(recipe, "_openButton");
+                var open = Fields.Get<Button>(recipe, "_openButton");
                 Assert.True(open.gameObject.activeSelf);
 
                 open.onClick.Invoke();
@@ -134,7 +134,7 @@ namespace Tests.Craft
                 Assert.True(Craft.IsRecipeOpened("tool_pickaxe_stone"));
                 Assert.Equal(0u, Logic.Get<SkillpointsModule>().GetPoints());
                 Assert.False(open.gameObject.activeSelf);
-                Assert.True(Serialized.Get<Button>(recipe, "_craftButton").gameObject.activeSelf);
+                Assert.True(Fields.Get<Button>(recipe, "_craftButton").gameObject.activeSelf);
             }
         }
 
@@ -145,19 +145,19 @@ namespace Tests.Craft
             {
                 var view = ShowCraftView();
                 var recipe = Recipe(view);
-                var craftButton = Serialized.Get<Button>(recipe, "_craftButton");
+                var craftButton = Fields.Get<Button>(recipe, "_craftButton");
                 Assert.True(craftButton.gameObject.activeSelf);
                 Assert.False(craftButton.interactable);
 
                 Select(view, "tool_pickaxe_stone");
-                Assert.True(Serialized.Get<GameObject>(recipe, "_restrictedByLevelPanel").activeSelf);
-                Assert.EndsWith("2", Serialized.Get<TextMeshProUGUI>(recipe, "_restrictedLabel").text);
+                Assert.True(Fields.Get<GameObject>(recipe, "_restrictedByLevelPanel").activeSelf);
+                Assert.EndsWith("2", Fields.Get<TextMeshProUGUI>(recipe, "_restrictedLabel").text);
                 Assert.False(craftButton.gameObject.activeSelf);
 
                 Logic.Get<ExperienceModule>().AddExp(100);
                 Select(view, "tool_pickaxe_stone");
-                Assert.False(Serialized.Get<GameObject>(recipe, "_restrictedByLevelPanel").activeSelf);
-                Assert.Equal("1", Serialized.Get<TextMeshProUGUI>(recipe, "_openButtonLabel").text);
+                Assert.False(Fields.Get<GameObject>(recipe, "_restrictedByLevelPanel").activeSelf);
+                Assert.Equal("1", Fields.Get<TextMeshProUGUI>(recipe, "_openButtonLabel").text);
 
                 GiveAxeResources();
                 Select(view, "tool_axe_stone");
@@ -253,15 +253,15 @@ namespace Tests.Craft
                 Windows.Instance.Show<HUDView>();
                 var button = Windows.Instance.Get<HUDView>().GetComponentInChildren<CraftButton>();
                 World.Frames(2);
-                var badge = Serialized.Get<GameObject>(button, "_notifyGameObject");
+                var badge = Fields.Get<GameObject>(button, "_notifyGameObject");
                 Assert.False(badge.activeSelf);
 
                 Logic.Get<ExperienceModule>().AddExp(100);
                 World.Frames(1);
                 Assert.True(badge.activeSelf);
-                Assert.Equal("1", Serialized.Get<TextMeshProUGUI>(button, "_countOfNotif").text);
+                Assert.Equal("1", Fields.Get<TextMeshProUGUI>(button, "_countOfNotif").text);
 
-                Serialized.Get<Button>(button, "_button").onClick.Invoke();
+                Fields.Get<Button>(button, "_button").onClick.Invoke();
                 Assert.True(Windows.Instance.Get<CraftView>().gameObject.activeSelf);
             }
         }

@@ -126,9 +126,9 @@ namespace Tests.Craft
                 var money = Logic.Get<MoneyModule>();
                 var sawmill = Build("furniture_sawmill", ("res_wood", 1));
                 var panel = ShowPanel(sawmill);
-                var speedUp = Serialized.Get<Button>(panel, "_speedUpButton");
+                var speedUp = Fields.Get<Button>(panel, "_speedUpButton");
                 Assert.True(speedUp.gameObject.activeSelf);
-                Assert.Equal("Speed up for 1", Serialized.Get<Text>(panel, "_speedUpText").text);
+                Assert.Equal("Speed up for 1", Fields.Get<Text>(panel, "_speedUpText").text);
 
                 money.SpendMoney((uint)money.GetMoneyAmount());
                 speedUp.onClick.Invoke();
@@ -155,13 +155,13 @@ namespace Tests.Craft
                 clock.Advance(5_000);
                 World.Frames(1);
 
-                Assert.Equal("1", Serialized.Get<Text>(Serialized.Get<FabriqueSlot>(panel, "_fabriqueSlotOne"), "_countText").text);
-                Assert.Equal("1", Serialized.Get<Text>(Serialized.Get<FabriqueSlot>(panel, "_fireSlot"), "_countText").text);
-                Assert.Matches("^0:1[45]$", Serialized.Get<Text>(panel, "_remainingTimeText").text);
-                Assert.InRange(Serialized.Get<Image>(panel, "_progressImage").fillAmount, 0.25f, 0.3f);
-                var fire = Serialized.Get<Image>(Serialized.Get<FabriqueSlot>(panel, "_fireSlot"), "_fireImage");
+                Assert.Equal("1", Fields.Get<Text>(Fields.Get<FabriqueSlot>(panel, "_fabriqueSlotOne"), "_countText").text);
+                Assert.Equal("1", Fields.Get<Text>(Fields.Get<FabriqueSlot>(panel, "_fireSlot"), "_countText").text);
+                Assert.Matches("^0:1[45]$", Fields.Get<Text>(panel, "_remainingTimeText").text);
+                Assert.InRange(Fields.Get<Image>(panel, "_progressImage").fillAmount, 0.25f, 0.3f);
+                var fire = Fields.Get<Image>(Fields.Get<FabriqueSlot>(panel, "_fireSlot"), "_fireImage");
                 Assert.InRange(fire.fillAmount, 0.8f, 5f / 6f);
-                Assert.True(Serialized.Get<Image>(Serialized.Get<FabriqueSlot>(panel, "_resultSlot"), "_image").enabled);
+                Assert.True(Fields.Get<Image>(Fields.Get<FabriqueSlot>(panel, "_resultSlot"), "_image").enabled);
             }
         }
 
@@ -173,13 +173,13 @@ namespace Tests.Craft
             {
                 var panel = ShowPanel(Build("furniture_campfire"));
 
-                Serialized.Get<Button>(panel, "_reciepeButton").onClick.Invoke();
+                Fields.Get<Button>(panel, "_reciepeButton").onClick.Invoke();
 
                 var recipes = Windows.Instance.Get<ReciepesView>();
                 Assert.True(recipes.gameObject.activeSelf);
                 var rows = recipes.GetComponentsInChildren<OneReciepeView>();
                 Assert.Equal(2, rows.Length);
-                Assert.Equal(new[] { "1", "1" }, new[] { Serialized.Get<Text>(rows[0], "_fromCount").text, Serialized.Get<Text>(rows[0], "_toCount").text });
+                Assert.Equal(new[] { "1", "1" }, new[] { Fields.Get<Text>(rows[0], "_fromCount").text, Fields.Get<Text>(rows[0], "_toCount").text });
             }
         }
     }

@@ -84,19 +84,19 @@ namespace Tests.Energy
             using (var clock = new SyncedClock())
             {
                 Energy.SpendEnergy(10);
-                Serialized.Component<EnergyManager>("EnergyManager").gameObject.SetActive(true);
-                var ui = Serialized.Component<EnergyUI>("EnergyUI");
-                Serialized.Set(ui, "_counter", Serialized.Component<TextMeshProUGUI>("Counter", ui.transform));
-                Serialized.Set(ui, "_timeLeft", Serialized.Component<TextMeshProUGUI>("TimeLeft", ui.transform));
-                Serialized.Set(ui, "_fillImage", Serialized.Component<Image>("Fill", ui.transform));
+                Fields.Component<EnergyManager>("EnergyManager").gameObject.SetActive(true);
+                var ui = Fields.Component<EnergyUI>("EnergyUI");
+                Fields.Set(ui, "_counter", Fields.Component<TextMeshProUGUI>("Counter", ui.transform));
+                Fields.Set(ui, "_timeLeft", Fields.Component<TextMeshProUGUI>("TimeLeft", ui.transform));
+                Fields.Set(ui, "_fillImage", Fields.Component<Image>("Fill", ui.transform));
                 ui.gameObject.SetActive(true);
                 clock.Advance(60_000);
 
                 World.Frames(1);
 
-                Assert.Equal("90/100", Serialized.Get<TextMeshProUGUI>(ui, "_counter").text);
-                Assert.Equal(0.9f, Serialized.Get<Image>(ui, "_fillImage").fillAmount, 4);
-                var timeLeft = Serialized.Get<TextMeshProUGUI>(ui, "_timeLeft");
+                Assert.Equal("90/100", Fields.Get<TextMeshProUGUI>(ui, "_counter").text);
+                Assert.Equal(0.9f, Fields.Get<Image>(ui, "_fillImage").fillAmount, 4);
+                var timeLeft = Fields.Get<TextMeshProUGUI>(ui, "_timeLeft");
                 Assert.Matches("^0(4:00|3:59)$", timeLeft.text);
                 Assert.True(timeLeft.enabled);
             }
@@ -105,20 +105,20 @@ namespace Tests.Energy
         /// <summary>The refill popup as the world map scene holds it.</summary>
         private static EnergyRecovery BuildEnergyRecovery()
         {
-            var popUp = Serialized.Component<EnergyRecovery>("EnergyRecovery");
+            var popUp = Fields.Component<EnergyRecovery>("EnergyRecovery");
             var settings = Activator.CreateInstance(typeof(PopUp).GetNestedType("PoUpSettings", BindingFlags.NonPublic));
-            Serialized.Set(settings, "PanelToMove", Serialized.Component<RectTransform>("Panel", popUp.transform));
-            Serialized.Set(popUp, "_popUpSettings", settings);
+            Fields.Set(settings, "PanelToMove", Fields.Component<RectTransform>("Panel", popUp.transform));
+            Fields.Set(popUp, "_popUpSettings", settings);
             foreach (var button in new[] { "_buyButton", "_watchAdButton", "_modalBlockerButton", "_closeButton" })
             {
-                Serialized.Set(popUp, button, Serialized.Component<Button>(button, popUp.transform));
+                Fields.Set(popUp, button, Fields.Component<Button>(button, popUp.transform));
             }
 
-            var watchAd = Serialized.Get<Button>(popUp, "_watchAdButton");
-            var indicator = Serialized.Component<StartTripButtonUI>("Indicator", watchAd.transform);
-            Serialized.Set(indicator, "_cover", indicator.gameObject.AddComponent<Image>());
-            Serialized.Set(popUp, "_watchAdButtonActiveIndicator", indicator);
-            Serialized.Set(popUp, "_watchAdObject", watchAd.gameObject);
+            var watchAd = Fields.Get<Button>(popUp, "_watchAdButton");
+            var indicator = Fields.Component<StartTripButtonUI>("Indicator", watchAd.transform);
+            Fields.Set(indicator, "_cover", indicator.gameObject.AddComponent<Image>());
+            Fields.Set(popUp, "_watchAdButtonActiveIndicator", indicator);
+            Fields.Set(popUp, "_watchAdObject", watchAd.gameObject);
             return popUp;
         }
 
@@ -131,10 +131,10 @@ namespace Tests.Energy
                 var money = Logic.Get<MoneyModule>();
                 Energy.SpendEnergy(50);
                 var popUp = BuildEnergyRecovery();
-                var buy = Serialized.Get<Button>(popUp, "_buyButton");
+                var buy = Fields.Get<Button>(popUp, "_buyButton");
 
                 popUp.Show();
-                Assert.False(Serialized.Get<GameObject>(popUp, "_watchAdObject").activeSelf);
+                Assert.False(Fields.Get<GameObject>(popUp, "_watchAdObject").activeSelf);
                 buy.onClick.Invoke();
 
                 Assert.Equal(100, Energy.GetCurrentEnergy());
@@ -158,7 +158,7 @@ namespace Tests.Energy
                 var popUp = BuildEnergyRecovery();
                 popUp.Show();
 
-                Serialized.Get<Button>(popUp, "_watchAdButton").onClick.Invoke();
+                Fields.Get<Button>(popUp, "_watchAdButton").onClick.Invoke();
 
                 Assert.True(Windows.Instance.Get<YesNoDialog>().gameObject.activeSelf);
                 Assert.Equal(50, Energy.GetCurrentEnergy());

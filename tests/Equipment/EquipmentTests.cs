@@ -82,12 +82,12 @@ namespace Tests.Equipment
                 Logic.Get<PlayerInventoryModule>().Add("food_berries", 3);
                 equipment.EquipFastUsageSlot(PlayerInventoryModule.PlayerInventoryId, 0);
 
-                var view = Serialized.Component<FastUsageButton>("FastUsage");
+                var view = Fields.Component<FastUsageButton>("FastUsage");
                 var button = view.gameObject.AddComponent<Button>();
-                var count = Serialized.Component<TextMeshProUGUI>("Count", view.transform);
-                Serialized.Set(view, "_button", button);
-                Serialized.Set(view, "_icon", view.gameObject.AddComponent<Image>());
-                Serialized.Set(view, "_countText", count);
+                var count = Fields.Component<TextMeshProUGUI>("Count", view.transform);
+                Fields.Set(view, "_button", button);
+                Fields.Set(view, "_icon", view.gameObject.AddComponent<Image>());
+                Fields.Set(view, "_countText", count);
                 view.gameObject.SetActive(true);
                 Assert.Equal("3", count.text);
 

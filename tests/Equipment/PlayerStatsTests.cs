@@ -152,13 +152,13 @@ namespace Tests.Equipment
                 SpawnPlayer().GetComponent<SharedLogicPlayerStats>().ProceedDamage(150f, null);
                 var popUp = Windows.Instance.Get<DeadPopUp>();
                 World.Frames(1);
-                Assert.Equal("Black marks: 1", Serialized.Get<TextMeshProUGUI>(popUp, "_amountOfMarksText").text);
-                Assert.Matches("^00:(10:00|09:59)$", Serialized.Get<TextMeshProUGUI>(popUp, "_timerText").text);
+                Assert.Equal("Black marks: 1", Fields.Get<TextMeshProUGUI>(popUp, "_amountOfMarksText").text);
+                Assert.Matches("^00:(10:00|09:59)$", Fields.Get<TextMeshProUGUI>(popUp, "_timerText").text);
 
-                Serialized.Get<Button>(popUp, "_freeButton").onClick.Invoke();
+                Fields.Get<Button>(popUp, "_freeButton").onClick.Invoke();
                 Assert.True(Logic.Get<IslandObjectsModule>().GetDieInfo().NotFinished);
 
-                Serialized.Get<Button>(popUp, "_buyButton").onClick.Invoke();
+                Fields.Get<Button>(popUp, "_buyButton").onClick.Invoke();
                 Assert.Null(Logic.Get<IslandObjectsModule>().GetDieInfo());
                 Assert.Equal(0, Logic.Get<BlackMarkModule>().GetMarksAmount());
                 World.Frames(1);
@@ -204,9 +204,9 @@ namespace Tests.Equipment
         {
             using (new World())
             {
-                var input = Serialized.Component<TMP_InputField>("NameInput");
+                var input = Fields.Component<TMP_InputField>("NameInput");
                 input.gameObject.AddComponent<ChangeName>();
-                var label = Serialized.Component<TextMeshProUGUI>("NameLabel");
+                var label = Fields.Component<TextMeshProUGUI>("NameLabel");
                 label.gameObject.AddComponent<ChangeName>();
                 input.gameObject.SetActive(true);
                 label.gameObject.SetActive(true);

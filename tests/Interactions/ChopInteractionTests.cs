@@ -44,7 +44,7 @@ namespace Tests.Interactions
                 Assert.True(equipment.IsWeaponEquiped("tool_axe_stone"));
                 Assert.Equal(0, inventory.Count("tool_axe_stone"));
                 Assert.False(player.GetComponent<PlayerTargetFinder>().enabled);
-                Assert.True((bool)GameRig.Field(player.GetComponent<CharacterAttacker>(), "_isUse"));
+                Assert.True((bool)Fields.Get<object>(player.GetComponent<CharacterAttacker>(), "_isUse"));
                 Assert.True(player.transform.position.z > 0f);
 
                 interact.Release();
@@ -53,7 +53,7 @@ namespace Tests.Interactions
                 Assert.False(equipment.IsWeaponEquiped("tool_axe_stone"));
                 Assert.Equal(1, inventory.Count("tool_axe_stone"));
                 Assert.True(player.GetComponent<PlayerTargetFinder>().enabled);
-                Assert.False((bool)GameRig.Field(player.GetComponent<CharacterAttacker>(), "_isUse"));
+                Assert.False((bool)Fields.Get<object>(player.GetComponent<CharacterAttacker>(), "_isUse"));
             }
         }
 

@@ -44,23 +44,12 @@ namespace Tests.Interactions
         {
             var view = global::UnityEngine.Object.FindObjectsOfType<global::SimpleUI.Craft.CraftNotifications.NotificationView>()
                 .First(v => v.NotifType == global::UI.NotifType.Small);
-            return ((global::TMPro.TMP_Text)Field(view, "_text")).text;
+            return ((global::TMPro.TMP_Text)Fields.Get<object>(view, "_text")).text;
         }
 
         public static void CompleteTutorial()
         {
             Get<TutorialModule>().SetStep(TutorialStep.Completed);
-        }
-
-        /// <summary>A serialized field, as the inspector or the scene file sets it.</summary>
-        public static void Set(object target, string name, object value)
-        {
-            FieldOf(target.GetType(), name).SetValue(target, value);
-        }
-
-        public static object Field(object target, string name)
-        {
-            return FieldOf(target.GetType(), name).GetValue(target);
         }
 
         /// <summary>A message the engine sends (an animation event, the IK pass).</summary>
@@ -82,22 +71,8 @@ namespace Tests.Interactions
         /// <summary>The value an animator parameter was given, or null.</summary>
         public static object Param(Animator animator, string name)
         {
-            var values = (Dictionary<int, object>)Field(animator, "_values");
+            var values = (Dictionary<int, object>)Fields.Get<object>(animator, "_values");
             return values.TryGetValue(Animator.StringToHash(name), out var value) ? value : null;
-        }
-
-        private static FieldInfo FieldOf(Type type, string name)
-        {
-            for (var t = type; t != null; t = t.BaseType)
-            {
-                var field = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (field != null)
-                {
-                    return field;
-                }
-            }
-
-            throw new MissingFieldException(type.Name, name);
         }
     }
 }

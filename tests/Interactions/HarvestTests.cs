@@ -131,8 +131,8 @@ namespace Tests.Interactions
                 leaves.transform.SetParent(bush.transform);
                 var collider = bush.gameObject.AddComponent<BoxCollider>();
                 var pickup = bush.gameObject.AddComponent<PickupInteraction>();
-                GameRig.Set(pickup, "_objectsToDestroy", new[] { leaves });
-                GameRig.Set(pickup, "_collidersToDeactivate", new Collider[] { collider });
+                Fields.Set(pickup, "_objectsToDestroy", new[] { leaves });
+                Fields.Set(pickup, "_collidersToDeactivate", new Collider[] { collider });
                 var picked = 0;
                 global::System.Action onPickup = () => picked++;
                 PickupInteraction.OnTutorPickup += onPickup;

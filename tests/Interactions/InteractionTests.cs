@@ -29,9 +29,9 @@ namespace Tests.Interactions
                 var switcher = icon.gameObject.AddComponent<InteractionImageSwitcher>();
                 var useSprite = Resources.Load<Sprite>("Atlasses/GameItems/use");
                 var use = new InteractionImage { _interactionSprite = useSprite, _InteractionType = (IconInteractionType)1 };
-                GameRig.Set(switcher, "_interactionImages", new global::System.Collections.Generic.List<InteractionImage> { use });
-                GameRig.Set(switcher, "_defaultInteraction", new InteractionImage());
-                GameRig.Set(switcher, "_interactionImage", icon);
+                Fields.Set(switcher, "_interactionImages", new global::System.Collections.Generic.List<InteractionImage> { use });
+                Fields.Set(switcher, "_defaultInteraction", new InteractionImage());
+                Fields.Set(switcher, "_interactionImage", icon);
                 World.Frames(2);
 
                 Assert.Same(crate, AbstractInteraction.Interactions[(int)InteractionType.Default][crate.transform]);
@@ -65,7 +65,7 @@ namespace Tests.Interactions
                 GameObject used = null;
                 var action = new UseActionEvent();
                 action.AddListener(go => used = go);
-                GameRig.Set(lever, "_useAction", action);
+                Fields.Set(lever, "_useAction", action);
                 var player = new GameObject("player");
 
                 lever.Run(player);

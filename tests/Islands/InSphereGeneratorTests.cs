@@ -25,8 +25,8 @@ namespace Tests.Islands
             var generator = go.AddComponent<InSphereGenerator>();
             generator.IndexOfSphere = index;
             generator.SetRandomSeed(randomSeed);
-            GameRig.Set(generator, "_spawnCount", 5);
-            GameRig.Set(generator, "_spawnRadius", 10f);
+            Fields.Set(generator, "_spawnCount", 5);
+            Fields.Set(generator, "_spawnRadius", 10f);
             foreach (var id in objects)
             {
                 go.GetComponent<IslandObjectsConfig>().Objects.Add(new KeyValuePair<string, string>(id, "drop_tree"));

@@ -22,17 +22,17 @@ namespace Tests.Islands
         private static IslandMeshGenerator MeshGenerator(GameObject go)
         {
             var generator = go.AddComponent<IslandMeshGenerator>();
-            GameRig.Set(generator, "_meshFilter", go.AddComponent<MeshFilter>());
-            GameRig.Set(generator, "_meshCollider", go.AddComponent<MeshCollider>());
+            Fields.Set(generator, "_meshFilter", go.AddComponent<MeshFilter>());
+            Fields.Set(generator, "_meshCollider", go.AddComponent<MeshCollider>());
             return generator;
         }
 
         private static IslandTexturesGenerator TexturesGenerator(GameObject go)
         {
             var generator = go.AddComponent<IslandTexturesGenerator>();
-            GameRig.Set(generator, "_meshRenderer", go.AddComponent<MeshRenderer>());
-            GameRig.Set(generator, "_sandGrassCurve", new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f)));
-            GameRig.Set(generator, "_stoneCurve", new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f)));
+            Fields.Set(generator, "_meshRenderer", go.AddComponent<MeshRenderer>());
+            Fields.Set(generator, "_sandGrassCurve", new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f)));
+            Fields.Set(generator, "_stoneCurve", new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f)));
             return generator;
         }
 
@@ -41,8 +41,8 @@ namespace Tests.Islands
             var go = new GameObject("Palms");
             go.transform.SetParent(island);
             var generator = go.AddComponent<IslandObjectsGenerator>();
-            GameRig.Set(generator, "_parentName", "PalmTrees");
-            GameRig.Set(generator, "_objects", new[] { new GameObject("palm") });
+            Fields.Set(generator, "_parentName", "PalmTrees");
+            Fields.Set(generator, "_objects", new[] { new GameObject("palm") });
             return generator;
         }
 
@@ -76,9 +76,9 @@ namespace Tests.Islands
             {
                 var island = new GameObject("Island");
                 var heights = island.AddComponent<IslandHeightsGenerator>();
-                GameRig.Set(heights, "_islandForm", new Texture2D(1, 1, TextureFormat.ARGB32, false));
+                Fields.Set(heights, "_islandForm", new Texture2D(1, 1, TextureFormat.ARGB32, false));
                 MeshGenerator(island);
-                GameRig.Set(TexturesGenerator(island), "_sandGrassCurve", new AnimationCurve(new Keyframe(0f, 0f)));
+                Fields.Set(TexturesGenerator(island), "_sandGrassCurve", new AnimationCurve(new Keyframe(0f, 0f)));
                 var palms = ObjectsGenerator(island.transform);
                 island.AddComponent<IslandGenerator>();
 
@@ -127,8 +127,8 @@ namespace Tests.Islands
                 generator.StartCoroutine(generator.SetTextures(heights));
                 World.Frames(1);
 
-                var sand = (float[,])GameRig.Field(generator, "_sandMap");
-                var stone = (float[,])GameRig.Field(generator, "_stoneMap");
+                var sand = (float[,])Fields.Get<object>(generator, "_sandMap");
+                var stone = (float[,])Fields.Get<object>(generator, "_stoneMap");
                 Assert.Equal(0.7f, sand[2, 2], 4);
                 Assert.Equal(0.3f, generator.GetGrassMap()[2, 2], 4);
                 Assert.Equal(0.5f, stone[2, 2], 4);
@@ -147,7 +147,7 @@ namespace Tests.Islands
                 generator.StartCoroutine(generator.SetTextures(Filled(4, 0.6f)));
                 World.Frames(1);
 
-                var stone = (float[,])GameRig.Field(generator, "_stoneMap");
+                var stone = (float[,])Fields.Get<object>(generator, "_stoneMap");
                 Assert.All(stone.Cast<float>(), s => Assert.Equal(0f, s));
             }
         }

@@ -21,11 +21,6 @@ namespace Tests.Loot
         private const int Sphere = 0;
         private const int Index = 3;
 
-        private static void Set(object target, string field, object value)
-        {
-            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
-        }
-
         /// <summary>What the loader does: the island scene becomes active and the player enters it.</summary>
         private static void EnterIsland()
         {
@@ -47,13 +42,13 @@ namespace Tests.Loot
             var chest = new GameObject(chestId);
             var glow = new GameObject("Glow", typeof(MeshRenderer));
             var vfx = chest.AddComponent<ChestVFX>();
-            Set(vfx, "_vfxObject", glow);
-            Set(vfx, "_vfxMaterials", new List<ChestVFXObject>
+            Fields.Set(vfx, "_vfxObject", glow);
+            Fields.Set(vfx, "_vfxMaterials", new List<ChestVFXObject>
             {
                 new ChestVFXObject { VisualEffect = IslandChests.VisualEffects.Rare, EffectMaterial = Resources.Load<Material>("Effects/ChestRare") }
             });
             var box = chest.AddComponent<IslandBox>();
-            Set(box, "_chestVFX", vfx);
+            Fields.Set(box, "_chestVFX", vfx);
             ((IIslandObject)box).SetState(Index, Sphere, chestId, null, state);
             return (box, state, glow);
         }

@@ -39,9 +39,9 @@ namespace Tests.Mobs
                     Engine.RunFrame(1f);
                 }
 
-                Assert.Null(GameRig.Field(manager, "_farestSpawnPoint"));
+                Assert.Null(Fields.Get<object>(manager, "_farestSpawnPoint"));
                 Engine.RunFrame(3f);
-                Assert.Same(far.transform, GameRig.Field(manager, "_farestSpawnPoint"));
+                Assert.Same(far.transform, Fields.Get<object>(manager, "_farestSpawnPoint"));
             }
         }
 

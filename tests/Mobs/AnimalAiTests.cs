@@ -15,7 +15,7 @@ namespace Tests.Mobs
             var go = MobRig.Animal("boar", position, "MoveSpeed");
             go.layer = layer;
             var ai = go.GetComponent<SafetyInput>();
-            GameRig.Set(GameRig.Field(ai, "_deadState"), "_collider", go.GetComponent<BoxCollider>());
+            Fields.Set(Fields.Get<object>(ai, "_deadState"), "_collider", go.GetComponent<BoxCollider>());
             go.SetActive(true);
             ai.SetSpeeds(0.6f, 1.2f);
             return ai;
@@ -97,9 +97,9 @@ namespace Tests.Mobs
                 walker.AddComponent<Animator>();
                 var style = walker.AddComponent<MoveStyleManager>();
                 style.SetMoveStyle(MoveStyle.None);
-                GameRig.Set(walker.AddComponent<StepNoizer>(), "_layers", (LayerMask)1);
+                Fields.Set(walker.AddComponent<StepNoizer>(), "_layers", (LayerMask)1);
                 var noizer = walker.AddComponent<Noizer>();
-                GameRig.Set(noizer, "_layers", (LayerMask)1);
+                Fields.Set(noizer, "_layers", (LayerMask)1);
                 walker.SetActive(true);
                 World.Frames(2);
                 Assert.False(near.GetFleed());

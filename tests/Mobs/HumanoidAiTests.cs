@@ -19,7 +19,7 @@ namespace Tests.Mobs
 
         private static bool Attacking(GameObject mob)
         {
-            return (bool)GameRig.Field(mob.GetComponent<CharacterAttacker>(), "_isAttack");
+            return (bool)Fields.Get<object>(mob.GetComponent<CharacterAttacker>(), "_isAttack");
         }
 
         /// <summary>A boar-strong humanoid looking along +z.</summary>
@@ -124,7 +124,7 @@ namespace Tests.Mobs
                 GameRig.Send(trader, "OnAnimatorIK", 0);
                 Assert.Equal(true, GameRig.Param(animator, "Wave"));
                 Assert.Equal(false, GameRig.Param(animator, "HipHop"));
-                Assert.True((float)GameRig.Field(trader, "_lookAtWeight") > 0f);
+                Assert.True((float)Fields.Get<object>(trader, "_lookAtWeight") > 0f);
 
                 player.transform.position = new Vector3(0f, 0f, 30f);
                 GameRig.Send(trader, "OnAnimatorIK", 0);

@@ -29,8 +29,8 @@ namespace Tests.Mobs
         {
             var go = MobRig.Animal("boar", new Vector3(5f, 0f, 5f), "MoveSpeed", "AttackSpeed");
             var mob = go.AddComponent<IslandMob>();
-            GameRig.Set(mob, "_simpleMeshes", new GameObject[0]);
-            GameRig.Set(mob, "_outlineMeshes", new GameObject[0]);
+            Fields.Set(mob, "_simpleMeshes", new GameObject[0]);
+            Fields.Set(mob, "_outlineMeshes", new GameObject[0]);
             go.SetActive(true);
             mob.SetState(index, 0, "mob_boar", "drop_boar", saved);
             return mob;

@@ -26,7 +26,7 @@ namespace Tests.Mobs
             var go = new GameObject(name);
             go.SetActive(false);
             go.transform.position = position;
-            GameRig.Set(go.AddComponent<Animator>(), "_parameterNames", animatorParameters);
+            Fields.Set(go.AddComponent<Animator>(), "_parameterNames", animatorParameters);
             go.AddComponent<NavMeshAgent>();
             go.AddComponent<SafetyInput>();
             go.AddComponent<BoxCollider>();
@@ -52,7 +52,7 @@ namespace Tests.Mobs
 
         public static TState State<TOwner, TState>(TOwner owner)
         {
-            var fsm = (global::FSM.FiniteStateMachine<TOwner, TState>)GameRig.Field(owner, "FSM");
+            var fsm = (global::FSM.FiniteStateMachine<TOwner, TState>)Fields.Get<object>(owner, "FSM");
             return fsm.GetCurrentState().StateID;
         }
 

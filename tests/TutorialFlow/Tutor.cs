@@ -70,12 +70,12 @@ namespace Tests.TutorialFlow
             for (var i = 0; i < Buttons.Length; i++)
             {
                 var unit = Activator.CreateInstance(unitType);
-                Controls.Hud.Set(unit, "_name", Buttons[i].Name);
-                Controls.Hud.Set(unit, "_mainButtonContainer", Find(Buttons[i].Path));
+                Fields.Set(unit, "_name", Buttons[i].Name);
+                Fields.Set(unit, "_mainButtonContainer", Find(Buttons[i].Path));
                 units.SetValue(unit, i);
             }
 
-            Controls.Hud.Set(tutorial.GetComponent<TutorialButtonsManager>(), "_buttonUnits", units);
+            Fields.Set(tutorial.GetComponent<TutorialButtonsManager>(), "_buttonUnits", units);
             beforeStart?.Invoke(Manager);
             tutorial.SetActive(true);
             World.Frames(1);

@@ -266,7 +266,7 @@ namespace Tests.TutorialFlow
             {
                 var site = new Building.Site(new Vector3(0, 0, -20));
                 using (var tutor = new Tutor(TutorialStep.Build, new Vector3(0, 0, -20),
-                           beforeStart: manager => Hud.Set(manager, "_buildingShower", site.Shower)))
+                           beforeStart: manager => Fields.Set(manager, "_buildingShower", site.Shower)))
                 {
                     for (var i = 0; i < 3; i++)
                     {
@@ -311,7 +311,7 @@ namespace Tests.TutorialFlow
             {
                 var site = new Building.Site(Vector3.zero);
                 using (new Tutor(TutorialStep.BuildChest, Vector3.zero,
-                           beforeStart: manager => Hud.Set(manager, "_buildingShower", site.Shower)))
+                           beforeStart: manager => Fields.Set(manager, "_buildingShower", site.Shower)))
                 {
                     Assert.Equal(1, Module<PlayerInventoryModule>().Count("furniture_box_wood"));
                     World.Frames(1);

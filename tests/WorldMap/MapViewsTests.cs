@@ -23,7 +23,7 @@ namespace Tests.WorldMap
         private static OnIslandIcon IconOf(GameObject scene, string island)
         {
             return Find(scene, "Canvas/OnMap").GetComponentsInChildren<OnIslandIcon>()
-                .Single(i => Get<AreaIsland>(i, "_currentIsland").nameKey == island);
+                .Single(i => Fields.Get<AreaIsland>(i, "_currentIsland").nameKey == island);
         }
 
         [Fact]
@@ -34,10 +34,10 @@ namespace Tests.WorldMap
                 var scene = WorldMapScene.Load();
                 var onMap = Find(scene, "Canvas/OnMap");
                 Assert.Equal(new[] { "region1_forest", "region1_rocks" },
-                    onMap.GetComponentsInChildren<OnIslandIcon>().Select(i => Get<AreaIsland>(i, "_currentIsland").nameKey).OrderBy(n => n));
+                    onMap.GetComponentsInChildren<OnIslandIcon>().Select(i => Fields.Get<AreaIsland>(i, "_currentIsland").nameKey).OrderBy(n => n));
                 Assert.Single(onMap.GetComponentsInChildren<OnSpecialIslandIcon>());
                 var rocks = IconOf(scene, "region1_rocks");
-                Assert.Same(Get<Sprite[]>(rocks, "_images")[1], rocks.GetComponent<Image>().sprite);
+                Assert.Same(Fields.Get<Sprite[]>(rocks, "_images")[1], rocks.GetComponent<Image>().sprite);
                 Assert.Equal(UnityEngine.Camera.main.WorldToScreenPoint(new Vector3(120, -10, -20)), rocks.transform.position);
 
                 rocks.GetComponent<Button>().onClick.Invoke();

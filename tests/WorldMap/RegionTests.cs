@@ -43,7 +43,7 @@ namespace Tests.WorldMap
             {
                 var scene = WorldMapScene.Load();
                 var regions = UnitySharedLogic.Instance.SharedLogic.Get<GlobalMapRegionModule>();
-                var second = Get<List<AreaModel>>(AreaManager.instance, "_areas")[1];
+                var second = Fields.Get<List<AreaModel>>(AreaManager.instance, "_areas")[1];
                 Assert.Equal(1f, second._regionMaterial.GetFloat("_blend"));
                 Assert.Equal(150, AreaManager.instance.GetClampedVector3(new Vector3(250, 0, 0)).x);
                 Assert.False(AreaManager.instance.CanMoveCam(new Vector3(200, 0, 0)));
@@ -62,7 +62,7 @@ namespace Tests.WorldMap
                 Assert.Equal(250, AreaManager.instance.GetClampedVector3(new Vector3(250, 0, 0)).x);
                 Assert.True(AreaManager.instance.CanMoveCam(new Vector3(200, 0, 0)));
                 Assert.Contains(Find(scene, "Canvas/OnMap").GetComponentsInChildren<OnIslandIcon>(),
-                    i => Get<AreaIsland>(i, "_currentIsland").nameKey == "region2_volcano");
+                    i => Fields.Get<AreaIsland>(i, "_currentIsland").nameKey == "region2_volcano");
                 Assert.True(Camera.main.transform.position.x > 100);
             }
         }

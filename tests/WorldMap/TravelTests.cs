@@ -122,7 +122,7 @@ namespace Tests.WorldMap
                 Travel.onIslandReached += s => reached = s;
                 var errors = CatchExceptions();
                 // What the navmesh gives around the coast: a route with bends.
-                var path = Get<NavMeshPath>(RaftMover.instance, "_path");
+                var path = Fields.Get<NavMeshPath>(RaftMover.instance, "_path");
                 typeof(NavMeshPath).GetMethod("Set", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(path, new object[]
                 {
                     new[] { new Vector3(0, 0, 0), new Vector3(0.1f, 0, 0), new Vector3(0.1f, 0, 0.1f), new Vector3(60.2f, 0, 0.1f) },

@@ -49,20 +49,6 @@ namespace Tests.WorldMap
             return (T)module.GetType().GetProperty("State", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(module);
         }
 
-        public static T Get<T>(object target, string field)
-        {
-            for (var t = target.GetType(); t != null; t = t.BaseType)
-            {
-                var info = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-                if (info != null)
-                {
-                    return (T)info.GetValue(target);
-                }
-            }
-
-            throw new ArgumentException(field);
-        }
-
         /// <summary>The exceptions the engine logs from now on (a message, a coroutine or an event that threw).</summary>
         public static List<string> CatchExceptions()
         {

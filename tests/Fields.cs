@@ -2,7 +2,7 @@ using System;
 using System.Reflection;
 using UnityEngine;
 
-namespace Tests.Interface
+namespace Tests
 {
     /// <summary>
     /// What the inspector does for a scene object: fills its serialized fields. And what a test reads back.
@@ -56,6 +56,23 @@ namespace Tests.Interface
 
             gameObject.SetActive(true);
             return component;
+        }
+
+        /// <summary>A new object holding a component of type T: a root is made inactive, for the caller to fill and
+        /// activate; a child is active.</summary>
+        public static T Component<T>(string name, Transform parent = null) where T : Component
+        {
+            var go = new GameObject(name);
+            if (parent == null)
+            {
+                go.SetActive(false);
+            }
+            else
+            {
+                go.transform.SetParent(parent, false);
+            }
+
+            return go.AddComponent<T>();
         }
 
         /// <summary>The component T of the child object of that name.</summary>
