@@ -39,7 +39,7 @@ namespace Tests.Shop
                 Shop.Click(packs[1], "Buy");
                 Assert.Equal(0, Shop.Mail("lootbox_chest_wood"));
 
-                Shop.StorePays("com.raft.lootbox.wood5");
+                Shop.StorePays("com.raft.shoplootboxweapon5");
                 World.Frames(10);
 
                 var chests = Shop.Get<MailStorageModule>().GetAllItems().Single(m => m.ItemId == "lootbox_chest_wood");

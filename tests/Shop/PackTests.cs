@@ -27,7 +27,7 @@ namespace Tests.Shop
                 World.Frames(1);
                 Assert.Equal(0, Shop.Mail("food_water"));
 
-                Shop.StorePays("com.raft.pack.survival");
+                Shop.StorePays("com.raft.shopsurvivorpack");
                 Assert.Equal(new[] { 5, 5, 40 }, new[] { "food_water", "food_meat_cooked", "res_wood" }.Select(Shop.Mail));
                 Assert.Equal(2, Shop.Get<ShopModule>().BuyCounterLeft(Shop.Res("ShopPackSurvival")));
                 Assert.Equal(1, Bought("ShopPackSurvival"));
@@ -50,7 +50,7 @@ namespace Tests.Shop
 
                 Shop.Click(Shop.Tab(shop, ShopType.Best).GetChild(0), "Buy");
                 Shop.Click(shop, "BuyWindow/Panel/Buy");
-                Shop.StorePays("com.raft.offer.starterpack");
+                Shop.StorePays("com.raft.specialofferbagmedium");
 
                 Assert.Equal(1, Shop.Mail("bag_leather"));
                 Assert.Equal(130, Shop.Get<MoneyModule>().GetMoneyAmount());
@@ -69,7 +69,7 @@ namespace Tests.Shop
                 Shop.Click(card, "Resource1/Button");
                 Assert.Equal(10, Shop.Mail("res_wood"));
 
-                Shop.StorePays("com.raft.res.wood");
+                Shop.StorePays("com.raft.shopreswood");
                 var bought = Shop.Get<MailStorageModule>().GetAllItems().Last();
                 Assert.Equal("res_wood", bought.ItemId);
                 Assert.Equal(20, bought.Count.Value);
@@ -87,7 +87,7 @@ namespace Tests.Shop
                 Shop.Click(card, "Button");
                 Assert.Equal(30, Shop.Get<MoneyModule>().GetMoneyAmount());
 
-                Shop.StorePays("com.raft.gold.small");
+                Shop.StorePays("com.raft.shopcoins50");
 
                 Assert.Equal(80, Shop.Get<MoneyModule>().GetMoneyAmount());
                 Assert.Equal(1, Bought("ShopGoldSmall"));
@@ -104,7 +104,7 @@ namespace Tests.Shop
                 Shop.Click(card, "Button");
                 Assert.Equal(1, Shop.Get<ExperienceModule>().GetLvl());
 
-                Shop.StorePays("com.raft.exp.small");
+                Shop.StorePays("com.raft.shopexp2000");
 
                 Assert.Equal(100, Shop.Get<ExperienceModule>().GetXP());
                 Assert.Equal(2, Shop.Get<ExperienceModule>().GetLvl());
@@ -121,11 +121,11 @@ namespace Tests.Shop
                 Shop.Click(card, "Button");
                 Assert.Equal(1, Shop.Get<BlackMarkModule>().GetMarksAmount());
 
-                Shop.StorePays("com.raft.blackmark.big");
+                Shop.StorePays("com.raft.blackmark5");
 
                 Assert.Equal(6, Shop.Get<BlackMarkModule>().GetMarksAmount());
                 Assert.Equal(1, Bought("ShopBlackMarkBig"));
-                Assert.Contains(log, line => line.StartsWith("Analytics BlackMarkGet (Shop, com.raft.blackmark.big, 5, 6, 1"));
+                Assert.Contains(log, line => line.StartsWith("Analytics BlackMarkGet (Shop, com.raft.blackmark5, 5, 6, 1"));
             }
         }
 
@@ -142,7 +142,7 @@ namespace Tests.Shop
                 var offers = Shop.Cards(Shop.Find(panel, "Panel/Marks")).Where(card => card.gameObject.activeSelf).ToList();
                 Assert.Equal(new[] { "1", "5" }, offers.Select(card => Shop.Text(card, "Counter")));
                 Shop.Click(offers[0], "Buy");
-                Shop.StorePays("com.raft.blackmark.small");
+                Shop.StorePays("com.raft.blackmark1");
                 World.Frames(10);
 
                 Assert.Equal(2, Shop.Get<BlackMarkModule>().GetMarksAmount());
@@ -160,7 +160,7 @@ namespace Tests.Shop
                 var card = Shop.ShowTab(Shop.OpenShop(), ShopType.BlackMark).GetChild(1);
 
                 Shop.Click(card, "Button");
-                Shop.StorePays("com.raft.blackmark.big");
+                Shop.StorePays("com.raft.blackmark5");
 
                 Assert.True(global::SimpleUI.SimpleUI.Instance.Get<YesNoDialog>().gameObject.activeSelf);
                 Assert.Equal(97, Shop.Get<BlackMarkModule>().GetMarksAmount());
@@ -180,7 +180,7 @@ namespace Tests.Shop
                 Shop.Click(window, "Panel/Buy");
                 Assert.Equal(30, Shop.Get<MoneyModule>().GetMoneyAmount());
 
-                Shop.StorePays("com.raft.gold.big");
+                Shop.StorePays("com.raft.shopcoins500");
                 Assert.Equal(330, Shop.Get<MoneyModule>().GetMoneyAmount());
                 Assert.Equal(1, Bought("ShopGoldBig"));
             }

@@ -24,8 +24,8 @@ namespace Tests.Shop
                 Assert.Equal(0, grants);
                 Assert.DoesNotContain(log, line => line.Contains("purchaseProduct"));
 
-                Shop.StorePays("com.raft.gold.small");
-                Shop.StorePays("com.raft.gold.small");
+                Shop.StorePays("com.raft.shopcoins50");
+                Shop.StorePays("com.raft.shopcoins50");
                 Assert.Equal(1, grants);
             }
         }
@@ -37,11 +37,11 @@ namespace Tests.Shop
             {
                 var shop = Shop.OpenShop();
                 var grants = 0;
-                shop.Purchase("com.raft.gold.small", () => grants++);
+                shop.Purchase("com.raft.shopcoins50", () => grants++);
 
-                var product = new Product(new ProductDefinition("com.raft.gold.small", ProductType.Consumable), new ProductMetadata());
+                var product = new Product(new ProductDefinition("com.raft.shopcoins50", ProductType.Consumable), new ProductMetadata());
                 StoreManager.Instance.OnPurchaseFailed(product, default);
-                Shop.StorePays("com.raft.gold.small");
+                Shop.StorePays("com.raft.shopcoins50");
 
                 Assert.Equal(0, grants);
             }
@@ -56,10 +56,10 @@ namespace Tests.Shop
 
                 Assert.Equal(new[]
                 {
-                    "com.raft.offer.starterpack", "com.raft.offer.deathpack", "com.raft.pack.survival", "com.raft.res.wood",
-                    "com.raft.res.stone", "com.raft.pack.tools", "com.raft.lootbox.wood", "com.raft.exp.small",
-                    "com.raft.gold.small", "com.raft.gold.big", "com.raft.blackmark.small", "com.raft.blackmark.big",
-                    "com.raft.lootbox.wood5"
+                    "com.raft.specialofferbagmedium", "com.raft.specialoffercaptainsaber", "com.raft.shopsurvivorpack", "com.raft.shopreswood",
+                    "com.raft.shopresstone", "com.raft.shopcavewarriorpack", "com.raft.shoplootboxweapon1", "com.raft.shopexp2000",
+                    "com.raft.shopcoins50", "com.raft.shopcoins500", "com.raft.blackmark1", "com.raft.blackmark5",
+                    "com.raft.shoplootboxweapon5"
                 }, ids);
             }
         }
@@ -67,7 +67,7 @@ namespace Tests.Shop
         [Theory]
         [InlineData("com.raft.shopcoins50", 6f, "￥6.00")]
         [InlineData("com.raft.blackmark20", 25f, "￥25.00")]
-        [InlineData("com.raft.gold.small", -1f, "未开放")]
+        [InlineData("com.raft.ads.foodchest", -1f, "未开放")]
         public void Prices_ComeFromThePriceTable_AndUnknownProductsAreNotOnSale(string productId, float price, string label)
         {
             using (new ShopWorld())
@@ -87,7 +87,7 @@ namespace Tests.Shop
                 StoreManager.Instance.RestorePurchase();
                 Assert.Single(log, line => line.Contains("restorePurchase"));
 
-                StoreManager.Instance.OnRestorePurchase("com.raft.gold.big");
+                StoreManager.Instance.OnRestorePurchase("com.raft.shopcoins500");
 
                 Assert.Equal(330, Shop.Get<MoneyModule>().GetMoneyAmount());
                 Assert.Equal(1, Shop.Get<StatisticModule>().GetStatisticCount(ActionType.ItemBought, "ShopGoldBig"));
@@ -95,10 +95,10 @@ namespace Tests.Shop
         }
 
         [Theory]
-        [InlineData("com.raft.blackmark.big", "black_mark", 6)]
-        [InlineData("com.raft.exp.small", "exp", 100)]
-        [InlineData("com.raft.res.wood", "res_wood", 30)]
-        [InlineData("com.raft.pack.tools", "tool_axe_stone", 1)]
+        [InlineData("com.raft.blackmark5", "black_mark", 6)]
+        [InlineData("com.raft.shopexp2000", "exp", 100)]
+        [InlineData("com.raft.shopreswood", "res_wood", 30)]
+        [InlineData("com.raft.shopcavewarriorpack", "tool_axe_stone", 1)]
         [InlineData("com.raft.unknown", "res_wood", 10)]
         public void ARestore_GrantsByTheShopTypeOfTheProduct(string productId, string itemId, int expected)
         {
@@ -125,7 +125,7 @@ namespace Tests.Shop
                 offers.StartOffer("SpecialOfferStarterPack");
                 offers.FirstShowOffer("SpecialOfferStarterPack");
 
-                StoreManager.Instance.OnRestorePurchase("com.raft.offer.starterpack");
+                StoreManager.Instance.OnRestorePurchase("com.raft.specialofferbagmedium");
 
                 Assert.Equal(1, Shop.Mail("bag_leather"));
                 Assert.Equal(130, Shop.Get<MoneyModule>().GetMoneyAmount());

@@ -181,7 +181,7 @@ namespace Tests.Shop
 
                 Shop.Click(popup, "Panel/Buy");
                 Assert.Equal(0, Shop.Mail("bag_leather"));
-                Shop.StorePays("com.raft.offer.starterpack");
+                Shop.StorePays("com.raft.specialofferbagmedium");
                 World.Frames(10);
 
                 Assert.Equal(new[] { 1, 1, 1, 5, 5 }, new[] { "bag_leather", "tool_axe_stone", "tool_pickaxe_stone", "food_water", "food_meat_cooked" }.Select(Shop.Mail));
