@@ -28,9 +28,6 @@ namespace Tests
         public void Dispose()
         {
             Engine.Quit();
-            // A second pass: OnDestroy handlers of the first (e.g. ShopManagerUI) may ask a singleton that was already
-            // destroyed for its Instance, which creates it again.
-            Engine.Quit();
             if (Directory.Exists(DataPath))
             {
                 Directory.Delete(DataPath, true);

@@ -89,9 +89,13 @@ namespace UnityEngine
                 Send(behaviour, "OnApplicationQuit");
             }
 
-            foreach (var go in _objects.ToArray().Where(go => go.transform.parent == null))
+            // What an OnDestroy creates while the player quits (a singleton asked for again) goes too.
+            for (var pass = 0; pass < 5 && _objects.Count > 0; pass++)
             {
-                DestroyNow(go);
+                foreach (var go in _objects.ToArray().Where(go => go.transform.parent == null))
+                {
+                    DestroyNow(go);
+                }
             }
 
             _destroyQueue.Clear();
