@@ -32,9 +32,7 @@ namespace Tests.Interactions
             Hud();
             var camera = new GameObject("Main Camera", typeof(Camera));
             camera.tag = "MainCamera";
-            var player = (GameObject)global::UnityEngine.Object.Instantiate(Resources.Load("Player/Character"));
-            player.transform.position = position;
-            player.SetActive(true);
+            var player = Controls.Hud.Player(position);
             World.Frames(1);
             return player;
         }
