@@ -81,7 +81,7 @@ namespace Tests.DebugTools
                 Assert.Equal(2f, agent.speed);
                 Assert.Equal(0.05f, agent.stoppingDistance);
                 Assert.NotNull(pirate.GetComponent<Core.Character.AI.HumanoidInput>());
-                Assert.NotNull(pirate.GetComponent<Core.Character.BoarDieContorller>());
+                Assert.NotNull(pirate.GetComponent<Core.Character.DieController>());
                 Assert.NotNull(pirate.GetComponent<Core.Environments.IslandMob>());
                 Assert.NotNull(pirate.GetComponent<global::Effects.ImpactEffect>());
             }

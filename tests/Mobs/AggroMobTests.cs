@@ -51,10 +51,7 @@ namespace Tests.Mobs
             using (new World())
             {
                 Load("ForestIsland");
-                var go = MobRig.Animal("wolf", Vector3.zero);
-                go.AddComponent<global::Core.Character.CharacterMover>();
-                go.AddComponent<global::Core.Character.CharacterAttacker>();
-                go.AddComponent<global::Core.Character.MoveStyleManager>();
+                var go = MobRig.Humanoid("wolf", Vector3.zero);
                 go.AddComponent<HumanoidInput>().SetAgression(true);
                 var wolf = go.AddComponent<AggroIslandMob>();
                 go.SetActive(true);
@@ -75,7 +72,9 @@ namespace Tests.Mobs
                 Assert.Equal(1, GameRig.Get<StatisticModule>().GetStatisticCount(ActionType.Kill, "mob_wolf"));
                 Assert.Equal(40f, GameRig.Get<ExperienceModule>().GetXP());
                 World.Frames(1);
-                Assert.Equal(true, GameRig.Param(go.GetComponent<Animator>(), "IsDeath"));
+                Assert.Equal(true, GameRig.Param(go.GetComponent<Animator>(), "Death"));
+                Assert.False(go.GetComponent<HumanoidInput>().enabled);
+                Assert.False(go.GetComponent<UnityEngine.AI.NavMeshAgent>().enabled);
                 Engine.RunFrame(3.5f);
                 World.Frames(1);
                 Assert.True(go == null);
@@ -83,12 +82,13 @@ namespace Tests.Mobs
         }
 
         [Fact]
-        public void TheTutorialDummy_LosesHealthPerHit_AndGivesFiftyXpOnce()
+        public void TheTutorialPirate_LosesHealthPerHit_AndGivesFiftyXpOnce_AndStops()
         {
             using (new World())
             {
                 Load(SceneNames.HomeScene);
-                var go = MobRig.Animal("dummy", Vector3.zero);
+                var go = MobRig.Humanoid("dummy", Vector3.zero);
+                go.AddComponent<HumanoidTutorInput>();
                 var dummy = go.AddComponent<TutorIslandMob>();
                 go.SetActive(true);
                 var player = new GameObject("player");
@@ -100,6 +100,7 @@ namespace Tests.Mobs
 
                 Assert.Equal(-20f, dummy.Health);
                 Assert.Equal(50f, GameRig.Get<ExperienceModule>().GetXP());
+                Assert.False(go.GetComponent<HumanoidTutorInput>().enabled);
                 Engine.RunFrame(3.5f);
                 World.Frames(1);
                 Assert.True(go == null);

@@ -27,7 +27,11 @@ namespace Tests.Mobs
 
         private static IslandMob Boar(int index, IslandObject saved)
         {
-            var go = MobRig.Animal("boar", new Vector3(5f, 0f, 5f), "MoveSpeed", "AttackSpeed");
+            return Mob(MobRig.Animal("boar", new Vector3(5f, 0f, 5f), "MoveSpeed", "AttackSpeed"), index, saved);
+        }
+
+        private static IslandMob Mob(GameObject go, int index, IslandObject saved)
+        {
             var mob = go.AddComponent<IslandMob>();
             Fields.Set(mob, "_simpleMeshes", new GameObject[0]);
             Fields.Set(mob, "_outlineMeshes", new GameObject[0]);
@@ -75,25 +79,30 @@ namespace Tests.Mobs
         }
 
         [Fact]
-        public void ALootedCorpse_IsForgottenAndRemoved()
+        public void APirate_DiesIntoACorpse_ThatIsForgottenAndRemovedOnceLooted()
         {
             using (new World())
             {
                 var hunter = Island();
-                var boar = Boar(2, IslandObject.CreateById(2));
+                var go = MobRig.Humanoid("pirate", new Vector3(5f, 0f, 5f));
+                go.AddComponent<HumanoidInput>();
+                var pirate = Mob(go, 2, IslandObject.CreateById(2));
                 World.Frames(1);
-                boar.Damage(100f, hunter);
+                pirate.Damage(100f, hunter);
                 var storage = Saved(2).InventoryId;
+                Assert.Equal(true, GameRig.Param(go.GetComponent<Animator>(), "Death"));
+                Assert.False(go.GetComponent<HumanoidInput>().enabled);
+                Assert.False(go.GetComponent<NavMeshAgent>().enabled);
 
                 GameRig.Get<StoragesModule>().TakeAllFromToPlayerInventory(storage);
                 World.Frames(1);
 
                 Assert.False(GameRig.Get<StoragesModule>().Contains(storage));
                 Assert.Equal(-1, Saved(2).InventoryId);
-                Assert.False(boar.GetComponent<BoxInteraction>().enabled);
+                Assert.False(pirate.GetComponent<BoxInteraction>().enabled);
                 Engine.RunFrame(31f);
                 World.Frames(1);
-                Assert.True(boar == null);
+                Assert.True(pirate == null);
             }
         }
 

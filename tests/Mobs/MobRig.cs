@@ -36,7 +36,7 @@ namespace Tests.Mobs
             return go;
         }
 
-        /// <summary>A humanoid: agent, animator, mover, attacker and move style, as HumanoidInput requires.</summary>
+        /// <summary>A humanoid: agent, animator, mover, attacker and move style, as HumanoidInput requires, and its die controller.</summary>
         public static GameObject Humanoid(string name, Vector3 position)
         {
             var go = new GameObject(name);
@@ -47,6 +47,7 @@ namespace Tests.Mobs
             go.AddComponent<CharacterMover>();
             go.AddComponent<CharacterAttacker>();
             go.AddComponent<MoveStyleManager>();
+            go.AddComponent<DieController>();
             return go;
         }
 

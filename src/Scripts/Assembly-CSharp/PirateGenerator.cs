@@ -44,7 +44,7 @@ public class PirateGenerator : MonoBehaviour
 
         var humanoidInput = gameObject.AddComponent<HumanoidInput>();
         var weaponChanger = gameObject.AddComponent<WeaponChanger>();
-        var dieController = gameObject.AddComponent<BoarDieContorller>();
+        var dieController = gameObject.AddComponent<DieController>();
         var enemyWeapon = gameObject.AddComponent<EnemyWeapon>();
         var moveStyleManager = gameObject.AddComponent<MoveStyleManager>();
 
