@@ -259,20 +259,43 @@ namespace Tests.TutorialFlow
             }
         }
 
+        /// <summary>The tutorial's manager linked to the building site's UI as the home scene links them.</summary>
+        private static System.Action<TutorialManager> Linked(Building.Site site)
+        {
+            RectTransform Rect(string name) => site.Child(name).GetComponent<RectTransform>();
+            return manager =>
+            {
+                Fields.Set(manager, "_buildingShower", site.Shower);
+                manager.BuildButtonRect = manager.CloseBuildButtonRect = Rect("Open");
+                manager.AccessBuildButtonRect = Rect("Build");
+                manager.BuildingScrollViewRect = Rect("BuildList");
+                manager.FurnRect = Rect("FurnTab");
+                manager.FurnScrollViewRect = Rect("FurnList");
+            };
+        }
+
+        private static string Message(Tutor tutor)
+        {
+            return tutor.Manager.GetTutMessageManager().GetComponentInChildren<TMPro.TextMeshProUGUI>(true).text;
+        }
+
         [Fact]
-        public void FourFoundationsBuilt_AndBuildModeClosed_LeadToTheBox()
+        public void BuildModeOpenedAtTheSite_FourFoundationsBuilt_AndBuildModeClosed_LeadToTheBox()
         {
             using (new World())
             {
                 var site = new Building.Site(new Vector3(0, 0, -20));
-                using (var tutor = new Tutor(TutorialStep.Build, new Vector3(0, 0, -20),
-                           beforeStart: manager => Fields.Set(manager, "_buildingShower", site.Shower)))
+                using (var tutor = new Tutor(TutorialStep.Build, new Vector3(0, 0, -20), beforeStart: Linked(site)))
                 {
+                    site.ClickBuildButton();
+                    World.Frames(1);
+                    Assert.Equal(GameLocalization.Localize("tutorial_found_building"), Message(tutor));
                     for (var i = 0; i < 3; i++)
                     {
                         BuildUnit.OnTutorBuild();
                     }
 
+                    site.ClickBuildButton();
                     World.Frames(1);
                     Assert.Equal(TutorialStep.Build, Tutor.Step);
                     BuildUnit.OnTutorBuild();
@@ -305,19 +328,28 @@ namespace Tests.TutorialFlow
         }
 
         [Fact]
-        public void PlacingTheChest_AndClosingBuildMode_LeadsToAutoHarvest()
+        public void ChoosingTheBoxInBuildMode_PlacingIt_AndClosingBuildMode_LeadToAutoHarvest()
         {
             using (new World())
             {
                 var site = new Building.Site(Vector3.zero);
-                using (new Tutor(TutorialStep.BuildChest, Vector3.zero,
-                           beforeStart: manager => Fields.Set(manager, "_buildingShower", site.Shower)))
+                using (var tutor = new Tutor(TutorialStep.BuildChest, Vector3.zero, beforeStart: Linked(site)))
                 {
                     Assert.Equal(1, Module<PlayerInventoryModule>().Count("furniture_box_wood"));
+                    site.ClickBuildButton();
+                    World.Frames(2);
+                    site.Child("FurnTab").GetComponent<UnityEngine.UI.Toggle>().isOn = true;
                     World.Frames(1);
-                    Assert.Equal(TutorialStep.BuildChest, Tutor.Step);
+                    Assert.Equal(GameLocalization.Localize("tutorial_building_furniture_choose"), Message(tutor));
+                    site.Child("FurnList").GetComponentInChildren<UnityEngine.UI.Toggle>().isOn = true;
+                    World.Frames(1);
+                    Assert.Equal(GameLocalization.Localize("tutorial_box_building"), Message(tutor));
 
                     FurnUnit.OnTutorBuild();
+                    World.Frames(1);
+                    Assert.Equal(GameLocalization.Localize("tutorial_close_building_box"), Message(tutor));
+                    Assert.Equal(TutorialStep.BuildChest, Tutor.Step);
+                    site.ClickBuildButton();
                     World.Frames(1);
                     Assert.Equal(TutorialStep.AutoHarvest, Tutor.Step);
                 }

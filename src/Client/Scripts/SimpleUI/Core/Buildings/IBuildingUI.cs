@@ -14,7 +14,6 @@ namespace SimpleUI
     public enum BuildingUIState
     {
         Show,
-        Hide,
-        Home
+        Hide
     }
 }

@@ -56,7 +56,7 @@ namespace Tutorial
             {
                 _entity.ChangeStep(TutorialStep.AutoHarvest);
             }
-            else if (_entity.GetBuildingShower().GetBuildingUIState() == SimpleUI.BuildingUIState.Home)
+            else if (_entity.GetBuildingShower().GetBuildingUIState() == SimpleUI.BuildingUIState.Show)
             {
                 SimpleUI.SimpleUI.Instance.GetOrCreate<SimpleUI.ModalBlockerUI>().ActivateHole(_entity.FurnRect, 1f);
                 if (_boxRectTrans == null)

@@ -84,7 +84,7 @@ namespace Tutorial
                 _entity.GetTutMessageManager().Show(GameLocalization.Localize("tutorial_open_building"), 
                     new Vector3(Screen.width * 0.5f, Screen.height * 0.7f, 0));
 
-                if (_entity.GetBuildingShower().GetBuildingUIState() == SimpleUI.BuildingUIState.Home)
+                if (_entity.GetBuildingShower().GetBuildingUIState() == SimpleUI.BuildingUIState.Show)
                 {
                     _entity.GetTutMessageManager().Show(GameLocalization.Localize("tutorial_found_building"),
                         new Vector3(Screen.width * 0.5f, Screen.height * 0.7f, 0));
