@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using ConcreteSharedLogic.Modules;
 using ConcreteSharedLogic.src;
 using ConcreteSharedLogic.src.Items;
 using ConcreteSharedLogic.src.Modules;
@@ -12,6 +11,7 @@ using SharedLogic.ConcreteSharedLogic.src.Modules;
 using Tests.Controls;
 using UI;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 using Object = UnityEngine.Object;
 
@@ -159,37 +159,39 @@ namespace Tests.Building
             }
         }
 
+        /// <summary>The home scene loaded again: the site rebuilt, its FurnSaver puts the saved furniture back.</summary>
+        private static GameObject[] Reload()
+        {
+            SceneManager.LoadScene(SceneNames.HomeScene);
+            World.Frames(1);
+            new Site(Vector3.zero);
+            return GameObject.FindGameObjectsWithTag("Furniture");
+        }
+
         [Fact]
-        public void FurnSaver_PutsTheSavedFurnitureBackWhereItStood_AndSaveWritesItsPlace()
+        public void AChestBuiltOnTheRaft_IsThereAfterTheSceneLoadsAgain_AndARemovedOneIsNot()
         {
             using (new World())
             {
-                new Site(Vector3.zero);
-                var storage = Module<StoragesModule>().RegisterStorage(10);
-                Module<FurnitureModule>().SetContainers(new[]
-                {
-                    new FurnitureContainer
-                    {
-                        ID = (byte)FurnIDEnum.furniture_box_wood, IntID = storage,
-                        LocalPosition = SharedVector3.FromVector(new Vector3(4, 0, 5)),
-                        LocalRotation = SharedVector3.FromVector(new Vector3(0, 90, 0))
-                    }
-                });
-                var saver = new GameObject("FurnSaver").AddComponent<FurnSaver>();
-                World.Frames(2);
+                var site = new Site(Vector3.zero);
+                Module<PlayerInventoryModule>().Add("furniture_box_wood", 1);
+                site.ClickBuildButton();
+                World.Frames(1);
+                var ghost = site.Child("Furnitures").GetComponentInChildren<FurnUnit>();
+                CustomInput.CustomButton.AllButtons1["Build"].Release();
+                // What the anchor search found: a free spot on a furniture anchor.
+                Fields.Set(ghost, "_correct", true);
+                World.Frames(1);
+                Assert.Equal(0, Module<PlayerInventoryModule>().Count("furniture_box_wood"));
 
-                var chest = GameObject.FindGameObjectsWithTag("Furniture").Single().GetComponent<FurnUnit>();
-                Assert.Equal(new Vector3(4, 0, 5), chest.transform.position);
-                Assert.Equal(90f, chest.transform.eulerAngles.y, 2);
+                var chest = Reload().Single().GetComponent<FurnUnit>();
+                Assert.Equal(ghost.transform.position, chest.transform.position);
                 Assert.Equal("furniture_box_wood", chest.GetID());
-                Assert.Equal(storage, chest.GetComponent<BoxInteraction>().Id);
+                Assert.Equal(ghost.FurnitureId, chest.GetComponent<BoxInteraction>().Id);
 
-                chest.transform.position = new Vector3(1, 2, 3);
-                saver.Save();
-                var saved = Module<FurnitureModule>().GetContainers().Single();
-                Assert.Equal(new Vector3(1, 2, 3), saved.LocalPosition.ToVector3());
-                Assert.Equal(storage, saved.IntID);
-                Assert.Equal((byte)FurnIDEnum.furniture_box_wood, saved.ID);
+                chest.GetComponent<FurnRemoveInteraction>().Run(GameObject.FindGameObjectWithTag("Player"));
+                World.Frames(1);
+                Assert.Empty(Reload());
             }
         }
     }

@@ -7,8 +7,9 @@ namespace Tests.Building
 {
     /// <summary>
     /// What the home island holds for building: the raft (a Building tagged "BuildingSite": an immortal foundation
-    /// with a wall on it) and the building UI (BuildingShower, its open/close button, the build and furniture managers,
-    /// the upgrade and delete panels), beside the HUD and the player.
+    /// with a wall on it), the FurnSaver that keeps the furniture, and the building UI (BuildingShower, its open/close
+    /// button, the build and furniture managers, the building list, the furniture tab and list, the upgrade and delete
+    /// panels), beside the HUD and the player.
     /// </summary>
     internal sealed class Site
     {
@@ -33,6 +34,11 @@ namespace Tests.Building
                     "_mainIcon": { "ref": "Panel/Delete/Icon" }, "_textLabel": { "ref": "Panel/Delete/Label" } } } ], "children": [
                     { "name": "Icon", "rect": true, "components": [ { "type": "UnityEngine.UI.Image" } ] },
                     { "name": "Label", "rect": true, "components": [ { "type": "TMPro.TextMeshProUGUI" } ] } ] } ] },
+                { "name": "BuildList", "rect": true, "children": [ { "name": "Viewport", "rect": true, "children": [ { "name": "Content", "rect": true } ] } ] },
+                { "name": "FurnTab", "rect": true, "components": [ { "type": "UnityEngine.UI.Toggle", "fields": { "_isOn": false } } ] },
+                { "name": "FurnList", "rect": true, "children": [ { "name": "Scrollbar", "rect": true }, { "name": "Viewport", "rect": true, "children": [
+                  { "name": "Content", "rect": true, "children": [ { "name": "Campfire", "rect": true },
+                    { "name": "Box", "rect": true, "components": [ { "type": "UnityEngine.UI.Toggle", "fields": { "_isOn": false } } ] } ] } ] } ] },
                 { "name": "Build", "rect": true, "components": [ { "type": "CustomInput.CustomButton", "fields": { "_name": "Build" } } ] },
                 { "name": "Rotate", "rect": true, "components": [ { "type": "CustomInput.CustomButton", "fields": { "_name": "Rotate" } } ] },
                 { "name": "Delete", "rect": true, "components": [ { "type": "CustomInput.CustomButton", "fields": { "_name": "Delete" } } ] },
@@ -49,7 +55,7 @@ namespace Tests.Building
             """;
 
         private const string RaftJson = """
-            { "name": "Raft", "tag": "BuildingSite", "components": [ { "type": "Core.Building.Building" } ], "children": [
+            { "name": "Raft", "tag": "BuildingSite", "components": [ { "type": "Core.Building.Building" }, { "type": "Core.Building.FurnSaver" } ], "children": [
               { "name": "Foundation", "components": [ { "type": "Core.Building.Stability", "fields": { "_anchorTrans": [], "_stabilityDirections": [], "_isImmortal": true, "_buildID": 1 } },
                 { "type": "Core.Building.BuildUnit", "fields": { "_level": 1 } },
                 { "type": "Core.Building.Destroying", "fields": { "_destroyPref": { "ref": "Templates/Debris" } } },

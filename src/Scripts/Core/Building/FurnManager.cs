@@ -8,7 +8,7 @@ namespace Core.Building
 {
     /// <summary>
     /// Режим расстановки мебели: призрак мебели из инвентаря игрока (Resources/Furnitures/id);
-    /// по кнопке "Build" на верном месте мебель ставится и берётся из инвентаря.
+    /// по кнопке "Build" на верном месте мебель ставится, берётся из инвентаря, и расстановка сохраняется (FurnSaver).
     /// </summary>
     public class FurnManager : MonoBehaviour
     {
@@ -73,6 +73,7 @@ namespace Core.Building
 
             _furnObj = null;
             _furnUnit = null;
+            FindObjectOfType<FurnSaver>().Save();
             SetStartBuild();
         }
     }

@@ -234,6 +234,8 @@ namespace Core.Building
             UnitySharedLogic.Instance.SharedLogic.Get<PlayerInventoryModule>().Add(GetID(), 1);
             MasterAudio.PlaySound3DFollowTransform("Build_Remove", transform);
             Destroy(gameObject);
+            tag = "Untagged"; // Destroy waits for the end of the frame: untagged, the piece is left out of the save
+            FindObjectOfType<FurnSaver>().Save();
             Anal.AnalManager.OnRemove(GetID(), UnitySharedLogic.Instance.SharedLogic.Get<ExperienceModule>().GetLvl(), SceneNames.CurrentScene);
             UnitySharedLogic.Instance.SharedLogic.Get<StatisticModule>().StoreStatitic(ActionType.Build, GetID(), -1);
         }
