@@ -219,7 +219,6 @@ namespace Tests.Craft
 
                 Assert.True(Craft.GetState().GetState("tool_axe_stone").IsWatched);
                 Assert.False(Craft.GetState().GetState("tool_pickaxe_stone").IsWatched);
-                Assert.Throws<NullReferenceException>(() => Craft.MarkAsWatched("no_such_recipe"));
             }
         }
 

@@ -118,14 +118,17 @@ namespace Tests.Craft
         }
 
         [Fact]
-        public void PanelSpeedUp_FinishesTheCraftForAMinuteInCoins()
+        public void Panel_ShowsTheTimeLeft_AndSpeedUpFinishesTheCraftForAMinuteInCoins()
         {
             using (new World())
-            using (new SyncedClock())
+            using (var clock = new SyncedClock())
             {
                 var money = Logic.Get<MoneyModule>();
                 var sawmill = Build("furniture_sawmill", ("res_wood", 1));
                 var panel = ShowPanel(sawmill);
+                clock.Advance(2_000);
+                World.Frames(1);
+                Assert.Matches("^0:0[78]$", Fields.Get<Text>(panel, "_remainingTimeText").text);
                 var speedUp = Fields.Get<Button>(panel, "_speedUpButton");
                 Assert.True(speedUp.gameObject.activeSelf);
                 Assert.Equal("Speed up for 1", Fields.Get<Text>(panel, "_speedUpText").text);
@@ -162,6 +165,9 @@ namespace Tests.Craft
                 var fire = Fields.Get<Image>(Fields.Get<FabriqueSlot>(panel, "_fireSlot"), "_fireImage");
                 Assert.InRange(fire.fillAmount, 0.8f, 5f / 6f);
                 Assert.True(Fields.Get<Image>(Fields.Get<FabriqueSlot>(panel, "_resultSlot"), "_image").enabled);
+                clock.Advance(7_000);
+                World.Frames(1);
+                Assert.Matches("^0:0[78]$", Fields.Get<Text>(panel, "_remainingTimeText").text);
             }
         }
 

@@ -79,7 +79,7 @@ namespace Tests.Experience
         }
 
         [Fact]
-        public void ThePlayersSharedLogicXP_FollowsTheLevelAndTheProgressInIt()
+        public void ThePlayersSharedLogicXP_FollowsTheLevelAndTheProgressInIt_FullAtTheTop()
         {
             using (new World())
             {
@@ -97,6 +97,10 @@ namespace Tests.Experience
                 Assert.Equal(50f, xp.GetXP());
                 Assert.Equal(1f / 3f, xp.GetInhXP(), 4);
                 Assert.Equal(1, levelUps);
+
+                Logic.Get<ExperienceModule>().AddExp(5000);
+                Assert.Equal(10, xp.GetLevel());
+                Assert.Equal(1f, xp.GetInhXP());
             }
         }
     }

@@ -36,7 +36,7 @@ namespace Core.Stats
             _level = _experienceModule.GetLvl();
             _experience = _experienceModule.GetXP() - _experienceModule.XpForLevel(_level);
             int xpToNextLevel = _experienceModule.ExpToNextLvl() - _experienceModule.XpForLevel(_level);
-            _inherentXP = _experience / xpToNextLevel;
+            _inherentXP = _experienceModule.IsMaxLvl() ? 1f : _experience / xpToNextLevel;
 
             OnXPUpdate.Invoke();
         }

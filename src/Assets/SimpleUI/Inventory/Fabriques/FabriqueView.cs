@@ -148,7 +148,7 @@ namespace SimpleUI.Inventory.Fabriques {
                     var seconds = totalSeconds % 60;
                     _remainingTimeText.text = string.Format(GameLocalization.Localize(TimeFormatText),
                         IntToStringCacher.GetString(minutes),
-                        IntToStringCacher.GetString(seconds));
+                        seconds.ToString("00"));
                     break;
                 }
                 case FurnitureType.oven: {
@@ -169,7 +169,7 @@ namespace SimpleUI.Inventory.Fabriques {
                     var seconds = totalSeconds % 60;
                     _remainingTimeText.text = string.Format(GameLocalization.Localize(TimeFormatText),
                         IntToStringCacher.GetString(minutes),
-                        IntToStringCacher.GetString(seconds));
+                        seconds.ToString("00"));
                     break;
                 }
             }
