@@ -1,5 +1,10 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
+using ConcreteSharedLogic.src.Items;
 using Localization;
+using Newtonsoft.Json;
 using TMPro;
 using UnityEngine;
 using Xunit;
@@ -42,6 +47,35 @@ namespace Tests.Settings
                 GameLocalization.ChangeLanguage(Language.en);
                 Assert.Equal("no_such_key_anywhere", GameLocalization.Localize("no_such_key_anywhere"));
             }
+        }
+
+        // Every language has a text for each key of the English file and each key the definitions give, with the same
+        // placeholders; Spanish and Portuguese are not English.
+        [Fact]
+        public void EveryLanguage_HasATextForEveryKey_WithTheSamePlaceholders()
+        {
+            var english = Texts(Language.en);
+            var keys = english.Keys.Concat(Definitions.GetAllLocalizeKeys())
+                .Concat(Definitions.GetAll<QuestConditionsConfig>().SelectMany(c => new[] { c.ConditionInfo, c.ConditionHelpInfo }))
+                .Concat(Definitions.GetAll<ShopResource>().SelectMany(r => new[] { r.id + "_nameKey", r.id + "_descriptionKey", r.SpecialOffer + "_key" }))
+                .ToList();
+            foreach (Language language in Enum.GetValues(typeof(Language)))
+            {
+                var texts = Texts(language);
+                Assert.DoesNotContain(keys, key => string.IsNullOrEmpty(texts.GetValueOrDefault(key)));
+                Assert.DoesNotContain(english.Keys, key => Placeholders(texts[key]) != Placeholders(english[key]));
+                Assert.Equal(language == Language.en, texts["new_level"] == english["new_level"]);
+            }
+        }
+
+        private static Dictionary<string, string> Texts(Language language)
+        {
+            return JsonConvert.DeserializeObject<Dictionary<string, string>>(Resources.Load<TextAsset>("Localization/" + language).text);
+        }
+
+        private static string Placeholders(string text)
+        {
+            return string.Join(" ", Regex.Matches(text, @"\{\d\}|\\n").Select(match => match.Value).OrderBy(value => value));
         }
 
         // J178: a label's text is its key; it shows the localized text and follows a change of language.
