@@ -30,7 +30,7 @@ namespace Tests.Shop
             {
                 var log = Shop.Log();
                 var shop = Shop.OpenShop();
-                Shop.Click(Shop.ShowTab(shop, ShopType.Equipment).GetChild(1), "Buy");
+                Shop.Click(Shop.ShowTab(shop, ShopType.Best).GetChild(1), "Buy");
                 var window = Shop.Find(shop, "LootboxBuyWindow");
                 Shop.Click(window, "Panel/Buy");
 

@@ -99,6 +99,7 @@ namespace Tests.Shop
         [InlineData("com.raft.shopexp2000", "exp", 100)]
         [InlineData("com.raft.shopreswood", "res_wood", 30)]
         [InlineData("com.raft.shopcavewarriorpack", "tool_axe_stone", 1)]
+        [InlineData("com.raft.shoplootboxweapon1", "lootbox_chest_wood", 1)]
         [InlineData("com.raft.unknown", "res_wood", 10)]
         public void ARestore_GrantsByTheShopTypeOfTheProduct(string productId, string itemId, int expected)
         {

@@ -19,22 +19,21 @@ namespace Tests.Shop
 
                 var counts = new[] { ShopType.Best, ShopType.Resource, ShopType.Equipment, ShopType.Experience, ShopType.Gold, ShopType.BlackMark, ShopType.Mail }
                     .Select(type => Shop.Tab(shop, type).childCount);
-                Assert.Equal(new[] { 1, 1, 2, 1, 2, 2, 2 }, counts);
+                Assert.Equal(new[] { 2, 1, 1, 1, 2, 2, 2 }, counts);
                 var pack = Shop.Tab(shop, ShopType.Best).GetChild(0);
                 Assert.Equal("Survival pack", Shop.Text(pack, "Name"));
-                Assert.Equal("Left:: 3", Shop.Text(pack, "TimesToBuyLeft"));
+                Assert.Equal("Left: 3", Shop.Text(pack, "TimesToBuyLeft"));
                 Assert.Equal(3, Shop.Find(pack, "Content").childCount);
 
                 Shop.Click(pack, "Buy");
                 Assert.True(Shop.Find(shop, "BuyWindow").gameObject.activeSelf);
-                Shop.ShowTab(shop, ShopType.Equipment);
-                Shop.Click(Shop.Tab(shop, ShopType.Equipment).GetChild(1), "Buy");
+                Shop.Click(Shop.Tab(shop, ShopType.Best).GetChild(1), "Buy");
                 Assert.True(Shop.Find(shop, "LootboxBuyWindow").gameObject.activeSelf);
             }
         }
 
         [Fact]
-        public void ASoldOutPack_IsNotOffered_AndAnEmptyTabSaysSo()
+        public void ASoldOutPack_IsNotOffered()
         {
             using (new ShopWorld())
             {
@@ -45,7 +44,7 @@ namespace Tests.Shop
 
                 var shop = Shop.OpenShop();
 
-                Assert.Equal(new[] { "NoOffer(Clone)" }, Shop.Cards(Shop.Tab(shop, ShopType.Best)).Select(card => card.name));
+                Assert.Equal(new[] { "Wooden chest" }, Shop.Cards(Shop.Tab(shop, ShopType.Best)).Select(card => Shop.Text(card, "Name")));
             }
         }
 

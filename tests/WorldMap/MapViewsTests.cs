@@ -35,7 +35,7 @@ namespace Tests.WorldMap
                 var onMap = Find(scene, "Canvas/OnMap");
                 Assert.Equal(new[] { "region1_forest", "region1_rocks" },
                     onMap.GetComponentsInChildren<OnIslandIcon>().Select(i => Fields.Get<AreaIsland>(i, "_currentIsland").nameKey).OrderBy(n => n));
-                Assert.Single(onMap.GetComponentsInChildren<OnSpecialIslandIcon>());
+                Assert.Equal(2, onMap.GetComponentsInChildren<OnSpecialIslandIcon>().Length);
                 var rocks = IconOf(scene, "region1_rocks");
                 Assert.Same(Fields.Get<Sprite[]>(rocks, "_images")[1], rocks.GetComponent<Image>().sprite);
                 Assert.Equal(UnityEngine.Camera.main.WorldToScreenPoint(new Vector3(120, -10, -20)), rocks.transform.position);

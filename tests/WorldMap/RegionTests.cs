@@ -4,6 +4,7 @@ using System.Linq;
 using ConcreteSharedLogic.Modules;
 using ConcreteSharedLogic.src;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 using static Tests.WorldMap.Scene;
 
@@ -37,7 +38,7 @@ namespace Tests.WorldMap
         }
 
         [Fact]
-        public void ReachingTheLighthouse_FadesInTheNextRegion_AndWidensWhereTheCameraMayGo()
+        public void ATripToTheLighthouse_FadesInTheNextRegion_AndWidensWhereTheCameraMayGo()
         {
             using (new World())
             {
@@ -49,8 +50,12 @@ namespace Tests.WorldMap
                 Assert.False(AreaManager.instance.CanMoveCam(new Vector3(200, 0, 0)));
 
                 var travel = UnitySharedLogic.Instance.SharedLogic.Get<RaftTravelModule>();
-                travel.StartTravelTo("region1_lighthouse");
-                travel.EndTravel();
+                var lighthouse = Find(scene, "Canvas/OnMap").GetComponentsInChildren<OnSpecialIslandIcon>()
+                    .Single(i => Fields.Get<AreaIsland>(i, "_currentIsland").nameKey == "region1_lighthouse");
+                lighthouse.GetComponent<Button>().onClick.Invoke();
+                Click(scene, "Canvas/StartTrip/Panel/Fast");
+                World.Frames(90);
+                Assert.False(travel.GetIsTravel());
                 World.Frames(15);
                 Assert.InRange(second._regionMaterial.GetFloat("_blend"), 0.2f, 0.8f);
                 Assert.False(regions.IsRegionActive("SecondRegion"));

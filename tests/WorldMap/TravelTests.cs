@@ -159,7 +159,7 @@ namespace Tests.WorldMap
                 Assert.Equal("region1_forest", AreaIsland.IslandNamesToSceneMap["ForestIsland"]);
                 Assert.False(AreaIsland.SceneNamesToIslandMap.ContainsKey("region1_lighthouse"));
                 Assert.True(map.GetIslandByName("region1_forest").CanTravel());
-                Assert.False(map.GetIslandByName("region1_lighthouse").CanTravel());
+                Assert.True(map.GetIslandByName("region1_lighthouse").CanTravel());
                 Assert.False(map.GetIslandByName("region2_volcano").CanTravel());
             }
         }

@@ -190,7 +190,7 @@ namespace Tests.WorldMap
           components: @", { ""type"": ""Core.GlobalMap.IslandPointerModifier"" }")},
       {Island("Forest", "region1_forest", "FirstRegion", "IslandIcon", 60, 40)},
       {Island("Rocks", "region1_rocks", "FirstRegion", "IslandIcon", 120, -20)},
-      {Island("Lighthouse", "region1_lighthouse", "FirstRegion", "IslandIcon", 40, -60)},
+      {Island("Lighthouse", "region1_lighthouse", "FirstRegion", "SpecialIcon", 40, -60)},
       {Island("Trader", "region1_trader", "FirstRegion", "SpecialIcon", -50, 50,
           @", { ""name"": ""Timer"", ""components"": [ { ""type"": ""RandomIslandTimer"", ""fields"": { ""_timerPrefab"": { ""ref"": ""Canvas/Templates/IslandTimer"" } } } ] }",
           "AreaIslandRandom", shown: false)},
