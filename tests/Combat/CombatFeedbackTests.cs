@@ -13,46 +13,25 @@ namespace Tests.Combat
 {
     public class CombatFeedbackTests
     {
-        private static T Child<T>(GameObject parent, string name) where T : Component
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent.transform);
-            return go.AddComponent<T>();
-        }
-
         [Fact]
         public void DamageShower_ShowsTheEnemyAndEasesItsHealthBar_WithAFadingDamageNumber_ThenHides()
         {
             using (new World())
             {
-                var go = new GameObject("DamageShower");
-                go.SetActive(false);
-                var shower = go.AddComponent<DamageShower>();
-                var container = new GameObject("Container");
-                container.transform.SetParent(go.transform);
-                var health = Child<Image>(container, "Health");
-                var template = Child<Image>(container, "Minus").gameObject;
-                template.AddComponent<CanvasGroup>();
-                var number = template.AddComponent<FadeOutText>();
-                Fields.Set(number, "_text", template.AddComponent<TextMeshProUGUI>());
-                Fields.Set(number, "_speed", 1f);
-                Fields.Set(shower, "_container", container);
-                Fields.Set(shower, "_enemyName", Child<TextMeshProUGUI>(container, "Name"));
-                Fields.Set(shower, "_enemyHealth", health);
-                Fields.Set(shower, "_backgroundEnemyHealth", Child<Image>(container, "Background"));
-                Fields.Set(shower, "_fadeOutObject", template);
-                go.SetActive(true);
+                var shower = GameRig.Hud().GetComponentInChildren<DamageShower>();
+                var container = Fields.Get<GameObject>(shower, "_container");
+                var health = Fields.Get<Image>(shower, "_enemyHealth");
                 Assert.False(container.activeSelf);
 
                 DamageShower.Notify("Wolf", 0.5f, 45f, EnemyType.Aggressive);
                 World.Frames(1);
 
                 Assert.True(container.activeSelf);
-                Assert.Equal("Wolf", ((TextMeshProUGUI)Fields.Get<object>(shower, "_enemyName")).text);
+                Assert.Equal("Wolf", Fields.Get<TextMeshProUGUI>(shower, "_enemyName").text);
                 Assert.InRange(health.fillAmount, 0.5f, 0.99f);
                 Assert.Equal(global::SimpleUI.Inventory.RaftColors.Red, health.color);
                 var minus = health.GetComponentInChildren<FadeOutText>();
-                Assert.Equal("<color=#FEAE4E>-45", ((TextMeshProUGUI)Fields.Get<object>(minus, "_text")).text);
+                Assert.Equal("<color=#FEAE4E>-45", minus.GetComponent<TextMeshProUGUI>().text);
                 World.Frames(3);
                 Assert.InRange(minus.GetComponent<CanvasGroup>().alpha, 0.5f, 0.99f);
 
@@ -68,17 +47,8 @@ namespace Tests.Combat
             using (new World())
             {
                 var player = GameRig.Player(Vector3.zero);
-                var hud = new GameObject("Aim");
-                hud.SetActive(false);
-                var indicators = hud.AddComponent<AimingIndicators>();
-                var icons = new Dictionary<string, GameObject>();
-                foreach (var name in new[] { "_noActive", "_noTarget", "_getTarget", "_greenAimIcon" })
-                {
-                    icons[name] = new GameObject(name);
-                    Fields.Set(indicators, name, icons[name]);
-                }
-
-                hud.SetActive(true);
+                var indicators = GameRig.Hud().GetComponentInChildren<AimingIndicators>();
+                GameObject Icon(string name) => Fields.Get<GameObject>(indicators, name);
                 var finder = player.GetComponent<PlayerTargetFinder>();
                 var aiming = CustomButton.AllButtons1["Aiming"];
 
@@ -86,16 +56,16 @@ namespace Tests.Combat
                 World.Frames(2);
                 Assert.True(finder.IsActive());
                 Assert.Null(finder.GetTargetTrans());
-                Assert.True(icons["_greenAimIcon"].activeSelf);
-                Assert.True(icons["_noTarget"].activeSelf);
-                Assert.False(icons["_noActive"].activeSelf);
+                Assert.True(Icon("_greenAimIcon").activeSelf);
+                Assert.True(Icon("_noTarget").activeSelf);
+                Assert.False(Icon("_noActive").activeSelf);
 
                 aiming.Release();
                 aiming.Press();
-                World.Frames(1);
+                World.Frames(2);
                 Assert.False(finder.IsActive());
-                Assert.True(icons["_noActive"].activeSelf);
-                Assert.False(icons["_greenAimIcon"].activeSelf);
+                Assert.True(Icon("_noActive").activeSelf);
+                Assert.False(Icon("_greenAimIcon").activeSelf);
             }
         }
 
@@ -104,20 +74,9 @@ namespace Tests.Combat
         {
             using (new World())
             {
-                var go = new GameObject("Raft");
-                go.SetActive(false);
-                var stats = go.AddComponent<GameStats>();
-                Fields.Set(stats, "_defaultStats", new List<GameStats.StatsContainer>
-                {
-                    new GameStats.StatsContainer { ID = "STAT_Health", Value = "100" }
-                });
-                stats.OnValueChanged = new ValueChangedEvent();
-                var blood = new GameObject("Blood").AddComponent<Image>();
-                blood.color = Color.clear;
-                var indicator = go.AddComponent<ImpactIndicator>();
-                Fields.Set(indicator, "_bloodImage", blood);
-                Fields.Set(indicator, "_stats", stats);
-                go.SetActive(true);
+                var indicator = GameRig.Hud().GetComponentInChildren<ImpactIndicator>();
+                var stats = indicator.GetComponent<GameStats>();
+                var blood = indicator.GetComponent<Image>();
                 var changed = new List<string>();
                 stats.OnValueChanged.AddListener(changed.Add);
                 World.Frames(2);

@@ -72,28 +72,24 @@ namespace Tests.Equipment
         }
 
         [Fact]
-        public void FastUsageButton_EatsFromTheFastSlotAndShowsWhatIsLeft()
+        public void TheHudsFastUsageButton_DrinksFromTheFastSlotAndShowsWhatIsLeft()
         {
             using (new World())
             {
                 var equipment = Logic.Get<EquipmentModule>();
                 var stats = Logic.Get<PlayerStatsModule>();
-                stats.AddHunger(-50);
-                Logic.Get<PlayerInventoryModule>().Add("food_berries", 3);
+                stats.AddThirst(-50);
+                Logic.Get<PlayerInventoryModule>().Add("food_water", 3);
                 equipment.EquipFastUsageSlot(PlayerInventoryModule.PlayerInventoryId, 0);
 
-                var view = Fields.Component<FastUsageButton>("FastUsage");
-                var button = view.gameObject.AddComponent<Button>();
-                var count = Fields.Component<TextMeshProUGUI>("Count", view.transform);
-                Fields.Set(view, "_button", button);
-                Fields.Set(view, "_icon", view.gameObject.AddComponent<Image>());
-                Fields.Set(view, "_countText", count);
-                view.gameObject.SetActive(true);
+                var view = Interactions.GameRig.Hud().GetComponentInChildren<FastUsageButton>();
+                var button = view.GetComponent<Button>();
+                var count = Fields.Get<TextMeshProUGUI>(view, "_countText");
                 Assert.Equal("3", count.text);
 
                 button.onClick.Invoke();
 
-                Assert.Equal(60f, stats.GetHunger());
+                Assert.Equal(90f, stats.GetThirst());
                 Assert.Equal(2, equipment.GetInfo().GetEquip(EquipType.fastslot).Count);
                 Assert.Equal("2", count.text);
                 Assert.True(count.gameObject.activeSelf && button.enabled);

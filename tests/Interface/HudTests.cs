@@ -117,16 +117,8 @@ namespace Tests.Interface
         {
             using (new World())
             {
-                var counter = new GameObject("counter", typeof(RectTransform), typeof(TextMeshProUGUI), typeof(CanvasGroup));
-                counter.SetActive(false);
-                Fields.Set(counter.AddComponent<FadeOutText>(), "_text", counter.GetComponent<TextMeshProUGUI>());
-                var health = new GameObject("health", typeof(RectTransform), typeof(Image)).GetComponent<Image>();
-                var indicator = Fields.Add<HealthIndicator>("indicator",
-                    "_healthImage", health,
-                    "_damageImage", new GameObject("damage", typeof(Image)).GetComponent<Image>(),
-                    "_healImage", new GameObject("heal", typeof(Image)).GetComponent<Image>(),
-                    "_healthLabel", new GameObject("label", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>(),
-                    "_healthCounterObj", counter);
+                var indicator = ShowHud().GetComponentInChildren<HealthIndicator>();
+                var health = Fields.Get<Image>(indicator, "_healthImage");
                 World.Frames(1);
                 Assert.Equal(1f, health.fillAmount);
 
@@ -147,12 +139,15 @@ namespace Tests.Interface
         {
             using (new World())
             {
-                var thirst = new GameObject("thirst", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
-                var hunger = new GameObject("hunger", typeof(TextMeshProUGUI)).GetComponent<TextMeshProUGUI>();
-                Fields.Add<ThirstAndHungerView>("view", "_thirst", thirst, "_hunger", hunger);
-                var dehydrated = new GameObject("dehydrated", typeof(Image)).GetComponent<Image>();
-                var starved = new GameObject("starved", typeof(Image)).GetComponent<Image>();
-                Fields.Add<DehydratedAndHungerChecker>("checker", "_dehydrated", dehydrated, "_starved", starved);
+                var hud = ShowHud();
+                World.Frames(1);
+                Fields.Get<Button>(hud, "_inventoryButton").onClick.Invoke();
+                var view = SimpleUI.SimpleUI.Instance.Get<InventoryView>().GetComponentInChildren<ThirstAndHungerView>();
+                var thirst = Fields.Get<TextMeshProUGUI>(view, "_thirst");
+                var hunger = Fields.Get<TextMeshProUGUI>(view, "_hunger");
+                var checker = hud.GetComponentInChildren<DehydratedAndHungerChecker>();
+                var dehydrated = Fields.Get<Image>(checker, "_dehydrated");
+                var starved = Fields.Get<Image>(checker, "_starved");
                 World.Frames(1);
                 Assert.Equal("100", thirst.text);
                 Assert.False(dehydrated.gameObject.activeSelf);
@@ -177,9 +172,8 @@ namespace Tests.Interface
         {
             using (new World())
             {
-                var ring = new GameObject("ring", typeof(Image)).GetComponent<Image>();
-                var icon = new GameObject("icon", typeof(Image)).GetComponent<Image>();
-                Fields.Add<MainWeaponView>("weapon", "_imageCircle", ring, "_weaponImage", icon);
+                var weapon = ShowHud().GetComponentInChildren<MainWeaponView>();
+                var ring = Fields.Get<Image>(weapon, "_imageCircle");
                 World.Frames(1);
                 Assert.False(ring.enabled);
 
@@ -188,7 +182,7 @@ namespace Tests.Interface
                 World.Frames(1);
                 Assert.True(ring.enabled);
                 Assert.Equal(0.75f, ring.fillAmount, 2);
-                Assert.NotNull(icon.sprite);
+                Assert.NotNull(Fields.Get<Image>(weapon, "_weaponImage").sprite);
             }
         }
 
@@ -201,18 +195,15 @@ namespace Tests.Interface
             using (new World())
             {
                 var colours = new[] { Color.white, new Color(255 / 256f, 169 / 256f, 24 / 256f), new Color(225 / 256f, 50 / 256f, 26 / 256f) };
-                var images = Enumerable.Range(0, 5).Select(i => new GameObject("part" + i, typeof(Image)).GetComponent<Image>()).ToArray();
-                var container = new GameObject("container");
-                Fields.Add<BodyStatusShower>("status", "_imagesContainer", container,
-                    "_head", images[0], "_boots", images[1], "_pants", images[2], "_body", images[3], "_weapon", images[4]);
+                var status = ShowHud().GetComponentInChildren<BodyStatusShower>();
                 Equip("armor_helm_leather", EquipType.helm);
                 var helm = Module<EquipmentModule>().GetInfo().GetEquip(EquipType.helm);
                 ((SharedLogic.ConcreteSharedLogic.Items.IGameItemStackInternal)helm).Durability = helmDurability;
                 World.Frames(1);
 
-                Assert.Equal(colours[colour], images[0].color);
-                Assert.Equal(Color.white, images[4].color);
-                Assert.Equal(colour != 0, container.activeSelf);
+                Assert.Equal(colours[colour], Fields.Get<Image>(status, "_head").color);
+                Assert.Equal(Color.white, Fields.Get<Image>(status, "_weapon").color);
+                Assert.Equal(colour != 0, Fields.Get<GameObject>(status, "_imagesContainer").activeSelf);
             }
         }
     }

@@ -19,42 +19,16 @@ namespace Tests.Quests
     {
         private static SharedLogicCore Logic => UnitySharedLogic.Instance.SharedLogic;
 
-        /// <summary>The quest part of the HUD: the tracked quest panel and the quest button with its badge.</summary>
-        private static GameObject BuildHud(bool takeRewardOnTap = false)
+        /// <summary>The HUD, with its quest button and the tracked quest's panel.</summary>
+        private static GameObject Hud()
         {
-            return Scene.Build(@"{ ""name"": ""HUD"", ""rect"": true, ""components"": [ { ""type"": ""UnityEngine.Canvas"" } ], ""children"": [
-  { ""name"": ""Quest"", ""rect"": true, ""components"": [ { ""type"": ""HUDQuestManager"", ""fields"": {
-      ""_popUpSettings"": { ""PanelToMove"": { ""ref"": ""Quest/Panel"" }, ""ShowPos"": [0, 0], ""HidePos"": [-400, 0] },
-      ""_openCloseButton"": { ""ref"": ""Quest/Toggle"" }, ""QuestPanel"": { ""ref"": ""Quest/Panel"" },
-      ""_openCloseImage"": { ""ref"": ""Quest/Toggle/Arrow"" }, ""_questName"": { ""ref"": ""Quest/Panel/Conditions/Name"" },
-      ""_takeRewardQuestName"": { ""ref"": ""Quest/Panel/Completed/Name"" }, ""_conditionPanel"": { ""ref"": ""Quest/Panel/Conditions"" },
-      ""_conditionObject"": { ""ref"": ""Quest/Templates/Condition"" }, ""_questConditionParent"": { ""ref"": ""Quest/Panel/Conditions"" },
-      ""_questCompletedParent"": { ""ref"": ""Quest/Panel/Completed"" }, ""_startButtonSize"": [60, 100], ""_maxButtonSize"": [60, 300] } } ],
-    ""children"": [
-      { ""name"": ""Panel"", ""rect"": true, ""children"": [
-        { ""name"": ""Conditions"", ""rect"": true, ""children"": [ { ""name"": ""Name"", ""rect"": true, ""components"": [ { ""type"": ""TMPro.TextMeshProUGUI"" } ] } ] },
-        { ""name"": ""Completed"", ""rect"": true, ""children"": [ { ""name"": ""Name"", ""rect"": true, ""components"": [ { ""type"": ""TMPro.TextMeshProUGUI"" } ] } ] } ] },
-      { ""name"": ""Toggle"", ""rect"": true, ""components"": [ { ""type"": ""UnityEngine.UI.Image"" }, { ""type"": ""UnityEngine.UI.Button"" } ],
-        ""children"": [ { ""name"": ""Arrow"", ""rect"": true, ""components"": [ { ""type"": ""UnityEngine.UI.Image"" } ] } ] },
-      { ""name"": ""Templates"", ""rect"": true, ""active"": false, ""children"": [
-        { ""name"": ""Condition"", ""rect"": true, ""components"": [ { ""type"": ""QuestConditionHUD"", ""fields"": {
-            ""_condText"": { ""ref"": ""Quest/Templates/Condition/Text"" }, ""_counterText"": { ""ref"": ""Quest/Templates/Condition/Counter"" },
-            ""_crossImage"": { ""ref"": ""Quest/Templates/Condition/Cross"" } } } ],
-          ""children"": [ { ""name"": ""Text"", ""rect"": true, ""components"": [ { ""type"": ""TMPro.TextMeshProUGUI"" } ] },
-            { ""name"": ""Counter"", ""rect"": true, ""components"": [ { ""type"": ""TMPro.TextMeshProUGUI"" } ] },
-            { ""name"": ""Cross"", ""rect"": true, ""components"": [ { ""type"": ""UnityEngine.UI.Image"" } ] } ] } ] } ] },
-  { ""name"": ""QuestButton"", ""rect"": true, ""components"": [ { ""type"": ""UnityEngine.UI.Image"" }, { ""type"": ""UnityEngine.UI.Button"" },
-      { ""type"": ""SimpleUI.QuestButton"", ""fields"": { ""_takeRewardOnTap"": " + (takeRewardOnTap ? "true" : "false") + @",
-        ""_countOfNotif"": { ""ref"": ""QuestButton/Badge/Count"" }, ""_notifyGameObject"": { ""ref"": ""QuestButton/Badge"" },
-        ""_button"": { ""ref"": ""QuestButton"" } } } ],
-    ""children"": [ { ""name"": ""Badge"", ""rect"": true, ""children"": [
-      { ""name"": ""Count"", ""rect"": true, ""components"": [ { ""type"": ""TMPro.TextMeshProUGUI"" } ] } ] } ] } ] }");
+            return Interactions.GameRig.Hud().gameObject;
         }
 
         private static GameObject OpenQuestLog(GameObject hud)
         {
             World.Frames(1);
-            Click(hud, "QuestButton");
+            Click(hud, "Quest");
             World.Frames(2);
             return global::SimpleUI.SimpleUI.Instance.Get<QuestManagerUI>().gameObject;
         }
@@ -64,18 +38,18 @@ namespace Tests.Quests
         {
             using (new World())
             {
-                var hud = BuildHud();
+                var hud = Hud();
                 World.Frames(2);
-                Assert.Equal("1", Text(hud, "QuestButton/Badge/Count"));
-                Assert.True(Find(hud, "QuestButton/Badge").gameObject.activeSelf);
+                Assert.Equal("1", Text(hud, "Quest/Notif/Count"));
+                Assert.True(Find(hud, "Quest/Notif").gameObject.activeSelf);
 
                 var log = OpenQuestLog(hud);
                 World.Frames(31);
 
                 Assert.True(log.activeInHierarchy);
                 Assert.True(Logic.Get<QuestModule>().GetQuestState(P.IsSeen, "start_quest"));
-                Assert.Equal("0", Text(hud, "QuestButton/Badge/Count"));
-                Assert.False(Find(hud, "QuestButton/Badge").gameObject.activeSelf);
+                Assert.Equal("0", Text(hud, "Quest/Notif/Count"));
+                Assert.False(Find(hud, "Quest/Notif").gameObject.activeSelf);
             }
         }
 
@@ -84,19 +58,20 @@ namespace Tests.Quests
         {
             using (new World())
             {
-                var hud = BuildHud(true);
+                var hud = Hud();
+                Fields.Set(hud.GetComponentInChildren<global::SimpleUI.QuestButton>(), "_takeRewardOnTap", true);
                 var quests = Logic.Get<QuestModule>();
                 quests.GetActiveQuests();
                 quests.SetQuestState(P.IsTracked, "start_quest", true);
                 QuestModuleTests.FinishStartQuest();
                 World.Frames(2);
 
-                Click(hud, "QuestButton");
+                Click(hud, "Quest");
 
                 Assert.True(quests.GetQuestState(P.IsRewardTaken, "start_quest"));
                 Assert.Null(global::SimpleUI.SimpleUI.Instance.Get<QuestManagerUI>());
 
-                Click(hud, "QuestButton");
+                Click(hud, "Quest");
                 Assert.NotNull(global::SimpleUI.SimpleUI.Instance.Get<QuestManagerUI>());
             }
         }
@@ -107,7 +82,7 @@ namespace Tests.Quests
             using (new World())
             {
                 Logic.Get<StatisticModule>().StoreStatitic(ActionType.Build, "build_floor_1");
-                var log = OpenQuestLog(BuildHud());
+                var log = OpenQuestLog(Hud());
 
                 var items = Find(log, "Panel/List");
                 Assert.Equal(1, items.childCount);
@@ -127,7 +102,7 @@ namespace Tests.Quests
         {
             using (new World())
             {
-                var hud = BuildHud();
+                var hud = Hud();
                 var quests = Logic.Get<QuestModule>();
                 var log = OpenQuestLog(hud);
                 var tracked = Find(Find(log, "Panel/List").GetChild(0).gameObject, "Tracked").GetComponent<Image>();
@@ -163,13 +138,13 @@ namespace Tests.Quests
         {
             using (new World())
             {
-                var hud = BuildHud();
+                var hud = Hud();
                 World.Frames(2);
 
                 Assert.Equal("start_quest", Logic.Get<QuestModule>().GetTrackedQuest().QuestId);
-                Assert.True(Find(hud, "Quest/Panel").gameObject.activeSelf);
-                Assert.Equal(GameLocalization.Localize("start_quest_key"), Text(hud, "Quest/Panel/Conditions/Name"));
-                var conditions = Find(hud, "Quest/Panel/Conditions");
+                Assert.True(Find(hud, "QuestPanel/Panel").gameObject.activeSelf);
+                Assert.Equal(GameLocalization.Localize("start_quest_key"), Text(hud, "QuestPanel/Panel/Conditions/Name"));
+                var conditions = Find(hud, "QuestPanel/Panel/Conditions");
                 Assert.Equal("0/10", Text(conditions.GetChild(1).gameObject, "Counter"));
 
                 Logic.Get<StatisticModule>().StoreStatitic(ActionType.Harvest, "res_wood", 12);
@@ -180,7 +155,7 @@ namespace Tests.Quests
 
                 Logic.Get<StatisticModule>().StoreStatitic(ActionType.Build, "build_floor_1");
 
-                Assert.True(Find(hud, "Quest/Panel/Completed").gameObject.activeSelf);
+                Assert.True(Find(hud, "QuestPanel/Panel/Completed").gameObject.activeSelf);
                 Assert.False(conditions.gameObject.activeSelf);
             }
         }
@@ -190,7 +165,7 @@ namespace Tests.Quests
         {
             using (new World())
             {
-                var log = OpenQuestLog(BuildHud());
+                var log = OpenQuestLog(Hud());
                 var condition = Find(log, "Panel/Info/Content/Conditions").GetChild(0).gameObject;
                 var tip = Find(condition, "Tip").GetComponent<global::SimpleUI.HintShower.QuestHintTouchHandler>();
 

@@ -80,8 +80,7 @@ namespace Tests.Settings
                 try
                 {
                     SettingsController.SetDeafultOptions();
-                    var button = new GameObject("Settings", typeof(Button)).GetComponent<Button>();
-                    Fields.Set(button.gameObject.AddComponent<SimpleUI.SettingsButton>(), "_button", button);
+                    var button = Fields.Child<Button>(Interactions.GameRig.Hud(), "Settings");
                     World.Frames(1);
 
                     button.onClick.Invoke();

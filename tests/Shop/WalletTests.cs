@@ -1,8 +1,6 @@
-using System.Reflection;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using SimpleUI.Money;
 using TMPro;
-using UnityEngine;
 using Xunit;
 
 namespace Tests.Shop
@@ -47,9 +45,7 @@ namespace Tests.Shop
                 Assert.Equal(1, marks.GetMarksAmount());
                 marks.AddMark(3);
 
-                var shower = new GameObject("Marks").AddComponent<BlackMarksShower>();
-                var text = shower.gameObject.AddComponent<TextMeshProUGUI>();
-                typeof(BlackMarksShower).GetField("_moneyCount", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(shower, text);
+                var text = Interactions.GameRig.Hud().GetComponentInChildren<BlackMarksShower>().GetComponentInChildren<TextMeshProUGUI>();
                 World.Frames(1);
                 Assert.Equal("4", text.text);
 

@@ -79,6 +79,8 @@ namespace Tests.TutorialFlow
             using (new World())
             using (var tutor = new Tutor(TutorialStep.EyeСontrol, Vector3.zero))
             {
+                var message = Fields.Child<TMPro.TextMeshProUGUI>(tutor.Manager.GetTutMessageManager(), "Text");
+                Assert.Equal("Swipe the screen to look around.", message.text);
                 var pad = tutor.Hud.Touchpad.GetComponent<CustomTouchPad>();
                 var drag = Hud.Pointer();
                 drag.delta = new Vector2(20, 0);
@@ -90,6 +92,7 @@ namespace Tests.TutorialFlow
 
                 Assert.Equal(TutorialStep.MoveControl, Tutor.Step);
                 Assert.False(PlayerInput.IsLockMove);
+                Assert.True(tutor.Hud.TutorMoveHole.activeSelf);
 
                 var stick = tutor.Hud.Joystick.GetComponent<CustomJoyStick>();
                 stick.OnPointerDown(Hud.Pointer(300, 200));
