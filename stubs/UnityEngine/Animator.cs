@@ -1,4 +1,8 @@
-// Engine stand-in: UnityEngine.Animator keeps the parameters it is given; no animation, state machine or IK runs.
+// Engine stand-in: UnityEngine.Animator keeps the parameters it is given and plays placeholders for the missing clips,
+// listed in its _clips: a clip plays while its parameter holds, sends its events to the object's scripts as Unity's
+// AnimationEvent does and, with applyRootMotion, moves the object; a layer's state is the clip playing on it. Each
+// frame, after the clips, the IK pass sends OnAnimatorIK(0) to the object's scripts. No state machine, blending,
+// skeleton or IK solving runs.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -39,13 +43,47 @@ namespace UnityEngine
         public int nameHash => Animator.StringToHash(name);
     }
 
-    /// <summary>The state a layer is in. No state machine runs, so no state carries a tag.</summary>
+    /// <summary>The state a layer is in: the tag of the clip placeholder playing on it, if any.</summary>
     public struct AnimatorStateInfo
     {
+        private readonly string _tag;
+
+        internal AnimatorStateInfo(string tag)
+        {
+            _tag = tag;
+        }
+
         public bool IsTag(string tag)
         {
-            return false;
+            return _tag != null && _tag == tag;
         }
+    }
+
+    /// <summary>
+    /// A placeholder for a missing clip, kept in Animator._clips. It starts when its parameter holds (a bool true, a
+    /// trigger set, which starting consumes, a float or an int not 0) and plays through its length, again while the
+    /// parameter still holds. Play time crossing an event's time sends the event; rootMotion is a velocity in the
+    /// object's local axes, times the parameter's value when that is a float.
+    /// </summary>
+    [Serializable]
+    internal sealed class AnimatorClip
+    {
+        public string name;
+        public string parameter;
+        public float length = 1f;
+        public int layer;
+        public string tag;
+        public Vector3 rootMotion;
+        public AnimatorClipEvent[] events = new AnimatorClipEvent[0];
+    }
+
+    /// <summary>An event of a clip placeholder: the method called at the time, with an optional fixed argument.</summary>
+    [Serializable]
+    internal sealed class AnimatorClipEvent
+    {
+        public float time;
+        public string function;
+        public string argument;
     }
 
     public class Animator : Behaviour
@@ -57,9 +95,24 @@ namespace UnityEngine
         [SerializeField]
         private string[] _parameterNames = new string[0];
 
+        /// <summary>The placeholders for the controller's missing clips.</summary>
+        [SerializeField]
+        private AnimatorClip[] _clips = new AnimatorClip[0];
+
+        [SerializeField]
+        private bool _applyRootMotion;
+
         /// <summary>The values given by SetFloat, SetBool, SetInteger and SetTrigger, by name hash.</summary>
         [NonSerialized]
         private readonly Dictionary<int, object> _values = new Dictionary<int, object>();
+
+        /// <summary>The parameters set by SetTrigger and not yet consumed by a clip.</summary>
+        [NonSerialized]
+        private readonly HashSet<int> _triggers = new HashSet<int>();
+
+        /// <summary>The clips playing, with their play time.</summary>
+        [NonSerialized]
+        private readonly Dictionary<AnimatorClip, float> _playing = new Dictionary<AnimatorClip, float>();
 
         /// <summary>A stable hash of the name (32-bit FNV-1a of its UTF-8 bytes): the same in every run.</summary>
         public static int StringToHash(string name)
@@ -76,6 +129,12 @@ namespace UnityEngine
 
         public Quaternion deltaRotation => Quaternion.identity;
 
+        public bool applyRootMotion
+        {
+            get { return _applyRootMotion; }
+            set { _applyRootMotion = value; }
+        }
+
         public bool isHuman => false;
 
         public AnimatorControllerParameter[] parameters =>
@@ -89,7 +148,7 @@ namespace UnityEngine
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
-            return default;
+            return new AnimatorStateInfo(_playing.Keys.FirstOrDefault(c => c.layer == layerIndex)?.tag);
         }
 
         public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex)
@@ -136,6 +195,7 @@ namespace UnityEngine
         public void SetTrigger(string name)
         {
             _values[StringToHash(name)] = true;
+            _triggers.Add(StringToHash(name));
         }
 
         public void SetIKPosition(AvatarIKGoal goal, Vector3 goalPosition)
@@ -168,6 +228,100 @@ namespace UnityEngine
 
         public void SetLookAtWeight(float weight, float bodyWeight, float headWeight, float eyesWeight, float clampWeight)
         {
+        }
+
+        /// <summary>One frame of the animator: the clips play (their events sent), root motion moves the object, then
+        /// the IK pass.</summary>
+        internal void Step(float deltaTime)
+        {
+            var motion = Vector3.zero;
+            foreach (var clip in _clips)
+            {
+                if (!_playing.TryGetValue(clip, out var time))
+                {
+                    if (!Holds(clip))
+                    {
+                        continue;
+                    }
+
+                    time = 0f;
+                }
+
+                motion += clip.rootMotion * (_values.TryGetValue(StringToHash(clip.parameter), out var value) && value is float f ? f : 1f);
+                _playing[clip] = time;
+                Play(clip, time, deltaTime);
+            }
+
+            if (IsDestroyed)
+            {
+                return;
+            }
+
+            if (_applyRootMotion && motion != Vector3.zero)
+            {
+                var delta = transform.rotation * (motion * deltaTime);
+                var controller = GetComponent<CharacterController>();
+                if (controller != null)
+                {
+                    controller.Move(delta);
+                }
+                else
+                {
+                    transform.position += delta;
+                }
+            }
+
+            Engine.SendToScripts(gameObject, "OnAnimatorIK", 0);
+        }
+
+        /// <summary>Plays the clip on from the time: sends the events it passes and loops at its end while its
+        /// parameter holds, else stops.</summary>
+        private void Play(AnimatorClip clip, float time, float deltaTime)
+        {
+            var length = Mathf.Max(clip.length, 0.01f);
+            while (true)
+            {
+                var end = time + deltaTime;
+                foreach (var clipEvent in clip.events.Where(e => e.time >= time && e.time < Mathf.Min(end, length)))
+                {
+                    if (!Engine.SendToScripts(gameObject, clipEvent.function, clipEvent.argument))
+                    {
+                        Debug.LogError($"AnimationEvent '{clipEvent.function}' on animation '{clip.name}' has no receiver!");
+                    }
+                }
+
+                if (end < length)
+                {
+                    _playing[clip] = end;
+                    return;
+                }
+
+                if (!Holds(clip))
+                {
+                    _playing.Remove(clip);
+                    return;
+                }
+
+                deltaTime = end - length;
+                time = 0f;
+            }
+        }
+
+        /// <summary>Whether the clip's parameter holds; a trigger that starts it is consumed.</summary>
+        private bool Holds(AnimatorClip clip)
+        {
+            var id = StringToHash(clip.parameter);
+            if (!_values.TryGetValue(id, out var value) || Equals(value, false) || Equals(value, 0f) || Equals(value, 0))
+            {
+                return false;
+            }
+
+            if (_triggers.Remove(id))
+            {
+                _values[id] = false;
+            }
+
+            return true;
         }
     }
 

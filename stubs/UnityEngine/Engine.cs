@@ -1,5 +1,6 @@
 // Engine stand-in: the part of the Unity player that runs scripts. Not a Unity API: the host calls Engine.Boot,
-// Engine.RunFrame and Engine.Quit; the rest calls MonoBehaviour messages, coroutines, Invoke and Destroy as Unity does.
+// Engine.RunFrame and Engine.Quit; the rest calls MonoBehaviour messages, coroutines, Invoke and Destroy as Unity does,
+// and steps the navmesh agents and animators of each frame between Update and LateUpdate.
 // An exception thrown in a message, a coroutine or an event is logged and the frame goes on.
 using System;
 using System.Collections;
@@ -17,7 +18,8 @@ namespace UnityEngine
         private static readonly List<Coroutine> _coroutines = new List<Coroutine>();
         private static readonly List<Invocation> _invokes = new List<Invocation>();
         private static readonly List<KeyValuePair<Object, float>> _destroyQueue = new List<KeyValuePair<Object, float>>();
-        private static readonly Dictionary<(Type, string), MethodInfo> _messages = new Dictionary<(Type, string), MethodInfo>();
+        private static readonly List<Behaviour> _animated = new List<Behaviour>();
+        private static readonly Dictionary<(Type, string, int), MethodInfo> _messages = new Dictionary<(Type, string, int), MethodInfo>();
         private static float _fixedTime;
 
         /// <summary>Work other stand-ins do at the start of a frame, before any script runs (input state).</summary>
@@ -67,6 +69,7 @@ namespace UnityEngine
             RunInvokes();
             ResumeCoroutines(false);
             Ticking();
+            Animate();
             Broadcast("LateUpdate", true);
             ResumeCoroutines(true);
             FlushDestroyed();
@@ -127,6 +130,22 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>The AI and animation steps of a frame, after Update and before LateUpdate as in Unity: the navmesh agents
+        /// walk, then the animators play.</summary>
+        private static void Animate()
+        {
+            _animated.RemoveAll(b => b.IsDestroyed);
+            foreach (var agent in _animated.OfType<AI.NavMeshAgent>().Where(Runs).ToArray())
+            {
+                agent.Step(Time.deltaTime);
+            }
+
+            foreach (var animator in _animated.OfType<Animator>().Where(Runs).ToArray())
+            {
+                animator.Step(Time.deltaTime);
+            }
+        }
+
         private static void RunInitializers(Assembly[] assemblies, RuntimeInitializeLoadType loadType)
         {
             foreach (var type in assemblies.SelectMany(a => a.GetTypes()))
@@ -174,7 +193,7 @@ namespace UnityEngine
 
         private static MethodInfo FindMessage(Type type, string message, int parameters)
         {
-            if (_messages.TryGetValue((type, message), out var method))
+            if (_messages.TryGetValue((type, message, parameters), out var method))
             {
                 return method;
             }
@@ -189,7 +208,7 @@ namespace UnityEngine
                 }
             }
 
-            _messages[(type, message)] = method;
+            _messages[(type, message, parameters)] = method;
             return method;
         }
 
@@ -209,6 +228,31 @@ namespace UnityEngine
                     StartCoroutine(behaviour, routine);
                 }
             });
+        }
+
+        /// <summary>Sends a message to the running scripts of an object, as Unity sends OnAnimatorIK and animation events:
+        /// to a method of that name taking the argument (converted to the parameter's type), or taking none. False when no
+        /// script has such a method.</summary>
+        internal static bool SendToScripts(GameObject go, string message, object argument)
+        {
+            var received = false;
+            foreach (var behaviour in go.GetComponents<MonoBehaviour>().Where(Runs))
+            {
+                var method = FindMessage(behaviour.GetType(), message, 1) ?? FindMessage(behaviour.GetType(), message, 0);
+                if (method == null)
+                {
+                    continue;
+                }
+
+                received = true;
+                var parameters = method.GetParameters();
+                var type = parameters.Length == 0 ? null : parameters[0].ParameterType;
+                Call(() => method.Invoke(behaviour, type == null ? new object[0]
+                    : argument == null ? new[] { type.IsValueType ? Activator.CreateInstance(type) : null }
+                    : new[] { Convert.ChangeType(argument, type, System.Globalization.CultureInfo.InvariantCulture) }));
+            }
+
+            return received;
         }
 
         internal static void SendToObject(MonoBehaviour behaviour, string methodName)
@@ -244,6 +288,11 @@ namespace UnityEngine
             }
 
             component.Awoken = true;
+            if (component is Animator || component is AI.NavMeshAgent)
+            {
+                _animated.Add((Behaviour)component);
+            }
+
             if (component is MonoBehaviour behaviour)
             {
                 if (!_behaviours.Contains(behaviour))

@@ -1,4 +1,5 @@
 // Engine stand-in: UnityEngine.Physics has no physics world, so every query hits nothing; colliders keep their settings.
+// CharacterController.Move moves its object by the motion, with nothing in the way.
 using System;
 
 namespace UnityEngine
@@ -103,5 +104,17 @@ namespace UnityEngine
         public float stepOffset { get; set; } = 0.3f;
 
         public float minMoveDistance { get; set; } = 0.001f;
+
+        /// <summary>Moves the object by the motion at once: nothing is in the way.</summary>
+        public CollisionFlags Move(Vector3 motion)
+        {
+            transform.position += motion;
+            return CollisionFlags.None;
+        }
+    }
+
+    public enum CollisionFlags
+    {
+        None = 0
     }
 }

@@ -1,5 +1,5 @@
-// Engine stand-in: UnityEngine.AI acts as if a navmesh covered the whole world with straight paths; agents keep their
-// settings and destination but never move.
+// Engine stand-in: UnityEngine.AI acts as if a navmesh covered the whole world with straight paths; an agent walks each
+// frame straight towards its destination at its speed (no acceleration, avoidance or braking curve).
 namespace UnityEngine.AI
 {
     public enum NavMeshPathStatus
@@ -51,7 +51,9 @@ namespace UnityEngine.AI
         }
     }
 
-    /// <summary>Keeps its settings and destination; nothing moves, so velocity is always zero.</summary>
+    /// <summary>Each frame (Engine's AI step), while enabled and not stopped, walks straight towards its destination at
+    /// its speed, stops stoppingDistance short of it, and turns about the up axis to face where it goes at its angular
+    /// speed. Velocity is the last frame's move.</summary>
     public class NavMeshAgent : Behaviour
     {
         public float speed { get; set; } = 3.5f;
@@ -74,7 +76,7 @@ namespace UnityEngine.AI
 
         public bool isStopped { get; set; }
 
-        public Vector3 velocity => Vector3.zero;
+        public Vector3 velocity { get; private set; }
 
         /// <summary>The destination SetDestination was given, until ResetPath; null when there is none.</summary>
         internal Vector3? Destination { get; private set; }
@@ -88,6 +90,34 @@ namespace UnityEngine.AI
         public void ResetPath()
         {
             Destination = null;
+        }
+
+        internal void Step(float deltaTime)
+        {
+            velocity = Vector3.zero;
+            if (isStopped || Destination == null || deltaTime <= 0f)
+            {
+                return;
+            }
+
+            var offset = Destination.Value - transform.position;
+            var distance = offset.magnitude;
+            var step = Mathf.Min(speed * deltaTime, distance - stoppingDistance);
+            if (step <= 0f)
+            {
+                return;
+            }
+
+            var direction = offset / distance;
+            transform.position += direction * step;
+            velocity = direction * (step / deltaTime);
+            if (direction.x != 0f || direction.z != 0f)
+            {
+                var yaw = transform.eulerAngles.y;
+                var turn = Mathf.DeltaAngle(yaw, Mathf.Atan2(direction.x, direction.z) * Mathf.Rad2Deg);
+                var maxTurn = angularSpeed * deltaTime;
+                transform.rotation = Quaternion.Euler(0f, yaw + Mathf.Clamp(turn, -maxTurn, maxTurn), 0f);
+            }
         }
     }
 }
