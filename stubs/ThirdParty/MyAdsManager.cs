@@ -1,9 +1,11 @@
 // Stands in for the game's bridge to the rewarded-ads network (MyAdsManager, over a native ads plugin): no ad network
-// is there, so no ad is ever available, none is shown, and no ad result is ever reported.
+// is there, so no ad is ever available, and a request to show one fails at once: the handler of ad results hears false.
 using System;
 
 public class MyAdsManager
 {
+    private Action<bool> _onResult;
+
     public static MyAdsManager Instance { get; } = new MyAdsManager();
 
     /// <summary>Always false: no ad is ever loaded.</summary>
@@ -12,13 +14,15 @@ public class MyAdsManager
         return false;
     }
 
-    /// <summary>Takes the handler of ad results; with no ad network, it is never called.</summary>
+    /// <summary>Takes the handler of ad results.</summary>
     public void SetCallback(Action<bool> onResult)
     {
+        _onResult = onResult;
     }
 
-    /// <summary>Shows nothing: there is no ad to show.</summary>
+    /// <summary>There is no ad to show: the handler hears a failed result.</summary>
     public void ShowAds()
     {
+        _onResult?.Invoke(false);
     }
 }
