@@ -8,7 +8,7 @@ namespace Tests.Combat
     public class CharacterAttackerTests
     {
         [Fact]
-        public void TheIkPass_WritesTheInputsToTheAnimator_AndTheAnimationEventsRaiseAttackUseAndPickUp()
+        public void TheIkPass_WritesTheInputsToTheAnimator_AndTheClipsEventsRaiseAttackUseAndPickUp()
         {
             using (new World())
             {
@@ -26,18 +26,16 @@ namespace Tests.Combat
                 attacker.SetAttackID(2);
                 attacker.SetUseInputs();
                 attacker.SetUseID(1);
-                GameRig.Send(attacker, "OnAnimatorIK");
+                World.Frames(1);
                 Assert.Equal(true, GameRig.Param(animator, "isAttack"));
                 Assert.Equal(2, GameRig.Param(animator, "AttackID"));
                 Assert.Equal(true, GameRig.Param(animator, "IsUse"));
                 Assert.Equal(1, GameRig.Param(animator, "UseID"));
 
-                GameRig.Send(attacker, "SendEvent");
-                GameRig.Send(attacker, "UseEvent");
+                World.Frames(30);
                 attacker.PickUpInteraction();
-                GameRig.Send(attacker, "PickUp");
+                World.Frames(20);
                 attacker.GetImpact();
-                GameRig.Send(attacker, "OnAnimatorIK");
 
                 Assert.Equal("attack use pickup", raised);
                 Assert.Equal(false, GameRig.Param(animator, "isAttack"));

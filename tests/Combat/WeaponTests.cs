@@ -21,12 +21,11 @@ namespace Tests.Combat
             GameRig.Get<EquipmentModule>().EquipWeapon(0, inventory.GetIndexOf(id));
         }
 
-        /// <summary>The player with the weapon in hand: equipped, then the change animation's event.</summary>
+        /// <summary>The player with the weapon in hand: equipped, then the change clip's event.</summary>
         private static AbstractTool InHand(GameObject player, string id, float durabilityMult = 1f)
         {
             Equip(id, durabilityMult);
-            player.GetComponent<WeaponChanger>().ChangeWeapon();
-            World.Frames(1);
+            World.Frames(15);
             return player.GetComponentsInChildren<AbstractTool>().Single();
         }
 
@@ -42,15 +41,12 @@ namespace Tests.Combat
             {
                 var player = GameRig.Player(Vector3.zero);
                 var animator = player.GetComponent<Animator>();
-                var changer = player.GetComponent<WeaponChanger>();
-                changer.ChangeWeapon();
-                World.Frames(1);
+                World.Frames(15);
                 Assert.Equal("weapon_hand(Clone)", player.GetComponentsInChildren<AbstractTool>().Single().name);
 
                 Equip("tool_axe_stone");
                 Assert.Equal(true, GameRig.Param(animator, "IsRightChange"));
-                changer.ChangeWeapon();
-                World.Frames(1);
+                World.Frames(15);
 
                 Assert.Equal(false, GameRig.Param(animator, "IsRightChange"));
                 var tool = player.GetComponentsInChildren<AbstractTool>().Single();
@@ -72,8 +68,14 @@ namespace Tests.Combat
                 Assert.True(spear.IsPlayer);
                 Assert.Equal(14f, spear.OverridedDamage);
                 Assert.Equal(2f, spear.OverridedGain);
-                GameRig.Send(player.GetComponent<CharacterAttacker>(), "SendEvent");
-                GameRig.Send(player.GetComponent<CharacterAttacker>(), "UseEvent");
+                var attacker = player.GetComponent<CharacterAttacker>();
+                var swings = 0;
+                attacker.OnAttack.AddListener(() => swings++);
+                attacker.OnUse.AddListener(() => swings++);
+                attacker.SetAttackInputs();
+                attacker.SetUseInputs();
+                World.Frames(30);
+                Assert.Equal(2, swings);
                 Assert.Equal(80, WeaponDurability());
                 spear.OnAttack.Invoke(new GameObject("boar"), 14f);
                 Assert.Equal(79, WeaponDurability());
@@ -132,6 +134,7 @@ namespace Tests.Combat
                 npc.SetActive(false);
                 npc.AddComponent<CharacterMover>();
                 var attacker = npc.AddComponent<CharacterAttacker>();
+                Fields.Set(attacker, "_animatorParams", new Attacking());
                 attacker.OnAttack = new UnityEvent();
                 attacker.OnUse = new UnityEvent();
                 npc.AddComponent<WeaponChanger>();

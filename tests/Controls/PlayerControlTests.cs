@@ -15,7 +15,7 @@ namespace Tests.Controls
         }
 
         [Fact]
-        public void JoystickMovesTheCharacter_UnlessMovementIsLocked()
+        public void TheJoystick_WalksTheCharacterByRootMotion_UnlessMovementIsLocked()
         {
             using (new World())
             {
@@ -27,14 +27,19 @@ namespace Tests.Controls
                 UnityEngine.Input.SetTouches(new Touch());
                 try
                 {
-                    World.Frames(2);
+                    World.Frames(31);
                     Assert.Equal(0.75f, AnimatorValue(player, AnimatorHashes.Vert), 3);
                     Assert.Equal(-0.5f, AnimatorValue(player, AnimatorHashes.Hor), 3);
+                    Assert.Equal(2.25f, player.transform.position.z, 0.05f);
+                    Assert.Equal(-1.25f, player.transform.position.x, 0.05f);
 
                     PlayerInput.IsLockMove = true;
                     World.Frames(2);
                     Assert.Equal(0f, AnimatorValue(player, AnimatorHashes.Vert));
                     Assert.Equal(0f, AnimatorValue(player, AnimatorHashes.Hor));
+                    var stopped = player.transform.position;
+                    World.Frames(2);
+                    Assert.Equal(stopped, player.transform.position);
                 }
                 finally
                 {

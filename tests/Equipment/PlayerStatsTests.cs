@@ -142,8 +142,10 @@ namespace Tests.Equipment
             }
         }
 
-        [Fact]
-        public void DeadPopUp_MarksButton_SpendsABlackMarkAndReloadsTheIsland_WhileNoAdMeansNoFreeRespawn()
+        [Theory]
+        [InlineData("_freeButton", 1)]
+        [InlineData("_buyButton", 0)]
+        public void DeadPopUp_TheFreeRespawnGoesOnWhenTheAdFails_TheOtherSpendsABlackMark_BothReloadTheIsland(string button, int marksLeft)
         {
             using (new World())
             {
@@ -155,13 +157,11 @@ namespace Tests.Equipment
                 Assert.Equal("Black marks: 1", Fields.Get<TextMeshProUGUI>(popUp, "_amountOfMarksText").text);
                 Assert.Matches("^00:(10:00|09:59)$", Fields.Get<TextMeshProUGUI>(popUp, "_timerText").text);
 
-                Fields.Get<Button>(popUp, "_freeButton").onClick.Invoke();
-                Assert.True(Logic.Get<IslandObjectsModule>().GetDieInfo().NotFinished);
-
-                Fields.Get<Button>(popUp, "_buyButton").onClick.Invoke();
-                Assert.Null(Logic.Get<IslandObjectsModule>().GetDieInfo());
-                Assert.Equal(0, Logic.Get<BlackMarkModule>().GetMarksAmount());
+                Fields.Get<Button>(popUp, button).onClick.Invoke();
                 World.Frames(1);
+
+                Assert.False(Logic.Get<IslandObjectsModule>().GetDieInfo()?.NotFinished ?? false);
+                Assert.Equal(marksLeft, Logic.Get<BlackMarkModule>().GetMarksAmount());
                 Assert.Equal(SceneNames.LoadingScene, SceneManager.GetActiveScene().name);
             }
         }

@@ -1,9 +1,10 @@
-using System;
+using System.Linq;
 using ConcreteSharedLogic.src.Items;
 using ConcreteSharedLogic.src.Modules;
 using Core.Character;
 using Core.Character.InputSpace;
 using Core.Interactions.Concrete;
+using Core.Weapons;
 using CustomInput;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using UnityEngine;
@@ -37,14 +38,18 @@ namespace Tests.Interactions
                 var equipment = GameRig.Get<EquipmentModule>();
                 var interact = CustomButton.AllButtons1["Interact"];
 
+                var swings = 0;
+                player.GetComponent<CharacterAttacker>().OnUse.AddListener(() => swings++);
+
                 interact.Press();
                 chop.Run(player);
-                World.Frames(5);
+                World.Frames(60);
 
                 Assert.True(equipment.IsWeaponEquiped("tool_axe_stone"));
                 Assert.Equal(0, inventory.Count("tool_axe_stone"));
+                Assert.Equal("tool_axe_stone(Clone)", player.GetComponentsInChildren<AbstractTool>().Single().name);
                 Assert.False(player.GetComponent<PlayerTargetFinder>().enabled);
-                Assert.True((bool)Fields.Get<object>(player.GetComponent<CharacterAttacker>(), "_isUse"));
+                Assert.InRange(swings, 1, 2);
                 Assert.True(player.transform.position.z > 0f);
 
                 interact.Release();

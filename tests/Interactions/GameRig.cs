@@ -50,7 +50,8 @@ namespace Tests.Interactions
             Get<TutorialModule>().SetStep(TutorialStep.Completed);
         }
 
-        /// <summary>A message the engine sends (an animation event, the IK pass).</summary>
+        /// <summary>An animation event of a mob's clip: the mob prefabs, which would hold the clip placeholders, are not
+        /// written yet.</summary>
         public static void Send(object target, string method, params object[] args)
         {
             for (var type = target.GetType(); type != null; type = type.BaseType)

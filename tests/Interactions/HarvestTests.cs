@@ -1,7 +1,6 @@
 using System.Linq;
 using ConcreteSharedLogic.Modules;
 using ConcreteSharedLogic.src.Modules;
-using Core.Character;
 using Core.Environments;
 using Core.Interactions.Concrete;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
@@ -141,8 +140,7 @@ namespace Tests.Interactions
                 pickup.Run(player);
                 var animator = player.GetComponent<Animator>();
                 Assert.Equal(true, GameRig.Param(animator, "PickUp"));
-                GameRig.Send(player.GetComponent<CharacterAttacker>(), "PickUp");
-                World.Frames(1);
+                World.Frames(20);
 
                 Assert.Equal(false, GameRig.Param(animator, "PickUp"));
                 Assert.Equal(2, GameRig.Get<PlayerInventoryModule>().Count("res_grass"));

@@ -27,7 +27,7 @@ namespace Tests.Mobs
         }
 
         [Fact]
-        public void AnAnimal_WaitsAtWalkingSpeed_FleesFromANoiseAtRunningSpeed_AndDies()
+        public void AnAnimal_WaitsAtWalkingSpeed_RunsOffFromANoiseAtRunningSpeed_AndDies()
         {
             using (new World())
             {
@@ -39,6 +39,7 @@ namespace Tests.Mobs
                 Assert.Equal(SafetyInput.States.Wait, State(ai));
                 Assert.Equal(0.6f, agent.speed);
 
+                var start = ai.transform.position;
                 ai.Listen();
                 World.Frames(1);
 
@@ -48,6 +49,8 @@ namespace Tests.Mobs
                 Assert.Equal(1.2f, (float)GameRig.Param(ai.GetComponent<Animator>(), "MoveSpeed"));
                 Assert.InRange(Vector3.Distance(MobRig.Destination(agent).Value, ai.transform.position), 0f, 50f);
                 Assert.False(agent.isStopped);
+                World.Frames(30);
+                Assert.Equal(1.24f, Vector3.Distance(start, ai.transform.position), 0.05f);
 
                 ai.SetDeadState();
                 Assert.False(ai.GetComponent<BoxCollider>().enabled);
@@ -72,7 +75,7 @@ namespace Tests.Mobs
                 Assert.InRange(Vector3.Distance(MobRig.Destination(agent).Value, ai.transform.position), 0f, 5f);
                 Assert.False(agent.isStopped);
 
-                player.transform.position = new Vector3(0f, 100f, -2f);
+                player.transform.position = ai.transform.position + new Vector3(0f, 0f, -2f);
                 World.Frames(1);
                 Assert.Equal(SafetyInput.States.Flee, State(ai));
             }

@@ -33,7 +33,7 @@ namespace Tests.Mobs
         }
 
         [Fact]
-        public void AMob_ThatSeesThePlayer_ChasesAndAttacksInReach_AndItsBlowHurts()
+        public void AMob_ThatSeesThePlayer_RunsUpToThemAndAttacksInReach_AndItsBlowHurts()
         {
             using (new World())
             {
@@ -52,8 +52,8 @@ namespace Tests.Mobs
                 Assert.False(agent.isStopped);
                 Assert.False(Attacking(ai.gameObject));
 
-                player.transform.position = new Vector3(0f, 0f, 1.5f);
-                World.Frames(1);
+                World.Frames(165);
+                Assert.InRange(Vector3.Distance(ai.transform.position, player.transform.position), 1.5f, 2f);
                 Assert.True(agent.isStopped);
                 Assert.True(Attacking(ai.gameObject));
                 GameRig.Send(ai, "MobAttackEvent");
@@ -81,7 +81,7 @@ namespace Tests.Mobs
         }
 
         [Fact]
-        public void TheTutorialPirate_RunsAtThePlayer_AttacksWithinAMetre_AndHitsForEight()
+        public void TheTutorialPirate_RunsUpToThePlayer_AttacksWithinAMetre_AndHitsForEight()
         {
             using (new World())
             {
@@ -99,8 +99,8 @@ namespace Tests.Mobs
                 World.Frames(2);
                 Assert.Equal(HumanoidTutorInput.States.AttackPlayer, MobRig.State<HumanoidTutorInput, HumanoidTutorInput.States>(ai));
                 Assert.False(Attacking(go));
-                player.transform.position = new Vector3(0f, 0f, 0.8f);
-                World.Frames(1);
+                World.Frames(60);
+                Assert.InRange(Vector3.Distance(go.transform.position, player.transform.position), 0.4f, 1f);
                 Assert.True(Attacking(go));
 
                 GameRig.Send(ai, "MobAttackEvent");
@@ -118,16 +118,16 @@ namespace Tests.Mobs
                 var animator = trader.gameObject.AddComponent<Animator>();
                 World.Frames(1);
 
-                GameRig.Send(trader, "OnAnimatorIK", 0);
+                World.Frames(1);
                 Assert.Null(GameRig.Param(animator, "Wave"));
                 player.transform.position = new Vector3(0f, 0f, 5f);
-                GameRig.Send(trader, "OnAnimatorIK", 0);
+                World.Frames(1);
                 Assert.Equal(true, GameRig.Param(animator, "Wave"));
                 Assert.Equal(false, GameRig.Param(animator, "HipHop"));
                 Assert.True((float)Fields.Get<object>(trader, "_lookAtWeight") > 0f);
 
                 player.transform.position = new Vector3(0f, 0f, 30f);
-                GameRig.Send(trader, "OnAnimatorIK", 0);
+                World.Frames(1);
                 Assert.Equal(true, GameRig.Param(animator, "HipHop"));
             }
         }

@@ -42,10 +42,10 @@ namespace Tests.Mobs
             var go = new GameObject(name);
             go.SetActive(false);
             go.transform.position = position;
-            go.AddComponent<Animator>();
+            Fields.Set(go.AddComponent<Animator>(), "_parameterNames", new[] { "MoveSpeed", "AttackSpeed" });
             go.AddComponent<NavMeshAgent>();
             go.AddComponent<CharacterMover>();
-            go.AddComponent<CharacterAttacker>();
+            Fields.Set(go.AddComponent<CharacterAttacker>(), "_animatorParams", new Attacking());
             go.AddComponent<MoveStyleManager>();
             return go;
         }
