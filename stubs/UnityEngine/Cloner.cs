@@ -1,5 +1,7 @@
 // Engine stand-in: Object.Instantiate. Clones a GameObject with its children and components; the clone's serialized
 // fields (public, or [SerializeField]) get the original's values, and references into the original point into the clone.
+// As Unity serializes the original into the copy, OnBeforeSerialize is called on the original's components and
+// OnAfterDeserialize on the copy's (ISerializationCallbackReceiver), before the copy wakes.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -28,6 +30,11 @@ namespace UnityEngine
                 return asset;
             }
 
+            foreach (var receiver in sourceObject.GetComponentsInChildren<ISerializationCallbackReceiver>(true))
+            {
+                Engine.Call(receiver.OnBeforeSerialize);
+            }
+
             var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
             var clone = CloneTree(sourceObject, map);
             foreach (var pair in map.ToArray())
@@ -36,6 +43,11 @@ namespace UnityEngine
                 {
                     CopyFields(source, (Component)pair.Value, map);
                 }
+            }
+
+            foreach (var receiver in clone.GetComponentsInChildren<ISerializationCallbackReceiver>(true))
+            {
+                Engine.Call(receiver.OnAfterDeserialize);
             }
 
             clone.name = sourceObject.name + "(Clone)";

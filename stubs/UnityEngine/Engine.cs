@@ -1,5 +1,6 @@
 // Engine stand-in: the part of the Unity player that runs scripts. Not a Unity API: the host calls Engine.Boot,
-// Engine.RunFrame and Engine.Quit; the rest calls MonoBehaviour messages, coroutines, Invoke and Destroy as Unity does.
+// Engine.RunFrame and Engine.Quit; the rest calls MonoBehaviour messages, coroutines, Invoke and Destroy as Unity does,
+// and runs the physics step (trigger messages) after each FixedUpdate.
 // An exception thrown in a message, a coroutine or an event is logged and the frame goes on.
 using System;
 using System.Collections;
@@ -52,6 +53,7 @@ namespace UnityEngine
             {
                 _fixedTime -= Time.fixedDeltaTime;
                 Broadcast("FixedUpdate", true);
+                Physics.Step();
             }
 
             foreach (var behaviour in _behaviours.ToArray())

@@ -1,10 +1,19 @@
-// Engine stand-in: UnityEngine.Physics has no physics world, so every query hits nothing; colliders keep their settings.
+// Engine stand-in: UnityEngine.Physics queries the enabled colliders of active objects as their shapes (see Shapes.cs),
+// filtered by the layer mask (1 << gameObject.layer) and QueryTriggerInteraction (UseGlobal hits triggers, as Unity's
+// default queriesHitTriggers does); hits come nearest first, one a collider. Nothing moves by itself: there are no
+// forces, no gravity and no collisions. After each FixedUpdate the physics step sends OnTriggerEnter/OnTriggerExit(other)
+// to the scripts of both objects (and of a Rigidbody's object) when a trigger collider and another collider start or stop
+// overlapping, one of the two being a CharacterController or moved by a Rigidbody (on its object or a parent); a collider
+// that is disabled, deactivated or destroyed leaves its pairs without OnTriggerExit, as in Unity.
 using System;
+using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
     public enum QueryTriggerInteraction
     {
+        UseGlobal = 0,
         Ignore = 1,
         Collide = 2
     }
@@ -17,63 +26,212 @@ namespace UnityEngine
 
         public Vector3 normal { get; set; }
 
+        public float distance { get; set; }
+
         public Transform transform => collider != null ? collider.transform : null;
     }
 
     public static class Physics
     {
+        /// <summary>Every layer but "Ignore Raycast".</summary>
+        private const int DefaultRaycastLayers = ~(1 << 2);
+
+        /// <summary>The pairs (a collider, a trigger collider) that overlapped at the last physics step.</summary>
+        private static readonly HashSet<(Collider, Collider)> _touching = new HashSet<(Collider, Collider)>();
+
         public static bool Raycast(Ray ray, out RaycastHit hitInfo)
         {
-            hitInfo = default;
-            return false;
+            return Raycast(ray.origin, ray.direction, out hitInfo, Mathf.Infinity, DefaultRaycastLayers, QueryTriggerInteraction.UseGlobal);
         }
 
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask, QueryTriggerInteraction queryTriggerInteraction)
         {
-            hitInfo = default;
-            return false;
+            return Raycast(ray.origin, ray.direction, out hitInfo, maxDistance, layerMask, queryTriggerInteraction);
         }
 
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask, QueryTriggerInteraction queryTriggerInteraction)
         {
-            hitInfo = default;
-            return false;
+            var hits = Cast(origin, direction, 0f, maxDistance, layerMask, queryTriggerInteraction);
+            hitInfo = hits.FirstOrDefault();
+            return hits.Count > 0;
         }
 
         public static RaycastHit[] RaycastAll(Ray ray, float maxDistance, int layerMask, QueryTriggerInteraction queryTriggerInteraction)
         {
-            return Array.Empty<RaycastHit>();
+            return RaycastAll(ray.origin, ray.direction, maxDistance, layerMask, queryTriggerInteraction);
         }
 
         public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance, int layerMask, QueryTriggerInteraction queryTriggerInteraction)
         {
-            return Array.Empty<RaycastHit>();
+            return Cast(origin, direction, 0f, maxDistance, layerMask, queryTriggerInteraction).ToArray();
         }
 
+        /// <summary>A collider the ball already touches where it starts is hit at distance 0, with no point and the normal
+        /// against the cast, as in Unity.</summary>
         public static int SphereCastNonAlloc(Ray ray, float radius, RaycastHit[] results, float maxDistance, int layerMask, QueryTriggerInteraction queryTriggerInteraction)
         {
-            return 0;
+            var hits = Cast(ray.origin, ray.direction, radius, maxDistance, layerMask, queryTriggerInteraction);
+            var count = Math.Min(hits.Count, results.Length);
+            hits.CopyTo(0, results, 0, count);
+            return count;
         }
 
         public static int OverlapSphereNonAlloc(Vector3 position, float radius, Collider[] results, int layerMask, QueryTriggerInteraction queryTriggerInteraction)
         {
-            return 0;
+            var ball = new CapsulePiece(position, position, radius);
+            var count = 0;
+            foreach (var collider in Colliders(layerMask, queryTriggerInteraction))
+            {
+                if (count < results.Length && Overlaps(collider, ball))
+                {
+                    results[count++] = collider;
+                }
+            }
+
+            return count;
         }
 
         public static bool CheckBox(Vector3 center, Vector3 halfExtents, Quaternion orientation, int layerMask)
         {
-            return false;
+            return CheckBox(center, halfExtents, orientation, layerMask, QueryTriggerInteraction.UseGlobal);
         }
 
         public static bool CheckBox(Vector3 center, Vector3 halfExtents, Quaternion orientation, int layerMask, QueryTriggerInteraction queryTriggerInteraction)
         {
-            return false;
+            var box = new BoxPiece(center, orientation, Shapes.Abs(halfExtents));
+            return Colliders(layerMask, queryTriggerInteraction).Any(c => Overlaps(c, box));
+        }
+
+        private static bool Overlaps(Collider collider, Piece query)
+        {
+            var shape = Shapes.Of(collider);
+            return shape != null && Shapes.Overlap(shape, query);
+        }
+
+        /// <summary>The nearest hit on each collider a ball of the radius (0: a ray) meets along the ray, nearest first.</summary>
+        private static List<RaycastHit> Cast(Vector3 origin, Vector3 direction, float radius, float maxDistance, int layerMask, QueryTriggerInteraction query)
+        {
+            var hits = new List<RaycastHit>();
+            var unit = Shapes.Unit(direction);
+            if (unit == Vector3.zero || maxDistance < 0f)
+            {
+                return hits;
+            }
+
+            foreach (var collider in Colliders(layerMask, query))
+            {
+                var shape = Shapes.Of(collider);
+                if (shape != null && Shapes.Cast(shape, origin, unit, radius, maxDistance, out var distance, out var point, out var normal))
+                {
+                    hits.Add(new RaycastHit { collider = collider, point = point, normal = normal, distance = distance });
+                }
+            }
+
+            return hits.OrderBy(h => h.distance).ToList();
+        }
+
+        private static IEnumerable<Collider> Colliders(int layerMask, QueryTriggerInteraction query)
+        {
+            return Collider.Live().Where(c => (layerMask & (1 << c.gameObject.layer)) != 0
+                && !(c.isTrigger && query == QueryTriggerInteraction.Ignore));
+        }
+
+        /// <summary>The physics step, after FixedUpdate: trigger messages for the pairs that began or stopped overlapping.</summary>
+        internal static void Step()
+        {
+            var live = Collider.Live();
+            var now = new HashSet<(Collider, Collider)>();
+            for (var i = 0; i < live.Length; i++)
+            {
+                if (!live[i].isTrigger)
+                {
+                    continue;
+                }
+
+                var trigger = live[i];
+                var triggerBody = Body(trigger);
+                var triggerShape = Shapes.Of(trigger);
+                for (var j = 0; j < live.Length; j++)
+                {
+                    // A pair of triggers is seen once; one of the two must be moved by a body, and not the same one.
+                    var other = live[j];
+                    var body = Body(other);
+                    if (j == i || other.isTrigger && j < i || body == null && triggerBody == null || body != null && body == triggerBody)
+                    {
+                        continue;
+                    }
+
+                    var otherShape = Shapes.Of(other);
+                    if (triggerShape != null && otherShape != null && Shapes.Overlap(triggerShape, otherShape))
+                    {
+                        now.Add((other, trigger));
+                    }
+                }
+            }
+
+            var ended = _touching.Where(pair => !now.Contains(pair)).ToArray();
+            var began = now.Where(pair => !_touching.Contains(pair)).ToArray();
+            _touching.Clear();
+            _touching.UnionWith(now);
+            foreach (var (other, trigger) in ended)
+            {
+                if (live.Contains(other) && live.Contains(trigger))
+                {
+                    Tell(other, "OnTriggerExit", trigger);
+                    Tell(trigger, "OnTriggerExit", other);
+                }
+            }
+
+            foreach (var (other, trigger) in began)
+            {
+                Tell(other, "OnTriggerEnter", trigger);
+                Tell(trigger, "OnTriggerEnter", other);
+            }
+        }
+
+        /// <summary>What moves the collider in the physics world: its CharacterController, or the Rigidbody on it or a parent.</summary>
+        private static Component Body(Collider collider)
+        {
+            return collider is CharacterController ? collider : (Component)collider.GetComponentInParent<Rigidbody>();
+        }
+
+        /// <summary>Sends the message to the scripts of the collider's object and of its Rigidbody's, disabled ones too.</summary>
+        private static void Tell(Collider collider, string message, Collider other)
+        {
+            var body = collider.GetComponentInParent<Rigidbody>();
+            var targets = body == null || body.gameObject == collider.gameObject
+                ? new[] { collider.gameObject }
+                : new[] { collider.gameObject, body.gameObject };
+            foreach (var behaviour in targets.SelectMany(t => t.GetComponents<MonoBehaviour>()))
+            {
+                if (!behaviour.IsDestroyed)
+                {
+                    Engine.Send(behaviour, message, other);
+                }
+            }
         }
     }
 
     public class Collider : Component
     {
+        /// <summary>Every collider made so far; the destroyed ones are dropped when the list is read.</summary>
+        private static readonly List<Collider> _colliders = new List<Collider>();
+
+        public Collider()
+        {
+            _colliders.Add(this);
+        }
+
         public bool enabled { get; set; } = true;
+
+        public bool isTrigger { get; set; }
+
+        /// <summary>The enabled colliders of active objects.</summary>
+        internal static Collider[] Live()
+        {
+            _colliders.RemoveAll(c => c.IsDestroyed);
+            return _colliders.Where(c => c.enabled && c.gameObject != null && c.gameObject.activeInHierarchy).ToArray();
+        }
     }
 
     public class BoxCollider : Collider
@@ -83,9 +241,33 @@ namespace UnityEngine
         public Vector3 size { get; set; } = Vector3.one;
     }
 
+    public class SphereCollider : Collider
+    {
+        public Vector3 center { get; set; }
+
+        public float radius { get; set; } = 0.5f;
+    }
+
+    /// <summary>A capsule along its direction (0: x, 1: y, 2: z).</summary>
+    public class CapsuleCollider : Collider
+    {
+        public Vector3 center { get; set; }
+
+        public float radius { get; set; } = 0.5f;
+
+        public float height { get; set; } = 2f;
+
+        public int direction { get; set; } = 1;
+    }
+
     public class MeshCollider : Collider
     {
         public Mesh sharedMesh { get; set; }
+    }
+
+    /// <summary>Marks an object the physics world moves: its colliders, and its children's, get trigger messages.</summary>
+    public class Rigidbody : Component
+    {
     }
 
     public class CharacterController : Collider

@@ -271,6 +271,8 @@ namespace UnityEngine
         private Vector3[] _normals = new Vector3[0];
         private Vector2[] _uv = new Vector2[0];
         private int[][] _subMeshes = { new int[0] };
+        private TriangleTree _tree;
+        private int[][] _treeOf;
 
         public Mesh()
         {
@@ -302,6 +304,21 @@ namespace UnityEngine
         }
 
         public int subMeshCount => _subMeshes.Length;
+
+        /// <summary>The triangles sorted into nested boxes for Physics, sorted again once vertices or triangles change.</summary>
+        internal TriangleTree Tree
+        {
+            get
+            {
+                if (_tree == null || !ReferenceEquals(_tree.Vertices, _vertices) || !ReferenceEquals(_treeOf, _subMeshes))
+                {
+                    _tree = new TriangleTree(_vertices, _subMeshes);
+                    _treeOf = _subMeshes;
+                }
+
+                return _tree;
+            }
+        }
 
         public int[] GetTriangles(int submesh)
         {
