@@ -144,23 +144,22 @@ namespace Tests.Building
         }
 
         [Fact]
-        public void Build_PlacesTheNextLevelAtTheGhost_OnTheAnchorsPiece_WithTheGhostsStability()
+        public void Build_WithAnAnchorInSight_PlacesTheNextLevelBesideIt_HeldByTheAnchorsPiece()
         {
             using (new World())
             {
-                var site = new Site(Vector3.zero);
+                var site = new Site(new Vector3(0, 0, -5));
                 site.ClickBuildButton();
-                World.Frames(1);
+                World.Frames(2);
                 var ghost = site.Child("Builds").GetComponentInChildren<PreBuilding>();
-                ghost.transform.position = new Vector3(3, 0, 0);
-                // What the anchor search found: the anchor's piece, and the stability the ghost would have there.
-                Fields.Set(ghost, "_parentTransform", site.Foundation);
-                ghost.GetComponent<Stability>().SetStability(50);
+                Assert.True(ghost.transform.position == new Vector3(0, 0, -2), ghost.transform.position.ToString());
+                Assert.Equal(50f, ghost.GetComponent<Stability>().GetStability());
 
-                ghost.Build();
+                Hud.Tap("Build");
+                World.Frames(2);
 
                 var placed = site.Foundation.GetComponentsInChildren<Stability>().Single(s => s.GetBuildID() == 3);
-                Assert.Equal(new Vector3(3, 0, 0), placed.transform.position);
+                Assert.True(placed.transform.position == new Vector3(0, 0, -2), placed.transform.position.ToString());
                 Assert.Equal(50f, placed.GetStability());
             }
         }

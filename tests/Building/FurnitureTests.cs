@@ -54,6 +54,29 @@ namespace Tests.Building
         }
 
         [Fact]
+        public void FurnitureGhost_OnAFreeAnchorInSight_ShowsGreen_AndBuildPutsTheChestThere_OnThePieceUnderIt()
+        {
+            using (new World())
+            {
+                var site = new Site(new Vector3(0.5f, 0.05f, -3));
+                Module<PlayerInventoryModule>().Add("furniture_box_wood", 1);
+                site.ClickBuildButton();
+                World.Frames(2);
+                var ghost = site.Child("Furnitures").GetComponentInChildren<FurnUnit>();
+                Assert.True(ghost.GetCorrect());
+                Assert.True(ghost.transform.GetChild(1).gameObject.activeSelf);
+
+                Hud.Tap("Build");
+                World.Frames(3);
+
+                Assert.Equal(0, Module<PlayerInventoryModule>().Count("furniture_box_wood"));
+                Assert.True(ghost.transform.position == new Vector3(0.5f, 0.15f, 0.5f), ghost.transform.position.ToString());
+                Assert.Same(site.Foundation, ghost.transform.parent);
+                Assert.True(Module<StoragesModule>().Contains(ghost.GetComponent<BoxInteraction>().Id));
+            }
+        }
+
+        [Fact]
         public void FurnitureAnchor_IsListedWhileEnabled_OnTheLevelOfItsPiece()
         {
             using (new World())

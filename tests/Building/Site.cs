@@ -7,8 +7,10 @@ namespace Tests.Building
 {
     /// <summary>
     /// What the home island holds for building: the raft (a Building tagged "BuildingSite": an immortal foundation
-    /// with a wall on it) and the building UI (BuildingShower, its open/close button, the build and furniture managers,
-    /// the upgrade and delete panels), beside the HUD and the player.
+    /// with a wall on it, an anchor for a floor on its -z side and one for furniture on top) and the building UI
+    /// (BuildingShower, its open/close button, the build and furniture managers, the upgrade and delete panels, the
+    /// floor's ghost), beside the HUD and the player. Pieces and their anchors are on the layer "Building", furniture
+    /// anchors on "FurnAnchor".
     /// </summary>
     internal sealed class Site
     {
@@ -42,15 +44,23 @@ namespace Tests.Building
                 { "name": "Furnitures", "components": [ { "type": "Core.Building.FurnManager", "enabled": false } ] },
                 { "name": "Removals", "active": false },
                 { "name": "Templates", "active": false, "children": [
-                  { "name": "Ghost", "components": [ { "type": "Core.Building.Stability", "fields": { "_anchorTrans": [], "_stabilityDirections": [], "_isPrebuild": true } },
-                    { "type": "Core.Building.PreBuilding", "fields": { "_nextBuildingLevel": { "ref": "Templates/Floor" } } } ] },
-                  { "name": "Floor", "components": [ { "type": "Core.Building.Stability", "fields": { "_anchorTrans": [], "_stabilityDirections": [], "_buildID": 3 } },
-                    { "type": "Core.Building.BuildUnit" }, { "type": "Core.Building.Destroying", "fields": { "_destroyPref": { "ref": "Templates" } } } ] } ] } ] }
+                  { "name": "Ghost", "components": [ { "type": "UnityEngine.BoxCollider", "fields": { "enabled": false, "size": [1.4, 0.1, 1.4] } },
+                    { "type": "Core.Building.Stability", "fields": { "_anchorTrans": [ { "ref": "Templates/Ghost/Support" } ],
+                      "_stabilityDirections": [ [0, 0, -1] ], "_buildingLayers": ["Building"], "_isPrebuild": true } },
+                    { "type": "Core.Building.PreBuilding", "fields": { "_nextBuildingLevel": { "ref": "Templates/Floor" }, "_buildingLayers": ["Building"],
+                      "_builds": [ { "_checkLayers": ["Building"], "_offsetPos": [0, 0, 1], "_colliders": [ { "ref": "Templates/Ghost" } ] } ] } } ],
+                    "children": [ { "name": "Support", "position": [0, 0, -0.9] } ] },
+                  { "name": "Floor", "layer": "Building", "components": [ { "type": "UnityEngine.BoxCollider", "fields": { "size": [2, 0.2, 2] } },
+                    { "type": "Core.Building.Stability", "fields": { "_anchorTrans": [ { "ref": "Templates/Floor/Support" } ],
+                      "_stabilityDirections": [ [0, 0, -1] ], "_buildingLayers": ["Building"], "_buildID": 3 } },
+                    { "type": "Core.Building.BuildUnit" }, { "type": "Core.Building.Destroying", "fields": { "_destroyPref": { "ref": "Templates" } } } ],
+                    "children": [ { "name": "Support", "position": [0, 0, -0.9] } ] } ] } ] }
             """;
 
         private const string RaftJson = """
             { "name": "Raft", "tag": "BuildingSite", "components": [ { "type": "Core.Building.Building" } ], "children": [
-              { "name": "Foundation", "components": [ { "type": "Core.Building.Stability", "fields": { "_anchorTrans": [], "_stabilityDirections": [], "_isImmortal": true, "_buildID": 1 } },
+              { "name": "Foundation", "layer": "Building", "components": [ { "type": "UnityEngine.BoxCollider", "fields": { "size": [2, 0.2, 2] } },
+                { "type": "Core.Building.Stability", "fields": { "_anchorTrans": [], "_stabilityDirections": [], "_isImmortal": true, "_buildID": 1, "_stability": 100 } },
                 { "type": "Core.Building.BuildUnit", "fields": { "_level": 1 } },
                 { "type": "Core.Building.Destroying", "fields": { "_destroyPref": { "ref": "Templates/Debris" } } },
                 { "type": "Core.Interactions.Concrete.BuildUpgradeInteraction", "fields": { "_buildType": "floor" } } ], "children": [
@@ -58,7 +68,12 @@ namespace Tests.Building
                   { "type": "Core.Building.Stability", "fields": { "_anchorTrans": [], "_stabilityDirections": [], "_buildID": 2, "_stability": 50, "_minStability": 15 } },
                   { "type": "Core.Building.BuildUnit", "fields": { "_level": 1 } },
                   { "type": "Core.Building.Destroying", "fields": { "_destroyPref": { "ref": "Templates/Debris" } } },
-                  { "type": "Core.Interactions.Concrete.BuildRemoveInteraction", "fields": { "_buildType": "wall" } } ] } ] },
+                  { "type": "Core.Interactions.Concrete.BuildRemoveInteraction", "fields": { "_buildType": "wall" } } ] },
+                { "name": "Anchor", "tag": "Anchor", "layer": "Building", "position": [0, 0, -1], "rotation": [0, 180, 0],
+                  "components": [ { "type": "UnityEngine.BoxCollider", "fields": { "isTrigger": true, "size": [0.5, 0.5, 0.5] } } ] },
+                { "name": "FurnAnchor", "layer": "FurnAnchor", "position": [0.5, 0.15, 0.5],
+                  "components": [ { "type": "UnityEngine.BoxCollider", "fields": { "isTrigger": true, "size": [0.5, 0.1, 0.5] } },
+                    { "type": "Core.Building.FurnAnchor" } ] } ] },
               { "name": "Templates", "active": false, "children": [ { "name": "Debris", "tag": "Debris" } ] } ] }
             """;
 

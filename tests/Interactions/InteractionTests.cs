@@ -23,7 +23,8 @@ namespace Tests.Interactions
             using (new World())
             {
                 var player = GameRig.Player(Vector3.zero);
-                var crate = new GameObject("crate").AddComponent<UseEventInteraction>();
+                var crate = new GameObject("crate", typeof(BoxCollider)).AddComponent<UseEventInteraction>();
+                crate.transform.position = new Vector3(0, 0, 2);
                 crate._currentIconInteraction = (IconInteractionType)1;
                 var icon = new GameObject("Icon").AddComponent<Image>();
                 var switcher = icon.gameObject.AddComponent<InteractionImageSwitcher>();
@@ -36,9 +37,7 @@ namespace Tests.Interactions
 
                 Assert.Same(crate, AbstractInteraction.Interactions[(int)InteractionType.Default][crate.transform]);
                 var detector = player.GetComponent<InteractionDetector>();
-                crate.SetSelected(true);
-                detector.OnInterectionCatch.Invoke(crate);
-                World.Frames(1);
+                Assert.Same(crate, AbstractInteraction.CurrentSelected);
                 Assert.Same(useSprite, icon.sprite);
                 var buttons = Object.FindObjectOfType<HUDCrutch>().transform;
                 Assert.True(buttons.GetChild(1).GetComponent<Image>().raycastTarget);

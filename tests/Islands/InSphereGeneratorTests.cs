@@ -1,6 +1,7 @@
-using System.Collections.Generic;
+using System.Linq;
 using IslandGeneration;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
+using Tests.Controls;
 using Tests.Interactions;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -8,7 +9,7 @@ using Xunit;
 
 namespace Tests.Islands
 {
-    /// <summary>The stand-in has no ground to raycast onto, so no point is sampled and nothing spawns.</summary>
+    /// <summary>The spheres float over open water: no ground is under them, so no point is sampled and nothing spawns.</summary>
     public class InSphereGeneratorTests
     {
         /// <summary>The island scene loads, and SceneLoader enters the island.</summary>
@@ -19,20 +20,16 @@ namespace Tests.Islands
             GameRig.Get<IslandObjectsModule>().EnterIsland(scene);
         }
 
+        /// <summary>A sphere as the island scene holds it: its objects in the config's serialized lists.</summary>
         private static InSphereGenerator Sphere(int index, bool randomSeed, params string[] objects)
         {
-            var go = new GameObject("Sphere" + index);
-            var generator = go.AddComponent<InSphereGenerator>();
-            generator.IndexOfSphere = index;
-            generator.SetRandomSeed(randomSeed);
-            Fields.Set(generator, "_spawnCount", 5);
-            Fields.Set(generator, "_spawnRadius", 10f);
-            foreach (var id in objects)
-            {
-                go.GetComponent<IslandObjectsConfig>().Objects.Add(new KeyValuePair<string, string>(id, "drop_tree"));
-            }
-
-            return generator;
+            var ids = string.Join(", ", objects.Select(id => $"\"{id}\""));
+            var drops = string.Join(", ", objects.Select(id => "\"drop_tree\""));
+            return Hud.Build($@"{{ ""name"": ""Sphere{index}"", ""components"": [
+                {{ ""type"": ""IslandObjectsConfig"", ""fields"": {{ ""_keys"": [{ids}], ""_values"": [{drops}] }} }},
+                {{ ""type"": ""IslandGeneration.InSphereGenerator"", ""fields"": {{ ""IndexOfSphere"": {index},
+                  ""_isRandomSeed"": {(randomSeed ? "true" : "false")}, ""_spawnCount"": 5, ""_spawnRadius"": 10 }} }} ] }}")
+                .GetComponent<InSphereGenerator>();
         }
 
         [Fact]

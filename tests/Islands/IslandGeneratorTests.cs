@@ -43,12 +43,17 @@ namespace Tests.Islands
             var generator = go.AddComponent<IslandObjectsGenerator>();
             Fields.Set(generator, "_parentName", "PalmTrees");
             Fields.Set(generator, "_objects", new[] { new GameObject("palm") });
+            Fields.Set(generator, "_islandLayer", (LayerMask)LayerMask.GetMask("Island"));
+            island.gameObject.layer = LayerMask.NameToLayer("Island");
             return generator;
         }
 
+        /// <summary>Decorations over flat ground whose top is at y = 1.</summary>
         private static Vector3[] Scatter(float[,] grassMap)
         {
-            var generator = ObjectsGenerator(new GameObject("Island").transform);
+            var ground = new GameObject("Island").AddComponent<BoxCollider>();
+            ground.size = new Vector3(300, 2, 300);
+            var generator = ObjectsGenerator(ground.transform);
             generator.StartCoroutine(generator.CalculateMap(grassMap));
             World.Frames(2);
             var parent = generator.transform.GetChild(0);
@@ -89,7 +94,14 @@ namespace Tests.Islands
                 var trees = palms.transform.GetChild(0);
                 Assert.Equal("PalmTrees", trees.name);
                 Assert.True(trees.childCount > 0);
-                Assert.All(Enumerable.Range(0, trees.childCount), i => Assert.Equal(99.9f, trees.GetChild(i).position.y, 3));
+                var ground = heights.GetHeights();
+                Assert.All(Enumerable.Range(0, trees.childCount).Select(i => trees.GetChild(i).position), p =>
+                {
+                    // Odd rows of the grid are shifted half a step: the tree stands midway between two vertices.
+                    int x = (int)(p.x + 128), z = (int)(p.z + 128);
+                    var height = z % 2 == 0 ? ground[x, z] : (ground[x, z] + ground[x + 1, z]) / 2;
+                    Assert.Equal(height * 5 - 0.1f, p.y, 3);
+                });
             }
         }
 
@@ -162,7 +174,7 @@ namespace Tests.Islands
 
                 Assert.NotEmpty(onGrass);
                 Assert.Empty(onSand);
-                Assert.All(onGrass, p => Assert.Equal(99.9f, p.y, 3));
+                Assert.All(onGrass, p => Assert.Equal(0.9f, p.y, 3));
             }
         }
 

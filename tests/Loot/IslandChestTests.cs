@@ -8,6 +8,8 @@ using IslandGeneration;
 using SharedLogic.ConcreteSharedLogic.src.Items;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using SimpleUI.Inventory;
+using Tests.Controls;
+using Tests.Interactions;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -39,7 +41,8 @@ namespace Tests.Loot
                 islands.RegisterSphereInfo(SceneNames.CurrentScene, Sphere, 42, new[] { state });
             }
 
-            var chest = new GameObject(chestId);
+            var chest = new GameObject(chestId, typeof(BoxCollider));
+            chest.transform.position = new Vector3(0, 0, 2);
             var glow = new GameObject("Glow", typeof(MeshRenderer));
             var vfx = chest.AddComponent<ChestVFX>();
             Fields.Set(vfx, "_vfxObject", glow);
@@ -87,11 +90,11 @@ namespace Tests.Loot
                 EnterIsland();
                 var core = UnitySharedLogic.Instance.SharedLogic;
                 var (box, state, glow) = SpawnChest("chest_rare");
-                var interaction = box.GetComponent<BoxInteraction>();
                 var view = SimpleUI.SimpleUI.Instance.GetOrCreate<InventoryView>();
+                GameRig.Player(Vector3.zero);
 
-                interaction.Run(null);
-                World.Frames(60);
+                Hud.Tap("Interact");
+                World.Frames(59);
                 Assert.False(view.gameObject.activeSelf);
                 var progress = SimpleUI.SimpleUI.Instance.Get<LongInteractionUI>();
                 Assert.True(progress.gameObject.activeSelf);
@@ -107,7 +110,7 @@ namespace Tests.Loot
                 Assert.False(glow.activeSelf);
 
                 SimpleUI.SimpleUI.Instance.Hide<InventoryView>();
-                interaction.Run(null);
+                Hud.Tap("Interact");
                 Assert.True(view.gameObject.activeSelf);
                 Assert.Equal(1, core.Get<StatisticModule>().GetStatisticCount(ActionType.Interact, "chest_rare"));
             }
@@ -120,12 +123,14 @@ namespace Tests.Loot
             {
                 EnterIsland();
                 var core = UnitySharedLogic.Instance.SharedLogic;
-                var interaction = SpawnChest("chest_wood").box.GetComponent<BoxInteraction>();
+                SpawnChest("chest_wood");
                 var view = SimpleUI.SimpleUI.Instance.GetOrCreate<InventoryView>();
+                var player = GameRig.Player(Vector3.zero);
 
-                interaction.Run(null);
+                Hud.Tap("Interact");
                 World.Frames(30);
-                interaction.SetSelected(false);
+                Assert.True(SimpleUI.SimpleUI.Instance.Get<LongInteractionUI>().gameObject.activeSelf);
+                player.transform.rotation = Quaternion.Euler(0, 180, 0);
                 World.Frames(60);
                 Assert.False(view.gameObject.activeSelf);
 

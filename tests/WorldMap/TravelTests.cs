@@ -165,14 +165,17 @@ namespace Tests.WorldMap
         }
 
         [Fact]
-        public void ThePreview_DrawsTheRoute_AndShowsTheIslandTheTripTimesAndTheRequirements()
+        public void TappingAnIsland_DrawsTheRoute_AndShowsTheIslandTheTripTimesAndTheRequirements()
         {
             using (new World())
             {
                 var scene = WorldMapScene.Load();
                 Logic.Get<PlayerInventoryModule>().Add("food_water", 1);
 
-                TravelManager.instance.ShowStartTripInformationCanvas("region1_rocks");
+                var rocks = Camera.main.WorldToScreenPoint(Find(scene, "Islands/Rocks").position);
+                UnityEngine.Input.SetTouches(new Touch { position = rocks, phase = TouchPhase.Ended });
+                World.Frames(1);
+                UnityEngine.Input.SetTouches();
 
                 Assert.Equal(2, RaftMover.instance.GetComponent<LineRenderer>().positionCount);
                 Assert.True(Find(scene, "Canvas/StartTrip/Panel").gameObject.activeSelf);
@@ -339,11 +342,14 @@ namespace Tests.WorldMap
                 World.Frames(1);
                 Logic.Get<IslandObjectsModule>().EnterIsland("ForestIsland");
                 var raft = (GameObject)Object.Instantiate(Resources.Load("Raft/island_raft"));
+                raft.transform.position = new Vector3(0, 0, 10);
                 raft.SetActive(true);
-                var player = new GameObject("Player") { tag = "Player" }.AddComponent<BoxCollider>();
+                var player = Tests.Interactions.GameRig.Player(Vector3.zero);
+                World.Frames(2);
+                Assert.Null(global::SimpleUI.SimpleUI.Instance.Get<YesNoDialog>());
 
-                typeof(IlsandRaft).GetMethod("OnTriggerEnter", BindingFlags.Instance | BindingFlags.NonPublic)
-                    .Invoke(raft.GetComponent<IlsandRaft>(), new object[] { player });
+                player.transform.position = new Vector3(0, 0, 9);
+                World.Frames(1);
                 var dialog = global::SimpleUI.SimpleUI.Instance.Get<YesNoDialog>().gameObject;
                 Assert.Equal(GameLocalization.Localize("back_to_worldmap_title"), Text(dialog, "Panel/Title"));
                 Click(dialog, "Panel/Button1");
