@@ -1,6 +1,7 @@
 // Engine stand-in: the part of the Unity player that runs scripts. Not a Unity API: the host calls Engine.Boot,
 // Engine.RunFrame and Engine.Quit; the rest calls MonoBehaviour messages, coroutines, Invoke and Destroy as Unity does,
-// and steps the navmesh agents and animators of each frame between Update and LateUpdate.
+// runs the physics step (trigger messages) after each FixedUpdate, and steps the navmesh agents and animators of each
+// frame between Update and LateUpdate.
 // An exception thrown in a message, a coroutine or an event is logged and the frame goes on.
 using System;
 using System.Collections;
@@ -54,6 +55,7 @@ namespace UnityEngine
             {
                 _fixedTime -= Time.fixedDeltaTime;
                 Broadcast("FixedUpdate", true);
+                Physics.Step();
             }
 
             foreach (var behaviour in _behaviours.ToArray())
