@@ -1,5 +1,6 @@
-// Stands in for CnControls' SimpleJoystick (an asset): takes no input. SetTutorState is the project's own addition,
-// and only keeps its flag.
+// Stands in for CnControls' SimpleJoystick (an asset): the pointer events it gets are ignored (the game reads no CnControls
+// axis; the CustomJoyStick beside it on the HUD moves the player). SetTutorState is the project's own addition, and only
+// keeps its flag.
 using UnityEngine;
 using UnityEngine.EventSystems;
 

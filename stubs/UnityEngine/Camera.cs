@@ -1,5 +1,7 @@
 // Engine stand-in: UnityEngine.Camera keeps its settings and converts between screen and world with a plain perspective
-// projection from its transform, fieldOfView and the Screen size; nothing is rendered. Canvas and CanvasGroup keep values.
+// projection from its transform, fieldOfView and the Screen size; nothing is rendered. A Canvas is a screen-space overlay
+// canvas (its RectTransform covers the screen, see Transform.cs) whose graphics the EventSystem's raycast hits, as with
+// Unity's default GraphicRaycaster; scaleFactor stays 1, as nothing scales it. CanvasGroup keeps its alpha.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -70,9 +72,27 @@ namespace UnityEngine
         }
     }
 
+    [RequireComponent(typeof(RectTransform))]
     public class Canvas : Behaviour
     {
+        /// <summary>Every canvas component made so far, in the order made; the destroyed ones are dropped when it is read.</summary>
+        private static readonly List<Canvas> _canvases = new List<Canvas>();
+
+        public Canvas()
+        {
+            _canvases.Add(this);
+        }
+
         public float scaleFactor { get; set; } = 1f;
+
+        /// <summary>The enabled canvases on active objects with no canvas above them, in the order made: a later one is
+        /// drawn over an earlier one.</summary>
+        internal static Canvas[] RootCanvases()
+        {
+            _canvases.RemoveAll(c => c.IsDestroyed);
+            return _canvases.Where(c => c.gameObject != null && c.isActiveAndEnabled
+                && (c.transform.parent == null || c.transform.parent.GetComponentInParent<Canvas>() == null)).ToArray();
+        }
     }
 
     public class CanvasGroup : Behaviour

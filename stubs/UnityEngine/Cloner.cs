@@ -70,10 +70,7 @@ namespace UnityEngine
             clone.transform.localScale = source.transform.localScale;
             if (source.transform is RectTransform sourceRect && clone.transform is RectTransform cloneRect)
             {
-                cloneRect.anchorMin = sourceRect.anchorMin;
-                cloneRect.anchorMax = sourceRect.anchorMax;
-                cloneRect.pivot = sourceRect.pivot;
-                cloneRect.sizeDelta = sourceRect.sizeDelta;
+                cloneRect.CopyRect(sourceRect);
             }
 
             map[source] = clone;

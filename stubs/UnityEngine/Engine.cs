@@ -26,6 +26,10 @@ namespace UnityEngine
         /// <summary>Work other stand-ins do once a frame, after Update and the coroutines (tweens).</summary>
         internal static event Action Ticking = () => { };
 
+        /// <summary>Work other stand-ins do at the end of a frame, once the destroyed objects are gone, where Unity
+        /// renders (the UI layout).</summary>
+        internal static event Action FrameEnding = () => { };
+
         /// <summary>Tells the stand-in how to build a scene's objects whenever that scene loads: scenes are not written.</summary>
         public static void AddScene(string sceneName, Action build)
         {
@@ -70,6 +74,7 @@ namespace UnityEngine
             Broadcast("LateUpdate", true);
             ResumeCoroutines(true);
             FlushDestroyed();
+            FrameEnding();
         }
 
         /// <summary>Sends OnApplicationPause to every script, as Unity does when the app loses or regains focus.</summary>

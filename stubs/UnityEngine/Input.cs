@@ -12,10 +12,15 @@ namespace UnityEngine
 
     public enum TouchPhase
     {
-        Ended = 3
+        Began = 0,
+        Moved = 1,
+        Stationary = 2,
+        Ended = 3,
+        Canceled = 4
     }
 
-    /// <summary>A finger on the screen. A test builds one and passes it to Input.SetTouches.</summary>
+    /// <summary>A finger on the screen. A test builds one and passes it to Input.SetTouches. As in Unity, a new Touch's
+    /// phase is Began: the input module takes it for a finger pressing down.</summary>
     public struct Touch
     {
         public int fingerId { get; set; }

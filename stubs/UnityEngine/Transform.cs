@@ -1,4 +1,8 @@
 // Engine stand-in: UnityEngine.Transform and RectTransform: the hierarchy, and position, rotation and scale through parents.
+// A RectTransform has Unity's rect maths: it keeps anchorMin/anchorMax, pivot, sizeDelta and anchoredPosition (the
+// pivot's offset from the anchor reference point), and its rect and localPosition follow from them and the parent's
+// rect. A root canvas's RectTransform covers the screen (Screen.width x Screen.height, from its bottom left corner), so
+// the world position of a UI element under it is its pivot in screen pixels.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -7,8 +11,13 @@ namespace UnityEngine
     {
         internal readonly List<Transform> Children = new List<Transform>();
         private Transform _parent;
+        private Vector3 _localPosition;
 
-        public Vector3 localPosition { get; set; }
+        public Vector3 localPosition
+        {
+            get { return GetLocalPosition(); }
+            set { SetLocalPosition(value); }
+        }
 
         public Quaternion localRotation { get; set; } = Quaternion.identity;
 
@@ -133,6 +142,16 @@ namespace UnityEngine
             Engine.HierarchyChanged(gameObject, wasActive);
         }
 
+        internal virtual Vector3 GetLocalPosition()
+        {
+            return _localPosition;
+        }
+
+        internal virtual void SetLocalPosition(Vector3 value)
+        {
+            _localPosition = value;
+        }
+
         internal void SetParentQuiet(Transform p)
         {
             _parent?.Children.Remove(this);
@@ -189,9 +208,6 @@ namespace UnityEngine
 
         internal virtual void CopyFrom(Transform other)
         {
-            localPosition = other.localPosition;
-            localRotation = other.localRotation;
-            localScale = other.localScale;
             _parent = other._parent;
             if (_parent != null)
             {
@@ -203,6 +219,10 @@ namespace UnityEngine
             {
                 child._parent = this;
             }
+
+            localPosition = other.localPosition;
+            localRotation = other.localRotation;
+            localScale = other.localScale;
         }
     }
 
@@ -222,25 +242,95 @@ namespace UnityEngine
 
         public Vector2 sizeDelta { get; set; } = new Vector2(100f, 100f);
 
-        public Vector2 anchoredPosition
-        {
-            get { return localPosition; }
-            set { localPosition = new Vector3(value.x, value.y, localPosition.z); }
-        }
+        /// <summary>The pivot's offset from the anchor reference point (the anchors' point at the pivot's fraction).</summary>
+        public Vector2 anchoredPosition { get; set; }
 
-        public Rect rect => new Rect(-pivot.x * sizeDelta.x, -pivot.y * sizeDelta.y, sizeDelta.x, sizeDelta.y);
+        /// <summary>In the object's own space, around its pivot: the parent's size times the anchors' spread, plus sizeDelta.</summary>
+        public Rect rect
+        {
+            get
+            {
+                var size = IsRootCanvas ? new Vector2(Screen.width, Screen.height) : Vector2.Scale(ParentSize, anchorMax - anchorMin) + sizeDelta;
+                return new Rect(-pivot.x * size.x, -pivot.y * size.y, size.x, size.y);
+            }
+        }
 
         public Vector2 offsetMin => anchoredPosition - Vector2.Scale(sizeDelta, pivot);
 
         public Vector2 offsetMax => anchoredPosition + Vector2.Scale(sizeDelta, Vector2.one - pivot);
 
+        /// <summary>A Canvas with no canvas above it: the screen drives its rect and position.</summary>
+        private bool IsRootCanvas => gameObject != null && gameObject.GetComponent<Canvas>() != null && (parent == null || parent.GetComponentInParent<Canvas>() == null);
+
+        private Vector2 ParentSize => parent is RectTransform rectParent ? rectParent.rect.size : Vector2.zero;
+
+        /// <summary>Nothing to do: the rect is worked out whenever it is read.</summary>
         public void ForceUpdateRectTransforms()
         {
         }
 
         public void SetSizeWithCurrentAnchors(Axis axis, float size)
         {
-            sizeDelta = axis == Axis.Horizontal ? new Vector2(size, sizeDelta.y) : new Vector2(sizeDelta.x, size);
+            var parentSize = ParentSize;
+            sizeDelta = axis == Axis.Horizontal
+                ? new Vector2(size - parentSize.x * (anchorMax.x - anchorMin.x), sizeDelta.y)
+                : new Vector2(sizeDelta.x, size - parentSize.y * (anchorMax.y - anchorMin.y));
+        }
+
+        /// <summary>The rect's corners in world space (screen pixels under a screen-space canvas): bottom left, top left,
+        /// top right, bottom right.</summary>
+        public void GetWorldCorners(Vector3[] fourCornersArray)
+        {
+            var r = rect;
+            fourCornersArray[0] = TransformPoint(new Vector3(r.xMin, r.yMin, 0f));
+            fourCornersArray[1] = TransformPoint(new Vector3(r.xMin, r.yMax, 0f));
+            fourCornersArray[2] = TransformPoint(new Vector3(r.xMax, r.yMax, 0f));
+            fourCornersArray[3] = TransformPoint(new Vector3(r.xMax, r.yMin, 0f));
+        }
+
+        /// <summary>The anchor reference point, in the parent's space (around the parent's pivot); zero without a rect parent.</summary>
+        private Vector2 AnchorReference()
+        {
+            if (!(parent is RectTransform rectParent))
+            {
+                return Vector2.zero;
+            }
+
+            var parentRect = rectParent.rect;
+            var anchor = anchorMin + Vector2.Scale(anchorMax - anchorMin, pivot);
+            return parentRect.position + Vector2.Scale(parentRect.size, anchor);
+        }
+
+        /// <summary>x and y follow from anchoredPosition (a root canvas's from the screen); z is kept.</summary>
+        internal override Vector3 GetLocalPosition()
+        {
+            var z = base.GetLocalPosition().z;
+            if (IsRootCanvas)
+            {
+                return new Vector3(pivot.x * Screen.width, pivot.y * Screen.height, z);
+            }
+
+            var position = AnchorReference() + anchoredPosition;
+            return new Vector3(position.x, position.y, z);
+        }
+
+        internal override void SetLocalPosition(Vector3 value)
+        {
+            base.SetLocalPosition(new Vector3(0f, 0f, value.z));
+            if (!IsRootCanvas)
+            {
+                anchoredPosition = new Vector2(value.x, value.y) - AnchorReference();
+            }
+        }
+
+        /// <summary>Takes the other's anchors, pivot, size and anchored position.</summary>
+        internal void CopyRect(RectTransform other)
+        {
+            anchorMin = other.anchorMin;
+            anchorMax = other.anchorMax;
+            pivot = other.pivot;
+            sizeDelta = other.sizeDelta;
+            anchoredPosition = other.anchoredPosition;
         }
 
         internal override void CopyFrom(Transform other)
@@ -248,10 +338,7 @@ namespace UnityEngine
             base.CopyFrom(other);
             if (other is RectTransform rect)
             {
-                anchorMin = rect.anchorMin;
-                anchorMax = rect.anchorMax;
-                pivot = rect.pivot;
-                sizeDelta = rect.sizeDelta;
+                CopyRect(rect);
             }
         }
     }

@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using ConcreteSharedLogic.src;
 using ConcreteSharedLogic.src.Modules;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
@@ -7,7 +6,6 @@ using SimpleUI.HintShower;
 using SimpleUI.Inventory;
 using SimpleUI.Inventory.Fabriques;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -18,18 +16,28 @@ namespace Tests.Inventory
     {
         private const int Player = PlayerInventoryModule.PlayerInventoryId;
 
-        private static PointerEventData Pointer(float x, float y)
+        /// <summary>The centre of a UI object's rect on the screen.</summary>
+        internal static Vector2 Centre(Component ui)
         {
-            return new PointerEventData(EventSystem.current) { position = new Vector2(x, y) };
+            var corners = new Vector3[4];
+            ((RectTransform)ui.transform).GetWorldCorners(corners);
+            return (corners[0] + corners[2]) / 2;
         }
 
-        /// <summary>What the end of a drag does once the raycast found <paramref name="receiver"/> under the pointer.</summary>
-        private static void DropOn(UIGameItemTouchHandler handler, IGameItemReciever sender, IGameItemReciever receiver)
+        /// <summary>The mouse's left button, pressed or released at a point, and a frame for the input module.</summary>
+        internal static void Mouse(Vector2 at, bool pressed)
         {
-            var hitted = (DragEndHitted)typeof(UIGameItemTouchHandler)
-                .GetField(nameof(UIGameItemTouchHandler.DragEndHitted), BindingFlags.Instance | BindingFlags.NonPublic)
-                .GetValue(handler);
-            hitted(handler.Item, sender, receiver);
+            UnityEngine.Input.SetMousePosition(at);
+            UnityEngine.Input.SetMouseButton(0, pressed);
+            World.Frames(1);
+        }
+
+        /// <summary>The player presses on one object, drags onto the other in the next frame and lets go there.</summary>
+        private static void Drag(Component from, Component to)
+        {
+            Mouse(Centre(from), true);
+            Mouse(Centre(to), true);
+            Mouse(Centre(to), false);
         }
 
         private static InventoryView ShowInventory(params string[] items)
@@ -62,18 +70,17 @@ namespace Tests.Inventory
             using (new World())
             {
                 var cell = InventoryViewTests.Cells(ShowInventory("res_wood"), "Pocket")[0];
-                var touch = cell.GetTouchHandler();
 
-                touch.OnPointerDown(Pointer(200, 150));
+                Mouse(Centre(cell), true);
                 World.Frames(15);
                 Assert.True(SimpleUI.SimpleUI.Instance.Get<HintView>().gameObject.activeSelf);
-                touch.OnPointerUp(Pointer(200, 150));
+                Mouse(Centre(cell), false);
 
                 Assert.Null(SimpleUI.SimpleUI.Instance.Get<HintView>());
                 Assert.True(Selected(cell));
 
-                touch.OnPointerDown(Pointer(200, 150));
-                touch.OnPointerUp(Pointer(200, 150));
+                Mouse(Centre(cell), true);
+                Mouse(Centre(cell), false);
                 Assert.False(Selected(cell));
             }
         }
@@ -83,23 +90,24 @@ namespace Tests.Inventory
         {
             using (new World())
             {
-                var cell = InventoryViewTests.Cells(ShowInventory("tool_axe_stone"), "Pocket")[0];
-                var touch = cell.GetTouchHandler();
+                var view = ShowInventory("tool_axe_stone");
+                var cell = InventoryViewTests.Cells(view, "Pocket")[0];
+                var icon = cell.GetComponentsInChildren<Image>().Single(i => i.name == "Icon");
                 var canvas = SimpleUI.SimpleUI.Instance.transform;
                 var children = canvas.childCount;
 
-                touch.OnPointerDown(Pointer(200, 150));
-                touch.OnDrag(new PointerEventData(EventSystem.current) { position = new Vector2(260, 150), delta = new Vector2(60, 0) });
+                Mouse(Centre(cell), true);
+                Mouse(Centre(cell) + new Vector2(60, 0), true);
 
                 Assert.Equal(children + 1, canvas.childCount);
-                Assert.Equal(new Vector3(260, 150, 0), canvas.GetChild(children).position);
-                Assert.Equal(0f, cell.GetComponent<Image>().color.a);
+                Assert.Equal((Vector3)(Centre(cell) + new Vector2(60, 0)), canvas.GetChild(children).position);
+                Assert.Equal(0f, icon.color.a);
 
-                touch.OnPointerUp(Pointer(260, 150));
-                World.Frames(1);
+                Mouse(Centre(view), true);
+                Mouse(Centre(view), false);
 
                 Assert.Equal(children, canvas.childCount);
-                Assert.Equal(1f, cell.GetComponent<Image>().color.a);
+                Assert.Equal(1f, icon.color.a);
                 Assert.Equal("tool_axe_stone", UnitySharedLogic.Instance.SharedLogic.Get<StoragesModule>().GetAt(Player, 0).ItemId);
             }
         }
@@ -113,21 +121,21 @@ namespace Tests.Inventory
                 var view = ShowInventory("res_wood", "tool_axe_stone", "armor_boots_leather");
                 var pocket = InventoryViewTests.Cells(view, "Pocket");
 
-                DropOn(pocket[0].GetTouchHandler(), pocket[0], pocket[4]);
+                Drag(pocket[0], pocket[4]);
                 Assert.Equal("res_wood", storages.GetAt(Player, 4).ItemId);
                 Assert.True(storages.GetAt(Player, 0).IsEmpty());
 
-                DropOn(pocket[2].GetTouchHandler(), pocket[2], Slot(view, "Helm"));
+                Drag(pocket[2], Slot(view, "Helm"));
                 Assert.Equal("armor_boots_leather", storages.GetAt(Player, 2).ItemId);
-                DropOn(pocket[2].GetTouchHandler(), pocket[2], Slot(view, "Boots"));
+                Drag(pocket[2], Slot(view, "Boots"));
                 Assert.Equal("armor_boots_leather", Slot(view, "Boots").Item.Id);
 
-                DropOn(pocket[1].GetTouchHandler(), pocket[1], Slot(view, "Weapon"));
+                Drag(pocket[1], Slot(view, "Weapon"));
                 var weapon = Slot(view, "Weapon");
                 Assert.Equal("tool_axe_stone", weapon.Item.Id);
                 Assert.True(storages.GetAt(Player, 1).IsEmpty());
 
-                DropOn(weapon.GetComponent<UIGameItemTouchHandler>(), weapon, pocket[7]);
+                Drag(weapon, pocket[7]);
                 Assert.Null(weapon.Item);
                 Assert.Equal("tool_axe_stone", storages.GetAt(Player, 7).ItemId);
             }
@@ -150,15 +158,15 @@ namespace Tests.Inventory
                 var pocket = InventoryViewTests.Cells(view, "Pocket");
                 FabriqueSlot Part(string name) => view.GetComponentsInChildren<FabriqueSlot>().Single(f => f.name == name);
 
-                DropOn(pocket[1].GetTouchHandler(), pocket[1], Part("ResultSlot"));
+                Drag(pocket[1], Part("ResultSlot"));
                 Assert.Equal(3, storages.Count(Player, "res_stone"));
-                DropOn(pocket[0].GetTouchHandler(), pocket[0], Part("ItemSlot"));
+                Drag(pocket[0], Part("ItemSlot"));
                 Assert.Equal(2, storages.GetAt(ovenStorage, 0).Count);
                 Assert.Equal("res_raw_meat", Part("ItemSlot").ItemId);
 
-                DropOn(Part("ItemSlot").GetTouchHandler(), Part("ItemSlot"), pocket[1]);
+                Drag(Part("ItemSlot"), pocket[1]);
                 Assert.Equal(2, storages.GetAt(ovenStorage, 0).Count);
-                DropOn(Part("ItemSlot").GetTouchHandler(), Part("ItemSlot"), pocket[6]);
+                Drag(Part("ItemSlot"), pocket[6]);
                 Assert.Equal(2, storages.GetAt(Player, 6).Count);
                 Assert.True(storages.GetAt(ovenStorage, 0).IsEmpty());
             }

@@ -38,7 +38,7 @@ namespace Tests.WorldMap
                 Assert.Single(onMap.GetComponentsInChildren<OnSpecialIslandIcon>());
                 var rocks = IconOf(scene, "region1_rocks");
                 Assert.Same(Fields.Get<Sprite[]>(rocks, "_images")[1], rocks.GetComponent<Image>().sprite);
-                Assert.Equal(UnityEngine.Camera.main.WorldToScreenPoint(new Vector3(120, -10, -20)), rocks.transform.position);
+                Assert.True(Vector3.Distance(UnityEngine.Camera.main.WorldToScreenPoint(new Vector3(120, -10, -20)), rocks.transform.position) < 0.01f);
 
                 rocks.GetComponent<Button>().onClick.Invoke();
                 World.Frames(30);

@@ -1,5 +1,6 @@
 // Engine stand-in: the uGUI graphics (UnityEngine.UI): Graphic, MaskableGraphic, Image and Text keep their color,
-// sprite, fill and text; nothing is drawn.
+// sprite, fill and text; nothing is drawn. A graphic with raycastTarget (true by default) is hit by the EventSystem's
+// raycast where its rect is.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI

@@ -1,6 +1,7 @@
 // Engine stand-in: the uGUI controls (UnityEngine.UI): Selectable, Button, Toggle, ToggleGroup, Slider and Dropdown keep
-// their values; their events are invoked by code (a test or the host clicks a button with onClick.Invoke()), and
-// setting Toggle.isOn, Slider.value or Dropdown.value to a new value invokes onValueChanged, as in Unity.
+// their values. A pointer click (from the input module) on an active, interactable Button invokes onClick, and on a
+// Toggle flips isOn (a toggle of a group that is on stays on, as with Unity's allowSwitchOff false); setting
+// Toggle.isOn, Slider.value or Dropdown.value to a new value invokes onValueChanged, as in Unity.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -29,7 +30,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Button : Selectable
+    public class Button : Selectable, IPointerClickHandler
     {
         [SerializeField]
         private ButtonClickedEvent _onClick = new ButtonClickedEvent();
@@ -40,13 +41,21 @@ namespace UnityEngine.UI
             set { _onClick = value; }
         }
 
+        public void OnPointerClick(PointerEventData eventData)
+        {
+            if (isActiveAndEnabled && interactable)
+            {
+                _onClick.Invoke();
+            }
+        }
+
         [Serializable]
         public class ButtonClickedEvent : UnityEvent
         {
         }
     }
 
-    public class Toggle : Selectable
+    public class Toggle : Selectable, IPointerClickHandler
     {
         public ToggleEvent onValueChanged = new ToggleEvent();
 
@@ -74,6 +83,14 @@ namespace UnityEngine.UI
                 }
 
                 onValueChanged.Invoke(value);
+            }
+        }
+
+        public void OnPointerClick(PointerEventData eventData)
+        {
+            if (isActiveAndEnabled && interactable && !(_isOn && Group != null))
+            {
+                isOn = !_isOn;
             }
         }
 
