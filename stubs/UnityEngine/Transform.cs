@@ -260,7 +260,40 @@ namespace UnityEngine
         public Vector2 offsetMax => anchoredPosition + Vector2.Scale(sizeDelta, Vector2.one - pivot);
 
         /// <summary>A Canvas with no canvas above it: the screen drives its rect and position.</summary>
-        private bool IsRootCanvas => gameObject != null && gameObject.GetComponent<Canvas>() != null && (parent == null || parent.GetComponentInParent<Canvas>() == null);
+        private bool IsRootCanvas
+        {
+            get
+            {
+                if (!HasCanvas(this))
+                {
+                    return false;
+                }
+
+                for (var t = parent; t != null; t = t.parent)
+                {
+                    if (HasCanvas(t))
+                    {
+                        return false;
+                    }
+                }
+
+                return true;
+            }
+        }
+
+        private static bool HasCanvas(Transform t)
+        {
+            var components = t.gameObject?.Components;
+            for (var i = 0; components != null && i < components.Count; i++)
+            {
+                if (components[i] is Canvas && !components[i].IsDestroyed)
+                {
+                    return true;
+                }
+            }
+
+            return false;
+        }
 
         private Vector2 ParentSize => parent is RectTransform rectParent ? rectParent.rect.size : Vector2.zero;
 

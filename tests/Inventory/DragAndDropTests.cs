@@ -33,7 +33,7 @@ namespace Tests.Inventory
         }
 
         /// <summary>The player presses on one object, drags onto the other in the next frame and lets go there.</summary>
-        private static void Drag(Component from, Component to)
+        internal static void Drag(Component from, Component to)
         {
             Mouse(Centre(from), true);
             Mouse(Centre(to), true);

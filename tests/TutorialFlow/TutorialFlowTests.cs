@@ -9,6 +9,7 @@ using SharedLogic.ConcreteSharedLogic.src.Modules;
 using SimpleUI;
 using SimpleUI.Inventory;
 using Tests.Controls;
+using Tests.Inventory;
 using Tutorial;
 using UnityEngine;
 using System.Linq;
@@ -149,19 +150,23 @@ namespace Tests.TutorialFlow
         }
 
         [Fact]
-        public void OpeningTheInventoryWithTheDoll_ThenClosingIt_LeadsToGathering()
+        public void OpeningTheInventoryWithTheDoll_DraggingTheSpearToTheDoll_ThenClosingIt_LeadsToGathering()
         {
             using (new World())
-            using (var tutor = new Tutor(TutorialStep.OpenInvetory, Vector3.zero))
+            using (new Tutor(TutorialStep.OpenInvetory, Vector3.zero))
             {
                 Assert.True(Ui.Get<ModalBlockerUI>().gameObject.activeSelf);
+                Module<StoragesModule>().Add(PlayerInventoryModule.PlayerInventoryId, "weapon_spear_wood", 1);
 
-                Ui.GetOrCreate<InventoryView>().ShowWtihPlayerDoll();
+                var view = Ui.GetOrCreate<InventoryView>();
+                view.ShowWtihPlayerDoll();
                 World.Frames(1);
-                Assert.NotEqual(TutorialStep.OpenInvetory, Tutor.Step);
+                Assert.Equal(TutorialStep.ItemsEquiping, Tutor.Step);
 
-                tutor.Manager.ChangeStep(TutorialStep.CloseInventory);
+                var spear = InventoryViewTests.Cells(view, "Pocket").First(c => c.Item?.Id == "weapon_spear_wood");
+                DragAndDropTests.Drag(spear, view.GetComponentsInChildren<EquipmentSlot>().Single(s => s.name == "Weapon"));
                 World.Frames(1);
+                Assert.Equal(TutorialStep.CloseInventory, Tutor.Step);
                 Ui.Hide<InventoryView>();
                 World.Frames(1);
                 Assert.Equal(TutorialStep.ResourceCollection, Tutor.Step);

@@ -1,10 +1,12 @@
 // Engine stand-in: StandaloneInputModule (UnityEngine.EventSystems), run each frame by the EventSystem on its object. It
-// reads Input, the touches (a finger pointer per fingerId) or, without touches, mouse button 0 at mousePosition (pointer
-// -1), raycasts at each pointer and, as Unity's module and ExecuteEvents do, sends the events to the first enabled handler
-// up the hierarchy of the top-most hit: pointer down on a press (or a touch first seen), pointer up to the press target
-// on release, a click when released over that target, begin-drag, drag (while the pointer moves) and end-drag to the
-// drag handler found at the press once the pointer is 10 pixels from where it was pressed (Unity's default threshold),
-// and exit and enter as the hit changes. A drag whose handler is not the press target sends that target its pointer up.
+// reads Input: the touches (a pointer per fingerId) or, without touches, mouse button 0 at mousePosition (pointer -1,
+// looked at only in a frame when the mouse moved or its button is held or let go: a shortcut, Unity also raycasts a still
+// mouse). It raycasts at each pointer and, as Unity's module and ExecuteEvents do, sends the events to the first enabled
+// handler up the hierarchy of the top-most hit: pointer down on a press (or a touch first seen), pointer up to the press
+// target on release, a click when released over that target, begin-drag, drag (while the pointer moves) and end-drag to
+// the drag handler found at the press once the pointer is 10 pixels from where it was pressed (Unity's default
+// threshold), and exit and enter as the hit changes. A drag whose handler is not the press target sends that target its
+// pointer up.
 using System;
 using System.Collections.Generic;
 
@@ -37,10 +39,16 @@ namespace UnityEngine.EventSystems
             return _pointers.TryGetValue(pointerId, out var data) && data.pointerEnter != null;
         }
 
+        /// <summary>Only in a frame when the mouse moved, or its button is held or was let go: nothing else changes.</summary>
         private void ProcessMouse()
         {
             Vector2 position = Input.mousePosition;
-            var data = Pointer(MouseId, position, out _);
+            var data = Pointer(MouseId, position, out var created);
+            if (!created && data.position == position && !Input.GetMouseButton(0) && !Input.GetMouseButtonUp(0))
+            {
+                return;
+            }
+
             data.delta = position - data.position;
             data.position = position;
             var target = Raycast(data);
