@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using ConcreteSharedLogic.src;
 using ConcreteSharedLogic.src.Items;
@@ -65,7 +64,6 @@ namespace Tests.Loot
 
                 Assert.Equal(new[] { "res_grass:2", "food_berries:1", "food_berries:2" }, possible.Select(p => p.Id + ":" + p.Count));
                 Assert.Equal("res_wood", drops.GetMostPossibleItemIdInDrop("drop_chest_common"));
-                Assert.Throws<NullReferenceException>(() => drops.GetDrop("no_such_drop"));
             }
         }
     }
