@@ -1,6 +1,4 @@
 using System;
-using System.Reflection;
-using ConcreteSharedLogic.src;
 using Core;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -9,14 +7,16 @@ using UnityEngine.UI;
 namespace Host
 {
     /// <summary>
-    /// The start: the part the Unity player plays. It builds the loading scene "SceneLoader" whenever that scene
-    /// loads, boots the game and runs frames until the loader has made the next scene active, printing the log and
-    /// the loading texts as they change; then it quits, as the player does, and the game saves.
+    /// The start: the part the Unity player plays. It builds each scene whenever that scene loads (see Scenes), boots
+    /// the game and runs frames until the loader has made the next scene active, printing the log and the loading texts
+    /// as they change; then it runs a few more frames, prints where the player and the raft stand, and quits, as the
+    /// player does, and the game saves.
     /// </summary>
     public static class Program
     {
         public const float FrameTime = 1f / 30f;
         private const int MaxFrames = 3000;
+        private const int SettlingFrames = 30;
 
         public static int Main()
         {
@@ -26,11 +26,16 @@ namespace Host
             for (var frame = 0; frame < MaxFrames && !Application.QuitRequested; frame++)
             {
                 Engine.RunFrame(FrameTime);
-                PrintTexts(scene, shown);
+                PrintTexts(scene.Texts, shown);
                 if (SceneManager.GetActiveScene().name != SceneNames.LoadingScene)
                 {
-                    Engine.RunFrame(FrameTime);
+                    for (var settling = 0; settling < SettlingFrames && !Application.QuitRequested; settling++)
+                    {
+                        Engine.RunFrame(FrameTime);
+                    }
+
                     Console.WriteLine("Active scene: " + SceneManager.GetActiveScene().name);
+                    PrintPlaces();
                     Engine.Quit();
                     return 0;
                 }
@@ -41,18 +46,16 @@ namespace Host
             return 1;
         }
 
-        /// <summary>Registers the loading scene and boots the game into it.</summary>
+        /// <summary>Registers the scenes and boots the game into the loading scene.</summary>
         public static LoadingScene Boot()
         {
-            var scene = new LoadingScene();
-            Engine.AddScene(SceneNames.LoadingScene, scene.Build);
+            Scenes.Register();
             Engine.Boot(SceneNames.LoadingScene, typeof(SceneLoader).Assembly);
-            return scene;
+            return Scenes.Loading;
         }
 
-        private static void PrintTexts(LoadingScene scene, string[] shown)
+        private static void PrintTexts(Text[] texts, string[] shown)
         {
-            var texts = new[] { scene.Version, scene.Title, scene.Information };
             for (var i = 0; i < texts.Length; i++)
             {
                 if (texts[i] && texts[i].text != shown[i])
@@ -62,46 +65,21 @@ namespace Host
                 }
             }
         }
-    }
 
-    /// <summary>The objects of the scene "SceneLoader": the loader with its texts and indicator, and the SharedLogic.</summary>
-    public sealed class LoadingScene
-    {
-        public Text Version;
-        public Text Title;
-        public Text Information;
-        public Image Indicator;
-
-        public void Build()
+        /// <summary>Where the player stands (on an island) and the raft: the island's raft, or the raft on the world map.</summary>
+        private static void PrintPlaces()
         {
-            var canvas = new GameObject("Canvas", typeof(Canvas));
-            Version = AddUI<Text>(canvas, "Version");
-            Title = AddUI<Text>(canvas, "Title");
-            Information = AddUI<Text>(canvas, "Information");
-            Indicator = AddUI<Image>(canvas, "LoadingIndicator");
+            var player = GameObject.FindWithTag("Player");
+            if (player)
+            {
+                Console.WriteLine("Player at " + player.transform.position);
+            }
 
-            var loader = new GameObject("SceneLoader");
-            loader.SetActive(false);
-            var component = loader.AddComponent<SceneLoader>();
-            Set(component, "_versionText", Version);
-            Set(component, "_titleText", Title);
-            Set(component, "_informationText", Information);
-            Set(component, "_loadingindicator", Indicator);
-            new GameObject("UnitySharedLogic").AddComponent<UnitySharedLogic>();
-            loader.SetActive(true);
-        }
-
-        private static T AddUI<T>(GameObject canvas, string name) where T : Component
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(canvas.transform, false);
-            return go.AddComponent<T>();
-        }
-
-        /// <summary>What the scene file holds for a serialized field.</summary>
-        private static void Set(object target, string field, object value)
-        {
-            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+            var raft = (Component)UnityEngine.Object.FindObjectOfType<IlsandRaft>() ?? UnityEngine.Object.FindObjectOfType<RaftMover>();
+            if (raft)
+            {
+                Console.WriteLine("Raft at " + raft.transform.position);
+            }
         }
     }
 }

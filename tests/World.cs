@@ -1,6 +1,10 @@
 using System;
 using System.IO;
+using System.Reflection;
+using Core;
+using Host;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 namespace Tests
 {
@@ -22,6 +26,33 @@ namespace Tests
             for (var i = 0; i < count; i++)
             {
                 Engine.RunFrame(1f / 30f);
+            }
+        }
+
+        /// <summary>Starts the game as the host does, as a new process (no scene asked for yet), and runs frames while
+        /// the loader loads the next scene.</summary>
+        public static void Boot()
+        {
+            typeof(SceneLoader).GetField("_sceneToLoad", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+            Program.Boot();
+            WhileLoading();
+        }
+
+        /// <summary>Travels to a scene of the host's through the loader, as the game does.</summary>
+        public static void Load(string scene)
+        {
+            Scenes.Register();
+            SceneLoader.Load(scene);
+            WhileLoading();
+        }
+
+        /// <summary>Runs frames while the loading scene is up, as the loader loads the next scene.</summary>
+        public static void WhileLoading()
+        {
+            Frames(1);
+            for (var frame = 0; frame < 600 && SceneManager.GetActiveScene().name == SceneNames.LoadingScene; frame++)
+            {
+                Frames(1);
             }
         }
 

@@ -1,7 +1,8 @@
-// Engine stand-in: the part of the Unity player that runs scripts. Not a Unity API: the host calls Engine.Boot,
-// Engine.RunFrame and Engine.Quit; the rest calls MonoBehaviour messages, coroutines, Invoke and Destroy as Unity does,
-// runs the physics step (trigger messages) after each FixedUpdate, and steps the navmesh agents and animators of each
-// frame between Update and LateUpdate.
+// Engine stand-in: the part of the Unity player that runs scripts. Not a Unity API: the host calls Engine.AddScene,
+// Engine.Build (objects in the prefab JSON form, as a scene file holds them), Engine.Boot, Engine.RunFrame and
+// Engine.Quit; the rest calls MonoBehaviour messages, coroutines, Invoke and Destroy as Unity does, runs the physics
+// step (trigger messages) after each FixedUpdate, and steps the navmesh agents and animators of each frame between
+// Update and LateUpdate.
 // An exception thrown in a message, a coroutine or an event is logged and the frame goes on.
 using System;
 using System.Collections;
@@ -37,6 +38,16 @@ namespace UnityEngine
         public static void AddScene(string sceneName, Action build)
         {
             SceneManager.AddBuilder(sceneName, build);
+        }
+
+        /// <summary>Builds objects written in the prefab JSON form, as a scene file holds them: the object, with its
+        /// children and their serialized fields, awake and active as its "active" says.</summary>
+        public static GameObject Build(string json)
+        {
+            var template = PrefabLoader.Load(json, "Scene");
+            var built = Object.Instantiate(template);
+            built.name = template.name;
+            return built;
         }
 
         /// <summary>Starts as the Unity player does: runs the BeforeSceneLoad methods, loads the first scene,
@@ -91,7 +102,8 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Sends OnApplicationQuit to every script and destroys every object, as Unity does when the player quits.</summary>
+        /// <summary>Sends OnApplicationQuit to every script and destroys every object, as Unity does when the player quits.
+        /// The scenes given by AddScene are forgotten with them: a host that starts again adds them again.</summary>
         public static void Quit()
         {
             foreach (var behaviour in _behaviours.ToArray().Where(b => b.gameObject.activeInHierarchy))
@@ -109,6 +121,7 @@ namespace UnityEngine
             }
 
             _destroyQueue.Clear();
+            SceneManager.ClearBuilders();
         }
 
         internal static IEnumerable<GameObject> LiveObjects()

@@ -1,5 +1,6 @@
 // Engine stand-in: UnityEngine.SceneManagement. Loading a scene makes it the active scene: the objects not kept by
-// DontDestroyOnLoad are destroyed, then activeSceneChanged and sceneLoaded fire. No scene content is loaded.
+// DontDestroyOnLoad are destroyed, the host's builder for the scene (Engine.AddScene) builds its objects, then
+// activeSceneChanged and sceneLoaded fire. No scene file is read.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -59,6 +60,11 @@ namespace UnityEngine.SceneManagement
         internal static void AddBuilder(string sceneName, Action build)
         {
             _builders[sceneName] = build;
+        }
+
+        internal static void ClearBuilders()
+        {
+            _builders.Clear();
         }
 
         internal static void SetActive(string sceneName)

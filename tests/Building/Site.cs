@@ -6,11 +6,10 @@ using UnityEngine;
 namespace Tests.Building
 {
     /// <summary>
-    /// What the home island holds for building: the raft (a Building tagged "BuildingSite": an immortal foundation
-    /// with a wall on it, an anchor for a floor on its -z side and one for furniture on top), the FurnSaver that keeps
-    /// the furniture, and the building UI (BuildingShower, its open/close button, the build and furniture managers, the
-    /// building list, the furniture tab and list, the upgrade and delete panels, the floor's ghost), beside the HUD and
-    /// the player. Pieces and their anchors are on the layer "Building", furniture anchors on "FurnAnchor".
+    /// The home island (the host's HomeLocation: the raft tagged "BuildingSite", with a wall on its foundation, and the
+    /// FurnSaver) with the building UI (BuildingShower, its open/close button, the build and furniture managers, the
+    /// building list, the furniture tab and list, the upgrade and delete panels, the floor's ghost) in the HUD, up before
+    /// the island loads, as its pieces look the UI up when they wake; and the player.
     /// </summary>
     internal sealed class Site
     {
@@ -62,38 +61,20 @@ namespace Tests.Building
                     "children": [ { "name": "Support", "position": [0, 0, -0.9] } ] } ] } ] }
             """;
 
-        private const string RaftJson = """
-            { "name": "Raft", "tag": "BuildingSite", "components": [ { "type": "Core.Building.Building" }, { "type": "Core.Building.FurnSaver" } ], "children": [
-              { "name": "Foundation", "layer": "Building", "components": [ { "type": "UnityEngine.BoxCollider", "fields": { "size": [2, 0.2, 2] } },
-                { "type": "Core.Building.Stability", "fields": { "_anchorTrans": [], "_stabilityDirections": [], "_isImmortal": true, "_buildID": 1, "_stability": 100 } },
-                { "type": "Core.Building.BuildUnit", "fields": { "_level": 1 } },
-                { "type": "Core.Building.Destroying", "fields": { "_destroyPref": { "ref": "Templates/Debris" } } },
-                { "type": "Core.Interactions.Concrete.BuildUpgradeInteraction", "fields": { "_buildType": "floor" } } ], "children": [
-                { "name": "Wall", "position": [0, 1, 0], "components": [
-                  { "type": "Core.Building.Stability", "fields": { "_anchorTrans": [], "_stabilityDirections": [], "_buildID": 2, "_stability": 50, "_minStability": 15 } },
-                  { "type": "Core.Building.BuildUnit", "fields": { "_level": 1 } },
-                  { "type": "Core.Building.Destroying", "fields": { "_destroyPref": { "ref": "Templates/Debris" } } },
-                  { "type": "Core.Interactions.Concrete.BuildRemoveInteraction", "fields": { "_buildType": "wall" } } ] },
-                { "name": "Anchor", "tag": "Anchor", "layer": "Building", "position": [0, 0, -1], "rotation": [0, 180, 0],
-                  "components": [ { "type": "UnityEngine.BoxCollider", "fields": { "isTrigger": true, "size": [0.5, 0.5, 0.5] } } ] },
-                { "name": "FurnAnchor", "layer": "FurnAnchor", "position": [0.5, 0.15, 0.5],
-                  "components": [ { "type": "UnityEngine.BoxCollider", "fields": { "isTrigger": true, "size": [0.5, 0.1, 0.5] } },
-                    { "type": "Core.Building.FurnAnchor" } ] } ] },
-              { "name": "Templates", "active": false, "children": [ { "name": "Debris", "tag": "Debris" } ] } ] }
-            """;
-
         public readonly BuildingShower Shower;
         public readonly GameObject Raft;
         public readonly GameObject Player;
 
         public Site(Vector3 playerPosition)
         {
-            var stick = Hud.Show().Joystick.GetComponent<CustomJoyStick>();
+            var hud = Hud.Show();
             var ui = Hud.Build(UiJson);
+            ui.transform.SetParent(hud.transform, false);
             Shower = ui.GetComponent<BuildingShower>();
-            Fields.Set(Shower, "_joystick", stick);
+            Fields.Set(Shower, "_joystick", hud.Joystick.GetComponent<CustomJoyStick>());
             ui.SetActive(true);
-            Raft = Hud.Build(RaftJson);
+            Hud.Home();
+            Raft = GameObject.FindWithTag("BuildingSite");
             Player = Hud.Player(playerPosition);
             World.Frames(2);
         }

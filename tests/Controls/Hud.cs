@@ -1,9 +1,10 @@
 using System.Collections.Generic;
-using System.Reflection;
 using CustomInput;
+using Host;
 using UI.PlayerControls;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
 
 namespace Tests.Controls
 {
@@ -21,13 +22,23 @@ namespace Tests.Controls
             return SimpleUI.SimpleUI.Instance.Get<HUDView>();
         }
 
-        private static readonly MethodInfo LoadPrefab = typeof(GameObject).Assembly.GetType("UnityEngine.PrefabLoader")
-            .GetMethod("Load", BindingFlags.Static | BindingFlags.NonPublic);
-
         /// <summary>Builds scene objects written in the prefab form of README.md, as a scene file would hold them.</summary>
         public static GameObject Build(string json)
         {
-            return Object.Instantiate((GameObject)LoadPrefab.Invoke(null, new object[] { json, "Scene" }));
+            return Engine.Build(json);
+        }
+
+        /// <summary>The host's home island, loaded as the loader loads it (unless it is up already).</summary>
+        public static GameObject Home()
+        {
+            if (!Scenes.Home.Root)
+            {
+                Scenes.Register();
+                SceneManager.LoadScene(SceneNames.HomeScene);
+                World.Frames(1);
+            }
+
+            return Scenes.Home.Root;
         }
 
         public static GameObject Player(Vector3 position)

@@ -1,11 +1,10 @@
-using System;
-using System.Reflection;
 using ConcreteSharedLogic.Modules;
 using ConcreteSharedLogic.src;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using SharedLogic.Core;
 using SimpleUI.YesNoDialog;
 using Tests.Equipment;
+using Tests.WorldMap;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -84,12 +83,7 @@ namespace Tests.Energy
             using (var clock = new SyncedClock())
             {
                 Energy.SpendEnergy(10);
-                Fields.Component<EnergyManager>("EnergyManager").gameObject.SetActive(true);
-                var ui = Fields.Component<EnergyUI>("EnergyUI");
-                Fields.Set(ui, "_counter", Fields.Component<TextMeshProUGUI>("Counter", ui.transform));
-                Fields.Set(ui, "_timeLeft", Fields.Component<TextMeshProUGUI>("TimeLeft", ui.transform));
-                Fields.Set(ui, "_fillImage", Fields.Component<Image>("Fill", ui.transform));
-                ui.gameObject.SetActive(true);
+                var ui = WorldMapScene.Load().GetComponentInChildren<EnergyUI>();
                 clock.Advance(60_000);
 
                 World.Frames(1);
@@ -102,24 +96,10 @@ namespace Tests.Energy
             }
         }
 
-        /// <summary>The refill popup as the world map scene holds it.</summary>
-        private static EnergyRecovery BuildEnergyRecovery()
+        /// <summary>The world map's refill popup.</summary>
+        private static EnergyRecovery EnergyRecovery()
         {
-            var popUp = Fields.Component<EnergyRecovery>("EnergyRecovery");
-            var settings = Activator.CreateInstance(typeof(PopUp).GetNestedType("PoUpSettings", BindingFlags.NonPublic));
-            Fields.Set(settings, "PanelToMove", Fields.Component<RectTransform>("Panel", popUp.transform));
-            Fields.Set(popUp, "_popUpSettings", settings);
-            foreach (var button in new[] { "_buyButton", "_watchAdButton", "_modalBlockerButton", "_closeButton" })
-            {
-                Fields.Set(popUp, button, Fields.Component<Button>(button, popUp.transform));
-            }
-
-            var watchAd = Fields.Get<Button>(popUp, "_watchAdButton");
-            var indicator = Fields.Component<StartTripButtonUI>("Indicator", watchAd.transform);
-            Fields.Set(indicator, "_cover", indicator.gameObject.AddComponent<Image>());
-            Fields.Set(popUp, "_watchAdButtonActiveIndicator", indicator);
-            Fields.Set(popUp, "_watchAdObject", watchAd.gameObject);
-            return popUp;
+            return WorldMapScene.Load().GetComponentInChildren<EnergyRecovery>(true);
         }
 
         [Fact]
@@ -130,7 +110,7 @@ namespace Tests.Energy
             {
                 var money = Logic.Get<MoneyModule>();
                 Energy.SpendEnergy(50);
-                var popUp = BuildEnergyRecovery();
+                var popUp = EnergyRecovery();
                 var buy = Fields.Get<Button>(popUp, "_buyButton");
 
                 popUp.Show();
@@ -155,7 +135,7 @@ namespace Tests.Energy
             using (new SyncedClock())
             {
                 Energy.SpendEnergy(50);
-                var popUp = BuildEnergyRecovery();
+                var popUp = EnergyRecovery();
                 popUp.Show();
 
                 Fields.Get<Button>(popUp, "_watchAdButton").onClick.Invoke();

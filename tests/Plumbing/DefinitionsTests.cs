@@ -27,7 +27,7 @@ namespace Tests.Plumbing
             Assert.Null(Definitions.TryGetClone<GameItem>("no_such_item"));
             Assert.Throws<Exception>(() => Definitions.Get<GameItem>("no_such_item"));
 
-            Assert.Equal(2, Definitions.GetAll<IslandChests>().Count);
+            Assert.Equal(3, Definitions.GetAll<IslandChests>().Count);
             Assert.Equal(8, ((IslandChests)Definitions.GetIIslandSpawnable("chest_rare")).Slots);
             Assert.Equal("chest_rare", Definitions.Get<IslandChests>(c => c.Slots == 8).Id);
             Assert.Contains("res_wood_key", Definitions.GetAllLocalizeKeys());

@@ -1,5 +1,4 @@
 using System.IO;
-using System.Reflection;
 using ConcreteSharedLogic;
 using ConcreteSharedLogic.src;
 using ConcreteSharedLogic.src.Modules;
@@ -7,7 +6,6 @@ using Core;
 using Core.Character;
 using Core.Character.InputSpace;
 using Core.Interactions.Concrete;
-using Host;
 using MiniMap;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using UI.PlayerControls;
@@ -21,23 +19,10 @@ namespace Tests.Plumbing
     /// the progress, J5) and the new scene's objects.</summary>
     public class SceneLoaderTests
     {
-        private static readonly FieldInfo SceneToLoad = typeof(SceneLoader).GetField("_sceneToLoad", BindingFlags.Static | BindingFlags.NonPublic);
-
-        private static void FramesWhileLoading()
-        {
-            World.Frames(1);
-            for (var frame = 0; frame < 600 && SceneManager.GetActiveScene().name == SceneNames.LoadingScene; frame++)
-            {
-                World.Frames(1);
-            }
-        }
-
-        /// <summary>Boots a new player; the loader's static target of a previous boot in this process is forgotten.</summary>
+        /// <summary>Boots a new player into the home island.</summary>
         private static void BootNewPlayer()
         {
-            SceneToLoad.SetValue(null, null);
-            Program.Boot();
-            FramesWhileLoading();
+            World.Boot();
             Assert.Equal(SceneNames.HomeScene, SceneManager.GetActiveScene().name);
         }
 
@@ -46,25 +31,18 @@ namespace Tests.Plumbing
         {
             using (var world = new World())
             {
-                try
-                {
-                    BootNewPlayer();
-                    var core = UnitySharedLogic.Instance.SharedLogic;
-                    core.Get<PlayerInventoryModule>().Add("res_stone", 4);
+                BootNewPlayer();
+                var core = UnitySharedLogic.Instance.SharedLogic;
+                core.Get<PlayerInventoryModule>().Add("res_stone", 4);
 
-                    SceneLoader.Load(SceneNames.WorldMap);
-                    var saved = ConcreteSLCreater.CreateNewSharedLogic(File.ReadAllBytes(Path.Combine(world.DataPath, "save.bin")));
-                    Assert.Equal(4, saved.Get<StoragesModule>().Count(PlayerInventoryModule.PlayerInventoryId, "res_stone"));
+                SceneLoader.Load(SceneNames.WorldMap);
+                var saved = ConcreteSLCreater.CreateNewSharedLogic(File.ReadAllBytes(Path.Combine(world.DataPath, "save.bin")));
+                Assert.Equal(4, saved.Get<StoragesModule>().Count(PlayerInventoryModule.PlayerInventoryId, "res_stone"));
 
-                    FramesWhileLoading();
-                    Assert.Equal(SceneNames.WorldMap, SceneManager.GetActiveScene().name);
-                    Assert.Equal(SceneNames.WorldMap, SceneNames.CurrentScene);
-                    Assert.Equal(1, core.Get<StatisticModule>().GetStatisticCount(ActionType.Travel, SceneNames.WorldMap));
-                }
-                finally
-                {
-                    SceneToLoad.SetValue(null, null);
-                }
+                World.WhileLoading();
+                Assert.Equal(SceneNames.WorldMap, SceneManager.GetActiveScene().name);
+                Assert.Equal(SceneNames.WorldMap, SceneNames.CurrentScene);
+                Assert.Equal(1, core.Get<StatisticModule>().GetStatisticCount(ActionType.Travel, SceneNames.WorldMap));
             }
         }
 
@@ -73,36 +51,20 @@ namespace Tests.Plumbing
         {
             using (new World())
             {
-                try
-                {
-                    BootNewPlayer();
-                    var first = UnitySharedLogic.Instance;
-                    first.SharedLogic.Get<IslandObjectsModule>().ExitIsland(SceneNames.HomeScene);
-                    first.Save();
-                    PlayerInput.IsLockMove = true;
+                BootNewPlayer();
+                var first = UnitySharedLogic.Instance;
+                first.SharedLogic.Get<IslandObjectsModule>().ExitIsland(SceneNames.HomeScene);
+                first.Save();
+                PlayerInput.IsLockMove = true;
 
-                    SceneLoader.FullReload();
-                    FramesWhileLoading();
+                SceneLoader.FullReload();
+                World.WhileLoading();
 
-                    Assert.Equal(SceneNames.WorldMap, SceneManager.GetActiveScene().name);
-                    Assert.False(first);
-                    Assert.NotSame(first, UnitySharedLogic.Instance);
-                    Assert.False(PlayerInput.IsLockMove);
-                }
-                finally
-                {
-                    SceneToLoad.SetValue(null, null);
-                }
+                Assert.Equal(SceneNames.WorldMap, SceneManager.GetActiveScene().name);
+                Assert.False(first);
+                Assert.NotSame(first, UnitySharedLogic.Instance);
+                Assert.False(PlayerInput.IsLockMove);
             }
-        }
-
-        /// <summary>What the scene "HomeLocation" holds for the loader: the spawn points and the main camera.</summary>
-        private static void BuildHomeScene()
-        {
-            var spawn = new GameObject("PlayerSpawn") { tag = "PlayerSpawn" };
-            spawn.transform.position = new Vector3(3, 1, 4);
-            new GameObject("RaftSpawn") { tag = "RaftSpawn" };
-            new GameObject("Camera", typeof(Camera)) { tag = "MainCamera" };
         }
 
         [Fact]
@@ -116,7 +78,7 @@ namespace Tests.Plumbing
 
                 UnitySharedLogic.Instance.DeleteSave();
                 Assert.False(File.Exists(Path.Combine(world.DataPath, "save.bin")));
-                FramesWhileLoading();
+                World.WhileLoading();
 
                 Assert.Equal(SceneNames.HomeScene, SceneManager.GetActiveScene().name);
                 Assert.Equal(0, UnitySharedLogic.Instance.SharedLogic.Get<StoragesModule>().Count(PlayerInventoryModule.PlayerInventoryId, "res_wood"));
@@ -128,24 +90,16 @@ namespace Tests.Plumbing
         {
             using (new World())
             {
-                Engine.AddScene(SceneNames.HomeScene, BuildHomeScene);
-                try
-                {
-                    BootNewPlayer();
-                    var spawn = GameObject.FindWithTag("PlayerSpawn");
-                    var raftRoot = GameObject.FindWithTag("RaftSpawn");
+                BootNewPlayer();
+                var spawn = GameObject.FindWithTag("PlayerSpawn");
+                var raftRoot = GameObject.FindWithTag("RaftSpawn");
 
-                    var player = Object.FindObjectOfType<PlayerInput>();
-                    Assert.Equal(spawn.transform.position, player.transform.position);
-                    Assert.Equal(1, raftRoot.transform.childCount);
-                    var origin = Camera.main.GetComponent<MiniMapReceiver>();
-                    Assert.True(origin._isOrigin);
-                    Assert.True(SimpleUI.SimpleUI.Instance.Get<HUDView>().gameObject.activeSelf);
-                }
-                finally
-                {
-                    Engine.AddScene(SceneNames.HomeScene, () => { });
-                }
+                var player = Object.FindObjectOfType<PlayerInput>();
+                Assert.Equal(spawn.transform.position, player.transform.position);
+                Assert.Equal(1, raftRoot.transform.childCount);
+                var origin = Camera.main.GetComponent<MiniMapReceiver>();
+                Assert.True(origin._isOrigin);
+                Assert.True(SimpleUI.SimpleUI.Instance.Get<HUDView>().gameObject.activeSelf);
             }
         }
 
@@ -154,31 +108,23 @@ namespace Tests.Plumbing
         {
             using (new World())
             {
-                Engine.AddScene(SceneNames.HomeScene, BuildHomeScene);
-                try
-                {
-                    BootNewPlayer();
-                    var core = UnitySharedLogic.Instance.SharedLogic;
-                    core.Get<PlayerInventoryModule>().Add("res_stone", 9);
-                    var islands = core.Get<IslandObjectsModule>();
-                    islands.RegisterDeath(SharedVector3.FromVector(new Vector3(7, 0, -2)));
+                BootNewPlayer();
+                var core = UnitySharedLogic.Instance.SharedLogic;
+                core.Get<PlayerInventoryModule>().Add("res_stone", 9);
+                var islands = core.Get<IslandObjectsModule>();
+                islands.RegisterDeath(SharedVector3.FromVector(new Vector3(7, 0, -2)));
 
-                    islands.RessurectForFree();
-                    SceneLoader.Load();
-                    FramesWhileLoading();
+                islands.RessurectForFree();
+                SceneLoader.Load();
+                World.WhileLoading();
 
-                    Assert.Equal(SceneNames.HomeScene, SceneManager.GetActiveScene().name);
-                    var corpse = Object.FindObjectOfType<DeadPlayer>();
-                    Assert.Equal(new Vector3(7, 0, -2), corpse.transform.position);
-                    var box = corpse.GetComponent<BoxInteraction>();
-                    Assert.Equal(islands.GetDieInfo().InventoryId, box.Id);
-                    Assert.Equal(9, core.Get<StoragesModule>().Count(box.Id, "res_stone"));
-                    Assert.Equal(0, core.Get<StoragesModule>().Count(PlayerInventoryModule.PlayerInventoryId, "res_stone"));
-                }
-                finally
-                {
-                    Engine.AddScene(SceneNames.HomeScene, () => { });
-                }
+                Assert.Equal(SceneNames.HomeScene, SceneManager.GetActiveScene().name);
+                var corpse = Object.FindObjectOfType<DeadPlayer>();
+                Assert.Equal(new Vector3(7, 0, -2), corpse.transform.position);
+                var box = corpse.GetComponent<BoxInteraction>();
+                Assert.Equal(islands.GetDieInfo().InventoryId, box.Id);
+                Assert.Equal(9, core.Get<StoragesModule>().Count(box.Id, "res_stone"));
+                Assert.Equal(0, core.Get<StoragesModule>().Count(PlayerInventoryModule.PlayerInventoryId, "res_stone"));
             }
         }
     }

@@ -1,12 +1,9 @@
 using System.Linq;
-using System.Reflection;
 using ConcreteSharedLogic.Modules;
 using ConcreteSharedLogic.src.Modules;
-using Host;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using SharedLogic.SharedLogic.src.Core;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Tests.Shop
@@ -17,15 +14,11 @@ namespace Tests.Shop
         private const string Death = "SpecialOfferDeathPack";
         private const long Hour = 3600 * 1000;
 
-        /// <summary>The world map's offer manager, as the scene holds it: its badges go under it.</summary>
+        /// <summary>The world map's offer manager (loading the map already checks the offers once).</summary>
         private static SpecialOfferManager OfferManager()
         {
             global::SimpleUI.SimpleUI.Instance.Preload<ShopManagerUI>();
-            var manager = new GameObject("SpecialOffers").AddComponent<SpecialOfferManager>();
-            var fields = BindingFlags.NonPublic | BindingFlags.Instance;
-            typeof(SpecialOfferManager).GetField("_specialOfferContent", fields).SetValue(manager, manager.transform);
-            typeof(SpecialOfferManager).GetField("_specialOfferObject", fields).SetValue(manager, Resources.Load<GameObject>("UI/Shop/SpecialOfferItemHUD"));
-            return manager;
+            return WorldMap.WorldMapScene.Load().GetComponentInChildren<SpecialOfferManager>();
         }
 
         private static SpecialOfferModule OfferOnShow(string offerId)
@@ -81,15 +74,15 @@ namespace Tests.Shop
         {
             using (new ShopWorld())
             {
-                Shop.Get<ExperienceModule>().AddExp(100);
                 var manager = OfferManager();
+                Shop.Get<ExperienceModule>().AddExp(100);
 
                 Assert.True(manager.SetSpecialOffers());
 
                 var offers = Shop.Get<SpecialOfferModule>();
                 Assert.True(offers.IsOfferActive(Starter));
                 Assert.True(offers.GetTimerObject(Starter).IsOfferShowed);
-                Assert.Equal(1, manager.transform.childCount);
+                Assert.Equal(1, Fields.Get<Transform>(manager, "_specialOfferContent").childCount);
                 Assert.True(global::SimpleUI.SimpleUI.Instance.Get<SpecialOfferUI>().gameObject.activeSelf);
                 Assert.True(ShopManagerUI.Instance.NeedUpdate);
             }
@@ -104,6 +97,7 @@ namespace Tests.Shop
         {
             using (new ShopWorld())
             {
+                var manager = OfferManager();
                 Shop.Get<ExperienceModule>().AddExp(exp);
                 Shop.Get<StatisticModule>().StoreStatitic(ActionType.ItemBought, Starter, starterBought);
                 if (diedLastTime)
@@ -117,7 +111,7 @@ namespace Tests.Shop
                     offers.GetTimerObject(Death).StartTime = SharedTime.GetTimestamp() - 6 * Hour;
                 }
 
-                Assert.Equal(started != null, OfferManager().SetSpecialOffers());
+                Assert.Equal(started != null, manager.SetSpecialOffers());
                 Assert.Equal(new[] { started }.Where(id => id != null), new[] { Starter, Death }.Where(offers.IsOfferActive));
             }
         }
@@ -127,9 +121,9 @@ namespace Tests.Shop
         {
             using (new ShopWorld())
             {
+                var manager = OfferManager();
                 Shop.Get<ExperienceModule>().AddExp(100);
                 Shop.Get<StatisticModule>().StoreTempStats(TemporaryStats.IsDeadLastTime, "1");
-                var manager = OfferManager();
                 var offers = Shop.Get<SpecialOfferModule>();
 
                 manager.SetSpecialOffers();
@@ -212,23 +206,14 @@ namespace Tests.Shop
         {
             using (new World())
             {
-                BootToNextScene();
+                World.Boot();
                 Shop.Get<TutorialModule>().SetStep(TutorialStep.Completed);
                 Engine.Quit();
 
-                BootToNextScene();
+                World.Boot();
 
                 Assert.False(Shop.StateOf<ProVersionState>(Shop.Get<ProVersionModule>()).StartGiftSended);
                 Assert.Equal(0, Shop.Mail("bag_leather"));
-            }
-        }
-
-        private static void BootToNextScene()
-        {
-            Program.Boot();
-            for (var frame = 0; frame < 600 && SceneManager.GetActiveScene().name == SceneNames.LoadingScene; frame++)
-            {
-                World.Frames(1);
             }
         }
     }

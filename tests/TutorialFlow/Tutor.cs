@@ -10,9 +10,9 @@ using UnityEngine;
 namespace Tests.TutorialFlow
 {
     /// <summary>
-    /// The home island as its scene holds it for the tutorial: the HUD with the tutorial's manager over its buttons
-    /// (TutorialManager, TutorialButtonsManager, GestureManager), the borders, the targets (the start chest, the enemy
-    /// spawn place, the building places) and the player standing at the given place.
+    /// The home island for the tutorial: the HUD with the tutorial's manager over its buttons (TutorialManager,
+    /// TutorialButtonsManager, GestureManager), the host's HomeLocation (Scene is its object holding the borders and the
+    /// targets) and the player standing at the given place.
     /// </summary>
     internal sealed class Tutor : IDisposable
     {
@@ -23,23 +23,6 @@ namespace Tests.TutorialFlow
                 { "type": "Tutorial.GestureManager", "fields": { "_swipeGesturePref": { "ref": "Gestures/Swipe" },
                   "_moveGesturePref": { "ref": "Gestures/Move" }, "_buttonGesturePref": { "ref": "Gestures/Button" } } } ],
               "children": [ { "name": "Gestures", "active": false, "children": [ { "name": "Swipe" }, { "name": "Move" }, { "name": "Button" } ] } ] }
-            """;
-
-        private const string SceneJson = """
-            { "name": "Home", "components": [
-                { "type": "Tutorial.BorderManager", "fields": { "_borderUnits": [ { "Step": "OpenShop", "_borderObj": { "ref": "ShopBorder" },
-                  "_spawnPoint": { "ref": "Targets/StartChest" } } ] } },
-                { "type": "Tutorial.TargetManager", "fields": { "_tutTargetPref": { "ref": "Marks/Target" }, "_tutEffectPrefs": { "ref": "Marks/Effect" },
-                  "_targetUnits": [ { "_name": "StartChest", "_targetObj": { "ref": "Targets/StartChest" } },
-                    { "_name": "EnemySpawnPlace", "_targetObj": { "ref": "Targets/EnemySpawnPlace" } },
-                    { "_name": "BuildingPlace_0", "_targetObj": { "ref": "Targets/BuildingPlace_0" } },
-                    { "_name": "BuildingPlace_1", "_targetObj": { "ref": "Targets/BuildingPlace_1" } } ] } } ],
-              "children": [
-                { "name": "ShopBorder", "active": false },
-                { "name": "Targets", "children": [ { "name": "StartChest", "position": [0, 0, 10] }, { "name": "EnemySpawnPlace", "position": [5, 0, 0] },
-                  { "name": "BuildingPlace_0", "position": [0, 0, -20] }, { "name": "BuildingPlace_1", "position": [2, 0, -20] } ] },
-                { "name": "Marks", "active": false, "children": [ { "name": "Target", "tag": "TutorTarget", "components": [ { "type": "Tutorial.TargetMoverRotator" } ] },
-                  { "name": "Effect" } ] } ] }
             """;
 
         private static readonly (string Name, string Path)[] Buttons =
@@ -56,10 +39,10 @@ namespace Tests.TutorialFlow
 
         public Tutor(TutorialStep step, Vector3 playerPosition, string scene = "HomeLocation", Action<TutorialManager> beforeStart = null)
         {
-            SceneNames.CurrentScene = scene;
             Module.SetStep(step);
             Hud = Controls.Hud.Show();
-            Scene = Controls.Hud.Build(SceneJson);
+            Scene = Controls.Hud.Home().GetComponentInChildren<TargetManager>().gameObject;
+            SceneNames.CurrentScene = scene;
             Player = Controls.Hud.Player(playerPosition);
             var tutorial = Controls.Hud.Build(ManagerJson);
             tutorial.transform.SetParent(Hud.transform, false);

@@ -93,9 +93,9 @@ namespace Tests.WorldMap
                 var inventory = Logic.Get<PlayerInventoryModule>();
                 inventory.Add("res_wood", 10);
                 inventory.Add("res_stone", 6);
-                var trader = new GameObject("Trader").AddComponent<TraderInteraction>();
+                World.Load("TraderIsland");
 
-                trader.Run(new GameObject("Player"));
+                Object.FindObjectOfType<TraderInteraction>().Run(GameObject.FindWithTag("Player"));
                 World.Frames(1);
 
                 var view = global::SimpleUI.SimpleUI.Instance.Get<InventoryView>().gameObject;

@@ -187,8 +187,8 @@ namespace Tests.WorldMap
                 Assert.Equal("15", Text(scene, "Canvas/StartTrip/Panel/Energy"));
                 Assert.Equal(2, Find(scene, "Canvas/StartTrip/Panel/Resources").childCount);
                 var requirements = Find(scene, "Canvas/StartTrip/Panel/Requirements/Content");
-                Assert.Equal("<color=#FFFFFF>1<color=#E2DBC8>/1", Text(requirements.GetChild(0).gameObject, "Count"));
-                Assert.Equal("<color=#FF0000>0<color=#E2DBC8>/1", Text(requirements.GetChild(1).gameObject, "Count"));
+                Assert.Equal("<color=#FFFFFF>1<color=#E2DBC8>/1", Text(requirements.GetChild(0).gameObject, "Counter"));
+                Assert.Equal("<color=#FF0000>0<color=#E2DBC8>/1", Text(requirements.GetChild(1).gameObject, "Counter"));
                 var pips = Find(scene, "Canvas/StartTrip/Panel/Difficulty");
                 Assert.Equal(new[] { 1f, 1f, 0.2f }, new[] { 0, 1, 2 }.Select(i => pips.GetChild(i).GetComponent<UnityEngine.UI.Image>().color.a));
             }

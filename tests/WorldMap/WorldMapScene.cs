@@ -1,7 +1,7 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using Host;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -10,19 +10,10 @@ using UnityEngine.UI;
 namespace Tests.WorldMap
 {
     /// <summary>
-    /// What a scene of the game would hold, built from the stand-in's prefab JSON (scenes are not written), and the
-    /// saved state of a module, which a test sets to stand for time gone by.
+    /// Paths into a scene's objects, and the saved state of a module, which a test sets to stand for time gone by.
     /// </summary>
     internal static class Scene
     {
-        public static GameObject Build(string json)
-        {
-            var loader = typeof(GameObject).Assembly.GetType("UnityEngine.PrefabLoader");
-            var template = (GameObject)loader.GetMethod("Load", BindingFlags.Static | BindingFlags.NonPublic)
-                .Invoke(null, new object[] { json, "Scene" });
-            return UnityEngine.Object.Instantiate(template);
-        }
-
         public static Transform Find(GameObject root, string path)
         {
             var t = root.transform;
@@ -64,151 +55,16 @@ namespace Tests.WorldMap
         }
     }
 
-    /// <summary>
-    /// The world map scene "globalMap_1": the map camera, the raft, the islands of Export.json with their icons, the
-    /// travel and region managers, the event-island controller and the map canvas with the start-trip panel.
-    /// </summary>
+    /// <summary>The host's world map scene "globalMap_1".</summary>
     internal static class WorldMapScene
     {
-        /// <summary>Loads the scene as the loader does, runs a few frames, and gives the scene's root. Later loads of the
-        /// scene (by other tests) build nothing again.</summary>
+        /// <summary>Loads the scene as the loader does, runs a few frames, and gives the scene's root.</summary>
         public static GameObject Load()
         {
-            GameObject root = null;
-            Engine.AddScene(SceneNames.WorldMap, () => root = Scene.Build(Json));
+            Scenes.Register();
             SceneManager.LoadScene(SceneNames.WorldMap);
             World.Frames(3);
-            Engine.AddScene(SceneNames.WorldMap, () => { });
-            return root;
+            return Scenes.Map.Root;
         }
-
-        private static string Island(string name, string key, string region, string icon, float x, float z, string extra = "",
-            string type = "AreaIsland", string components = "", bool shown = true)
-        {
-            return $@"{{ ""name"": ""{name}"", ""tag"": ""Island"", ""position"": [{x}, 0, {z}], ""components"": [
-                {{ ""type"": ""UnityEngine.BoxCollider"" }},
-                {{ ""type"": ""{type}"", ""fields"": {{ ""nameKey"": ""{key}"", ""_region"": ""{region}"",
-                    ""_onIslandIcon"": {{ ""ref"": ""Canvas/Templates/{icon}"" }}, ""_islandModel"": {{ ""ref"": ""Islands/{name}/Model"" }} }} }}{components} ],
-              ""children"": [ {{ ""name"": ""Model"", ""active"": {(shown ? "true" : "false")},
-                ""components"": [ {{ ""type"": ""UnityEngine.MeshRenderer"" }} ] }}{extra} ] }}";
-        }
-
-        private static string Text(string name, string extra = "")
-        {
-            return $@"{{ ""name"": ""{name}"", ""rect"": true, ""components"": [ {{ ""type"": ""TMPro.TextMeshProUGUI"" }} ]{extra} }}";
-        }
-
-        private static string Button(string name, string children = "")
-        {
-            return $@"{{ ""name"": ""{name}"", ""rect"": true, ""components"": [ {{ ""type"": ""UnityEngine.UI.Image"" }},
-                {{ ""type"": ""UnityEngine.UI.Button"" }} ], ""children"": [ {children} ] }}";
-        }
-
-        private const string Pips = @"{ ""name"": ""Pip"", ""rect"": true, ""components"": [ { ""type"": ""UnityEngine.UI.Image"" }, { ""type"": ""DifficultImage"" } ] }";
-
-        private static readonly string Json = $@"{{
-  ""name"": ""globalMap_1"",
-  ""children"": [
-    {{ ""name"": ""Canvas"", ""rect"": true,
-      ""components"": [
-        {{ ""type"": ""UnityEngine.Canvas"" }},
-        {{ ""type"": ""GlobalMapUI"", ""fields"": {{ ""_backpackButton"": {{ ""ref"": ""Canvas/Backpack"" }},
-            ""_buttonOnIsland"": {{ ""ref"": ""Canvas/IslandButton"" }}, ""_startTripUi"": {{ ""ref"": ""Canvas/StartTrip"" }},
-            ""_onMapUi"": {{ ""ref"": ""Canvas/OnMap"" }} }} }},
-        {{ ""type"": ""EnergyManager"" }} ],
-      ""children"": [
-        {{ ""name"": ""OnMap"", ""rect"": true }},
-        {Button("Backpack")},
-        {{ ""name"": ""IslandButton"", ""rect"": true,
-          ""components"": [ {{ ""type"": ""OnIslandButtonUI"", ""fields"": {{ ""_energyPanel"": {{ ""ref"": ""Canvas/IslandButton/Button/Energy"" }},
-            ""_textEnergyCounter"": {{ ""ref"": ""Canvas/IslandButton/Button/Energy"" }}, ""_enterPanel"": {{ ""ref"": ""Canvas/IslandButton/Button/Enter"" }},
-            ""_travelEnterText"": {{ ""ref"": ""Canvas/IslandButton/Button/Enter"" }}, ""_button"": {{ ""ref"": ""Canvas/IslandButton/Button"" }},
-            ""_energyRecoveryPanel"": {{ ""ref"": ""Canvas/EnergyRecovery"" }} }} }} ],
-          ""children"": [ {Button("Button", Text("Energy") + ", " + Text("Enter"))} ] }},
-        {{ ""name"": ""StartTrip"", ""rect"": true,
-          ""components"": [ {{ ""type"": ""StartTripUI"", ""fields"": {{
-            ""_startTripPanel"": {{ ""ref"": ""Canvas/StartTrip/Panel"" }}, ""_closeTripButton"": {{ ""ref"": ""Canvas/StartTrip/Panel/Close"" }},
-            ""_backgroundCloseTripButton"": {{ ""ref"": ""Canvas/StartTrip/Panel/Background"" }},
-            ""_startTripButton"": {{ ""ref"": ""Canvas/StartTrip/Panel/Start"" }}, ""_startFastTripButton"": {{ ""ref"": ""Canvas/StartTrip/Panel/Fast"" }},
-            ""_travelTime"": {{ ""ref"": ""Canvas/StartTrip/Panel/Time"" }}, ""_energyTravelTime"": {{ ""ref"": ""Canvas/StartTrip/Panel/FastTime"" }},
-            ""_energyCounter"": {{ ""ref"": ""Canvas/StartTrip/Panel/Energy"" }}, ""_islandResContent"": {{ ""ref"": ""Canvas/StartTrip/Panel/Resources"" }},
-            ""_difficultContent"": {{ ""ref"": ""Canvas/StartTrip/Panel/Difficulty"" }},
-            ""_islandRequirementsPanel"": {{ ""ref"": ""Canvas/StartTrip/Panel/Requirements"" }},
-            ""_islandRequirementsContent"": {{ ""ref"": ""Canvas/StartTrip/Panel/Requirements/Content"" }},
-            ""_islandRequirementPrefab"": {{ ""ref"": ""Canvas/Templates/Resource"" }}, ""_energyRecoveryPanel"": {{ ""ref"": ""Canvas/EnergyRecovery"" }},
-            ""_islandName"": {{ ""ref"": ""Canvas/StartTrip/Panel/Name"" }}, ""_islandDescription"": {{ ""ref"": ""Canvas/StartTrip/Panel/Description"" }},
-            ""_islandImage"": {{ ""ref"": ""Canvas/StartTrip/Panel/Image"" }}, ""_neededTextKey"": {{ ""ref"": ""Canvas/StartTrip/Panel/Needed"" }} }} }} ],
-          ""children"": [ {{ ""name"": ""Panel"", ""rect"": true, ""children"": [
-            {Button("Close")}, {Button("Background")}, {Button("Start")}, {Button("Fast")},
-            {Text("Time")}, {Text("FastTime")}, {Text("Energy")}, {Text("Name")}, {Text("Description")}, {Text("Needed")},
-            {{ ""name"": ""Image"", ""rect"": true, ""components"": [ {{ ""type"": ""UnityEngine.UI.Image"" }} ] }},
-            {{ ""name"": ""Resources"", ""rect"": true }},
-            {{ ""name"": ""Difficulty"", ""rect"": true, ""children"": [ {Pips}, {Pips}, {Pips} ] }},
-            {{ ""name"": ""Requirements"", ""rect"": true, ""children"": [ {{ ""name"": ""Content"", ""rect"": true }} ] }} ] }} ] }},
-        {{ ""name"": ""EnergyRecovery"", ""rect"": true, ""active"": false,
-          ""components"": [ {{ ""type"": ""EnergyRecovery"", ""fields"": {{
-            ""_popUpSettings"": {{ ""PanelToMove"": {{ ""ref"": ""Canvas/EnergyRecovery/Panel"" }}, ""DisableAtEnd"": true, ""HidePos"": [0, -1500] }},
-            ""_watchAdObject"": {{ ""ref"": ""Canvas/EnergyRecovery/Panel/WatchAd"" }}, ""_buyButton"": {{ ""ref"": ""Canvas/EnergyRecovery/Panel/Buy"" }},
-            ""_watchAdButton"": {{ ""ref"": ""Canvas/EnergyRecovery/Panel/WatchAd"" }}, ""_modalBlockerButton"": {{ ""ref"": ""Canvas/EnergyRecovery/Panel/Blocker"" }},
-            ""_closeButton"": {{ ""ref"": ""Canvas/EnergyRecovery/Panel/Close"" }},
-            ""_watchAdButtonActiveIndicator"": {{ ""ref"": ""Canvas/EnergyRecovery/Panel/WatchAd"" }} }} }} ],
-          ""children"": [ {{ ""name"": ""Panel"", ""rect"": true, ""children"": [ {Button("Buy")}, {Button("Blocker")}, {Button("Close")},
-            {{ ""name"": ""WatchAd"", ""rect"": true, ""components"": [ {{ ""type"": ""UnityEngine.UI.Image"" }}, {{ ""type"": ""UnityEngine.UI.Button"" }},
-              {{ ""type"": ""StartTripButtonUI"", ""fields"": {{ ""_cover"": {{ ""ref"": ""Canvas/EnergyRecovery/Panel/WatchAd"" }} }} }} ] }} ] }} ] }},
-        {{ ""name"": ""BoatTimer"", ""rect"": true, ""components"": [ {{ ""type"": ""OnPlayerBoatUI"", ""fields"": {{ ""_timerText"": {{ ""ref"": ""Canvas/BoatTimer/Text"" }} }} }} ],
-          ""children"": [ {Text("Text")} ] }},
-        {{ ""name"": ""Destination"", ""rect"": true, ""components"": [ {{ ""type"": ""DestinationTitleUI"", ""fields"": {{
-            ""_destinationTitle"": {{ ""ref"": ""Canvas/Destination/Title"" }}, ""_destinationName"": {{ ""ref"": ""Canvas/Destination/Name"" }} }} }} ],
-          ""children"": [ {Text("Title")}, {Text("Name")} ] }},
-        {{ ""name"": ""DeathIndicator"", ""rect"": true, ""components"": [ {{ ""type"": ""Core.GlobalMap.DeathIndicator"", ""fields"": {{
-            ""_content"": {{ ""ref"": ""Canvas/DeathIndicator/Content"" }}, ""_timer"": {{ ""ref"": ""Canvas/DeathIndicator/Content/Timer"" }},
-            ""_deathIcon"": {{ ""asset"": ""Atlasses/death_icon"" }} }} }} ],
-          ""children"": [ {{ ""name"": ""Content"", ""rect"": true, ""children"": [ {Text("Timer")} ] }} ] }},
-        {{ ""name"": ""AimOnPlayer"", ""rect"": true, ""components"": [ {{ ""type"": ""UnityEngine.UI.Button"" }},
-            {{ ""type"": ""AimOnPlayerUI"", ""fields"": {{ ""_button"": {{ ""ref"": ""Canvas/AimOnPlayer"" }} }} }} ] }},
-        {{ ""name"": ""Offers"", ""rect"": true }},
-        {{ ""name"": ""Templates"", ""rect"": true, ""active"": false, ""children"": [
-          {{ ""name"": ""IslandIcon"", ""rect"": true, ""components"": [ {{ ""type"": ""UnityEngine.UI.Image"" }}, {{ ""type"": ""UnityEngine.UI.Button"" }},
-            {{ ""type"": ""OnIslandIcon"", ""fields"": {{ ""_images"": [ {{ ""asset"": ""Atlasses/difficult_1"" }}, {{ ""asset"": ""Atlasses/difficult_2"" }},
-              {{ ""asset"": ""Atlasses/difficult_3"" }} ] }} }} ] }},
-          {{ ""name"": ""SpecialIcon"", ""rect"": true, ""components"": [ {{ ""type"": ""UnityEngine.UI.Image"" }}, {{ ""type"": ""UnityEngine.UI.Button"" }},
-            {{ ""type"": ""OnSpecialIslandIcon"", ""fields"": {{ ""_sprite"": {{ ""asset"": ""Atlasses/special_island"" }} }} }} ] }},
-          {{ ""name"": ""IslandTimer"", ""rect"": true, ""components"": [ {{ ""type"": ""UnityEngine.UI.Button"" }},
-            {{ ""type"": ""OnIslandTimer"", ""fields"": {{ ""_text"": {{ ""ref"": ""Canvas/Templates/IslandTimer/Text"" }} }} }} ], ""children"": [ {Text("Text")} ] }},
-          {{ ""name"": ""Resource"", ""rect"": true, ""components"": [ {{ ""type"": ""ResourceUIElement"", ""fields"": {{
-            ""_itemImage"": {{ ""ref"": ""Canvas/Templates/Resource/Icon"" }}, ""_backGround"": {{ ""ref"": ""Canvas/Templates/Resource"" }},
-            ""_counterText"": {{ ""ref"": ""Canvas/Templates/Resource/Count"" }} }} }}, {{ ""type"": ""UnityEngine.UI.Image"" }} ],
-            ""children"": [ {{ ""name"": ""Icon"", ""rect"": true, ""components"": [ {{ ""type"": ""UnityEngine.UI.Image"" }} ] }}, {Text("Count")} ] }},
-          {{ ""name"": ""Offer"", ""rect"": true }} ] }} ] }},
-    {{ ""name"": ""Main Camera"", ""tag"": ""MainCamera"", ""rotation"": [37, 0, 0],
-      ""components"": [ {{ ""type"": ""UnityEngine.Camera"", ""fields"": {{ ""fieldOfView"": 14 }} }}, {{ ""type"": ""CameraMover"" }} ] }},
-    {{ ""name"": ""Raft"", ""components"": [ {{ ""type"": ""UnityEngine.LineRenderer"" }},
-      {{ ""type"": ""RaftMover"", ""fields"": {{ ""_renderer"": {{ ""ref"": ""Raft"" }} }} }} ] }},
-    {{ ""name"": ""Islands"", ""children"": [
-      {Island("Home", "region1_home", "FirstRegion", "SpecialIcon", 0, 0,
-          @", { ""name"": ""Pointer"", ""components"": [ { ""type"": ""GlobalMapPointerReciever"", ""fields"": { ""_targetWorldOffset"": [0, 3, 0] } } ] }",
-          components: @", { ""type"": ""Core.GlobalMap.IslandPointerModifier"" }")},
-      {Island("Forest", "region1_forest", "FirstRegion", "IslandIcon", 60, 40)},
-      {Island("Rocks", "region1_rocks", "FirstRegion", "IslandIcon", 120, -20)},
-      {Island("Lighthouse", "region1_lighthouse", "FirstRegion", "SpecialIcon", 40, -60)},
-      {Island("Trader", "region1_trader", "FirstRegion", "SpecialIcon", -50, 50,
-          @", { ""name"": ""Timer"", ""components"": [ { ""type"": ""RandomIslandTimer"", ""fields"": { ""_timerPrefab"": { ""ref"": ""Canvas/Templates/IslandTimer"" } } } ] }",
-          "AreaIslandRandom", shown: false)},
-      {Island("Volcano", "region2_volcano", "SecondRegion", "IslandIcon", 200, 0)} ] }},
-    {{ ""name"": ""TravelManager"", ""components"": [ {{ ""type"": ""TravelManager"", ""fields"": {{ ""_allIslands"": [
-      {{ ""ref"": ""Islands/Home"" }}, {{ ""ref"": ""Islands/Forest"" }}, {{ ""ref"": ""Islands/Rocks"" }}, {{ ""ref"": ""Islands/Lighthouse"" }},
-      {{ ""ref"": ""Islands/Trader"" }}, {{ ""ref"": ""Islands/Volcano"" }} ] }} }} ] }},
-    {{ ""name"": ""AreaManager"", ""components"": [ {{ ""type"": ""AreaManager"", ""fields"": {{ ""_areas"": [
-      {{ ""AreaName"": ""FirstRegion"", ""AreaEnabled"": true, ""MaxX"": 150, ""MinX"": -80, ""MaxZ"": 80, ""MinZ"": -80, ""LookPoint"": [40, 0, 0],
-        ""_regionMaterial"": {{ ""asset"": ""Materials/region1"" }} }},
-      {{ ""AreaName"": ""SecondRegion"", ""AreaEnabled"": false, ""NeededLighthouse"": ""region1_lighthouse"", ""MaxX"": 260, ""MinX"": 150,
-        ""MaxZ"": 80, ""MinZ"": -80, ""LookPoint"": [200, 0, 0], ""_regionMaterial"": {{ ""asset"": ""Materials/region2"" }} }} ] }} }} ] }},
-    {{ ""name"": ""Events"", ""components"": [ {{ ""type"": ""RandomIslandGenerator"" }},
-      {{ ""type"": ""SpecialOfferManager"", ""fields"": {{ ""_specialOfferContent"": {{ ""ref"": ""Canvas/Offers"" }},
-        ""_specialOfferObject"": {{ ""ref"": ""Canvas/Templates/Offer"" }} }} }},
-      {{ ""type"": ""GlobalMapEventsController"", ""fields"": {{ ""_specialOfferManager"": {{ ""ref"": ""Events"" }},
-        ""_randomIslandGenerator"": {{ ""ref"": ""Events"" }} }} }} ] }}
-  ]
-}}";
     }
 }
