@@ -28,6 +28,9 @@ namespace Tests
         public void Dispose()
         {
             Engine.Quit();
+            // The next world starts with no finger on the screen and no scene loaded.
+            Input.SetTouches();
+            SceneNames.CurrentScene = null;
             if (Directory.Exists(DataPath))
             {
                 Directory.Delete(DataPath, true);

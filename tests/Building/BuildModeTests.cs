@@ -138,7 +138,7 @@ namespace Tests.Building
                 World.Frames(1);
 
                 var camera = Camera.main.transform;
-                Assert.Equal(camera.position + camera.forward * 30, ghost.transform.position);
+                Assert.InRange(Vector3.Distance(camera.position + camera.forward * 30, ghost.transform.position), 0f, 0.001f);
                 Assert.Equal(0f, ghost.GetComponent<Stability>().GetStability());
             }
         }

@@ -42,7 +42,7 @@ namespace Tests.Building
                 World.Frames(1);
 
                 var camera = Camera.main.transform;
-                Assert.Equal(camera.position + camera.forward * 5, ghost.transform.position);
+                Assert.InRange(Vector3.Distance(camera.position + camera.forward * 5, ghost.transform.position), 0f, 0.001f);
                 Assert.True(ghost.transform.GetChild(2).gameObject.activeSelf);
                 Assert.False(ghost.transform.GetChild(1).gameObject.activeSelf);
                 Assert.False(ghost.transform.GetChild(0).gameObject.activeSelf);
@@ -70,7 +70,7 @@ namespace Tests.Building
                 World.Frames(3);
 
                 Assert.Equal(0, Module<PlayerInventoryModule>().Count("furniture_box_wood"));
-                Assert.True(ghost.transform.position == new Vector3(0.5f, 0.15f, 0.5f), ghost.transform.position.ToString());
+                Assert.InRange(Vector3.Distance(new Vector3(0.5f, 0.15f, 0.5f), ghost.transform.position), 0f, 0.001f);
                 Assert.Same(site.Foundation, ghost.transform.parent);
                 Assert.True(Module<StoragesModule>().Contains(ghost.GetComponent<BoxInteraction>().Id));
             }

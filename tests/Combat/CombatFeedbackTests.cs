@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Core.Character.InputSpace;
 using Core.Stats;
-using CustomInput;
 using SimpleUI;
 using TMPro;
 using Tests.Interactions;
@@ -50,19 +49,15 @@ namespace Tests.Combat
                 var indicators = GameRig.Hud().GetComponentInChildren<AimingIndicators>();
                 GameObject Icon(string name) => Fields.Get<GameObject>(indicators, name);
                 var finder = player.GetComponent<PlayerTargetFinder>();
-                var aiming = CustomButton.AllButtons1["Aiming"];
 
-                aiming.Press();
-                World.Frames(2);
+                Controls.Hud.Tap("Aiming");
                 Assert.True(finder.IsActive());
                 Assert.Null(finder.GetTargetTrans());
                 Assert.True(Icon("_greenAimIcon").activeSelf);
                 Assert.True(Icon("_noTarget").activeSelf);
                 Assert.False(Icon("_noActive").activeSelf);
 
-                aiming.Release();
-                aiming.Press();
-                World.Frames(2);
+                Controls.Hud.Tap("Aiming");
                 Assert.False(finder.IsActive());
                 Assert.True(Icon("_noActive").activeSelf);
                 Assert.False(Icon("_greenAimIcon").activeSelf);

@@ -15,7 +15,7 @@ namespace Tests.Controls
                 World.Frames(1);
                 var attack = CustomButton.AllButtons1["Attack"];
 
-                attack.OnPointerDown(Hud.Pointer());
+                Hud.Finger(Hud.Centre(attack));
                 Assert.True(attack.GetButton());
                 World.Frames(1);
                 Assert.True(attack.GetButtonDown());
@@ -23,7 +23,7 @@ namespace Tests.Controls
                 Assert.False(attack.GetButtonDown());
                 Assert.True(attack.GetButton());
 
-                attack.OnPointerUp(Hud.Pointer());
+                Hud.Finger(Hud.Centre(attack), TouchPhase.Ended);
                 Assert.False(attack.GetButton());
                 World.Frames(1);
                 Assert.True(attack.GetButtonUp());
@@ -39,7 +39,7 @@ namespace Tests.Controls
             {
                 Hud.Show();
                 var attack = CustomButton.AllButtons1["Attack"];
-                attack.OnPointerDown(Hud.Pointer());
+                Hud.Finger(Hud.Centre(attack));
 
                 attack.gameObject.SetActive(false);
                 World.Frames(1);
@@ -93,28 +93,20 @@ namespace Tests.Controls
         }
 
         [Fact]
-        public void Joystick_HeldWhileAFingerIsDown_ReleasedWhenNoneIs()
+        public void Joystick_DraggedByAFinger_HeldWhileItIsDown_ReleasedWhenNoneIs()
         {
             using (new World())
             {
                 var stick = Hud.Show().Joystick.GetComponent<CustomJoyStick>();
                 World.Frames(1);
-                stick.OnPointerDown(Hud.Pointer(300, 200));
-                stick.OnDrag(Hud.Pointer(300, 280));
-                UnityEngine.Input.SetTouches(new Touch());
-                try
-                {
-                    World.Frames(1);
-                    Assert.Equal(1f, CustomAxis.AllAxis["Vertical"].GetAxisValue(), 3);
+                Hud.Finger(Hud.Centre(stick));
+                Hud.Finger(Hud.Centre(stick) + new Vector2(0, 80), TouchPhase.Moved);
+                World.Frames(1);
+                Assert.Equal(1f, CustomAxis.AllAxis["Vertical"].GetAxisValue(), 3);
 
-                    UnityEngine.Input.SetTouches();
-                    World.Frames(1);
-                    Assert.Equal(0f, CustomAxis.AllAxis["Vertical"].GetAxisValue());
-                }
-                finally
-                {
-                    UnityEngine.Input.SetTouches();
-                }
+                UnityEngine.Input.SetTouches();
+                World.Frames(1);
+                Assert.Equal(0f, CustomAxis.AllAxis["Vertical"].GetAxisValue());
             }
         }
 
@@ -137,18 +129,18 @@ namespace Tests.Controls
         {
             using (new World())
             {
-                var pad = Hud.Show().Touchpad.GetComponent<CustomTouchPad>();
+                Hud.Show();
                 World.Frames(1);
-                var drag = Hud.Pointer();
-                drag.delta = new Vector2(10, -4);
+                var onThePad = new Vector2(1300, 700);
 
-                pad.OnPointerDown(drag);
+                Hud.Finger(onThePad);
+                Hud.Finger(onThePad + new Vector2(20, -8), TouchPhase.Moved);
 
                 // delta × 0.15 × the sensitivity setting (5 by default) / 5
-                Assert.Equal(1.5f, CustomAxis.AllAxis["Mouse X"].GetAxisValue(), 3);
-                Assert.Equal(-0.6f, CustomAxis.AllAxis["Mouse Y"].GetAxisValue(), 3);
+                Assert.Equal(3f, CustomAxis.AllAxis["Mouse X"].GetAxisValue(), 3);
+                Assert.Equal(-1.2f, CustomAxis.AllAxis["Mouse Y"].GetAxisValue(), 3);
                 World.Frames(2);
-                Assert.Equal(1.5f, CustomAxis.AllAxis["Mouse X"].GetAxisValue(), 3);
+                Assert.Equal(3f, CustomAxis.AllAxis["Mouse X"].GetAxisValue(), 3);
                 World.Frames(1);
                 Assert.Equal(0f, CustomAxis.AllAxis["Mouse X"].GetAxisValue());
                 Assert.Equal(0f, CustomAxis.AllAxis["Mouse Y"].GetAxisValue());

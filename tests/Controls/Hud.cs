@@ -43,13 +43,35 @@ namespace Tests.Controls
             return new PointerEventData(EventSystem.current) { position = new Vector2(x, y) };
         }
 
-        /// <summary>A tap on a HUD button: down in one frame, up in the next.</summary>
+        /// <summary>The centre of a UI object's rect on the screen.</summary>
+        public static Vector2 Centre(Component ui)
+        {
+            var corners = new Vector3[4];
+            ((RectTransform)ui.transform).GetWorldCorners(corners);
+            return (corners[0] + corners[2]) / 2;
+        }
+
+        /// <summary>One finger on the screen for a frame (Began presses there, Moved drags it there, Ended lifts it),
+        /// then held still there until the next.</summary>
+        public static void Finger(Vector2 at, TouchPhase phase = TouchPhase.Began)
+        {
+            Input.SetTouches(new Touch { position = at, phase = phase });
+            World.Frames(1);
+            Input.SetTouches(phase == TouchPhase.Ended ? new Touch[0] : new[] { new Touch { position = at, phase = TouchPhase.Stationary } });
+        }
+
+        /// <summary>A tap on a HUD control: a finger down on its centre in one frame, up in the next, and a frame that
+        /// sees the release.</summary>
+        public static void Tap(GameObject control)
+        {
+            Finger(Centre(control.transform));
+            Finger(Centre(control.transform), TouchPhase.Ended);
+            World.Frames(1);
+        }
+
         public static void Tap(string button)
         {
-            CustomButton.AllButtons1[button].OnPointerDown(Pointer());
-            World.Frames(1);
-            CustomButton.AllButtons1[button].OnPointerUp(Pointer());
-            World.Frames(1);
+            Tap(CustomButton.AllButtons1[button].gameObject);
         }
     }
 

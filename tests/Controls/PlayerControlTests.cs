@@ -22,12 +22,11 @@ namespace Tests.Controls
                 var stick = Hud.Show().Joystick.GetComponent<CustomJoyStick>();
                 var player = Hud.Player(Vector3.zero);
                 World.Frames(1);
-                stick.OnPointerDown(Hud.Pointer(300, 200));
-                stick.OnDrag(Hud.Pointer(260, 260));
-                UnityEngine.Input.SetTouches(new Touch());
+                Hud.Finger(Hud.Centre(stick));
+                Hud.Finger(Hud.Centre(stick) + new Vector2(-40, 60), TouchPhase.Moved);
                 try
                 {
-                    World.Frames(31);
+                    World.Frames(30);
                     Assert.Equal(0.75f, AnimatorValue(player, AnimatorHashes.Vert), 3);
                     Assert.Equal(-0.5f, AnimatorValue(player, AnimatorHashes.Hor), 3);
                     Assert.Equal(2.25f, player.transform.position.z, 0.05f);
@@ -44,7 +43,6 @@ namespace Tests.Controls
                 finally
                 {
                     PlayerInput.IsLockMove = false;
-                    UnityEngine.Input.SetTouches();
                 }
             }
         }
@@ -61,7 +59,7 @@ namespace Tests.Controls
                 var isAttack = typeof(CharacterAttacker).GetField("_isAttack", BindingFlags.Instance | BindingFlags.NonPublic);
                 Assert.False((bool)isAttack.GetValue(attacker));
 
-                CustomButton.AllButtons1["Attack"].OnPointerDown(Hud.Pointer());
+                Hud.Finger(Hud.Centre(CustomButton.AllButtons1["Attack"]));
                 World.Frames(1);
 
                 Assert.True((bool)isAttack.GetValue(attacker));
@@ -89,7 +87,7 @@ namespace Tests.Controls
         }
 
         [Fact]
-        public void LookAtTarget_TurnsTheViewToIt_AndLetsGoWhenCleared()
+        public void LookAtTarget_TurnsTheViewToIt_AndOnceClearedATouchpadDragTurnsIt()
         {
             using (new World())
             {
@@ -108,9 +106,16 @@ namespace Tests.Controls
                 Assert.Equal(0f, target.z, 1);
 
                 player.GetComponent<PlayerInput>().SetLookAtTarget(null);
-                CustomAxis.AllAxis["Mouse X"].Value = -30f;
-                World.Frames(10);
-                Assert.Equal(10f, player.GetComponent<CharacterMover>().GetTargetPos().z, 1);
+                var onThePad = new Vector2(1800, 700);
+                Hud.Finger(onThePad);
+                for (var i = 1; i <= 4; i++)
+                {
+                    Hud.Finger(onThePad - new Vector2(200 * i, 0), TouchPhase.Moved);
+                }
+
+                World.Frames(3);
+                // Each frame the finger moves 200 pixels to the left, and the two after the last, turn the view 9 degrees.
+                Assert.Equal(10f * Mathf.Sin(54 * Mathf.Deg2Rad), player.GetComponent<CharacterMover>().GetTargetPos().z, 1);
             }
         }
 

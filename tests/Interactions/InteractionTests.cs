@@ -1,7 +1,6 @@
 using Core.Character.InputSpace;
 using Core.Interactions;
 using Core.Interactions.Concrete;
-using CustomInput;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -10,13 +9,6 @@ namespace Tests.Interactions
 {
     public class InteractionTests
     {
-        private static void Click(string button)
-        {
-            CustomButton.AllButtons1[button].Press();
-            CustomButton.AllButtons1[button].Release();
-            World.Frames(1);
-        }
-
         [Fact]
         public void ASelectedInteraction_ShowsItsIconAndEmphasis_AndChangingTheModeDropsIt()
         {
@@ -84,13 +76,13 @@ namespace Tests.Interactions
                 var spinner = Object.FindObjectOfType<global::SimpleUI.AutoHarvestUI>().transform.GetChild(0);
                 Assert.False(harvester.enabled);
 
-                Click("AutoHarvest");
+                Controls.Hud.Tap("AutoHarvest");
                 var turned = spinner.localRotation;
                 World.Frames(1);
                 Assert.True(harvester.enabled);
                 Assert.NotEqual(turned, spinner.localRotation);
 
-                Click("AutoHarvest");
+                Controls.Hud.Tap("AutoHarvest");
                 Assert.False(harvester.enabled);
             }
         }

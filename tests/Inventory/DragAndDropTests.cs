@@ -5,6 +5,7 @@ using SharedLogic.ConcreteSharedLogic.src.Modules;
 using SimpleUI.HintShower;
 using SimpleUI.Inventory;
 using SimpleUI.Inventory.Fabriques;
+using Tests.Controls;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -15,14 +16,6 @@ namespace Tests.Inventory
     public class DragAndDropTests
     {
         private const int Player = PlayerInventoryModule.PlayerInventoryId;
-
-        /// <summary>The centre of a UI object's rect on the screen.</summary>
-        internal static Vector2 Centre(Component ui)
-        {
-            var corners = new Vector3[4];
-            ((RectTransform)ui.transform).GetWorldCorners(corners);
-            return (corners[0] + corners[2]) / 2;
-        }
 
         /// <summary>The mouse's left button, pressed or released at a point, and a frame for the input module.</summary>
         internal static void Mouse(Vector2 at, bool pressed)
@@ -35,9 +28,9 @@ namespace Tests.Inventory
         /// <summary>The player presses on one object, drags onto the other in the next frame and lets go there.</summary>
         internal static void Drag(Component from, Component to)
         {
-            Mouse(Centre(from), true);
-            Mouse(Centre(to), true);
-            Mouse(Centre(to), false);
+            Mouse(Hud.Centre(from), true);
+            Mouse(Hud.Centre(to), true);
+            Mouse(Hud.Centre(to), false);
         }
 
         private static InventoryView ShowInventory(params string[] items)
@@ -71,16 +64,16 @@ namespace Tests.Inventory
             {
                 var cell = InventoryViewTests.Cells(ShowInventory("res_wood"), "Pocket")[0];
 
-                Mouse(Centre(cell), true);
+                Mouse(Hud.Centre(cell), true);
                 World.Frames(15);
                 Assert.True(SimpleUI.SimpleUI.Instance.Get<HintView>().gameObject.activeSelf);
-                Mouse(Centre(cell), false);
+                Mouse(Hud.Centre(cell), false);
 
                 Assert.Null(SimpleUI.SimpleUI.Instance.Get<HintView>());
                 Assert.True(Selected(cell));
 
-                Mouse(Centre(cell), true);
-                Mouse(Centre(cell), false);
+                Mouse(Hud.Centre(cell), true);
+                Mouse(Hud.Centre(cell), false);
                 Assert.False(Selected(cell));
             }
         }
@@ -96,15 +89,15 @@ namespace Tests.Inventory
                 var canvas = SimpleUI.SimpleUI.Instance.transform;
                 var children = canvas.childCount;
 
-                Mouse(Centre(cell), true);
-                Mouse(Centre(cell) + new Vector2(60, 0), true);
+                Mouse(Hud.Centre(cell), true);
+                Mouse(Hud.Centre(cell) + new Vector2(60, 0), true);
 
                 Assert.Equal(children + 1, canvas.childCount);
-                Assert.Equal((Vector3)(Centre(cell) + new Vector2(60, 0)), canvas.GetChild(children).position);
+                Assert.Equal((Vector3)(Hud.Centre(cell) + new Vector2(60, 0)), canvas.GetChild(children).position);
                 Assert.Equal(0f, icon.color.a);
 
-                Mouse(Centre(view), true);
-                Mouse(Centre(view), false);
+                Mouse(Hud.Centre(view), true);
+                Mouse(Hud.Centre(view), false);
 
                 Assert.Equal(children, canvas.childCount);
                 Assert.Equal(1f, icon.color.a);

@@ -49,7 +49,7 @@ namespace Tests.Inventory
                 Assert.Equal(20, pocket[0].GetCount());
                 Assert.Equal(7, pocket[2].GetCount());
 
-                var close = DragAndDropTests.Centre(view.GetComponentsInChildren<Button>().Single(b => b.name == "Close"));
+                var close = Controls.Hud.Centre(view.GetComponentsInChildren<Button>().Single(b => b.name == "Close"));
                 DragAndDropTests.Mouse(close, true);
                 DragAndDropTests.Mouse(close, false);
                 Assert.False(view.gameObject.activeSelf);

@@ -2,7 +2,6 @@ using System;
 using System.Reflection;
 using ConcreteSharedLogic.src;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
-using Tests.Controls;
 using Tutorial;
 using UI.PlayerControls;
 using UnityEngine;
@@ -10,21 +9,12 @@ using UnityEngine;
 namespace Tests.TutorialFlow
 {
     /// <summary>
-    /// The home island as its scene holds it for the tutorial: the HUD with the tutorial's manager over its buttons
-    /// (TutorialManager, TutorialButtonsManager, GestureManager), the borders, the targets (the start chest, the enemy
-    /// spawn place, the building places) and the player standing at the given place.
+    /// The home island as its scene holds it for the tutorial: the borders, the targets (the start chest, the enemy
+    /// spawn place, the building places) and the building site, with the HUD, whose tutorial part (TutorialManager,
+    /// TutorialButtonsManager, GestureManager) leads the steps, and the player standing at the given place.
     /// </summary>
     internal sealed class Tutor : IDisposable
     {
-        private const string ManagerJson = """
-            { "name": "Tutorial", "rect": true, "active": false, "components": [
-                { "type": "Tutorial.TutorialManager", "fields": { "_tutButtonsManager": { "ref": "" }, "_tutGestureManager": { "ref": "" } } },
-                { "type": "Tutorial.TutorialButtonsManager" },
-                { "type": "Tutorial.GestureManager", "fields": { "_swipeGesturePref": { "ref": "Gestures/Swipe" },
-                  "_moveGesturePref": { "ref": "Gestures/Move" }, "_buttonGesturePref": { "ref": "Gestures/Button" } } } ],
-              "children": [ { "name": "Gestures", "active": false, "children": [ { "name": "Swipe" }, { "name": "Move" }, { "name": "Button" } ] } ] }
-            """;
-
         private const string SceneJson = """
             { "name": "Home", "components": [
                 { "type": "Tutorial.BorderManager", "fields": { "_borderUnits": [ { "Step": "OpenShop", "_borderObj": { "ref": "ShopBorder" },
@@ -42,44 +32,22 @@ namespace Tests.TutorialFlow
                   { "name": "Effect" } ] } ] }
             """;
 
-        private static readonly (string Name, string Path)[] Buttons =
-        {
-            ("Sneak", "Sit"), ("Auto", "AutoHarvest"), ("AutoBody", "AutoHarvest"), ("Inventory", "Inventory"), ("Craft", "Craft"),
-            ("Shop", "Shop"), ("Aiming", "MainActionButtons/Aiming"), ("Interaction", "MainActionButtons/Interact"),
-            ("Raft", "Raft"), ("Joystick", "Joystick"), ("Touchpad", "Touchpad")
-        };
-
         public readonly HUDView Hud;
         public readonly TutorialManager Manager;
         public readonly GameObject Scene;
-        public readonly GameObject Player;
+        public readonly Building.Site Site;
 
-        public Tutor(TutorialStep step, Vector3 playerPosition, string scene = "HomeLocation", Action<TutorialManager> beforeStart = null)
+        public Tutor(TutorialStep step, Vector3 playerPosition, string scene = "HomeLocation")
         {
             SceneNames.CurrentScene = scene;
             Module.SetStep(step);
-            Hud = Controls.Hud.Show();
             Scene = Controls.Hud.Build(SceneJson);
-            Player = Controls.Hud.Player(playerPosition);
-            var tutorial = Controls.Hud.Build(ManagerJson);
-            tutorial.transform.SetParent(Hud.transform, false);
-            Manager = tutorial.GetComponent<TutorialManager>();
-            Manager.AttackButtonRect = Find("MainActionButtons/Attack").GetComponent<RectTransform>();
-            var unitType = typeof(TutorialButtonsManager).GetNestedType("ButtonUnit", BindingFlags.NonPublic);
-            var units = Array.CreateInstance(unitType, Buttons.Length);
-            for (var i = 0; i < Buttons.Length; i++)
-            {
-                var unit = Activator.CreateInstance(unitType);
-                Fields.Set(unit, "_name", Buttons[i].Name);
-                Fields.Set(unit, "_mainButtonContainer", Find(Buttons[i].Path));
-                units.SetValue(unit, i);
-            }
-
-            Fields.Set(tutorial.GetComponent<TutorialButtonsManager>(), "_buttonUnits", units);
-            beforeStart?.Invoke(Manager);
-            tutorial.SetActive(true);
-            World.Frames(1);
+            Hud = Controls.Hud.Show();
+            Manager = Hud.GetComponentInChildren<TutorialManager>();
+            Site = new Building.Site(playerPosition);
         }
+
+        public GameObject Player => Site.Player;
 
         public static TutorialModule Module => UnitySharedLogic.Instance.SharedLogic.Get<TutorialModule>();
 
@@ -110,7 +78,6 @@ namespace Tests.TutorialFlow
         public void Dispose()
         {
             // The steps hook these static events and unhook them only on leaving the step.
-            SceneNames.CurrentScene = null;
             Core.Character.InputSpace.PlayerInput.IsLockMove = false;
             Core.Building.BuildUnit.OnTutorBuild = () => { };
             Core.Building.FurnUnit.OnTutorBuild = () => { };

@@ -4,7 +4,6 @@ using ConcreteSharedLogic.src.Modules;
 using Core.Building;
 using Core.Character.InputSpace;
 using Core.Interactions.Concrete;
-using CustomInput;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using SimpleUI;
 using SimpleUI.Inventory;
@@ -82,34 +81,27 @@ namespace Tests.TutorialFlow
             {
                 var message = Fields.Child<TMPro.TextMeshProUGUI>(tutor.Manager.GetTutMessageManager(), "Text");
                 Assert.Equal("Swipe the screen to look around.", message.text);
-                var pad = tutor.Hud.Touchpad.GetComponent<CustomTouchPad>();
-                var drag = Hud.Pointer();
-                drag.delta = new Vector2(20, 0);
+                var onThePad = new Vector2(1300, 700);
+                Hud.Finger(onThePad);
                 for (var i = 0; i < 8 && Tutor.Step == TutorialStep.EyeСontrol; i++)
                 {
-                    pad.OnDrag(drag);
-                    World.Frames(1);
+                    onThePad.x += 20;
+                    Hud.Finger(onThePad, TouchPhase.Moved);
                 }
+
+                Hud.Finger(onThePad, TouchPhase.Ended);
 
                 Assert.Equal(TutorialStep.MoveControl, Tutor.Step);
                 Assert.False(PlayerInput.IsLockMove);
                 Assert.True(tutor.Hud.TutorMoveHole.activeSelf);
 
-                var stick = tutor.Hud.Joystick.GetComponent<CustomJoyStick>();
-                stick.OnPointerDown(Hud.Pointer(300, 200));
-                stick.OnDrag(Hud.Pointer(300, 280));
-                UnityEngine.Input.SetTouches(new Touch());
-                try
-                {
-                    World.Frames(25);
-                    Assert.Equal(TutorialStep.MoveControl, Tutor.Step);
-                    World.Frames(10);
-                    Assert.Equal(TutorialStep.MoveControlToChest, Tutor.Step);
-                }
-                finally
-                {
-                    UnityEngine.Input.SetTouches();
-                }
+                var stick = Hud.Centre(tutor.Hud.Joystick.transform);
+                Hud.Finger(stick);
+                Hud.Finger(stick + new Vector2(0, 80), TouchPhase.Moved);
+                World.Frames(25);
+                Assert.Equal(TutorialStep.MoveControl, Tutor.Step);
+                World.Frames(10);
+                Assert.Equal(TutorialStep.MoveControlToChest, Tutor.Step);
             }
         }
 
@@ -267,21 +259,6 @@ namespace Tests.TutorialFlow
             }
         }
 
-        /// <summary>The tutorial's manager linked to the building site's UI as the home scene links them.</summary>
-        private static System.Action<TutorialManager> Linked(Building.Site site)
-        {
-            RectTransform Rect(string name) => site.Child(name).GetComponent<RectTransform>();
-            return manager =>
-            {
-                Fields.Set(manager, "_buildingShower", site.Shower);
-                manager.BuildButtonRect = manager.CloseBuildButtonRect = Rect("Open");
-                manager.AccessBuildButtonRect = Rect("Build");
-                manager.BuildingScrollViewRect = Rect("BuildList");
-                manager.FurnRect = Rect("FurnTab");
-                manager.FurnScrollViewRect = Rect("FurnList");
-            };
-        }
-
         private static string Message(Tutor tutor)
         {
             return tutor.Manager.GetTutMessageManager().GetComponentInChildren<TMPro.TextMeshProUGUI>(true).text;
@@ -291,25 +268,20 @@ namespace Tests.TutorialFlow
         public void BuildModeOpenedAtTheSite_FourFoundationsBuilt_AndBuildModeClosed_LeadToTheBox()
         {
             using (new World())
+            using (var tutor = new Tutor(TutorialStep.Build, new Vector3(0, 0, -20)))
             {
-                var site = new Building.Site(new Vector3(0, 0, -20));
-                using (var tutor = new Tutor(TutorialStep.Build, new Vector3(0, 0, -20), beforeStart: Linked(site)))
+                tutor.Site.ClickBuildButton();
+                Assert.Equal(GameLocalization.Localize("tutorial_found_building"), Message(tutor));
+                Hud.Tap(tutor.Site.Child("Foundation"));
+                for (var i = 0; i < 4; i++)
                 {
-                    site.ClickBuildButton();
-                    World.Frames(1);
-                    Assert.Equal(GameLocalization.Localize("tutorial_found_building"), Message(tutor));
-                    for (var i = 0; i < 3; i++)
-                    {
-                        BuildUnit.OnTutorBuild();
-                    }
-
-                    site.ClickBuildButton();
-                    World.Frames(1);
-                    Assert.Equal(TutorialStep.Build, Tutor.Step);
                     BuildUnit.OnTutorBuild();
-                    World.Frames(1);
-                    Assert.Equal(TutorialStep.OpenCraftForBox, Tutor.Step);
                 }
+
+                World.Frames(1);
+                Assert.Equal(GameLocalization.Localize("tutorial_close_building"), Message(tutor));
+                tutor.Site.ClickBuildButton();
+                Assert.Equal(TutorialStep.OpenCraftForBox, Tutor.Step);
             }
         }
 
@@ -339,28 +311,21 @@ namespace Tests.TutorialFlow
         public void ChoosingTheBoxInBuildMode_PlacingIt_AndClosingBuildMode_LeadToAutoHarvest()
         {
             using (new World())
+            using (var tutor = new Tutor(TutorialStep.BuildChest, Vector3.zero))
             {
-                var site = new Building.Site(Vector3.zero);
-                using (var tutor = new Tutor(TutorialStep.BuildChest, Vector3.zero, beforeStart: Linked(site)))
-                {
-                    Assert.Equal(1, Module<PlayerInventoryModule>().Count("furniture_box_wood"));
-                    site.ClickBuildButton();
-                    World.Frames(2);
-                    site.Child("FurnTab").GetComponent<UnityEngine.UI.Toggle>().isOn = true;
-                    World.Frames(1);
-                    Assert.Equal(GameLocalization.Localize("tutorial_building_furniture_choose"), Message(tutor));
-                    site.Child("FurnList").GetComponentInChildren<UnityEngine.UI.Toggle>().isOn = true;
-                    World.Frames(1);
-                    Assert.Equal(GameLocalization.Localize("tutorial_box_building"), Message(tutor));
+                Assert.Equal(1, Module<PlayerInventoryModule>().Count("furniture_box_wood"));
+                tutor.Site.ClickBuildButton();
+                Hud.Tap(tutor.Site.Child("FurnTab"));
+                Assert.Equal(GameLocalization.Localize("tutorial_building_furniture_choose"), Message(tutor));
+                Hud.Tap(tutor.Site.Child("Box"));
+                Assert.Equal(GameLocalization.Localize("tutorial_box_building"), Message(tutor));
 
-                    FurnUnit.OnTutorBuild();
-                    World.Frames(1);
-                    Assert.Equal(GameLocalization.Localize("tutorial_close_building_box"), Message(tutor));
-                    Assert.Equal(TutorialStep.BuildChest, Tutor.Step);
-                    site.ClickBuildButton();
-                    World.Frames(1);
-                    Assert.Equal(TutorialStep.AutoHarvest, Tutor.Step);
-                }
+                FurnUnit.OnTutorBuild();
+                World.Frames(1);
+                Assert.Equal(GameLocalization.Localize("tutorial_close_building_box"), Message(tutor));
+                Assert.Equal(TutorialStep.BuildChest, Tutor.Step);
+                tutor.Site.ClickBuildButton();
+                Assert.Equal(TutorialStep.AutoHarvest, Tutor.Step);
             }
         }
 

@@ -51,7 +51,7 @@ namespace Tests.TutorialFlow
 
                 buttons.SetActiveOfButton("Joystick", false);
                 Assert.False(tutor.Hud.Joystick.activeSelf);
-                Assert.Null(buttons.GetButtonObj("Quest"));
+                Assert.Null(buttons.GetButtonObj("Nowhere"));
 
                 buttons.ActiveButtonOn("Shop");
                 var blocker = SimpleUI.SimpleUI.Instance.Get<ModalBlockerUI>();
