@@ -5,8 +5,8 @@ namespace Host
     /// <summary>
     /// The scene "HomeLocation", the home island of a new player: the main camera, the spawn points of the player and
     /// of the raft, the ground, the building site (the home raft, tagged "BuildingSite": an immortal foundation with a
-    /// wall on it, an anchor for a floor on its -z side and one for furniture on top, and the FurnSaver that keeps the
-    /// furniture), the tutorial's scene side (its borders and the targets its steps look up: the start chest, the enemy
+    /// wall on it, an anchor for a floor on its -z side and one for furniture on top, the FurnSaver that keeps the
+    /// furniture, the mark of the next foundation and the building effect, which build mode shows), the tutorial's scene side (its borders and the targets its steps look up: the start chest, the enemy
     /// spawn place and the building places), and the spheres that spawn the start chest and the objects the first steps
     /// harvest. The tutorial's manager and the building UI are parts of the HUD.
     /// </summary>
@@ -35,7 +35,10 @@ namespace Host
                   { "name": "FurnAnchor", "layer": "FurnAnchor", "position": [0.5, 0.15, 0.5],
                     "components": [ { "type": "UnityEngine.BoxCollider", "fields": { "isTrigger": true, "size": [0.5, 0.1, 0.5] } },
                       { "type": "Core.Building.FurnAnchor" } ] } ] },
-                { "name": "Templates", "active": false, "children": [ { "name": "Debris", "tag": "Debris" } ] } ] },
+                { "name": "Templates", "active": false, "children": [ { "name": "Debris", "tag": "Debris" } ] },
+                { "name": "PreFoundation", "tag": "AnchorFound", "position": [0, 0, -2],
+                  "children": [ { "name": "Mesh", "components": [ { "type": "UnityEngine.MeshRenderer" } ] } ] },
+                { "name": "BuildingVfx", "tag": "BuildingVfx" } ] },
               { "name": "Tutorial", "components": [
                   { "type": "Tutorial.BorderManager", "fields": { "_borderUnits": [ { "Step": "OpenShop", "_borderObj": { "ref": "Tutorial/ShopBorder" },
                     "_spawnPoint": { "ref": "Tutorial/Targets/StartChest" } } ] } },

@@ -1,5 +1,7 @@
+using System.Threading;
 using ConcreteSharedLogic.src;
 using ConcreteSharedLogic.src.Modules;
+using IslandGeneration;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -21,6 +23,25 @@ namespace Tests.Boot
                 World.Boot();
                 Assert.Equal(SceneNames.HomeScene, SceneManager.GetActiveScene().name);
                 Assert.Equal(7, UnitySharedLogic.Instance.SharedLogic.Get<PlayerInventoryModule>().Count("res_wood"));
+            }
+        }
+
+        [Fact]
+        public void AnIsland_LoadedThroughTheLoader_IsGenerated_WithThePlayerAtItsSpawnPoint()
+        {
+            using (new World())
+            {
+                World.Load("ForestIsland");
+                var island = Object.FindObjectOfType<IslandGenerator>().GetComponent<MeshRenderer>();
+                for (var frame = 0; frame < 600 && !island.material.HasProperty("_BlendTex"); frame++)
+                {
+                    Thread.Sleep(2);
+                    World.Frames(1);
+                }
+
+                Assert.True(island.material.HasProperty("_BlendTex"));
+                Assert.Equal(256 * 256, island.GetComponent<MeshCollider>().sharedMesh.vertices.Length);
+                Assert.Equal(GameObject.FindWithTag("PlayerSpawn").transform.position, GameObject.FindWithTag("Player").transform.position);
             }
         }
     }

@@ -56,11 +56,8 @@ namespace Tests.Building
         {
             using (new World())
             {
-                var anchor = Hud.Build("""
-                    { "name": "PreFoundation", "tag": "AnchorFound", "children": [ { "name": "Mesh", "components": [ { "type": "UnityEngine.MeshRenderer" } ] } ] }
-                    """);
-                var mesh = anchor.GetComponentInChildren<MeshRenderer>();
                 var site = new Site(Vector3.zero);
+                var mesh = GameObject.FindWithTag("AnchorFound").GetComponentInChildren<MeshRenderer>();
                 Assert.False(mesh.enabled);
 
                 site.ClickBuildButton();

@@ -1,14 +1,19 @@
 using System.Linq;
+using ConcreteSharedLogic.src;
+using SharedLogic.ConcreteSharedLogic.src.Modules;
 using SimpleUI;
 using Tests.Controls;
+using UI.PlayerControls;
 using UnityEngine;
 
 namespace Tests.Building
 {
     /// <summary>
     /// The home island (the host's HomeLocation, with the raft tagged "BuildingSite": an immortal foundation with a wall
-    /// on it, an anchor for a floor and one for furniture, and the FurnSaver), the HUD with its building UI, up before the
-    /// island loads as the island's pieces look the UI up when they wake, and the player.
+    /// on it, an anchor for a floor and one for furniture, the FurnSaver and the mark of the next foundation), the HUD
+    /// with its building UI, up before the island loads as the island's pieces look the UI up when they wake, and shown
+    /// again once the island is up, as the loader shows it (the UI then finds the island's marks), and the player, whose
+    /// tutorial is at the given step (done, unless a tutorial test says otherwise).
     /// </summary>
     internal sealed class Site
     {
@@ -16,10 +21,13 @@ namespace Tests.Building
         public readonly GameObject Raft;
         public readonly GameObject Player;
 
-        public Site(Vector3 playerPosition)
+        public Site(Vector3 playerPosition, TutorialStep tutorial = TutorialStep.Completed)
         {
+            UnitySharedLogic.Instance.SharedLogic.Get<TutorialModule>().SetStep(tutorial);
             Shower = Hud.Show().GetComponentInChildren<BuildingShower>();
             Hud.Home();
+            global::SimpleUI.SimpleUI.Instance.Hide<HUDView>();
+            Hud.Show();
             Raft = GameObject.FindWithTag("BuildingSite");
             Player = Hud.Player(playerPosition);
             World.Frames(2);

@@ -8,6 +8,7 @@ using Core.Character.InputSpace;
 using Core.Interactions.Concrete;
 using MiniMap;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
+using Tests.Controls;
 using UI.PlayerControls;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -86,17 +87,22 @@ namespace Tests.Plumbing
         }
 
         [Fact]
-        public void NewIslandScene_GetsThePlayerAtItsSpawnPoint_TheRaftTheMinimapOriginAndTheHud()
+        public void NewIslandScene_GetsThePlayerAtItsSpawnPoint_TheRaftTheMinimapOriginAndTheHud_AndRunsWithoutError()
         {
             using (new World())
             {
                 BootNewPlayer();
-                var spawn = GameObject.FindWithTag("PlayerSpawn");
-                var raftRoot = GameObject.FindWithTag("RaftSpawn");
+                using (var log = new ErrorLog())
+                {
+                    World.Frames(30);
+                    Assert.Empty(log.Errors);
+                }
 
+                var spawn = GameObject.FindWithTag("PlayerSpawn");
+                var raftRoot = GameObject.FindWithTag("RaftSpawn").transform;
                 var player = Object.FindObjectOfType<PlayerInput>();
                 Assert.Equal(spawn.transform.position, player.transform.position);
-                Assert.Equal(1, raftRoot.transform.childCount);
+                Assert.Equal(raftRoot.position, raftRoot.GetChild(0).position);
                 var origin = Camera.main.GetComponent<MiniMapReceiver>();
                 Assert.True(origin._isOrigin);
                 Assert.True(SimpleUI.SimpleUI.Instance.Get<HUDView>().gameObject.activeSelf);

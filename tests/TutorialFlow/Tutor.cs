@@ -28,7 +28,7 @@ namespace Tests.TutorialFlow
             SceneNames.CurrentScene = scene;
             Hud = Controls.Hud.Show();
             Manager = Hud.GetComponentInChildren<TutorialManager>();
-            Site = new Building.Site(playerPosition);
+            Site = new Building.Site(playerPosition, step);
         }
 
         public GameObject Player => Site.Player;

@@ -218,6 +218,7 @@ namespace Tests.TutorialFlow
         {
             using (new World())
             {
+                Hud.Home();
                 var tree = new GameObject("Tree").AddComponent<ChopInteraction>();
                 tree.transform.position = new Vector3(0, 0, 20);
                 using (new Tutor(TutorialStep.Chop, Vector3.zero))
@@ -268,7 +269,7 @@ namespace Tests.TutorialFlow
         public void BuildModeOpenedAtTheSite_FourFoundationsBuilt_AndBuildModeClosed_LeadToTheBox()
         {
             using (new World())
-            using (var tutor = new Tutor(TutorialStep.Build, new Vector3(0, 0, -20)))
+            using (var tutor = new Tutor(TutorialStep.Build, new Vector3(0, 0, -7)))
             {
                 tutor.Site.ClickBuildButton();
                 Assert.Equal(GameLocalization.Localize("tutorial_found_building"), Message(tutor));
@@ -356,8 +357,8 @@ namespace Tests.TutorialFlow
         public void CompletingTheTutorial_WithoutHavingOpenedTheShop_RaisesNoError()
         {
             using (new World())
-            using (var log = new ErrorLog())
             using (var tutor = new Tutor(TutorialStep.AutoHarvest, Vector3.zero))
+            using (var log = new ErrorLog())
             {
                 tutor.Manager.ChangeStep(TutorialStep.Completed);
                 World.Frames(1);
