@@ -62,7 +62,7 @@ namespace Tests.Combat
             {
                 var player = GameRig.Player(Vector3.zero);
                 var spear = InHand(player, "weapon_spear_wood");
-                var rock = new GameObject("rock").AddComponent<InteractableIslandObject>();
+                var rock = Object.Instantiate(Resources.Load<InteractableIslandObject>("IslandObjects/rock_small"), new Vector3(0f, 0f, 1.5f), Quaternion.identity);
                 rock.SetState(0, 0, "rock_small", "drop_stone", IslandObject.CreateById(0));
 
                 Assert.True(spear.IsPlayer);
@@ -76,10 +76,9 @@ namespace Tests.Combat
                 attacker.SetUseInputs();
                 World.Frames(30);
                 Assert.Equal(2, swings);
-                Assert.Equal(80, WeaponDurability());
+                Assert.Equal(3, rock.GetRemainingChopCount());
+                Assert.Equal(78, WeaponDurability());
                 spear.OnAttack.Invoke(new GameObject("boar"), 14f);
-                Assert.Equal(79, WeaponDurability());
-                spear.OnUse.Invoke(rock.gameObject);
                 Assert.Equal(77, WeaponDurability());
             }
         }

@@ -1,7 +1,5 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using ConcreteSharedLogic.src;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using UI.PlayerControls;
@@ -48,23 +46,6 @@ namespace Tests.Interactions
         public static void CompleteTutorial()
         {
             Get<TutorialModule>().SetStep(TutorialStep.Completed);
-        }
-
-        /// <summary>An animation event of a mob's clip: the mob prefabs, which would hold the clip placeholders, are not
-        /// written yet.</summary>
-        public static void Send(object target, string method, params object[] args)
-        {
-            for (var type = target.GetType(); type != null; type = type.BaseType)
-            {
-                var info = type.GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (info != null)
-                {
-                    info.Invoke(target, args);
-                    return;
-                }
-            }
-
-            throw new MissingMethodException(target.GetType().Name, method);
         }
 
         /// <summary>The value an animator parameter was given, or null.</summary>

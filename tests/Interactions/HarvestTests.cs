@@ -23,10 +23,10 @@ namespace Tests.Interactions
             GameRig.Hud();
         }
 
+        /// <summary>The object's prefab, spawned as the island's sphere does, with its saved state.</summary>
         private static InteractableIslandObject Spawn(string id, int index, bool alive = true)
         {
-            var go = new GameObject(id);
-            var islandObject = go.AddComponent<InteractableIslandObject>();
+            var islandObject = Object.Instantiate(Resources.Load<InteractableIslandObject>("IslandObjects/" + id));
             islandObject.SetState(index, 0, id, null, new IslandObject { Id = index, IsAlive = alive });
             return islandObject;
         }
@@ -37,7 +37,7 @@ namespace Tests.Interactions
         }
 
         [Fact]
-        public void Extract_CountsTheChopsWithXp_ThenSavesThePalmAsFelledAndGivesItsWood()
+        public void Extract_CountsTheChopsWithXp_ThenSavesThePalmAsFelledGivesItsWood_AndDissolvesIt()
         {
             using (new World())
             {
@@ -53,11 +53,15 @@ namespace Tests.Interactions
                 Assert.True(IsAlive(2));
 
                 palm.Extract();
-                World.Frames(1);
+                World.Frames(6);
 
                 Assert.Equal(15f, experience.GetXP());
                 Assert.False(IsAlive(2));
                 Assert.InRange(GameRig.Get<PlayerInventoryModule>().Count("res_wood"), 2, 3);
+                var renderer = palm.GetComponent<MeshRenderer>();
+                Assert.Equal("SolnoTra/vegetation_Dissolve", renderer.material.shader.name);
+                Assert.InRange(renderer.material.GetFloat("_dissolve"), 0.05f, 0.45f);
+                World.Frames(18);
                 Assert.True(palm == null);
             }
         }
@@ -126,18 +130,12 @@ namespace Tests.Interactions
                 Island();
                 var player = GameRig.Player(Vector3.zero);
                 var bush = Spawn("bush_grass", 0);
-                var leaves = new GameObject("leaves");
-                leaves.transform.SetParent(bush.transform);
-                var collider = bush.gameObject.AddComponent<BoxCollider>();
-                var pickup = bush.gameObject.AddComponent<PickupInteraction>();
-                Fields.Set(pickup, "_objectsToDestroy", new[] { leaves });
-                Fields.Set(pickup, "_collidersToDeactivate", new Collider[] { collider });
                 var picked = 0;
                 global::System.Action onPickup = () => picked++;
                 PickupInteraction.OnTutorPickup += onPickup;
                 World.Frames(1);
 
-                pickup.Run(player);
+                bush.GetComponent<PickupInteraction>().Run(player);
                 var animator = player.GetComponent<Animator>();
                 Assert.Equal(true, GameRig.Param(animator, "PickUp"));
                 World.Frames(20);
@@ -145,34 +143,9 @@ namespace Tests.Interactions
                 Assert.Equal(false, GameRig.Param(animator, "PickUp"));
                 Assert.Equal(2, GameRig.Get<PlayerInventoryModule>().Count("res_grass"));
                 Assert.False(IsAlive(0));
-                Assert.False(collider.enabled);
-                Assert.True(leaves == null);
+                Assert.True(bush == null);
                 Assert.Equal(1, picked);
                 PickupInteraction.OnTutorPickup -= onPickup;
-            }
-        }
-
-        [Fact]
-        public void TreeBreaker_DissolvesTheFelledPalm_ThenRemovesIt()
-        {
-            using (new World())
-            {
-                Island();
-                var palm = Spawn("tree_palm", 1);
-                var renderer = palm.gameObject.AddComponent<MeshRenderer>();
-                palm.gameObject.AddComponent<TreeBreaker>().TerminateSpeed = 0.5f;
-                World.Frames(1);
-
-                for (var i = 0; i < 3; i++)
-                {
-                    palm.Extract();
-                }
-
-                World.Frames(6);
-                Assert.Equal("SolnoTra/vegetation_Dissolve", renderer.material.shader.name);
-                Assert.InRange(renderer.material.GetFloat("_dissolve"), 0.05f, 0.45f);
-                World.Frames(15);
-                Assert.True(palm == null);
             }
         }
     }

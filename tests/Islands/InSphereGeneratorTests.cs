@@ -9,9 +9,14 @@ using Xunit;
 
 namespace Tests.Islands
 {
-    /// <summary>The spheres float over open water: no ground is under them, so no point is sampled and nothing spawns.</summary>
+    /// <summary>The island's spheres spawn their objects from the prefabs of Resources/IslandObjects onto the ground below.</summary>
     public class InSphereGeneratorTests
     {
+        /// <summary>The island's ground: a flat collider on layer Island, its top at y = 1.</summary>
+        private const string Ground = """
+            { "name": "Ground", "layer": "Island", "components": [ { "type": "UnityEngine.BoxCollider", "fields": { "center": [0, 0.5, 0], "size": [100, 1, 100] } } ] }
+            """;
+
         /// <summary>The island scene loads, and SceneLoader enters the island.</summary>
         private static void Load(string scene)
         {
@@ -28,30 +33,42 @@ namespace Tests.Islands
             return Hud.Build($@"{{ ""name"": ""Sphere{index}"", ""components"": [
                 {{ ""type"": ""IslandObjectsConfig"", ""fields"": {{ ""_keys"": [{ids}], ""_values"": [{drops}] }} }},
                 {{ ""type"": ""IslandGeneration.InSphereGenerator"", ""fields"": {{ ""IndexOfSphere"": {index},
-                  ""_isRandomSeed"": {(randomSeed ? "true" : "false")}, ""_spawnCount"": 5, ""_spawnRadius"": 10 }} }} ] }}")
+                  ""_isRandomSeed"": {(randomSeed ? "true" : "false")}, ""_spawnCount"": 5, ""_spawnRadius"": 10, ""_spawnLayer"": [""Island""] }} }} ] }}")
                 .GetComponent<InSphereGenerator>();
         }
 
         [Fact]
-        public void Start_OnTheFirstVisit_RegistersEachSphere_AndALaterVisitKeepsTheRecord()
+        public void Start_OnTheFirstVisit_SpawnsEachConfiguredObjectOnTheGround_AndRegistersIt_ALaterVisitKeepsTheRecord()
         {
             using (new World())
             {
                 Load("ForestIsland");
-                Sphere(3, true, "tree_palm");
-                Sphere(4, false, "tree_palm");
+                Hud.Build(Ground);
+                var ids = new[] { "tree_palm", "rock_small", "bush_grass", "chest_wood", "chest_rare" };
+                var spheres = ids.Select((id, index) => Sphere(index, index == 0, id)).ToArray();
                 foamCamera.NeedUpdate = false;
-                World.Frames(1);
+                using (var errors = new ErrorLog())
+                {
+                    World.Frames(1);
+                    Assert.Empty(errors.Errors);
+                }
 
                 var islands = GameRig.Get<IslandObjectsModule>();
-                var random = islands.GetIslandInfo("ForestIsland")[3];
-                Assert.Empty(random.IslandObjects);
-                Assert.Equal(0, islands.GetIslandInfo("ForestIsland")[4].Seed);
+                for (var i = 0; i < ids.Length; i++)
+                {
+                    var spawned = spheres[i].GetComponentsInChildren<IIslandObject>().Cast<Component>().ToArray();
+                    Assert.Equal(5, spawned.Length);
+                    Assert.All(spawned, o => Assert.Equal((ids[i] + "(Clone)", 1f), (o.name, o.transform.position.y)));
+                    Assert.Equal(5, islands.GetIslandInfo("ForestIsland")[i].IslandObjects.Length);
+                }
+
+                Assert.Equal(0, islands.GetIslandInfo("ForestIsland")[1].Seed);
                 Assert.True(foamCamera.NeedUpdate);
 
-                Sphere(3, true, "tree_palm");
+                var random = islands.GetIslandInfo("ForestIsland")[0];
+                Sphere(0, true, "tree_palm");
                 World.Frames(1);
-                Assert.Same(random, islands.GetIslandInfo("ForestIsland")[3]);
+                Assert.Same(random, islands.GetIslandInfo("ForestIsland")[0]);
             }
         }
 

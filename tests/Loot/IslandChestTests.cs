@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-using System.Reflection;
 using ConcreteSharedLogic.src;
 using ConcreteSharedLogic.src.Modules;
 using Core.Environments;
@@ -31,7 +29,7 @@ namespace Tests.Loot
             UnitySharedLogic.Instance.SharedLogic.Get<IslandObjectsModule>().EnterIsland(SceneNames.CurrentScene);
         }
 
-        /// <summary>What the island generator does for a chest of a sphere: register the sphere's objects, then SetState.</summary>
+        /// <summary>What the island generator does for a chest of a sphere: register the sphere's objects, spawn the chest's prefab, then SetState.</summary>
         private static (IslandBox box, IslandObject state, GameObject glow) SpawnChest(string chestId, IslandObject saved = null)
         {
             var islands = UnitySharedLogic.Instance.SharedLogic.Get<IslandObjectsModule>();
@@ -41,19 +39,9 @@ namespace Tests.Loot
                 islands.RegisterSphereInfo(SceneNames.CurrentScene, Sphere, 42, new[] { state });
             }
 
-            var chest = new GameObject(chestId, typeof(BoxCollider));
-            chest.transform.position = new Vector3(0, 0, 2);
-            var glow = new GameObject("Glow", typeof(MeshRenderer));
-            var vfx = chest.AddComponent<ChestVFX>();
-            Fields.Set(vfx, "_vfxObject", glow);
-            Fields.Set(vfx, "_vfxMaterials", new List<ChestVFXObject>
-            {
-                new ChestVFXObject { VisualEffect = IslandChests.VisualEffects.Rare, EffectMaterial = Resources.Load<Material>("Effects/ChestRare") }
-            });
-            var box = chest.AddComponent<IslandBox>();
-            Fields.Set(box, "_chestVFX", vfx);
+            var box = Object.Instantiate(Resources.Load<IslandBox>("IslandObjects/" + chestId), new Vector3(0, 0, 2), Quaternion.identity);
             ((IIslandObject)box).SetState(Index, Sphere, chestId, null, state);
-            return (box, state, glow);
+            return (box, state, Fields.Child<MeshRenderer>(box, "Glow").gameObject);
         }
 
         [Fact]

@@ -1,9 +1,8 @@
 using ConcreteSharedLogic.Modules;
-using ConcreteSharedLogic.src.Items;
 using Core.Character.AI;
 using Core.Environments;
-using SharedLogic.ConcreteSharedLogic.src.Items;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
+using Tests.Controls;
 using Tests.Interactions;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -21,7 +20,7 @@ namespace Tests.Mobs
         }
 
         [Fact]
-        public void TheManager_WaitsTheSpawnTime_ThenSpawnsAtThePointFarthestFromThePlayer()
+        public void TheManager_WaitsTheSpawnTime_ThenSpawnsAnAggressiveWolfAtThePointFarthestFromThePlayer()
         {
             using (new World())
             {
@@ -31,17 +30,25 @@ namespace Tests.Mobs
                 near.transform.position = new Vector3(10f, 0f, 0f);
                 var far = new GameObject("far") { tag = "AggroMobPoint" };
                 far.transform.position = new Vector3(0f, 0f, -40f);
-                var manager = AggroMobManager.Instance;
-                manager.Setup();
+                AggroMobManager.Instance.Setup();
 
-                for (var second = 0; second < 59; second++)
+                using (var errors = new ErrorLog())
                 {
-                    Engine.RunFrame(1f);
+                    for (var second = 0; second < 59; second++)
+                    {
+                        Engine.RunFrame(1f);
+                    }
+
+                    Assert.Null(Object.FindObjectOfType<AggroIslandMob>());
+                    Engine.RunFrame(3f);
+                    World.Frames(2);
+                    Assert.Empty(errors.Errors);
                 }
 
-                Assert.Null(Fields.Get<object>(manager, "_farestSpawnPoint"));
-                Engine.RunFrame(3f);
-                Assert.Same(far.transform, Fields.Get<object>(manager, "_farestSpawnPoint"));
+                var wolf = Object.FindObjectOfType<AggroIslandMob>();
+                Assert.Equal(far.transform.position, wolf.transform.position);
+                Assert.Equal(90f, wolf.Health);
+                Assert.True(wolf.GetComponent<HumanoidInput>().GetIsAgressive());
             }
         }
 
@@ -51,11 +58,10 @@ namespace Tests.Mobs
             using (new World())
             {
                 Load("ForestIsland");
-                var go = MobRig.Humanoid("wolf", Vector3.zero);
-                go.AddComponent<HumanoidInput>().SetAgression(true);
-                var wolf = go.AddComponent<AggroIslandMob>();
-                go.SetActive(true);
-                wolf.SetMob((MobsDef)Definitions.GetIIslandSpawnable("mob_wolf"));
+                var ai = MobRig.Wolf(Vector3.zero);
+                ai.SetAgression(true);
+                var go = ai.gameObject;
+                var wolf = go.GetComponent<AggroIslandMob>();
                 var hunter = MobRig.Target(Vector3.one);
 
                 wolf.Damage(30f, new GameObject("boar") { tag = "Enemy" });
@@ -87,10 +93,8 @@ namespace Tests.Mobs
             using (new World())
             {
                 Load(SceneNames.HomeScene);
-                var go = MobRig.Humanoid("dummy", Vector3.zero);
-                go.AddComponent<HumanoidTutorInput>();
-                var dummy = go.AddComponent<TutorIslandMob>();
-                go.SetActive(true);
+                var go = MobRig.Spawn("Pirate_Tutor", Vector3.zero);
+                var dummy = go.GetComponent<TutorIslandMob>();
                 var player = new GameObject("player");
 
                 dummy.Damage(60f, player);

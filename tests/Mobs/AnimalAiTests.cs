@@ -12,11 +12,8 @@ namespace Tests.Mobs
     {
         private static SafetyInput Animal(Vector3 position, int layer = 0)
         {
-            var go = MobRig.Animal("boar", position, "MoveSpeed");
-            go.layer = layer;
-            var ai = go.GetComponent<SafetyInput>();
-            Fields.Set(Fields.Get<object>(ai, "_deadState"), "_collider", go.GetComponent<BoxCollider>());
-            go.SetActive(true);
+            var ai = MobRig.Spawn("mob_boar", position).GetComponent<SafetyInput>();
+            ai.gameObject.layer = layer;
             ai.SetSpeeds(0.6f, 1.2f);
             return ai;
         }
@@ -82,30 +79,21 @@ namespace Tests.Mobs
         }
 
         [Fact]
-        public void Noise_IsHeardOnlyWithinItsRadius_OnTheListeningLayers_AndOnlyWhileMoving()
+        public void ThePlayersSteps_AreHeardOnlyWithinTheirRadius_OnTheListeningLayers_AndOnlyWhileMoving()
         {
             using (new World())
             {
                 GameRig.CompleteTutorial();
-                MobRig.Target(new Vector3(0f, 100f, -300f));
-                var near = Animal(new Vector3(0f, 100f, 10f));
-                var far = Animal(new Vector3(0f, 100f, 20f));
-                var deaf = Animal(new Vector3(0f, 100f, 10f), 3);
-                var pirate = MobRig.Humanoid("pirate", new Vector3(10f, 100f, 0f));
-                var humanoid = pirate.AddComponent<HumanoidInput>();
-                pirate.SetActive(true);
-                var walker = new GameObject("walker");
-                walker.SetActive(false);
-                walker.transform.position = new Vector3(0f, 100f, 0f);
-                walker.AddComponent<Animator>();
-                var style = walker.AddComponent<MoveStyleManager>();
+                var player = GameRig.Player(new Vector3(0f, 100f, 0f));
+                var style = player.GetComponent<MoveStyleManager>();
                 style.SetMoveStyle(MoveStyle.None);
-                Fields.Set(walker.AddComponent<StepNoizer>(), "_layers", (LayerMask)1);
-                var noizer = walker.AddComponent<Noizer>();
-                Fields.Set(noizer, "_layers", (LayerMask)1);
-                walker.SetActive(true);
+                var near = Animal(new Vector3(0f, 100f, 12f));
+                var far = Animal(new Vector3(0f, 100f, 20f));
+                var deaf = Animal(new Vector3(0f, 100f, 12f), 3);
+                var wolf = MobRig.Wolf(new Vector3(12f, 100f, 0f));
+                var noizer = Fields.Add<Noizer>("noizer", "_layers", (LayerMask)1);
+                noizer.transform.position = player.transform.position;
                 World.Frames(2);
-                Assert.False(near.GetFleed());
 
                 noizer.MakeNoize();
                 Assert.False(near.GetFleed());
@@ -113,7 +101,7 @@ namespace Tests.Mobs
                 World.Frames(1);
 
                 Assert.True(near.GetFleed());
-                Assert.True(humanoid.GetIsAgressive());
+                Assert.True(wolf.GetIsAgressive());
                 Assert.False(far.GetFleed());
                 Assert.False(deaf.GetFleed());
             }

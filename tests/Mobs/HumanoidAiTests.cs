@@ -1,8 +1,6 @@
 using ConcreteSharedLogic.Modules;
 using Core.Character;
 using Core.Character.AI;
-using Core.Environments;
-using SharedLogic.ConcreteSharedLogic.src.Modules;
 using Tests.Interactions;
 using UnityEngine;
 using UnityEngine.AI;
@@ -22,14 +20,12 @@ namespace Tests.Mobs
             return (bool)Fields.Get<object>(mob.GetComponent<CharacterAttacker>(), "_isAttack");
         }
 
-        /// <summary>A boar-strong humanoid looking along +z.</summary>
-        private static HumanoidInput Pirate(Vector3 position)
+        /// <summary>The attack clip loops while the mob attacks: one blow of its clip's event each 0.8 s.</summary>
+        private static void AssertEachBlowHurts(float damage)
         {
-            var go = MobRig.Humanoid("pirate", position);
-            var ai = go.AddComponent<HumanoidInput>();
-            go.AddComponent<IslandMob>().SetState(0, 0, "mob_boar", "drop_boar", IslandObject.CreateById(0));
-            go.SetActive(true);
-            return ai;
+            var health = GameRig.Get<PlayerStatsModule>().GetHealth();
+            World.Frames(24);
+            Assert.Equal(health - damage, GameRig.Get<PlayerStatsModule>().GetHealth());
         }
 
         [Fact]
@@ -39,7 +35,7 @@ namespace Tests.Mobs
             {
                 GameRig.CompleteTutorial();
                 var player = GameRig.Player(new Vector3(0f, 0f, 30f));
-                var ai = Pirate(Vector3.zero);
+                var ai = MobRig.Wolf(Vector3.zero);
                 var agent = ai.GetComponent<NavMeshAgent>();
                 World.Frames(2);
                 Assert.Equal(HumanoidInput.States.Idle, State(ai));
@@ -56,8 +52,7 @@ namespace Tests.Mobs
                 Assert.InRange(Vector3.Distance(ai.transform.position, player.transform.position), 1.5f, 2f);
                 Assert.True(agent.isStopped);
                 Assert.True(Attacking(ai.gameObject));
-                GameRig.Send(ai, "MobAttackEvent");
-                Assert.Equal(94f, GameRig.Get<PlayerStatsModule>().GetHealth());
+                AssertEachBlowHurts(12f);
             }
         }
 
@@ -68,7 +63,7 @@ namespace Tests.Mobs
             {
                 GameRig.CompleteTutorial();
                 MobRig.Target(new Vector3(0f, 100f, -40f));
-                var ai = Pirate(new Vector3(0f, 100f, 0f));
+                var ai = MobRig.Wolf(new Vector3(0f, 100f, 0f));
                 var agent = ai.GetComponent<NavMeshAgent>();
                 World.Frames(2);
 
@@ -86,9 +81,8 @@ namespace Tests.Mobs
             using (new World())
             {
                 var player = GameRig.Player(new Vector3(0f, 0f, 20f));
-                var go = MobRig.Humanoid("tutor", Vector3.zero);
-                var ai = go.AddComponent<HumanoidTutorInput>();
-                go.SetActive(true);
+                var go = MobRig.Spawn("Pirate_Tutor", Vector3.zero);
+                var ai = go.GetComponent<HumanoidTutorInput>();
                 var agent = go.GetComponent<NavMeshAgent>();
                 World.Frames(40);
                 Assert.Equal(HumanoidTutorInput.States.MoveToPlayer, MobRig.State<HumanoidTutorInput, HumanoidTutorInput.States>(ai));
@@ -102,9 +96,7 @@ namespace Tests.Mobs
                 World.Frames(60);
                 Assert.InRange(Vector3.Distance(go.transform.position, player.transform.position), 0.4f, 1f);
                 Assert.True(Attacking(go));
-
-                GameRig.Send(ai, "MobAttackEvent");
-                Assert.Equal(92f, GameRig.Get<PlayerStatsModule>().GetHealth());
+                AssertEachBlowHurts(8f);
             }
         }
 

@@ -25,19 +25,12 @@ namespace Tests.Mobs
             return MobRig.Target(Vector3.zero);
         }
 
+        /// <summary>A boar as the island's sphere spawns it: its prefab, then its saved state.</summary>
         private static IslandMob Boar(int index, IslandObject saved)
         {
-            return Mob(MobRig.Animal("boar", new Vector3(5f, 0f, 5f), "MoveSpeed", "AttackSpeed"), index, saved);
-        }
-
-        private static IslandMob Mob(GameObject go, int index, IslandObject saved)
-        {
-            var mob = go.AddComponent<IslandMob>();
-            Fields.Set(mob, "_simpleMeshes", new GameObject[0]);
-            Fields.Set(mob, "_outlineMeshes", new GameObject[0]);
-            go.SetActive(true);
-            mob.SetState(index, 0, "mob_boar", "drop_boar", saved);
-            return mob;
+            var boar = MobRig.Spawn("mob_boar", new Vector3(5f, 0f, 5f)).GetComponent<IslandMob>();
+            boar.SetState(index, 0, "mob_boar", "drop_boar", saved);
+            return boar;
         }
 
         private static IslandObject Saved(int index)
@@ -46,7 +39,7 @@ namespace Tests.Mobs
         }
 
         [Fact]
-        public void ABoar_TakesHits_AndDiesIntoACorpseHoldingItsDrop()
+        public void ABoar_TakesHits_AndDiesIntoACorpseHoldingItsDrop_ThatIsForgottenAndRemovedOnceLooted()
         {
             using (new World())
             {
@@ -75,34 +68,15 @@ namespace Tests.Mobs
                 Assert.Equal(true, GameRig.Param(boar.GetComponent<Animator>(), "IsDeath"));
                 Assert.False(boar.GetComponent<SafetyInput>().enabled);
                 Assert.False(boar.GetComponent<NavMeshAgent>().enabled);
-            }
-        }
 
-        [Fact]
-        public void APirate_DiesIntoACorpse_ThatIsForgottenAndRemovedOnceLooted()
-        {
-            using (new World())
-            {
-                var hunter = Island();
-                var go = MobRig.Humanoid("pirate", new Vector3(5f, 0f, 5f));
-                go.AddComponent<HumanoidInput>();
-                var pirate = Mob(go, 2, IslandObject.CreateById(2));
+                storages.TakeAllFromToPlayerInventory(saved.InventoryId);
                 World.Frames(1);
-                pirate.Damage(100f, hunter);
-                var storage = Saved(2).InventoryId;
-                Assert.Equal(true, GameRig.Param(go.GetComponent<Animator>(), "Death"));
-                Assert.False(go.GetComponent<HumanoidInput>().enabled);
-                Assert.False(go.GetComponent<NavMeshAgent>().enabled);
-
-                GameRig.Get<StoragesModule>().TakeAllFromToPlayerInventory(storage);
-                World.Frames(1);
-
-                Assert.False(GameRig.Get<StoragesModule>().Contains(storage));
-                Assert.Equal(-1, Saved(2).InventoryId);
-                Assert.False(pirate.GetComponent<BoxInteraction>().enabled);
+                Assert.False(storages.Contains(saved.InventoryId));
+                Assert.Equal(-1, Saved(1).InventoryId);
+                Assert.False(boar.GetComponent<BoxInteraction>().enabled);
                 Engine.RunFrame(31f);
                 World.Frames(1);
-                Assert.True(pirate == null);
+                Assert.True(boar == null);
             }
         }
 

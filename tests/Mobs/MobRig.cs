@@ -1,15 +1,14 @@
 using System.Reflection;
-using Core.Audio;
-using Core.Character;
+using ConcreteSharedLogic.src.Items;
 using Core.Character.AI;
-using MiniMap;
-using Tests.Interactions;
+using Core.Environments;
+using SharedLogic.ConcreteSharedLogic.src.Items;
 using UnityEngine;
 using UnityEngine.AI;
 
 namespace Tests.Mobs
 {
-    /// <summary>The mobs of an island scene, built as their prefabs would be, and what their AI decided.</summary>
+    /// <summary>The mobs of an island scene, spawned from their prefabs, and what their AI decided.</summary>
     internal static class MobRig
     {
         /// <summary>Something tagged "Player" for the AI to find.</summary>
@@ -20,35 +19,18 @@ namespace Tests.Mobs
             return player;
         }
 
-        /// <summary>An animal: agent, animator, the passive AI and what its die controller turns off.</summary>
-        public static GameObject Animal(string name, Vector3 position, params string[] animatorParameters)
+        /// <summary>The mob's prefab from Resources/Mobs, spawned as the island's spawners do.</summary>
+        public static GameObject Spawn(string id, Vector3 position)
         {
-            var go = new GameObject(name);
-            go.SetActive(false);
-            go.transform.position = position;
-            Fields.Set(go.AddComponent<Animator>(), "_parameterNames", animatorParameters);
-            go.AddComponent<NavMeshAgent>();
-            go.AddComponent<SafetyInput>();
-            go.AddComponent<BoxCollider>();
-            go.AddComponent<MiniMapReceiver>();
-            go.AddComponent<IslandObjectSoundController>();
-            go.AddComponent<BoarDieContorller>();
-            return go;
+            return Object.Instantiate(Resources.Load<GameObject>("Mobs/" + id), position, Quaternion.identity);
         }
 
-        /// <summary>A humanoid: agent, animator, mover, attacker and move style, as HumanoidInput requires, and its die controller.</summary>
-        public static GameObject Humanoid(string name, Vector3 position)
+        /// <summary>A wolf as AggroMobManager spawns it, given its definition.</summary>
+        public static HumanoidInput Wolf(Vector3 position)
         {
-            var go = new GameObject(name);
-            go.SetActive(false);
-            go.transform.position = position;
-            Fields.Set(go.AddComponent<Animator>(), "_parameterNames", new[] { "MoveSpeed", "AttackSpeed" });
-            go.AddComponent<NavMeshAgent>();
-            go.AddComponent<CharacterMover>();
-            Fields.Set(go.AddComponent<CharacterAttacker>(), "_animatorParams", new Attacking());
-            go.AddComponent<MoveStyleManager>();
-            go.AddComponent<DieController>();
-            return go;
+            var wolf = Spawn("mob_wolf", position);
+            wolf.GetComponent<AggroIslandMob>().SetMob((MobsDef)Definitions.GetIIslandSpawnable("mob_wolf"));
+            return wolf.GetComponent<HumanoidInput>();
         }
 
         public static TState State<TOwner, TState>(TOwner owner)

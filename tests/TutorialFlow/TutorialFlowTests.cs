@@ -213,22 +213,26 @@ namespace Tests.TutorialFlow
                 World.Frames(1);
                 Assert.Equal(TutorialStep.CloseCraftAfterAxe, Tutor.Step);
 
-                var tree = new GameObject("Tree").AddComponent<ChopInteraction>();
-                tree.transform.position = new Vector3(0, 0, 20);
+                Palm();
                 Ui.Hide<SimpleUI.Craft.CraftView>();
                 World.Frames(1);
                 Assert.Equal(TutorialStep.Chop, Tutor.Step);
             }
         }
 
+        /// <summary>The palm of the home island, 20 m ahead.</summary>
+        private static GameObject Palm()
+        {
+            return Object.Instantiate(Resources.Load<GameObject>("IslandObjects/tree_palm"), new Vector3(0, 0, 20), Quaternion.identity);
+        }
+
         [Fact]
-        public void ChoppingTheTree_LeadsToTheFight()
+        public void ChoppingTheTree_LeadsToTheFight_WithItsPirate_AndBeatingThePirateLeadsToTheShop()
         {
             using (new World())
             {
-                var tree = new GameObject("Tree").AddComponent<ChopInteraction>();
-                tree.transform.position = new Vector3(0, 0, 20);
-                using (new Tutor(TutorialStep.Chop, Vector3.zero))
+                var tree = Palm();
+                using (var tutor = new Tutor(TutorialStep.Chop, Vector3.zero))
                 {
                     Assert.Contains(GameObject.FindGameObjectsWithTag("TutorTarget"), t => t.transform.parent == tree.transform);
                     Assert.NotNull(Object.FindObjectOfType<WayNotifier>());
@@ -237,6 +241,11 @@ namespace Tests.TutorialFlow
                     World.Frames(1);
 
                     Assert.Equal(TutorialStep.War, Tutor.Step);
+                    var pirate = Object.FindObjectOfType<TutorIslandMob>();
+                    Assert.Equal(new Vector3(5, 0, 0), pirate.transform.position);
+                    pirate.Damage(100f, tutor.Player);
+                    World.Frames(1);
+                    Assert.Equal(TutorialStep.OpenShop, Tutor.Step);
                 }
             }
         }

@@ -1,6 +1,11 @@
 using System.Linq;
+using ConcreteSharedLogic.src.Modules;
+using Core.Character;
 using Core.Sounds;
+using Effects;
 using GALMEZA;
+using SharedLogic.ConcreteSharedLogic.src.Modules;
+using Tests.Interactions;
 using Tests.Interface;
 using UnityEngine;
 using Xunit;
@@ -34,6 +39,31 @@ namespace Tests.Vfx
         {
             Assert.True(Vector3.Distance(camera.forward, label.forward) < 0.001f);
             Assert.True(Vector3.Distance(camera.up, label.up) < 0.001f);
+        }
+
+        // J129: the axe's blow on a palm shows the palm's impact effect where it hit, back in its pool a second later.
+        [Fact]
+        public void AnImpact_ShowsItsEffectWhereItHit_AndPoolsItAgainASecondLater()
+        {
+            using (new World())
+            {
+                var player = GameRig.Player(Vector3.zero);
+                var inventory = GameRig.Get<PlayerInventoryModule>();
+                inventory.Add("tool_axe_stone", 1);
+                GameRig.Get<EquipmentModule>().EquipWeapon(0, inventory.GetIndexOf("tool_axe_stone"));
+                Object.Instantiate(Resources.Load<GameObject>("IslandObjects/tree_palm"), new Vector3(0f, 0f, 1.5f), Quaternion.identity);
+                World.Frames(15);
+
+                player.GetComponent<CharacterAttacker>().SetUseInputs();
+                World.Frames(20);
+                var effect = Object.FindObjectsOfType<EffectPoolObject>().Single();
+                Assert.Equal("TreeHit(Clone)", effect.name);
+                Assert.True(effect.gameObject.activeSelf);
+                Assert.Equal(new Vector3(0f, 0f, 1.1f), effect.transform.position);
+
+                World.Frames(30);
+                Assert.False(effect.gameObject.activeSelf);
+            }
         }
 
         // J192: the mesh is turned inside out and given to the collider.
