@@ -31,10 +31,11 @@ namespace Tests.Mobs
                 var far = new GameObject("far") { tag = "AggroMobPoint" };
                 far.transform.position = new Vector3(0f, 0f, -40f);
                 AggroMobManager.Instance.Setup();
+                World.Frames(1);
 
                 using (var errors = new ErrorLog())
                 {
-                    for (var second = 0; second < 59; second++)
+                    for (var second = 0; second < 58; second++)
                     {
                         Engine.RunFrame(1f);
                     }
