@@ -59,9 +59,11 @@ namespace Tests
         public void Dispose()
         {
             Engine.Quit();
-            // The next world starts with no finger on the screen and no scene loaded.
+            // The next world starts with no finger on the screen, no scene loaded and the player free to move (a step of
+            // the tutorial that a boot into the home island starts locks it).
             Input.SetTouches();
             SceneNames.CurrentScene = null;
+            Core.Character.InputSpace.PlayerInput.IsLockMove = false;
             if (Directory.Exists(DataPath))
             {
                 Directory.Delete(DataPath, true);

@@ -128,7 +128,7 @@ namespace Tests.Building
         {
             using (new World())
             {
-                var site = new Site(Vector3.zero);
+                var site = new Site(new Vector3(-20, 0, 0));
                 site.ClickBuildButton();
                 var ghost = site.Child("Builds").GetComponentInChildren<PreBuilding>();
 

@@ -86,7 +86,7 @@ namespace Tests.Energy
                 var ui = WorldMapScene.Load().GetComponentInChildren<EnergyUI>();
                 clock.Advance(60_000);
 
-                World.Frames(1);
+                World.Frames(4);
 
                 Assert.Equal("90/100", Fields.Get<TextMeshProUGUI>(ui, "_counter").text);
                 Assert.Equal(0.9f, Fields.Get<Image>(ui, "_fillImage").fillAmount, 4);

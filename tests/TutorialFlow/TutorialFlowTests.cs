@@ -3,6 +3,7 @@ using ConcreteSharedLogic.src;
 using ConcreteSharedLogic.src.Modules;
 using Core.Building;
 using Core.Character.InputSpace;
+using Core.Environments;
 using Core.Interactions.Concrete;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using SimpleUI;
@@ -205,8 +206,6 @@ namespace Tests.TutorialFlow
                 World.Frames(1);
                 Assert.Equal(TutorialStep.CloseCraftAfterAxe, Tutor.Step);
 
-                var tree = new GameObject("Tree").AddComponent<ChopInteraction>();
-                tree.transform.position = new Vector3(0, 0, 20);
                 Ui.Hide<SimpleUI.Craft.CraftView>();
                 World.Frames(1);
                 Assert.Equal(TutorialStep.Chop, Tutor.Step);
@@ -214,23 +213,25 @@ namespace Tests.TutorialFlow
         }
 
         [Fact]
-        public void ChoppingTheTree_LeadsToTheFight()
+        public void ChoppingTheTree_LeadsToTheFight_WithItsPirate_AndBeatingThePirateLeadsToTheShop()
         {
             using (new World())
+            using (var tutor = new Tutor(TutorialStep.Chop, Vector3.zero))
             {
-                Hud.Home();
-                var tree = new GameObject("Tree").AddComponent<ChopInteraction>();
-                tree.transform.position = new Vector3(0, 0, 20);
-                using (new Tutor(TutorialStep.Chop, Vector3.zero))
-                {
-                    Assert.Contains(GameObject.FindGameObjectsWithTag("TutorTarget"), t => t.transform.parent == tree.transform);
-                    Assert.NotNull(Object.FindObjectOfType<WayNotifier>());
+                var marks = GameObject.FindGameObjectsWithTag("TutorTarget");
+                Assert.All(Object.FindObjectsOfType<TreeBreaker>(), palm => Assert.Contains(marks, t => t.transform.parent == palm.transform));
+                Assert.NotNull(Object.FindObjectOfType<WayNotifier>());
 
-                    ChopInteraction.OnTutorChop();
-                    World.Frames(1);
+                ChopInteraction.OnTutorChop();
+                World.Frames(1);
 
-                    Assert.Equal(TutorialStep.War, Tutor.Step);
-                }
+                Assert.Equal(TutorialStep.War, Tutor.Step);
+                var pirate = Object.FindObjectOfType<TutorIslandMob>();
+                var place = tutor.Scene.GetComponent<TargetManager>().GetTargetObj("EnemySpawnPlace");
+                Assert.Equal(place.transform.position, pirate.transform.position);
+                pirate.Damage(100f, tutor.Player);
+                World.Frames(1);
+                Assert.Equal(TutorialStep.OpenShop, Tutor.Step);
             }
         }
 
