@@ -17,13 +17,13 @@ namespace Host
             Scenes.Sphere("Palms", 0, 30, 20, "tree_palm", "drop_tree", 8, 20),
             Scenes.Sphere("Bushes", 1, -30, 10, "bush_grass", "drop_bush", 6, 15),
             Scenes.Sphere("Boars", 2, 10, 60, "mob_boar", "drop_boar", 2, 10),
-            Scenes.Sphere("Chest", 3, -20, 50, "chest_wood", "drop_chest_common", 1, 3),
+            Scenes.Sphere("Chest", 3, -20, 50, "chest_wood", "drop_chest_common", 1, 10),
             AggroMobPoint(-80, 80), AggroMobPoint(80, 80));
 
         public static readonly IslandScene Rocks = new IslandScene("RockIsland", 12,
             Scenes.Sphere("Rocks", 0, 20, 20, "rock_small", "drop_stone", 8, 20),
             Scenes.Sphere("Palms", 1, -30, 30, "tree_palm", "drop_tree", 4, 15),
-            Scenes.Sphere("Chest", 2, 0, 60, "chest_rare", "drop_chest_rare", 1, 3),
+            Scenes.Sphere("Chest", 2, 0, 60, "chest_rare", "drop_chest_rare", 1, 10),
             AggroMobPoint(-80, 80), AggroMobPoint(80, 80));
 
         public static readonly IslandScene Trader = new IslandScene("TraderIsland", 13, """
@@ -34,7 +34,7 @@ namespace Host
 
         public static readonly IslandScene Volcano = new IslandScene("VolcanoIsland", 14,
             Scenes.Sphere("Rocks", 0, 20, 20, "rock_small", "drop_stone", 10, 25),
-            Scenes.Sphere("Chest", 1, -20, 50, "chest_rare", "drop_chest_rare", 1, 3));
+            Scenes.Sphere("Chest", 1, -20, 50, "chest_rare", "drop_chest_rare", 1, 10));
 
         public readonly string Name;
         private readonly string _json;

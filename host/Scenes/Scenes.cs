@@ -18,8 +18,9 @@ namespace Host
             IslandScene.Forest, IslandScene.Rocks, IslandScene.Trader, IslandScene.Volcano
         };
 
-        /// <summary>A sphere that spawns an island object of the given id (and drop) on the ground under it (layer
-        /// "Island"), count times within the radius; its index keys its record in the island's save.</summary>
+        /// <summary>A sphere that spawns an island object of the given id (and drop) count times on the ground (layer
+        /// "Island") within the radius: centred at sea level, it finds the ground under the points of its upper half,
+        /// a flat ground at height 0 too. Its index keys its record in the island's save.</summary>
         internal static string Sphere(string name, int index, int x, int z, string id, string drop, int count, int radius)
         {
             return $$"""

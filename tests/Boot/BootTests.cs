@@ -2,6 +2,7 @@ using System.Threading;
 using ConcreteSharedLogic.src;
 using ConcreteSharedLogic.src.Modules;
 using IslandGeneration;
+using SharedLogic.ConcreteSharedLogic.src.Modules;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -27,11 +28,16 @@ namespace Tests.Boot
         }
 
         [Fact]
-        public void AnIsland_LoadedThroughTheLoader_IsGenerated_WithThePlayerAtItsSpawnPoint()
+        public void AnIsland_LoadedThroughTheLoader_IsGenerated_ItsSpheresSpawnTheirObjects_AndThePlayerStandsAtItsSpawnPoint()
         {
             using (new World())
             {
                 World.Load("ForestIsland");
+                var spheres = Object.FindObjectsOfType<InSphereGenerator>();
+                var saved = UnitySharedLogic.Instance.SharedLogic.Get<IslandObjectsModule>().GetIslandInfo("ForestIsland");
+                Assert.Equal(4, spheres.Length);
+                Assert.All(spheres, s => Assert.NotEqual(0, s.transform.childCount));
+                Assert.All(spheres, s => Assert.Equal(saved[s.IndexOfSphere].IslandObjects.Length, s.transform.childCount));
                 var island = Object.FindObjectOfType<IslandGenerator>().GetComponent<MeshRenderer>();
                 for (var frame = 0; frame < 600 && !island.material.HasProperty("_BlendTex"); frame++)
                 {

@@ -112,9 +112,7 @@ namespace Tests.TutorialFlow
             using (new World())
             using (var tutor = new Tutor(TutorialStep.MoveControlToChest, Vector3.zero))
             {
-                var storages = Module<StoragesModule>();
-                var chest = storages.RegisterStorage(6);
-                storages.Add(chest, "res_wood", 3);
+                var chest = Object.FindObjectOfType<BoxInteraction>();
                 World.Frames(1);
                 Assert.Equal(TutorialStep.MoveControlToChest, Tutor.Step);
 
@@ -129,14 +127,15 @@ namespace Tests.TutorialFlow
 
                 tutor.Player.transform.position = new Vector3(0, 0, 7);
                 World.Frames(1);
-                Ui.GetOrCreate<InventoryView>().ShowWithOtherStorage(chest, "chest_wood");
-                World.Frames(2);
+                chest.Run(tutor.Player);
+                World.Frames(70);
                 Assert.Equal(TutorialStep.GetItemsFromContainer, Tutor.Step);
                 Assert.True(Ui.Get<ModalBlockerUI>().gameObject.activeSelf);
 
-                storages.TakeAllFromToPlayerInventory(chest);
+                Module<StoragesModule>().TakeAllFromToPlayerInventory(chest.Id);
                 World.Frames(1);
                 Assert.Equal(TutorialStep.CloseContainer, Tutor.Step);
+                Assert.Equal(1, Module<PlayerInventoryModule>().Count("weapon_spear_wood"));
 
                 Ui.Hide<InventoryView>();
                 World.Frames(2);
