@@ -3,12 +3,13 @@ using UnityEngine;
 namespace Host
 {
     /// <summary>
-    /// The scene "HomeLocation", the home island of a new player: the main camera, the spawn points of the player and
-    /// of the raft, the ground, the building site (the home raft, tagged "BuildingSite": an immortal foundation with a
-    /// wall on it, an anchor for a floor on its -z side and one for furniture on top, the FurnSaver that keeps the
-    /// furniture, the mark of the next foundation and the building effect, which build mode shows), the tutorial's scene side (its borders and the targets its steps look up: the start chest, the enemy
-    /// spawn place and the building places), and the spheres that spawn the start chest and the objects the first steps
-    /// harvest. The tutorial's manager and the building UI are parts of the HUD.
+    /// The scene "HomeLocation", the home island of a new player (a flat ground, not generated): the main camera, the
+    /// spawn points of the player and of the raft, the ground, the building site (the home raft, tagged "BuildingSite":
+    /// an immortal foundation with a wall on it, an anchor for a floor on its -z side and one for furniture on top, the
+    /// FurnSaver that keeps the furniture, the mark of the next foundation and the building effect, which build mode
+    /// shows), the tutorial's scene side (its border and the targets its steps look up: the start chest, the enemy spawn
+    /// place and the building places), and the spheres that spawn the start chest (chest_start, whose drop holds the
+    /// spear) and the objects the first steps harvest. The tutorial's manager and the building UI are parts of the HUD.
     /// </summary>
     public sealed class HomeLocation
     {
