@@ -24,13 +24,11 @@ namespace Host
                 { "name": "Foundation", "layer": "Building", "components": [ { "type": "UnityEngine.BoxCollider", "fields": { "size": [2, 0.2, 2] } },
                   { "type": "Core.Building.Stability", "fields": { "_anchorTrans": [], "_stabilityDirections": [], "_isImmortal": true, "_buildID": 1, "_stability": 100 } },
                   { "type": "Core.Building.BuildUnit", "fields": { "_level": 1 } },
-                  { "type": "Core.Building.Destroying", "fields": { "_destroyPref": { "ref": "Raft/Templates/Debris" } } },
-                  { "type": "Core.Interactions.Concrete.BuildUpgradeInteraction", "fields": { "_buildType": "floor" } } ], "children": [
+                  { "type": "Core.Building.Destroying", "fields": { "_destroyPref": { "ref": "Raft/Templates/Debris" } } } ], "children": [
                   { "name": "Wall", "position": [0, 1, 0], "components": [
                     { "type": "Core.Building.Stability", "fields": { "_anchorTrans": [], "_stabilityDirections": [], "_buildID": 2, "_stability": 50, "_minStability": 15 } },
                     { "type": "Core.Building.BuildUnit", "fields": { "_level": 1 } },
-                    { "type": "Core.Building.Destroying", "fields": { "_destroyPref": { "ref": "Raft/Templates/Debris" } } },
-                    { "type": "Core.Interactions.Concrete.BuildRemoveInteraction", "fields": { "_buildType": "wall" } } ] },
+                    { "type": "Core.Building.Destroying", "fields": { "_destroyPref": { "ref": "Raft/Templates/Debris" } } } ] },
                   { "name": "Anchor", "tag": "Anchor", "layer": "Building", "position": [0, 0, -1], "rotation": [0, 180, 0],
                     "components": [ { "type": "UnityEngine.BoxCollider", "fields": { "isTrigger": true, "size": [0.5, 0.5, 0.5] } } ] },
                   { "name": "FurnAnchor", "layer": "FurnAnchor", "position": [0.5, 0.15, 0.5],

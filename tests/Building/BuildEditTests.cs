@@ -25,17 +25,18 @@ namespace Tests.Building
             using (new World())
             {
                 var site = new Site(Vector3.zero);
+                var floor = site.Floor();
                 Inventory.Add("res_plank", 3);
 
-                site.Foundation.GetComponent<BuildUpgradeInteraction>().Run(site.Player);
+                floor.GetComponent<BuildUpgradeInteraction>().Run(site.Player);
                 World.Frames(2);
 
                 Assert.Equal(1, Inventory.Count("res_plank"));
-                Assert.Equal(2, site.Foundation.GetComponent<BuildUnit>().GetLevel());
+                Assert.Equal(2, floor.GetComponent<BuildUnit>().GetLevel());
                 Assert.Equal(1, UnitySharedLogic.Instance.SharedLogic.Get<StatisticModule>()
                     .GetStatisticCount(ActionType.Build, "build_floor_2"));
                 var saved = UnitySharedLogic.Instance.SharedLogic.Get<BuildModule>().GetContainers();
-                Assert.Equal(2, saved.Single(c => c.BuildID == 1).Level);
+                Assert.Equal(2, saved.Single(c => c.BuildID == 3).Level);
             }
         }
 
@@ -47,11 +48,12 @@ namespace Tests.Building
             using (new World())
             {
                 var site = new Site(Vector3.zero);
+                var floor = site.Floor();
                 Inventory.Add("res_plank", planks);
-                var unit = site.Foundation.GetComponent<BuildUnit>();
+                var unit = floor.GetComponent<BuildUnit>();
                 Fields.Set(unit, "_level", level);
 
-                site.Foundation.GetComponent<BuildUpgradeInteraction>().Run(site.Player);
+                floor.GetComponent<BuildUpgradeInteraction>().Run(site.Player);
                 World.Frames(2);
 
                 Assert.Equal(GameLocalization.Localize(notice), BuildModeTests.Notice(NotifType.Small));
@@ -66,7 +68,7 @@ namespace Tests.Building
             using (new World())
             {
                 var site = new Site(Vector3.zero);
-                var upgrade = site.Foundation.GetComponent<BuildUpgradeInteraction>();
+                var upgrade = site.Floor().GetComponent<BuildUpgradeInteraction>();
 
                 upgrade.SetSelected(true);
                 Assert.Equal("Plank floor", Label(site.Shower.UpgradeUI));
@@ -112,21 +114,21 @@ namespace Tests.Building
             using (new World())
             {
                 var site = new Site(Vector3.zero);
-                var wall = site.Wall.gameObject;
+                var floor = site.Floor().gameObject;
                 var chest = Hud.Build("""{ "name": "Chest", "active": false, "components": [ { "type": "Core.Building.FurnUnit" } ] }""");
-                chest.transform.SetParent(wall.transform);
-                var remove = wall.GetComponent<BuildRemoveInteraction>();
+                chest.transform.SetParent(floor.transform);
+                var remove = floor.GetComponent<BuildRemoveInteraction>();
 
                 remove.Run(site.Player);
                 World.Frames(1);
                 Assert.Equal(GameLocalization.Localize("buildingUI_CantRemoveBuild"), BuildModeTests.Notice(NotifType.Small));
-                Assert.False(wall == null);
+                Assert.False(floor == null);
 
                 Object.Destroy(chest);
                 World.Frames(1);
                 remove.Run(site.Player);
                 World.Frames(1);
-                Assert.True(wall == null);
+                Assert.True(floor == null);
                 Assert.Contains(GameObject.FindGameObjectsWithTag("Debris"), d => d.activeInHierarchy);
             }
         }
@@ -137,10 +139,10 @@ namespace Tests.Building
             using (new World())
             {
                 var site = new Site(Vector3.zero);
-                var remove = site.Wall.GetComponent<BuildRemoveInteraction>();
+                var remove = site.Floor().GetComponent<BuildRemoveInteraction>();
 
                 remove.SetSelected(true);
-                Assert.Equal(GameLocalization.Localize(Definitions.GetAll<BuildItem>().Single(b => b.Id == "build_wall_1").GetNameKey()),
+                Assert.Equal(GameLocalization.Localize(Definitions.GetAll<BuildItem>().Single(b => b.Id == "build_floor_1").GetNameKey()),
                     Label(site.Shower.DeleteUI));
 
                 remove.SetSelected(false);

@@ -11,9 +11,8 @@ namespace Tests.Building
     /// <summary>
     /// The home island (the host's HomeLocation, with the raft tagged "BuildingSite": an immortal foundation with a wall
     /// on it, an anchor for a floor and one for furniture, the FurnSaver and the mark of the next foundation), the HUD
-    /// with its building UI, up before the island loads as the island's pieces look the UI up when they wake, and shown
-    /// again once the island is up, as the loader shows it (the UI then finds the island's marks), and the player, whose
-    /// tutorial is at the given step (done, unless a tutorial test says otherwise).
+    /// with its building UI, shown once the island is up, as the loader shows it, and the player, whose tutorial is at
+    /// the given step (done, unless a tutorial test says otherwise).
     /// </summary>
     internal sealed class Site
     {
@@ -24,10 +23,8 @@ namespace Tests.Building
         public Site(Vector3 playerPosition, TutorialStep tutorial = TutorialStep.Completed)
         {
             UnitySharedLogic.Instance.SharedLogic.Get<TutorialModule>().SetStep(tutorial);
-            Shower = Hud.Show().GetComponentInChildren<BuildingShower>();
             Hud.Home();
-            global::SimpleUI.SimpleUI.Instance.Hide<HUDView>();
-            Hud.Show();
+            Shower = Hud.Show().GetComponentInChildren<BuildingShower>();
             Raft = GameObject.FindWithTag("BuildingSite");
             Player = Hud.Player(playerPosition);
             World.Frames(2);
@@ -36,6 +33,14 @@ namespace Tests.Building
         public Transform Foundation => Raft.transform.GetChild(0);
 
         public Transform Wall => Foundation.GetChild(0);
+
+        /// <summary>A floor piece on the foundation, as the build mode places it.</summary>
+        public Transform Floor()
+        {
+            var floor = Object.Instantiate(Resources.Load<GameObject>("Building/Floor"), Foundation).transform;
+            World.Frames(1);
+            return floor;
+        }
 
         /// <summary>The building UI's object of that name.</summary>
         public GameObject Child(string name)
