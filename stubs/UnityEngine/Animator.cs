@@ -1,8 +1,8 @@
 // Engine stand-in: UnityEngine.Animator keeps the parameters it is given and plays placeholders for the missing clips,
-// listed in its _clips: a clip plays while its parameter holds, sends its events to the object's scripts as Unity's
-// AnimationEvent does and, with applyRootMotion, moves the object; a layer's state is the clip playing on it. Each
-// frame, after the clips, the IK pass sends OnAnimatorIK(0) to the object's scripts. No state machine, blending,
-// skeleton or IK solving runs.
+// listed in its _clips: a clip plays while its parameter holds, sends its events to the object's scripts (disabled ones
+// too) as Unity's AnimationEvent does and, with applyRootMotion, moves the object; a layer's state is the clip playing
+// on it. Each frame, after the clips, the IK pass sends OnAnimatorIK(0) to the object's scripts. No state machine,
+// blending, skeleton or IK solving runs.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -284,7 +284,7 @@ namespace UnityEngine
                 var end = time + deltaTime;
                 foreach (var clipEvent in clip.events.Where(e => e.time >= time && e.time < Mathf.Min(end, length)))
                 {
-                    if (!Engine.SendToScripts(gameObject, clipEvent.function, clipEvent.argument))
+                    if (!Engine.SendToScripts(gameObject, clipEvent.function, clipEvent.argument, true))
                     {
                         Debug.LogError($"AnimationEvent '{clipEvent.function}' on animation '{clip.name}' has no receiver!");
                     }

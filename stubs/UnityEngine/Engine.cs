@@ -250,13 +250,13 @@ namespace UnityEngine
             });
         }
 
-        /// <summary>Sends a message to the running scripts of an object, as Unity sends OnAnimatorIK and animation events:
-        /// to a method of that name taking the argument (converted to the parameter's type), or taking none. False when no
-        /// script has such a method.</summary>
-        internal static bool SendToScripts(GameObject go, string message, object argument)
+        /// <summary>Sends a message to the running scripts of an object, as Unity sends OnAnimatorIK, or, for an animation
+        /// event, to its disabled scripts too, as Unity does: to a method of that name taking the argument (converted to the
+        /// parameter's type), or taking none. False when no script has such a method.</summary>
+        internal static bool SendToScripts(GameObject go, string message, object argument, bool disabledToo = false)
         {
             var received = false;
-            foreach (var behaviour in go.GetComponents<MonoBehaviour>().Where(Runs))
+            foreach (var behaviour in go.GetComponents<MonoBehaviour>().Where(b => disabledToo ? !b.IsDestroyed && go.activeInHierarchy : Runs(b)))
             {
                 var method = FindMessage(behaviour.GetType(), message, 1) ?? FindMessage(behaviour.GetType(), message, 0);
                 if (method == null)
