@@ -10,10 +10,10 @@ namespace Tests.Mobs
 {
     public class AnimalAiTests
     {
-        private static SafetyInput Animal(Vector3 position, int layer = 0)
+        private static SafetyInput Animal(Vector3 position, string layer = "Enemy")
         {
             var ai = MobRig.Spawn("mob_boar", position).GetComponent<SafetyInput>();
-            ai.gameObject.layer = layer;
+            ai.gameObject.layer = LayerMask.NameToLayer(layer);
             ai.SetSpeeds(0.6f, 1.2f);
             return ai;
         }
@@ -89,9 +89,9 @@ namespace Tests.Mobs
                 style.SetMoveStyle(MoveStyle.None);
                 var near = Animal(new Vector3(0f, 100f, 12f));
                 var far = Animal(new Vector3(0f, 100f, 20f));
-                var deaf = Animal(new Vector3(0f, 100f, 12f), 3);
+                var deaf = Animal(new Vector3(0f, 100f, 12f), "Default");
                 var wolf = MobRig.Wolf(new Vector3(12f, 100f, 0f));
-                var noizer = Fields.Add<Noizer>("noizer", "_layers", (LayerMask)1);
+                var noizer = Fields.Add<Noizer>("noizer", "_layers", (LayerMask)LayerMask.GetMask("Enemy"));
                 noizer.transform.position = player.transform.position;
                 World.Frames(2);
 
