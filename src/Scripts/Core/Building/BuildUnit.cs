@@ -4,7 +4,8 @@ using UnityEngine;
 namespace Core.Building
 {
     /// <summary>
-    /// Часть постройки: её уровень (улучшение) и прочность.
+    /// Часть постройки: её уровень (улучшение) и прочность. Новая часть (поставленная в режиме строительства)
+    /// сообщает о себе обучению (OnTutorBuild), как и улучшение.
     /// Build поднимает уровень и показывает его модель, Remove разрушает часть.
     /// </summary>
     [RequireComponent(typeof(Stability))]
@@ -20,6 +21,7 @@ namespace Core.Building
         private void Awake()
         {
             _stability = GetComponent<Stability>();
+            OnTutorBuild();
         }
 
         public int GetLevel()
