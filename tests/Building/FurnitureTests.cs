@@ -196,15 +196,12 @@ namespace Tests.Building
         {
             using (new World())
             {
-                var site = new Site(Vector3.zero);
+                var site = new Site(new Vector3(0.5f, 0.05f, -3));
                 Module<PlayerInventoryModule>().Add("furniture_box_wood", 1);
                 site.ClickBuildButton();
-                World.Frames(1);
+                World.Frames(2);
                 var ghost = site.Child("Furnitures").GetComponentInChildren<FurnUnit>();
-                CustomInput.CustomButton.AllButtons1["Build"].Release();
-                // What the anchor search found: a free spot on a furniture anchor.
-                Fields.Set(ghost, "_correct", true);
-                World.Frames(1);
+                Hud.Tap("Build");
                 Assert.Equal(0, Module<PlayerInventoryModule>().Count("furniture_box_wood"));
 
                 var chest = Reload().Single().GetComponent<FurnUnit>();

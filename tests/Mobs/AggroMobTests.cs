@@ -59,32 +59,37 @@ namespace Tests.Mobs
             using (new World())
             {
                 Load("ForestIsland");
-                var ai = MobRig.Wolf(Vector3.zero);
-                ai.SetAgression(true);
-                var go = ai.gameObject;
-                var wolf = go.GetComponent<AggroIslandMob>();
-                var hunter = MobRig.Target(Vector3.one);
-
-                wolf.Damage(30f, new GameObject("boar") { tag = "Enemy" });
-                wolf.Damage(30f, hunter);
-                wolf.Armor = 0.5f;
-                wolf.Damage(30f, hunter);
-                Assert.Equal(45f, wolf.Health);
-                Assert.Equal(12f, wolf.DamageOfMob);
-                Assert.False(wolf.CanBeCritical());
-
-                wolf.Damage(100f, hunter);
-                Assert.True(wolf.IsDead);
-                Assert.False(wolf.CanBeDamaged());
-                Assert.Equal(1, GameRig.Get<StatisticModule>().GetStatisticCount(ActionType.Kill, "mob_wolf"));
-                Assert.Equal(40f, GameRig.Get<ExperienceModule>().GetXP());
                 World.Frames(1);
-                Assert.Equal(true, GameRig.Param(go.GetComponent<Animator>(), "Death"));
-                Assert.False(go.GetComponent<HumanoidInput>().enabled);
-                Assert.False(go.GetComponent<UnityEngine.AI.NavMeshAgent>().enabled);
-                Engine.RunFrame(3.5f);
-                World.Frames(1);
-                Assert.True(go == null);
+                using (var errors = new ErrorLog())
+                {
+                    var ai = MobRig.Wolf(Vector3.zero);
+                    ai.SetAgression(true);
+                    var go = ai.gameObject;
+                    var wolf = go.GetComponent<AggroIslandMob>();
+                    var hunter = MobRig.Target(Vector3.one);
+
+                    wolf.Damage(30f, new GameObject("boar") { tag = "Enemy" });
+                    wolf.Damage(30f, hunter);
+                    wolf.Armor = 0.5f;
+                    wolf.Damage(30f, hunter);
+                    Assert.Equal(45f, wolf.Health);
+                    Assert.Equal(12f, wolf.DamageOfMob);
+                    Assert.False(wolf.CanBeCritical());
+
+                    wolf.Damage(100f, hunter);
+                    Assert.True(wolf.IsDead);
+                    Assert.False(wolf.CanBeDamaged());
+                    Assert.Equal(1, GameRig.Get<StatisticModule>().GetStatisticCount(ActionType.Kill, "mob_wolf"));
+                    Assert.Equal(40f, GameRig.Get<ExperienceModule>().GetXP());
+                    World.Frames(1);
+                    Assert.Equal(true, GameRig.Param(go.GetComponent<Animator>(), "Death"));
+                    Assert.False(go.GetComponent<HumanoidInput>().enabled);
+                    Assert.False(go.GetComponent<UnityEngine.AI.NavMeshAgent>().enabled);
+                    Engine.RunFrame(3.5f);
+                    World.Frames(1);
+                    Assert.True(go == null);
+                    Assert.Empty(errors.Errors);
+                }
             }
         }
 
@@ -94,21 +99,26 @@ namespace Tests.Mobs
             using (new World())
             {
                 Load(SceneNames.HomeScene);
-                var go = MobRig.Spawn("Pirate_Tutor", Vector3.zero);
-                var dummy = go.GetComponent<TutorIslandMob>();
-                var player = new GameObject("player");
-
-                dummy.Damage(60f, player);
-                Assert.Equal(40f, dummy.Health);
-                dummy.Damage(60f, player);
-                dummy.Damage(60f, player);
-
-                Assert.Equal(-20f, dummy.Health);
-                Assert.Equal(50f, GameRig.Get<ExperienceModule>().GetXP());
-                Assert.False(go.GetComponent<HumanoidTutorInput>().enabled);
-                Engine.RunFrame(3.5f);
                 World.Frames(1);
-                Assert.True(go == null);
+                using (var errors = new ErrorLog())
+                {
+                    var go = MobRig.Spawn("Pirate_Tutor", Vector3.zero);
+                    var dummy = go.GetComponent<TutorIslandMob>();
+                    var player = new GameObject("player");
+
+                    dummy.Damage(60f, player);
+                    Assert.Equal(40f, dummy.Health);
+                    dummy.Damage(60f, player);
+                    dummy.Damage(60f, player);
+
+                    Assert.Equal(-20f, dummy.Health);
+                    Assert.Equal(50f, GameRig.Get<ExperienceModule>().GetXP());
+                    Assert.False(go.GetComponent<HumanoidTutorInput>().enabled);
+                    Engine.RunFrame(3.5f);
+                    World.Frames(1);
+                    Assert.True(go == null);
+                    Assert.Empty(errors.Errors);
+                }
             }
         }
     }

@@ -37,8 +37,8 @@ namespace Tests.TutorialFlow
         public void ButtonsManager_DimsAndRestoresButtons_AndHighlightsOneThroughTheBlocker()
         {
             using (new World())
-            using (var tutor = new Tutor(TutorialStep.Completed, Vector3.zero))
             {
+                var tutor = new Tutor(TutorialStep.Completed);
                 var buttons = tutor.Hud.GetComponentInChildren<TutorialButtonsManager>();
                 var craft = tutor.Find("Craft").GetComponent<Image>();
 
@@ -66,8 +66,8 @@ namespace Tests.TutorialFlow
         public void Gestures_TargetsAndMessage_AppearAndGo()
         {
             using (new World())
-            using (var tutor = new Tutor(TutorialStep.Completed, Vector3.zero))
             {
+                var tutor = new Tutor(TutorialStep.Completed);
                 var gestures = tutor.Hud.GetComponentInChildren<GestureManager>();
                 gestures.CreateGesture(GestureManager.GestureType.Move, new Vector3(5, 6, 0));
                 Assert.True(gestures.IsGestureOnScene());
