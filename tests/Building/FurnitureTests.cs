@@ -54,29 +54,6 @@ namespace Tests.Building
         }
 
         [Fact]
-        public void FurnitureGhost_OnAFreeAnchorInSight_ShowsGreen_AndBuildPutsTheChestThere_OnThePieceUnderIt()
-        {
-            using (new World())
-            {
-                var site = new Site(new Vector3(0.5f, 0.05f, -3));
-                Module<PlayerInventoryModule>().Add("furniture_box_wood", 1);
-                site.ClickBuildButton();
-                World.Frames(2);
-                var ghost = site.Child("Furnitures").GetComponentInChildren<FurnUnit>();
-                Assert.True(ghost.GetCorrect());
-                Assert.True(ghost.transform.GetChild(1).gameObject.activeSelf);
-
-                Hud.Tap("Build");
-                World.Frames(3);
-
-                Assert.Equal(0, Module<PlayerInventoryModule>().Count("furniture_box_wood"));
-                Assert.InRange(Vector3.Distance(new Vector3(0.5f, 0.15f, 0.5f), ghost.transform.position), 0f, 0.001f);
-                Assert.Same(site.Foundation, ghost.transform.parent);
-                Assert.True(Module<StoragesModule>().Contains(ghost.GetComponent<BoxInteraction>().Id));
-            }
-        }
-
-        [Fact]
         public void FurnitureAnchor_IsListedWhileEnabled_OnTheLevelOfItsPiece()
         {
             using (new World())
@@ -192,7 +169,7 @@ namespace Tests.Building
         }
 
         [Fact]
-        public void AChestBuiltOnTheRaft_IsThereAfterTheSceneLoadsAgain_AndARemovedOneIsNot()
+        public void AChestGhostOnAFreeAnchor_IsBuiltOnThePieceUnderIt_IsThereAfterTheSceneLoadsAgain_AndARemovedOneIsNot()
         {
             using (new World())
             {
@@ -201,8 +178,15 @@ namespace Tests.Building
                 site.ClickBuildButton();
                 World.Frames(2);
                 var ghost = site.Child("Furnitures").GetComponentInChildren<FurnUnit>();
+                Assert.True(ghost.GetCorrect());
+                Assert.True(ghost.transform.GetChild(1).gameObject.activeSelf);
+
                 Hud.Tap("Build");
+                World.Frames(3);
                 Assert.Equal(0, Module<PlayerInventoryModule>().Count("furniture_box_wood"));
+                Assert.InRange(Vector3.Distance(new Vector3(0.5f, 0.15f, 0.5f), ghost.transform.position), 0f, 0.001f);
+                Assert.Same(site.Foundation, ghost.transform.parent);
+                Assert.True(Module<StoragesModule>().Contains(ghost.GetComponent<BoxInteraction>().Id));
 
                 var chest = Reload().Single().GetComponent<FurnUnit>();
                 Assert.Equal(ghost.transform.position, chest.transform.position);
