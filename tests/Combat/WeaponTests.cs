@@ -78,7 +78,13 @@ namespace Tests.Combat
                 Assert.Equal(2, swings);
                 Assert.Equal(3, rock.GetRemainingChopCount());
                 Assert.Equal(78, WeaponDurability());
-                spear.OnAttack.Invoke(new GameObject("boar"), 14f);
+
+                Object.Destroy(rock.gameObject);
+                var boar = Object.Instantiate(Resources.Load<IslandMob>("Mobs/mob_boar"), new Vector3(0f, 0f, 1.5f), Quaternion.identity);
+                boar.SetState(1, 0, "mob_boar", "drop_boar", IslandObject.CreateById(1));
+                attacker.SetAttackInputs();
+                World.Frames(30);
+                Assert.Equal(60f - 14f, boar.Health);
                 Assert.Equal(77, WeaponDurability());
             }
         }
@@ -89,10 +95,12 @@ namespace Tests.Combat
             using (new World())
             {
                 var player = GameRig.Player(Vector3.zero);
-                var axe = InHand(player, "tool_axe_stone", 1f / 60f);
+                InHand(player, "tool_axe_stone", 1f / 60f);
+                var boar = Object.Instantiate(Resources.Load<IslandMob>("Mobs/mob_boar"), new Vector3(0f, 0f, 1.5f), Quaternion.identity);
+                boar.SetState(1, 0, "mob_boar", "drop_boar", IslandObject.CreateById(1));
 
-                axe.OnAttack.Invoke(new GameObject("boar"), 8f);
-                World.Frames(1);
+                player.GetComponent<CharacterAttacker>().SetAttackInputs();
+                World.Frames(15);
 
                 var equipment = GameRig.Get<EquipmentModule>();
                 Assert.False(equipment.IsWeaponEquiped("tool_axe_stone"));
