@@ -4,6 +4,7 @@ using ConcreteSharedLogic.src;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using UI.PlayerControls;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 namespace Tests.Interactions
 {
@@ -15,6 +16,17 @@ namespace Tests.Interactions
         public static T Get<T>() where T : class, global::SharedLogic.Core.ISharedModule
         {
             return UnitySharedLogic.Instance.SharedLogic.Get<T>();
+        }
+
+        /// <summary>The island as InSphereGenerator leaves it: entered, with sphere 0 holding objects 0..2, and the HUD.</summary>
+        public static void Island()
+        {
+            SceneManager.LoadScene("ForestIsland");
+            World.Frames(1);
+            var islands = Get<IslandObjectsModule>();
+            islands.EnterIsland("ForestIsland");
+            islands.RegisterSphereInfo("ForestIsland", 0, 0, Enumerable.Range(0, 3).Select(IslandObject.CreateById).ToArray());
+            Hud();
         }
 
         /// <summary>The HUD with its buttons (Attack, Interact, Aiming, Sit, AutoHarvest) and the minimap.</summary>

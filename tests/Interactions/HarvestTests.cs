@@ -5,24 +5,12 @@ using Core.Environments;
 using Core.Interactions.Concrete;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Tests.Interactions
 {
     public class HarvestTests
     {
-        /// <summary>The island as InSphereGenerator leaves it: entered, with sphere 0 holding objects 0..2.</summary>
-        private static void Island()
-        {
-            SceneManager.LoadScene("ForestIsland");
-            World.Frames(1);
-            var islands = GameRig.Get<IslandObjectsModule>();
-            islands.EnterIsland("ForestIsland");
-            islands.RegisterSphereInfo("ForestIsland", 0, 0, Enumerable.Range(0, 3).Select(IslandObject.CreateById).ToArray());
-            GameRig.Hud();
-        }
-
         /// <summary>The object's prefab, spawned as the island's sphere does, with its saved state.</summary>
         private static InteractableIslandObject Spawn(string id, int index, bool alive = true)
         {
@@ -41,7 +29,7 @@ namespace Tests.Interactions
         {
             using (new World())
             {
-                Island();
+                GameRig.Island();
                 var palm = Spawn("tree_palm", 2);
                 World.Frames(1);
                 var experience = GameRig.Get<ExperienceModule>();
@@ -71,7 +59,7 @@ namespace Tests.Interactions
         {
             using (new World())
             {
-                Island();
+                GameRig.Island();
                 var rock = Spawn("rock_small", 0);
                 var felled = Spawn("tree_palm", 1, false);
                 World.Frames(1);
@@ -87,7 +75,7 @@ namespace Tests.Interactions
         {
             using (new World())
             {
-                Island();
+                GameRig.Island();
                 var resolver = GameRig.Get<IslandObjectsInteractionResolver>();
                 string finished = null;
                 resolver.OnFinishInteractAction += id => finished = id;
@@ -109,7 +97,7 @@ namespace Tests.Interactions
         {
             using (new World())
             {
-                Island();
+                GameRig.Island();
                 var inventory = GameRig.Get<PlayerInventoryModule>();
                 inventory.Add("res_wood", 200);
                 var resolver = GameRig.Get<IslandObjectsInteractionResolver>();
@@ -127,7 +115,7 @@ namespace Tests.Interactions
         {
             using (new World())
             {
-                Island();
+                GameRig.Island();
                 var player = GameRig.Player(Vector3.zero);
                 var bush = Spawn("bush_grass", 0);
                 var picked = 0;

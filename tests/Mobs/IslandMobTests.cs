@@ -7,7 +7,6 @@ using SharedLogic.ConcreteSharedLogic.src.Modules;
 using Tests.Interactions;
 using UnityEngine;
 using UnityEngine.AI;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Tests.Mobs
@@ -16,12 +15,7 @@ namespace Tests.Mobs
     {
         private static GameObject Island()
         {
-            SceneManager.LoadScene("ForestIsland");
-            World.Frames(1);
-            var islands = GameRig.Get<IslandObjectsModule>();
-            islands.EnterIsland("ForestIsland");
-            islands.RegisterSphereInfo("ForestIsland", 0, 0, Enumerable.Range(0, 3).Select(IslandObject.CreateById).ToArray());
-            GameRig.Hud();
+            GameRig.Island();
             return MobRig.Target(Vector3.zero);
         }
 

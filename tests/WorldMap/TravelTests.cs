@@ -6,6 +6,7 @@ using ConcreteSharedLogic.src.Modules;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using SharedLogic.Core;
 using SimpleUI.YesNoDialog;
+using Tests.Controls;
 using UnityEngine;
 using UnityEngine.AI;
 using UnityEngine.SceneManagement;
@@ -41,11 +42,13 @@ namespace Tests.WorldMap
             {
                 Travel.StartTravelTo("region1_trader");
                 Travel.EndTravel();
-                var errors = CatchExceptions();
 
-                WorldMapScene.Load();
+                using (var log = new ErrorLog())
+                {
+                    WorldMapScene.Load();
+                    Assert.Empty(log.Errors);
+                }
 
-                Assert.Empty(errors);
                 AssertNear(new Vector3(-50, 0, 50), Raft);
                 Assert.Equal(0, RaftMover.instance.GetComponent<LineRenderer>().positionCount);
                 Assert.Equal("region1_trader", TravelManager.instance.GetCurrentIsland().nameKey);
@@ -120,7 +123,7 @@ namespace Tests.WorldMap
                 WorldMapScene.Load();
                 string reached = null;
                 Travel.onIslandReached += s => reached = s;
-                var errors = CatchExceptions();
+                using var log = new ErrorLog();
                 // What the navmesh gives around the coast: a route with bends.
                 var path = Fields.Get<NavMeshPath>(RaftMover.instance, "_path");
                 typeof(NavMeshPath).GetMethod("Set", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(path, new object[]
@@ -135,7 +138,7 @@ namespace Tests.WorldMap
                 Engine.Pause(false);
                 World.Frames(8);
 
-                Assert.Empty(errors);
+                Assert.Empty(log.Errors);
                 Assert.Equal("region1_forest", reached);
             }
         }

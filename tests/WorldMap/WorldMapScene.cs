@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Host;
@@ -38,20 +37,6 @@ namespace Tests.WorldMap
         public static T State<T>(object module)
         {
             return (T)module.GetType().GetProperty("State", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(module);
-        }
-
-        /// <summary>The exceptions the engine logs from now on (a message, a coroutine or an event that threw).</summary>
-        public static List<string> CatchExceptions()
-        {
-            var caught = new List<string>();
-            Application.logMessageReceivedThreaded += (message, trace, type) =>
-            {
-                if (type == LogType.Exception)
-                {
-                    caught.Add(message + "\n" + trace);
-                }
-            };
-            return caught;
         }
     }
 
