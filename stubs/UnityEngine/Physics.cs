@@ -141,6 +141,8 @@ namespace UnityEngine
         internal static void Step()
         {
             var live = Collider.Live();
+            var bodies = live.Select(Body).ToArray();
+            var shapes = new Shape[live.Length];
             var now = new HashSet<(Collider, Collider)>();
             for (var i = 0; i < live.Length; i++)
             {
@@ -150,19 +152,18 @@ namespace UnityEngine
                 }
 
                 var trigger = live[i];
-                var triggerBody = Body(trigger);
-                var triggerShape = Shapes.Of(trigger);
+                var triggerShape = shapes[i] ??= Shapes.Of(trigger);
                 for (var j = 0; j < live.Length; j++)
                 {
                     // A pair of triggers is seen once; one of the two must be moved by a body, and not the same one.
                     var other = live[j];
-                    var body = Body(other);
-                    if (j == i || other.isTrigger && j < i || body == null && triggerBody == null || body != null && body == triggerBody)
+                    var body = bodies[j];
+                    if (j == i || other.isTrigger && j < i || body == null && bodies[i] == null || body != null && body == bodies[i])
                     {
                         continue;
                     }
 
-                    var otherShape = Shapes.Of(other);
+                    var otherShape = shapes[j] ??= Shapes.Of(other);
                     if (triggerShape != null && otherShape != null && Shapes.Overlap(triggerShape, otherShape))
                     {
                         now.Add((other, trigger));
