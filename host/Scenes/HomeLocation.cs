@@ -53,8 +53,8 @@ namespace Host
                 "children": [
                   { "name": "ShopBorder", "active": false },
                   { "name": "Targets", "children": [ { "name": "StartChest", "position": [0, 0, 10] }, { "name": "EnemySpawnPlace", "position": [4, 0, 16] },
-                    { "name": "BuildingPlace_0", "position": [0, 0.05, -7] }, { "name": "BuildingPlace_1", "position": [0, 0, -2] },
-                    { "name": "BuildingPlace_2", "position": [0, 0, -4] }, { "name": "BuildingPlace_3", "position": [1, 0, -2] },
+                    { "name": "BuildingPlace_0", "position": [0, 0, -6.5] }, { "name": "BuildingPlace_1", "position": [0, 0.155, -2] },
+                    { "name": "BuildingPlace_2", "position": [0, 0, -3] }, { "name": "BuildingPlace_3", "position": [1, 0, -2] },
                     { "name": "BuildingPlace_4", "position": [-1, 0, -2] } ] },
                   { "name": "Marks", "active": false, "children": [
                     { "name": "Target", "tag": "TutorTarget", "components": [ { "type": "Tutorial.TargetMoverRotator" } ] },

@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Linq;
 using System.Threading;
 using IslandGeneration;
 using UnityEngine;
@@ -8,8 +9,9 @@ namespace Host
     /// <summary>
     /// An island scene of Export.json: the main camera, the spawn points of the player and of the raft, the island
     /// itself (IslandGenerator with its heights, mesh and textures generators on layer "Island"; the form texture and
-    /// the curves are blank placeholders, so the whole 256 × 256 square is land), the spheres that spawn the island's
-    /// objects, and the scene's own objects (the aggressive mobs' spawn points, the trader).
+    /// the curves are blank placeholders, so the whole 256 × 256 square is land; its decorations generator), the spheres
+    /// that spawn the island's objects, and the scene's own objects (the aggressive mobs' spawn points, the trader). The
+    /// raft, the trader and the spawn points stand on the island's ground.
     /// </summary>
     public sealed class IslandScene
     {
@@ -29,12 +31,16 @@ namespace Host
         public static readonly IslandScene Trader = new IslandScene("TraderIsland", 13, """
             { "name": "Trader", "position": [0, 0, -60], "rotation": [0, 180, 0], "components": [
               { "type": "UnityEngine.Animator", "fields": { "_parameterNames": ["Wave", "HipHop"] } },
+              { "type": "UnityEngine.CapsuleCollider", "fields": { "center": [0, 0.9, 0], "radius": 0.3, "height": 1.8 } },
               { "type": "Core.Character.AI.TraderAI" }, { "type": "Core.Interactions.Concrete.TraderInteraction" } ] }
             """);
 
         public static readonly IslandScene Volcano = new IslandScene("VolcanoIsland", 14,
             Scenes.Sphere("Rocks", 0, 20, 20, "rock_small", "drop_stone", 10, 25),
             Scenes.Sphere("Chest", 1, -20, 50, "chest_rare", "drop_chest_rare", 1, 10));
+
+        /// <summary>What the scene file stands on the island's ground: the raft, the trader, the aggressive mobs' spawn points.</summary>
+        private static readonly string[] OnGround = { "RaftSpawn", "Trader", "AggroMobPoint" };
 
         public readonly string Name;
         private readonly string _json;
@@ -54,7 +60,10 @@ namespace Host
                       "_meshRenderer": { "ref": "Island" }, "_meshCollider": { "ref": "Island" } } },
                     { "type": "IslandGeneration.IslandTexturesGenerator", "fields": { "_meshRenderer": { "ref": "Island" },
                       "_sandGrassCurve": {}, "_stoneCurve": {} } },
-                    { "type": "IslandGeneration.IslandGenerator" } ] },
+                    { "type": "IslandGeneration.IslandGenerator" } ], "children": [
+                    { "name": "Decorations", "components": [ { "type": "IslandGeneration.IslandObjectsGenerator", "fields": {
+                      "_parentName": "Grass", "_objects": [ { "asset": "Decorations/Grass" } ], "_islandLayer": ["Island"],
+                      "_seed": {{seed}}, "_frequency": 4 } } ] } ] },
                   {{string.Join(",\n", objects)}} ] }
                 """;
         }
@@ -72,6 +81,12 @@ namespace Host
         {
             Root = Engine.Build(_json);
             Bake(Root.GetComponentInChildren<IslandHeightsGenerator>());
+            foreach (var onGround in Root.GetComponentsInChildren<Transform>().Where(t => OnGround.Contains(t.name)))
+            {
+                Physics.Raycast(onGround.position + Vector3.up * 100f, Vector3.down, out var hit, 200f, LayerMask.GetMask("Island"),
+                    QueryTriggerInteraction.Ignore);
+                onGround.position = hit.point;
+            }
         }
 
         /// <summary>

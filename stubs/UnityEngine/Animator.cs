@@ -1,8 +1,10 @@
 // Engine stand-in: UnityEngine.Animator keeps the parameters it is given and plays placeholders for the missing clips,
 // listed in its _clips: a clip plays while its parameter holds, sends its events to the object's scripts (disabled ones
 // too) as Unity's AnimationEvent does and, with applyRootMotion, moves the object; a layer's state is the clip playing
-// on it. Each frame, after the clips, the IK pass sends OnAnimatorIK(0) to the object's scripts. No state machine,
-// blending, skeleton or IK solving runs.
+// on it. The humanoid's bones are the objects of the prefab named as the bones (Head, Chest, LeftHand, RightHand). Each
+// frame, after the clips, the IK pass sends OnAnimatorIK(0) to the object's scripts, then turns the head bone towards the
+// look-at position by its weight. With root motion through a CharacterController, the body falls while it has no ground
+// under it. No state machine, blending or other IK solving runs.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -91,6 +93,9 @@ namespace UnityEngine
         private const uint FnvOffset = 2166136261;
         private const uint FnvPrime = 16777619;
 
+        /// <summary>How fast a falling body gains speed, in m/s².</summary>
+        private const float Gravity = 9.81f;
+
         /// <summary>The names of the controller's parameters (a prefab may list them); <see cref="parameters"/> reports them.</summary>
         [SerializeField]
         private string[] _parameterNames = new string[0];
@@ -114,6 +119,21 @@ namespace UnityEngine
         [NonSerialized]
         private readonly Dictionary<AnimatorClip, float> _playing = new Dictionary<AnimatorClip, float>();
 
+        /// <summary>What SetLookAtPosition and SetLookAtWeight gave in this frame's IK pass.</summary>
+        [NonSerialized]
+        private Vector3 _lookAtPosition;
+
+        [NonSerialized]
+        private float _lookAtWeight;
+
+        /// <summary>The head bone's own rotation, in its parent, before any look-at turned it.</summary>
+        [NonSerialized]
+        private Quaternion? _headPose;
+
+        /// <summary>How fast the body falls, while root motion moves it through a CharacterController with no ground under it.</summary>
+        [NonSerialized]
+        private float _fallSpeed;
+
         /// <summary>A stable hash of the name (32-bit FNV-1a of its UTF-8 bytes): the same in every run.</summary>
         public static int StringToHash(string name)
         {
@@ -135,15 +155,16 @@ namespace UnityEngine
             set { _applyRootMotion = value; }
         }
 
-        public bool isHuman => false;
+        /// <summary>A humanoid avatar: the prefab holds bones.</summary>
+        public bool isHuman => Enum.GetValues(typeof(HumanBodyBones)).Cast<HumanBodyBones>().Any(b => Bone(b) != null);
 
         public AnimatorControllerParameter[] parameters =>
             (_parameterNames ?? new string[0]).Select(n => new AnimatorControllerParameter(n)).ToArray();
 
-        /// <summary>There is no skeleton: every bone is the animator's own transform.</summary>
+        /// <summary>The object of the prefab named as the bone; the animator's own transform where the prefab has none.</summary>
         public Transform GetBoneTransform(HumanBodyBones humanBoneId)
         {
-            return transform;
+            return Bone(humanBoneId) ?? transform;
         }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
@@ -224,10 +245,13 @@ namespace UnityEngine
 
         public void SetLookAtPosition(Vector3 lookAtPosition)
         {
+            _lookAtPosition = lookAtPosition;
         }
 
+        /// <summary>The head turns by weight × headWeight; the body, eyes and clamp are not solved.</summary>
         public void SetLookAtWeight(float weight, float bodyWeight, float headWeight, float eyesWeight, float clampWeight)
         {
+            _lookAtWeight = weight * headWeight;
         }
 
         /// <summary>One frame of the animator: the clips play (their events sent), root motion moves the object, then
@@ -257,21 +281,46 @@ namespace UnityEngine
                 return;
             }
 
-            if (_applyRootMotion && motion != Vector3.zero)
+            var controller = GetComponent<CharacterController>();
+            if (_applyRootMotion && controller != null)
             {
-                var delta = transform.rotation * (motion * deltaTime);
-                var controller = GetComponent<CharacterController>();
-                if (controller != null)
-                {
-                    controller.Move(delta);
-                }
-                else
-                {
-                    transform.position += delta;
-                }
+                _fallSpeed = controller.isGrounded ? 0f : _fallSpeed + Gravity * deltaTime;
+                controller.Move(transform.rotation * (motion * deltaTime) + Vector3.down * (_fallSpeed * deltaTime));
+            }
+            else if (_applyRootMotion && motion != Vector3.zero)
+            {
+                transform.position += transform.rotation * (motion * deltaTime);
             }
 
+            _lookAtWeight = 0f;
             Engine.SendToScripts(gameObject, "OnAnimatorIK", 0);
+            LookAt();
+        }
+
+        /// <summary>The object of the prefab, below the animator, named as the bone.</summary>
+        private Transform Bone(HumanBodyBones bone)
+        {
+            var name = bone.ToString();
+            return GetComponentsInChildren<Transform>(true).FirstOrDefault(t => t != transform && t.name == name);
+        }
+
+        /// <summary>The IK pass's look-at: the head bone, from its own pose, turns towards the look-at position by the weight
+        /// OnAnimatorIK gave.</summary>
+        private void LookAt()
+        {
+            var head = Bone(HumanBodyBones.Head);
+            if (head == null || IsDestroyed)
+            {
+                return;
+            }
+
+            _headPose ??= head.localRotation;
+            head.localRotation = _headPose.Value;
+            var direction = _lookAtPosition - head.position;
+            if (_lookAtWeight > 0f && direction != Vector3.zero)
+            {
+                head.rotation = Quaternion.Lerp(head.rotation, Quaternion.LookRotation(direction), Mathf.Clamp01(_lookAtWeight));
+            }
         }
 
         /// <summary>Plays the clip on from the time: sends the events it passes and loops at its end while its

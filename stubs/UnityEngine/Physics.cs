@@ -1,11 +1,11 @@
 // Engine stand-in: UnityEngine.Physics queries the enabled colliders of active objects as their shapes (see Shapes.cs),
 // filtered by the layer mask (1 << gameObject.layer) and QueryTriggerInteraction (UseGlobal hits triggers, as Unity's
 // default queriesHitTriggers does); hits come nearest first, one a collider. Nothing moves by itself: there are no
-// forces, no gravity and no collisions. After each FixedUpdate the physics step sends OnTriggerEnter/OnTriggerExit(other)
+// forces and no collisions (a humanoid's root motion falls, see Animator). After each FixedUpdate the physics step sends OnTriggerEnter/OnTriggerExit(other)
 // to the scripts of both objects (and of a Rigidbody's object) when a trigger collider and another collider start or stop
 // overlapping, one of the two being a CharacterController or moved by a Rigidbody (on its object or a parent); a collider
 // that is disabled, deactivated or destroyed leaves its pairs without OnTriggerExit, as in Unity.
-// CharacterController.Move moves its object by the motion, with nothing in the way.
+// CharacterController.Move moves its object by the motion and stands it on the ground under it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -288,16 +288,57 @@ namespace UnityEngine
 
         public float minMoveDistance { get; set; } = 0.001f;
 
-        /// <summary>Moves the object by the motion at once: nothing is in the way.</summary>
+        /// <summary>Whether the last Move left the feet on the ground.</summary>
+        public bool isGrounded { get; private set; }
+
+        /// <summary>
+        /// Moves the object by the motion and stands its feet (the bottom of the capsule) on the ground: the highest
+        /// non-trigger collider, not its own, under the capsule's middle, from stepOffset above the feet down to them (a
+        /// stepOffset lower while it stood on the ground, so that it follows the ground down). What stands higher in the
+        /// body's way blocks the move across; what is already in the body (it moved in, or the body was put there) does not.
+        /// </summary>
         public CollisionFlags Move(Vector3 motion)
         {
-            transform.position += motion;
-            return CollisionFlags.None;
+            var position = transform.position + motion;
+            var under = Under(position);
+            var inTheWay = Under(transform.position).Where(h => h.point.y > Feet(transform.position) + stepOffset).Select(h => h.collider);
+            if ((motion.x != 0f || motion.z != 0f)
+                && under.Any(h => h.point.y > Feet(position) + stepOffset && !inTheWay.Contains(h.collider)))
+            {
+                position = transform.position + Vector3.up * motion.y;
+                under = Under(position);
+            }
+
+            var ground = under.FirstOrDefault(h => h.point.y <= Feet(position) + stepOffset);
+            isGrounded = ground.collider != null;
+            if (isGrounded)
+            {
+                position.y += ground.point.y - Feet(position);
+            }
+
+            transform.position = position;
+            return isGrounded ? CollisionFlags.Below : CollisionFlags.None;
+        }
+
+        private float Feet(Vector3 position)
+        {
+            return position.y + center.y - height * 0.5f;
+        }
+
+        /// <summary>What the vertical through the capsule's middle at the position meets, from its top down to the
+        /// lowest ground it may stand on, highest first.</summary>
+        private RaycastHit[] Under(Vector3 position)
+        {
+            var origin = new Vector3(position.x, Feet(position) + height, position.z);
+            var reach = height + (isGrounded ? stepOffset : skinWidth);
+            return Physics.RaycastAll(origin, Vector3.down, reach, ~(1 << 2), QueryTriggerInteraction.Ignore)
+                .Where(h => h.collider.GetComponentInParent<CharacterController>() != this).ToArray();
         }
     }
 
     public enum CollisionFlags
     {
-        None = 0
+        None = 0,
+        Below = 4
     }
 }

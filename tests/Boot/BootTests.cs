@@ -3,6 +3,7 @@ using ConcreteSharedLogic.src;
 using ConcreteSharedLogic.src.Modules;
 using IslandGeneration;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
+using Tests.Interactions;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -11,6 +12,19 @@ namespace Tests.Boot
 {
     public class BootTests
     {
+        /// <summary>Frames, while the island's generators work in their threads, until the condition holds.</summary>
+        private static void Until(System.Func<bool> done)
+        {
+            for (var frame = 0; frame < 600 && !done(); frame++)
+            {
+                Thread.Sleep(2);
+                World.Frames(1);
+            }
+
+            Assert.True(done());
+        }
+
+
         [Fact]
         public void NewPlayer_BootsToHomeLocation_AndTheNextStartLoadsTheSave()
         {
@@ -28,7 +42,7 @@ namespace Tests.Boot
         }
 
         [Fact]
-        public void AnIsland_LoadedThroughTheLoader_IsGenerated_ItsSpheresSpawnTheirObjects_AndThePlayerStandsAtItsSpawnPoint()
+        public void AnIsland_LoadedThroughTheLoader_IsGenerated_ItsSpheresSpawnTheirObjects_AndThePlayerStandsOnTheGroundAtItsSpawnPoint()
         {
             using (new World())
             {
@@ -39,15 +53,15 @@ namespace Tests.Boot
                 Assert.All(spheres, s => Assert.NotEqual(0, s.transform.childCount));
                 Assert.All(spheres, s => Assert.Equal(saved[s.IndexOfSphere].IslandObjects.Length, s.transform.childCount));
                 var island = Object.FindObjectOfType<IslandGenerator>().GetComponent<MeshRenderer>();
-                for (var frame = 0; frame < 600 && !island.material.HasProperty("_BlendTex"); frame++)
-                {
-                    Thread.Sleep(2);
-                    World.Frames(1);
-                }
-
-                Assert.True(island.material.HasProperty("_BlendTex"));
+                Until(() => island.material.HasProperty("_BlendTex"));
                 Assert.Equal(256 * 256, island.GetComponent<MeshCollider>().sharedMesh.vertices.Length);
-                Assert.Equal(GameObject.FindWithTag("PlayerSpawn").transform.position, GameObject.FindWithTag("Player").transform.position);
+                var spawn = GameObject.FindWithTag("PlayerSpawn").transform.position;
+                Assert.True(Vector3.Distance(new Vector3(spawn.x, GameRig.Ground(spawn).y, spawn.z), GameObject.FindWithTag("Player").transform.position) < 0.001f);
+
+                // Two seconds after its textures, the island scatters its decorations on the ground.
+                var generator = Object.FindObjectOfType<IslandObjectsGenerator>();
+                Until(() => generator.GetComponentsInChildren<MeshRenderer>().Length > 10);
+                Assert.All(generator.GetComponentsInChildren<MeshRenderer>(), d => Assert.Equal(GameRig.Ground(d.transform.position).y - 0.1f, d.transform.position.y, 3));
             }
         }
     }

@@ -7,6 +7,7 @@ using Core.Interactions;
 using SimpleUI;
 using SimpleUI.Craft.CraftNotifications;
 using Tests.Controls;
+using Tests.TutorialFlow;
 using UI;
 using UnityEngine;
 using Xunit;
@@ -146,6 +147,7 @@ namespace Tests.Building
             using (new World())
             {
                 var site = new Site(new Vector3(0, 0, -5));
+                Hands.Look(new Vector3(0, 0, -1));
                 site.ClickBuildButton();
                 World.Frames(2);
                 var ghost = site.Child("Builds").GetComponentInChildren<PreBuilding>();

@@ -9,6 +9,7 @@ using Core.Interactions.Concrete;
 using SharedLogic.ConcreteSharedLogic.src.Items;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using Tests.Controls;
+using Tests.TutorialFlow;
 using UI;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -173,8 +174,9 @@ namespace Tests.Building
         {
             using (new World())
             {
-                var site = new Site(new Vector3(0.5f, 0.05f, -3));
+                var site = new Site(new Vector3(0.5f, 0f, -2.5f));
                 Module<PlayerInventoryModule>().Add("furniture_box_wood", 1);
+                Hands.Look(new Vector3(0.5f, 0.15f, 0.5f));
                 site.ClickBuildButton();
                 World.Frames(2);
                 var ghost = site.Child("Furnitures").GetComponentInChildren<FurnUnit>();

@@ -20,7 +20,7 @@ namespace Tests.Combat
                 attacker.OnUse.AddListener(() => raised += "use ");
                 attacker.OnPickUp.AddListener(() => raised += "pickup");
                 Assert.Equal("RightHandDot", attacker.GetRHDot().name);
-                Assert.Same(player.transform, attacker.GetLHDot().parent);
+                Assert.Same(animator.GetBoneTransform(HumanBodyBones.Head), attacker.GetLHDot().parent);
 
                 attacker.SetAttackInputs();
                 attacker.SetAttackID(2);

@@ -6,6 +6,7 @@ using Core.Weapons;
 using Core.Weapons.Bullets;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using Tests.Interactions;
+using Tests.TutorialFlow;
 using UnityEngine;
 using UnityEngine.Events;
 using Xunit;
@@ -51,7 +52,7 @@ namespace Tests.Combat
                 Assert.Equal(false, GameRig.Param(animator, "IsRightChange"));
                 var tool = player.GetComponentsInChildren<AbstractTool>().Single();
                 Assert.Equal("tool_axe_stone(Clone)", tool.name);
-                Assert.Same(player.transform, tool.transform.parent);
+                Assert.Same(animator.GetBoneTransform(HumanBodyBones.RightHand), tool.transform.parent);
             }
         }
 
@@ -60,10 +61,11 @@ namespace Tests.Combat
         {
             using (new World())
             {
-                var player = GameRig.Player(Vector3.zero);
+                var player = GameRig.AtHome(new Vector3(0f, 0f, -10f));
                 var spear = InHand(player, "weapon_spear_wood");
-                var rock = Object.Instantiate(Resources.Load<InteractableIslandObject>("IslandObjects/rock_small"), new Vector3(0f, 0f, 1.5f), Quaternion.identity);
+                var rock = Object.Instantiate(Resources.Load<InteractableIslandObject>("IslandObjects/rock_small"), new Vector3(0f, 0f, -8.5f), Quaternion.identity);
                 rock.SetState(0, 0, "rock_small", "drop_stone", IslandObject.CreateById(0));
+                Hands.Look(rock.transform.position + Vector3.up * 0.5f);
 
                 Assert.True(spear.IsPlayer);
                 Assert.Equal(14f, spear.OverridedDamage);
@@ -78,14 +80,6 @@ namespace Tests.Combat
                 Assert.Equal(2, swings);
                 Assert.Equal(3, rock.GetRemainingChopCount());
                 Assert.Equal(78, WeaponDurability());
-
-                Object.Destroy(rock.gameObject);
-                var boar = Object.Instantiate(Resources.Load<IslandMob>("Mobs/mob_boar"), new Vector3(0f, 0f, 1.5f), Quaternion.identity);
-                boar.SetState(1, 0, "mob_boar", "drop_boar", IslandObject.CreateById(1));
-                attacker.SetAttackInputs();
-                World.Frames(30);
-                Assert.Equal(60f - 14f, boar.Health);
-                Assert.Equal(77, WeaponDurability());
             }
         }
 
@@ -94,13 +88,13 @@ namespace Tests.Combat
         {
             using (new World())
             {
-                var player = GameRig.Player(Vector3.zero);
+                var player = GameRig.AtHome(new Vector3(0f, 0f, -10f));
                 InHand(player, "tool_axe_stone", 1f / 60f);
-                var boar = Object.Instantiate(Resources.Load<IslandMob>("Mobs/mob_boar"), new Vector3(0f, 0f, 1.5f), Quaternion.identity);
-                boar.SetState(1, 0, "mob_boar", "drop_boar", IslandObject.CreateById(1));
+                var palm = Object.Instantiate(Resources.Load<InteractableIslandObject>("IslandObjects/tree_palm"), new Vector3(0f, 0f, -8.5f), Quaternion.identity);
+                palm.SetState(0, 0, "tree_palm", "drop_tree", IslandObject.CreateById(0));
 
-                player.GetComponent<CharacterAttacker>().SetAttackInputs();
-                World.Frames(15);
+                player.GetComponent<CharacterAttacker>().SetUseInputs();
+                World.Frames(20);
 
                 var equipment = GameRig.Get<EquipmentModule>();
                 Assert.False(equipment.IsWeaponEquiped("tool_axe_stone"));

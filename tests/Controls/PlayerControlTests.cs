@@ -14,14 +14,19 @@ namespace Tests.Controls
             return player.GetComponent<Animator>().GetFloat(hash);
         }
 
+        private static Transform Head(GameObject player)
+        {
+            return player.GetComponent<Animator>().GetBoneTransform(HumanBodyBones.Head);
+        }
+
         [Fact]
         public void TheJoystick_WalksTheCharacterByRootMotion_UnlessMovementIsLocked()
         {
             using (new World())
             {
+                var player = Interactions.GameRig.AtHome(Vector3.zero);
                 var stick = Hud.Show().Joystick.GetComponent<CustomJoyStick>();
-                var player = Hud.Player(Vector3.zero);
-                World.Frames(1);
+                Assert.Equal(0.1f, player.transform.position.y, 3);
                 Hud.Finger(Hud.Centre(stick));
                 Hud.Finger(Hud.Centre(stick) + new Vector2(-40, 60), TouchPhase.Moved);
                 try
@@ -31,6 +36,8 @@ namespace Tests.Controls
                     Assert.Equal(-0.5f, AnimatorValue(player, AnimatorHashes.Hor), 3);
                     Assert.Equal(2.25f, player.transform.position.z, 0.05f);
                     Assert.Equal(-1.25f, player.transform.position.x, 0.05f);
+                    // Off the raft's foundation, down onto the ground.
+                    Assert.Equal(0f, player.transform.position.y, 3);
 
                     PlayerInput.IsLockMove = true;
                     World.Frames(2);
@@ -73,16 +80,13 @@ namespace Tests.Controls
         {
             using (new World())
             {
-                Hud.Show();
-                var player = Hud.Player(Vector3.zero);
-                World.Frames(1);
+                Interactions.GameRig.AtHome(Vector3.zero);
                 CustomAxis.AllAxis["Mouse Y"].Value = mouseY;
 
                 World.Frames(60);
 
-                // The look target lies 10 m from the head, pitched down by the clamped angle.
-                var target = player.GetComponent<CharacterMover>().GetTargetPos();
-                Assert.Equal(-10f * Mathf.Sin(pitch * Mathf.Deg2Rad), target.y, 2);
+                // The head turns to the look target, and the view with it, pitched by the clamped angle.
+                Assert.Equal(pitch, Mathf.DeltaAngle(0f, Camera.main.transform.eulerAngles.x), 1);
             }
         }
 
@@ -91,19 +95,17 @@ namespace Tests.Controls
         {
             using (new World())
             {
-                Hud.Show();
-                var player = Hud.Player(Vector3.zero);
+                var player = Interactions.GameRig.AtHome(new Vector3(0, 0, -10));
                 var chest = new GameObject("Chest").transform;
-                chest.position = new Vector3(10, 0, 0);
-                World.Frames(1);
+                chest.position = new Vector3(10, 0, -10);
 
                 // As the tutorial does: the aim finder is off while the view is led.
                 player.GetComponent<PlayerTargetFinder>().enabled = false;
                 player.GetComponent<PlayerInput>().SetLookAtTarget(chest);
                 World.Frames(90);
+                var head = Head(player).position;
                 var target = player.GetComponent<CharacterMover>().GetTargetPos();
-                Assert.Equal(10f, target.x, 1);
-                Assert.Equal(0f, target.z, 1);
+                Assert.True(Vector3.Distance(head + (chest.position - head).normalized * 10f, target) < 0.1f);
 
                 player.GetComponent<PlayerInput>().SetLookAtTarget(null);
                 var onThePad = new Vector2(1800, 700);
@@ -115,7 +117,8 @@ namespace Tests.Controls
 
                 World.Frames(3);
                 // Each frame the finger moves 200 pixels to the left, and the two after the last, turn the view 9 degrees.
-                Assert.Equal(10f * Mathf.Sin(54 * Mathf.Deg2Rad), player.GetComponent<CharacterMover>().GetTargetPos().z, 1);
+                var look = player.GetComponent<CharacterMover>().GetTargetPos() - Head(player).position;
+                Assert.Equal(90f - 54f, Mathf.Atan2(look.x, look.z) * Mathf.Rad2Deg, 0);
             }
         }
 
@@ -180,23 +183,19 @@ namespace Tests.Controls
         }
 
         [Fact]
-        public void Camera_FollowsTheHeadWithItsOffset_WithoutRoll()
+        public void Camera_StandsAtTheEyesOfTheHead_AndSeesTheWorldsLayers()
         {
             using (new World())
             {
-                Hud.Show();
-                var player = Hud.Player(new Vector3(1, 2, 3));
-                player.transform.eulerAngles = new Vector3(0, 90, 30);
-                World.Frames(1);
+                var player = Interactions.GameRig.AtHome(new Vector3(1, 0, 3));
+                World.Frames(30);
 
                 var camera = Camera.main;
-                var expected = player.transform.position + player.transform.TransformDirection(new Vector3(0, 0.1f, 0.15f));
-                Assert.Equal(expected.x, camera.transform.position.x, 3);
-                Assert.Equal(expected.y, camera.transform.position.y, 3);
-                Assert.Equal(expected.z, camera.transform.position.z, 3);
-                Assert.Equal(90f, camera.transform.eulerAngles.y, 2);
-                Assert.Equal(0f, camera.transform.eulerAngles.z, 2);
-                Assert.Equal(0, camera.cullingMask);
+                var head = Head(player);
+                Assert.Equal(1.6f, head.position.y - player.transform.position.y, 3);
+                Assert.True(Vector3.Distance(head.position + head.TransformDirection(new Vector3(0, 0.1f, 0.15f)), camera.transform.position) < 0.001f);
+                Assert.Equal(player.transform.eulerAngles.y, camera.transform.eulerAngles.y, 1);
+                Assert.Equal(LayerMask.GetMask("Default", "TransparentFX", "Water", "Island", "Building", "Enemy"), camera.cullingMask);
             }
         }
     }

@@ -121,7 +121,7 @@ namespace Tests.Equipment
 
                 var death = Logic.Get<IslandObjectsModule>().GetDieInfo();
                 Assert.Equal("ForestIsland", death.IslandName);
-                Assert.Equal(new Vector3(1f, 2f, 3f), death.DieCoords.ToVector3());
+                Assert.Equal(player.transform.position, death.DieCoords.ToVector3());
                 Assert.True(death.NotFinished);
                 Assert.True(died && playerStats.IsDied());
                 Assert.Equal(100f, Logic.Get<PlayerStatsModule>().GetHealth());

@@ -39,12 +39,25 @@ namespace Tests.Interactions
         /// <summary>The player as SceneLoader spawns it, over the HUD.</summary>
         public static GameObject Player(Vector3 position)
         {
-            Hud();
-            var camera = new GameObject("Main Camera", typeof(Camera));
-            camera.tag = "MainCamera";
+            Controls.Hud.Show();
             var player = Controls.Hud.Player(position);
             World.Frames(1);
             return player;
+        }
+
+        /// <summary>The point of the island's ground under the point.</summary>
+        public static Vector3 Ground(Vector3 point)
+        {
+            Physics.Raycast(point + Vector3.up * 100f, Vector3.down, out var hit, 200f, LayerMask.GetMask("Island"), QueryTriggerInteraction.Ignore);
+            return hit.point;
+        }
+
+        /// <summary>The player standing on the host's home island, past the tutorial.</summary>
+        public static GameObject AtHome(Vector3 position)
+        {
+            CompleteTutorial();
+            Controls.Hud.Home();
+            return Player(position);
         }
 
         /// <summary>The text the HUD's small notification shows.</summary>

@@ -14,9 +14,9 @@ namespace Tests.Interactions
         {
             using (new World())
             {
-                var player = GameRig.Player(Vector3.zero);
+                var player = GameRig.AtHome(new Vector3(0, 0, -10));
                 var crate = new GameObject("crate", typeof(BoxCollider)).AddComponent<UseEventInteraction>();
-                crate.transform.position = new Vector3(0, 0, 2);
+                crate.transform.position = new Vector3(0, 1.7f, -8);
                 crate._currentIconInteraction = (IconInteractionType)1;
                 var icon = new GameObject("Icon").AddComponent<Image>();
                 var switcher = icon.gameObject.AddComponent<InteractionImageSwitcher>();

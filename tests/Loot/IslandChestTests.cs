@@ -8,6 +8,7 @@ using SharedLogic.ConcreteSharedLogic.src.Modules;
 using SimpleUI.Inventory;
 using Tests.Controls;
 using Tests.Interactions;
+using Tests.TutorialFlow;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -21,9 +22,10 @@ namespace Tests.Loot
         private const int Sphere = 0;
         private const int Index = 3;
 
-        /// <summary>What the loader does: the island scene becomes active and the player enters it.</summary>
+        /// <summary>What the loader does: the host's island scene becomes active and the player enters it.</summary>
         private static void EnterIsland()
         {
+            Host.Scenes.Register();
             SceneManager.LoadScene("ForestIsland");
             World.Frames(1);
             UnitySharedLogic.Instance.SharedLogic.Get<IslandObjectsModule>().EnterIsland(SceneNames.CurrentScene);
@@ -39,7 +41,7 @@ namespace Tests.Loot
                 islands.RegisterSphereInfo(SceneNames.CurrentScene, Sphere, 42, new[] { state });
             }
 
-            var box = Object.Instantiate(Resources.Load<IslandBox>("IslandObjects/" + chestId), new Vector3(0, 0, 2), Quaternion.identity);
+            var box = Object.Instantiate(Resources.Load<IslandBox>("IslandObjects/" + chestId), GameRig.Ground(new Vector3(0, 0, -105)), Quaternion.identity);
             ((IIslandObject)box).SetState(Index, Sphere, chestId, null, state);
             return (box, state, Fields.Child<MeshRenderer>(box, "Glow").gameObject);
         }
@@ -79,7 +81,8 @@ namespace Tests.Loot
                 var core = UnitySharedLogic.Instance.SharedLogic;
                 var (box, state, glow) = SpawnChest("chest_rare");
                 var view = SimpleUI.SimpleUI.Instance.GetOrCreate<InventoryView>();
-                GameRig.Player(Vector3.zero);
+                GameRig.Player(GameRig.Ground(new Vector3(0, 0, -107)));
+                Hands.Look(box.transform.position + Vector3.up * 0.4f);
 
                 Hud.Tap("Interact");
                 World.Frames(59);
@@ -111,14 +114,15 @@ namespace Tests.Loot
             {
                 EnterIsland();
                 var core = UnitySharedLogic.Instance.SharedLogic;
-                SpawnChest("chest_wood");
+                var chest = SpawnChest("chest_wood").box.transform.position;
                 var view = SimpleUI.SimpleUI.Instance.GetOrCreate<InventoryView>();
-                var player = GameRig.Player(Vector3.zero);
+                GameRig.Player(GameRig.Ground(new Vector3(0, 0, -107)));
+                Hands.Look(chest + Vector3.up * 0.4f);
 
                 Hud.Tap("Interact");
-                World.Frames(30);
+                World.Frames(10);
                 Assert.True(SimpleUI.SimpleUI.Instance.Get<LongInteractionUI>().gameObject.activeSelf);
-                player.transform.rotation = Quaternion.Euler(0, 180, 0);
+                Hands.Look(chest + new Vector3(10, 0.4f, 0));
                 World.Frames(60);
                 Assert.False(view.gameObject.activeSelf);
 

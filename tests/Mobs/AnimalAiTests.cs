@@ -29,8 +29,9 @@ namespace Tests.Mobs
             using (new World())
             {
                 GameRig.CompleteTutorial();
-                MobRig.Target(new Vector3(0f, 100f, -30f));
-                var ai = Animal(new Vector3(0f, 100f, 0f));
+                Controls.Hud.Home();
+                MobRig.Target(new Vector3(0f, 0f, 10f));
+                var ai = Animal(new Vector3(0f, 0f, 40f));
                 var agent = ai.GetComponent<NavMeshAgent>();
                 World.Frames(2);
                 Assert.Equal(SafetyInput.States.Wait, State(ai));
@@ -62,8 +63,9 @@ namespace Tests.Mobs
             using (new World())
             {
                 GameRig.CompleteTutorial();
-                var player = MobRig.Target(new Vector3(0f, 100f, -30f));
-                var ai = Animal(new Vector3(0f, 100f, 0f));
+                Controls.Hud.Home();
+                var player = MobRig.Target(new Vector3(0f, 0f, 10f));
+                var ai = Animal(new Vector3(0f, 0f, 40f));
                 var agent = ai.GetComponent<NavMeshAgent>();
                 World.Frames(2);
 

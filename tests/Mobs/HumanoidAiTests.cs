@@ -33,18 +33,17 @@ namespace Tests.Mobs
         {
             using (new World())
             {
-                GameRig.CompleteTutorial();
-                var player = GameRig.Player(new Vector3(0f, 0f, 30f));
-                var ai = MobRig.Wolf(Vector3.zero);
+                var player = GameRig.AtHome(new Vector3(0f, 0f, 70f));
+                var ai = MobRig.Wolf(new Vector3(0f, 0f, 40f));
                 var agent = ai.GetComponent<NavMeshAgent>();
                 World.Frames(2);
                 Assert.Equal(HumanoidInput.States.Idle, State(ai));
 
-                player.transform.position = new Vector3(0f, 0f, 8f);
+                player.transform.position = new Vector3(0f, 0f, 48f);
                 World.Frames(2);
                 Assert.Equal(HumanoidInput.States.Attack, State(ai));
                 Assert.True(ai.GetIsAgressive());
-                Assert.Equal(new Vector3(0f, 0f, 8f), MobRig.Destination(agent));
+                Assert.Equal(new Vector3(0f, 0f, 48f), MobRig.Destination(agent));
                 Assert.False(agent.isStopped);
                 Assert.False(Attacking(ai.gameObject));
 
@@ -62,8 +61,9 @@ namespace Tests.Mobs
             using (new World())
             {
                 GameRig.CompleteTutorial();
-                MobRig.Target(new Vector3(0f, 100f, -40f));
-                var ai = MobRig.Wolf(new Vector3(0f, 100f, 0f));
+                Controls.Hud.Home();
+                MobRig.Target(new Vector3(0f, 0f, 20f));
+                var ai = MobRig.Wolf(new Vector3(0f, 0f, 60f));
                 var agent = ai.GetComponent<NavMeshAgent>();
                 World.Frames(2);
 
@@ -80,16 +80,17 @@ namespace Tests.Mobs
         {
             using (new World())
             {
-                var player = GameRig.Player(new Vector3(0f, 0f, 20f));
-                var go = MobRig.Spawn("Pirate_Tutor", Vector3.zero);
+                Controls.Hud.Home();
+                var player = GameRig.Player(new Vector3(0f, 0f, 60f));
+                var go = MobRig.Spawn("Pirate_Tutor", new Vector3(0f, 0f, 40f));
                 var ai = go.GetComponent<HumanoidTutorInput>();
                 var agent = go.GetComponent<NavMeshAgent>();
                 World.Frames(40);
                 Assert.Equal(HumanoidTutorInput.States.MoveToPlayer, MobRig.State<HumanoidTutorInput, HumanoidTutorInput.States>(ai));
-                Assert.Equal(new Vector3(0f, 0f, 20f), MobRig.Destination(agent));
+                Assert.Equal(player.transform.position, MobRig.Destination(agent));
                 Assert.Equal(2.5f, agent.speed);
 
-                player.transform.position = new Vector3(0f, 0f, 4f);
+                player.transform.position = new Vector3(0f, 0f, 44f);
                 World.Frames(2);
                 Assert.Equal(HumanoidTutorInput.States.AttackPlayer, MobRig.State<HumanoidTutorInput, HumanoidTutorInput.States>(ai));
                 Assert.False(Attacking(go));

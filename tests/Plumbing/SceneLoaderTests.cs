@@ -101,7 +101,8 @@ namespace Tests.Plumbing
                 var spawn = GameObject.FindWithTag("PlayerSpawn");
                 var raftRoot = GameObject.FindWithTag("RaftSpawn").transform;
                 var player = Object.FindObjectOfType<PlayerInput>();
-                Assert.Equal(spawn.transform.position, player.transform.position);
+                // On the raft's foundation, whose top is 0.1 above the spawn point.
+                Assert.True(Vector3.Distance(spawn.transform.position + Vector3.up * 0.1f, player.transform.position) < 0.001f);
                 Assert.Equal(raftRoot.position, raftRoot.GetChild(0).position);
                 var origin = Camera.main.GetComponent<MiniMapReceiver>();
                 Assert.True(origin._isOrigin);

@@ -36,14 +36,26 @@ namespace Tests.TutorialFlow
             return Mathf.Atan2(local.x, local.z) * Mathf.Rad2Deg;
         }
 
-        /// <summary>A finger dragged across the touchpad until the view is turned to the point.</summary>
+        /// <summary>How far a point lies below where the view looks, in degrees.</summary>
+        public static float Pitch(Vector3 point)
+        {
+            var view = Camera.main.transform;
+            return Dip(point - view.position) - Dip(view.forward);
+        }
+
+        private static float Dip(Vector3 direction)
+        {
+            return Mathf.Atan2(-direction.y, new Vector2(direction.x, direction.z).magnitude) * Mathf.Rad2Deg;
+        }
+
+        /// <summary>A finger dragged across the touchpad, and up or down, until the view is turned to the point.</summary>
         public static void Look(Vector3 point)
         {
             var at = new Vector2(1300, 700);
             Hud.Finger(at);
-            for (var frame = 0; frame < 300 && Mathf.Abs(Bearing(point)) > 2f; frame++)
+            for (var frame = 0; frame < 300 && (Mathf.Abs(Bearing(point)) > 2f || Mathf.Abs(Pitch(point)) > 1f); frame++)
             {
-                at.x += Mathf.Clamp(Bearing(point) * 2f, -40f, 40f);
+                at += new Vector2(Mathf.Clamp(Bearing(point) * 2f, -40f, 40f), -Mathf.Clamp(Pitch(point) * 2f, -40f, 40f));
                 Hud.Finger(at, TouchPhase.Moved);
             }
 
@@ -96,14 +108,18 @@ namespace Tests.TutorialFlow
             }
         }
 
-        /// <summary>A frame for the tutorial to lead the view, and frames until the view has turned to its target.</summary>
+        /// <summary>A frame for the tutorial to lead the view, and frames until the view has turned to its target and come
+        /// to rest.</summary>
         public static void UntilLookingAtTheTarget()
         {
             World.Frames(1);
+            var view = Camera.main.transform.forward;
+            var still = 0;
             Until(() =>
             {
                 var target = Player.GetComponent<PlayerInput>().GetLookTarget();
-                return target != null && Mathf.Abs(Bearing(target.position)) < 0.5f;
+                still = Vector3.Angle(view, view = Camera.main.transform.forward) < 0.01f ? still + 1 : 0;
+                return target != null && Mathf.Abs(Bearing(target.position)) < 0.5f && still > 1;
             });
         }
     }

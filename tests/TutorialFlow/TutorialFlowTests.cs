@@ -41,7 +41,7 @@ namespace Tests.TutorialFlow
 
                 var borders = Object.FindObjectOfType<BorderManager>();
                 Assert.Equal(TutorialStep.OpenShop, Tutorial.GetStep());
-                Assert.Equal(borders.GetSpawnPoint(TutorialStep.OpenShop).position, Hands.Player.position);
+                Assert.True(Vector3.Distance(borders.GetSpawnPoint(TutorialStep.OpenShop).position, Hands.Player.position) < 0.001f);
                 Assert.True(borders.transform.GetChild(0).gameObject.activeSelf);
                 Assert.True(SimpleUI.SimpleUI.Instance.Get<ModalBlockerUI>().gameObject.activeSelf);
                 Assert.False(Hands.Control("Joystick").gameObject.activeSelf);

@@ -47,11 +47,11 @@ namespace Tests.Vfx
         {
             using (new World())
             {
-                var player = GameRig.Player(Vector3.zero);
+                var player = GameRig.AtHome(new Vector3(0f, 0f, -10f));
                 var inventory = GameRig.Get<PlayerInventoryModule>();
                 inventory.Add("tool_axe_stone", 1);
                 GameRig.Get<EquipmentModule>().EquipWeapon(0, inventory.GetIndexOf("tool_axe_stone"));
-                Object.Instantiate(Resources.Load<GameObject>("IslandObjects/tree_palm"), new Vector3(0f, 0f, 1.5f), Quaternion.identity);
+                Object.Instantiate(Resources.Load<GameObject>("IslandObjects/tree_palm"), new Vector3(0f, 0f, -8.5f), Quaternion.identity);
                 World.Frames(15);
 
                 player.GetComponent<CharacterAttacker>().SetUseInputs();
@@ -59,7 +59,8 @@ namespace Tests.Vfx
                 var effect = Object.FindObjectsOfType<EffectPoolObject>().Single();
                 Assert.Equal("TreeHit(Clone)", effect.name);
                 Assert.True(effect.gameObject.activeSelf);
-                Assert.Equal(new Vector3(0f, 0f, 1.1f), effect.transform.position);
+                // At the height of the head the blow starts from.
+                Assert.True(Vector3.Distance(new Vector3(0f, 1.6f, -8.9f), effect.transform.position) < 0.001f);
 
                 World.Frames(30);
                 Assert.False(effect.gameObject.activeSelf);

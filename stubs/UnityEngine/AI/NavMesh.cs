@@ -1,5 +1,8 @@
-// Engine stand-in: UnityEngine.AI acts as if a navmesh covered the whole world with straight paths; an agent walks each
-// frame straight towards its destination at its speed (no acceleration, avoidance or braking curve).
+// Engine stand-in: UnityEngine.AI acts as if a navmesh covered the ground (the colliders on layer "Island") with straight
+// paths; an agent walks each frame straight towards its destination at its speed, on the ground under it (no
+// acceleration, avoidance or braking curve).
+using System.Linq;
+
 namespace UnityEngine.AI
 {
     public enum NavMeshPathStatus
@@ -36,11 +39,15 @@ namespace UnityEngine.AI
     {
         public const int AllAreas = -1;
 
-        /// <summary>The navmesh is everywhere: the nearest point on it is the source position itself.</summary>
+        /// <summary>The navmesh lies on the ground (the colliders on layer "Island"): the nearest point on it is where
+        /// it crosses the vertical through the source, nearest the source and within maxDistance.</summary>
         public static bool SamplePosition(Vector3 sourcePosition, out NavMeshHit hit, float maxDistance, int areaMask)
         {
-            hit = new NavMeshHit { position = sourcePosition };
-            return true;
+            var ground = Physics.RaycastAll(sourcePosition + Vector3.up * maxDistance, Vector3.down, maxDistance * 2f,
+                    LayerMask.GetMask("Island"), QueryTriggerInteraction.Ignore)
+                .OrderBy(h => Mathf.Abs(h.point.y - sourcePosition.y)).ToArray();
+            hit = new NavMeshHit { position = ground.Length > 0 ? ground[0].point : sourcePosition };
+            return ground.Length > 0;
         }
 
         /// <summary>Nothing is in the way: the path goes straight from source to target.</summary>
@@ -52,7 +59,7 @@ namespace UnityEngine.AI
     }
 
     /// <summary>Each frame (Engine's AI step), while enabled and not stopped, walks straight towards its destination at
-    /// its speed, stops stoppingDistance short of it, and turns about the up axis to face where it goes at its angular
+    /// its speed, on the navmesh under it, stops stoppingDistance short of it, and turns about the up axis to face where it goes at its angular
     /// speed. Velocity is the last frame's move.</summary>
     public class NavMeshAgent : Behaviour
     {
@@ -109,8 +116,14 @@ namespace UnityEngine.AI
             }
 
             var direction = offset / distance;
+            var from = transform.position;
             transform.position += direction * step;
-            velocity = direction * (step / deltaTime);
+            if (NavMesh.SamplePosition(transform.position, out var ground, height, NavMesh.AllAreas))
+            {
+                transform.position = ground.position;
+            }
+
+            velocity = (transform.position - from) / deltaTime;
             if (direction.x != 0f || direction.z != 0f)
             {
                 var yaw = transform.eulerAngles.y;
