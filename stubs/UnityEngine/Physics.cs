@@ -295,18 +295,22 @@ namespace UnityEngine
         /// Moves the object by the motion and stands its feet (the bottom of the capsule) on the ground: the highest
         /// non-trigger collider, not its own, under the capsule's middle, from stepOffset above the feet down to them (a
         /// stepOffset lower while it stood on the ground, so that it follows the ground down). What stands higher in the
-        /// body's way blocks the move across; what is already in the body (it moved in, or the body was put there) does not.
+        /// body's way blocks the move across, and the body slides along x or z alone if it can; what is already in the body
+        /// (it moved in, or the body was put there) does not block it.
         /// </summary>
         public CollisionFlags Move(Vector3 motion)
         {
-            var position = transform.position + motion;
-            var under = Under(position);
-            var inTheWay = Under(transform.position).Where(h => h.point.y > Feet(transform.position) + stepOffset).Select(h => h.collider);
-            if ((motion.x != 0f || motion.z != 0f)
-                && under.Any(h => h.point.y > Feet(position) + stepOffset && !inTheWay.Contains(h.collider)))
+            var inTheWay = Under(transform.position).Where(h => h.point.y > Feet(transform.position) + stepOffset).Select(h => h.collider).ToArray();
+            var position = transform.position;
+            RaycastHit[] under = null;
+            foreach (var move in new[] { motion, new Vector3(motion.x, motion.y, 0f), new Vector3(0f, motion.y, motion.z), Vector3.up * motion.y })
             {
-                position = transform.position + Vector3.up * motion.y;
+                position = transform.position + move;
                 under = Under(position);
+                if (move.x == 0f && move.z == 0f || !under.Any(h => h.point.y > Feet(position) + stepOffset && !inTheWay.Contains(h.collider)))
+                {
+                    break;
+                }
             }
 
             var ground = under.FirstOrDefault(h => h.point.y <= Feet(position) + stepOffset);

@@ -67,10 +67,10 @@ namespace Tests.TutorialFlow
         {
             var stick = Hud.Centre(SimpleUI.SimpleUI.Instance.Get<HUDView>().Joystick.transform);
             Hud.Finger(stick);
-            for (var frame = 0; frame < 600 && Vector3.Distance(Player.position, point) > within; frame++)
+            for (var frame = 0; frame < 2000 && Vector3.Distance(Player.position, point) > within; frame++)
             {
                 var local = Player.InverseTransformPoint(point);
-                Hud.Finger(stick + new Vector2(local.x, local.z).normalized * 60 + new Vector2(frame % 2, 0), TouchPhase.Moved);
+                Hud.Finger(stick + new Vector2(local.x, local.z).normalized * 80 + new Vector2(frame % 2, 0), TouchPhase.Moved);
             }
 
             Hud.Finger(stick, TouchPhase.Ended);

@@ -9,6 +9,7 @@ using SharedLogic.Core;
 using SharedLogic.Extensions;
 using SimpleUI.Inventory;
 using SimpleUI.Inventory.Trading;
+using Tests.TutorialFlow;
 using UnityEngine;
 using Xunit;
 using static Tests.WorldMap.Scene;
@@ -95,8 +96,11 @@ namespace Tests.WorldMap
                 inventory.Add("res_stone", 6);
                 World.Load("TraderIsland");
 
-                Object.FindObjectOfType<TraderInteraction>().Run(GameObject.FindWithTag("Player"));
-                World.Frames(1);
+                // The player walks up to the trader on the island's ground, looks at him and taps Interact.
+                var trader = Object.FindObjectOfType<TraderInteraction>().transform;
+                Hands.WalkTo(trader.position, 2f);
+                Hands.Look(trader.position + Vector3.up * 1.4f);
+                Hands.Tap(Hands.Control("Interact"));
 
                 var view = global::SimpleUI.SimpleUI.Instance.Get<InventoryView>().gameObject;
                 Assert.True(view.activeSelf);
@@ -111,15 +115,13 @@ namespace Tests.WorldMap
                 foreach (var i in new[] { 1, 2 })
                 {
                     var element = requirements.GetChild(i).GetComponent<TradeElementWithCount>();
-                    element.RecieveGameItem(pocket.First(p => p.Item != null && element.CanRecieve(p)));
+                    Hands.Drag(pocket.First(p => p.Item != null && element.CanRecieve(p)), element);
                 }
 
-                World.Frames(1);
                 Assert.Equal("<color=#FFFFFF>10<color=#E2DBC8>/10", Text(requirements.GetChild(1).gameObject, "Counter"));
                 Assert.Equal(0, inventory.Count("res_wood"));
 
-                Click(view, "Trading/Active/GetReward");
-                World.Frames(1);
+                Hands.Tap(Find(view, "Trading/Active/GetReward"));
 
                 Assert.Equal(1, Logic.Get<MailStorageModule>().GetItemCountByID("lootbox_chest_wood"));
                 Assert.False(Find(view, "Trading/Active").gameObject.activeSelf);
