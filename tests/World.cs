@@ -33,7 +33,12 @@ namespace Tests
         /// the loader loads the next scene.</summary>
         public static void Boot()
         {
+            // A new process: the player free to move, and no tutorial step of the last run listening to the static events.
             typeof(SceneLoader).GetField("_sceneToLoad", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+            Core.Character.InputSpace.PlayerInput.IsLockMove = false;
+            Core.Building.BuildUnit.OnTutorBuild = () => { };
+            Core.Building.FurnUnit.OnTutorBuild = () => { };
+            Core.Interactions.Concrete.ChopInteraction.OnTutorChop = () => { };
             Program.Boot();
             WhileLoading();
         }

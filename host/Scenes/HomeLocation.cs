@@ -5,11 +5,12 @@ namespace Host
     /// <summary>
     /// The scene "HomeLocation", the home island of a new player (a flat ground, not generated): the main camera, the
     /// spawn points of the player and of the raft, the ground, the building site (the home raft, tagged "BuildingSite":
-    /// an immortal foundation with a wall on it, an anchor for a floor on its -z side and one for furniture on top, the
-    /// FurnSaver that keeps the furniture, the mark of the next foundation and the building effect, which build mode
-    /// shows), the tutorial's scene side (its border and the targets its steps look up: the start chest, the enemy spawn
-    /// place and the building places), and the spheres that spawn the start chest (chest_start, whose drop holds the
-    /// spear) and the objects the first steps harvest. The tutorial's manager and the building UI are parts of the HUD.
+    /// an immortal foundation with a wall on it, held by the foundation under its support as a built piece is, an anchor
+    /// for a floor on its -z side and one for furniture on top, the FurnSaver that keeps the furniture, the mark of the
+    /// next foundation and the building effect, which build mode shows), the tutorial's scene side (its border and the
+    /// targets its steps look up: the start chest, the enemy spawn place and the building places), and the spheres that
+    /// spawn the start chest (chest_start, whose drop holds the spear) and the objects the first steps harvest. The
+    /// tutorial's manager and the building UI are parts of the HUD.
     /// </summary>
     public sealed class HomeLocation
     {
@@ -26,9 +27,11 @@ namespace Host
                   { "type": "Core.Building.BuildUnit", "fields": { "_level": 1 } },
                   { "type": "Core.Building.Destroying", "fields": { "_destroyPref": { "ref": "Raft/Templates/Debris" } } } ], "children": [
                   { "name": "Wall", "position": [0, 1, 0], "components": [
-                    { "type": "Core.Building.Stability", "fields": { "_anchorTrans": [], "_stabilityDirections": [], "_buildID": 2, "_stability": 50, "_minStability": 15 } },
+                    { "type": "Core.Building.Stability", "fields": { "_anchorTrans": [ { "ref": "Raft/Foundation/Wall/Support" } ],
+                      "_stabilityDirections": [ [0, -1, 0] ], "_buildingLayers": ["Building"], "_buildID": 2, "_stability": 50, "_minStability": 15 } },
                     { "type": "Core.Building.BuildUnit", "fields": { "_level": 1 } },
-                    { "type": "Core.Building.Destroying", "fields": { "_destroyPref": { "ref": "Raft/Templates/Debris" } } } ] },
+                    { "type": "Core.Building.Destroying", "fields": { "_destroyPref": { "ref": "Raft/Templates/Debris" } } } ],
+                    "children": [ { "name": "Support", "position": [0, -0.85, 0] } ] },
                   { "name": "Anchor", "tag": "Anchor", "layer": "Building", "position": [0, 0, -1], "rotation": [0, 180, 0],
                     "components": [ { "type": "UnityEngine.BoxCollider", "fields": { "isTrigger": true, "size": [0.5, 0.5, 0.5] } } ] },
                   { "name": "FurnAnchor", "layer": "FurnAnchor", "position": [0.5, 0.15, 0.5],

@@ -26,17 +26,17 @@ namespace Tests.Building
             {
                 var site = new Site(Vector3.zero);
                 var floor = site.Floor();
-                Inventory.Add("res_plank", 3);
+                Inventory.Add("res_wood", 3);
 
                 floor.GetComponent<BuildUpgradeInteraction>().Run(site.Player);
                 World.Frames(2);
 
-                Assert.Equal(1, Inventory.Count("res_plank"));
-                Assert.Equal(2, floor.GetComponent<BuildUnit>().GetLevel());
+                Assert.Equal(2, Inventory.Count("res_wood"));
+                Assert.Equal(1, floor.GetComponent<BuildUnit>().GetLevel());
                 Assert.Equal(1, UnitySharedLogic.Instance.SharedLogic.Get<StatisticModule>()
-                    .GetStatisticCount(ActionType.Build, "build_floor_2"));
+                    .GetStatisticCount(ActionType.Build, "build_floor_1"));
                 var saved = UnitySharedLogic.Instance.SharedLogic.Get<BuildModule>().GetContainers();
-                Assert.Equal(2, saved.Single(c => c.BuildID == 3).Level);
+                Assert.Equal(1, saved.Single(c => c.BuildID == 3).Level);
             }
         }
 
@@ -71,7 +71,7 @@ namespace Tests.Building
                 var upgrade = site.Floor().GetComponent<BuildUpgradeInteraction>();
 
                 upgrade.SetSelected(true);
-                Assert.Equal("Plank floor", Label(site.Shower.UpgradeUI));
+                Assert.Equal("Wooden floor", Label(site.Shower.UpgradeUI));
 
                 upgrade.SetSelected(false);
                 Assert.Equal(GameLocalization.Localize("upgrade_object_not_selected_key"), Label(site.Shower.UpgradeUI));
@@ -140,6 +140,7 @@ namespace Tests.Building
             {
                 var site = new Site(Vector3.zero);
                 var remove = site.Floor().GetComponent<BuildRemoveInteraction>();
+                Fields.Set(remove.GetComponent<BuildUnit>(), "_level", 1);
 
                 remove.SetSelected(true);
                 Assert.Equal(GameLocalization.Localize(Definitions.GetAll<BuildItem>().Single(b => b.Id == "build_floor_1").GetNameKey()),

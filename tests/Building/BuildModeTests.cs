@@ -225,14 +225,15 @@ namespace Tests.Building
             using (new World())
             {
                 var site = new Site(Vector3.zero);
-                var wall = site.Wall.GetComponent<Stability>();
+                var floor = site.Floor().GetComponent<Stability>();
+                floor.transform.position = new Vector3(0, 0, 10);
 
-                wall.CalculateStability(true);
+                floor.CalculateStability(true);
                 World.Frames(1);
 
-                Assert.True(wall == null);
+                Assert.True(floor == null);
                 var debris = GameObject.FindGameObjectsWithTag("Debris").Single(d => d.activeInHierarchy);
-                Assert.Equal(new Vector3(0, 1, 0), debris.transform.position);
+                Assert.Equal(new Vector3(0, 0, 10), debris.transform.position);
             }
         }
 
@@ -255,7 +256,7 @@ namespace Tests.Building
         }
 
         [Fact]
-        public void Building_CalcStability_KeepsTheImmortalFoundation_AndDropsTheUnheldWall()
+        public void Building_CalcStability_KeepsTheImmortalFoundation_AndTheWallItHolds()
         {
             using (new World())
             {
@@ -265,7 +266,8 @@ namespace Tests.Building
                 site.Raft.GetComponent<Core.Building.Building>().CalcStability();
                 World.Frames(1);
 
-                Assert.True(wall == null);
+                Assert.Same(site.Foundation, wall.transform.parent);
+                Assert.Equal(50f, wall.GetComponent<Stability>().GetStability());
                 Assert.Equal(100f, site.Foundation.GetComponent<Stability>().GetStability());
             }
         }

@@ -39,6 +39,7 @@ namespace Tests.Building
                 var site = new Site(Vector3.zero);
                 Module<PlayerInventoryModule>().Add("furniture_box_wood", 1);
                 site.ClickBuildButton();
+                Hud.Tap(site.Child("FurnTab"));
                 var ghost = site.Child("Furnitures").GetComponentInChildren<FurnUnit>();
                 World.Frames(1);
 
@@ -178,7 +179,7 @@ namespace Tests.Building
                 Module<PlayerInventoryModule>().Add("furniture_box_wood", 1);
                 Hands.Look(new Vector3(0.5f, 0.15f, 0.5f));
                 site.ClickBuildButton();
-                World.Frames(2);
+                Hud.Tap(site.Child("FurnTab"));
                 var ghost = site.Child("Furnitures").GetComponentInChildren<FurnUnit>();
                 Assert.True(ghost.GetCorrect());
                 Assert.True(ghost.transform.GetChild(1).gameObject.activeSelf);

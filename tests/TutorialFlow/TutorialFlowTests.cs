@@ -18,7 +18,7 @@ namespace Tests.TutorialFlow
 
         /// <summary>A new player's game, quit with the tutorial at the step (and, if so, the home island left), and started
         /// again from that save.</summary>
-        private static void BootAt(TutorialStep step, bool homeLeft = false)
+        internal static void BootAt(TutorialStep step, bool homeLeft = false)
         {
             World.Boot();
             Tutorial.SetStep(step);
@@ -64,6 +64,41 @@ namespace Tests.TutorialFlow
                 Assert.Null(Object.FindObjectOfType<TutorialManager>());
                 Assert.True(Hands.Control("Craft").GetComponent<Image>().enabled);
                 Assert.Empty(log.Errors);
+            }
+        }
+
+        /// <summary>Floors built in the build step where the tutorial turns the view, by the building UI's Build.</summary>
+        private static void BuildFloors(int count)
+        {
+            Hands.WalkTo(Object.FindObjectOfType<TargetManager>().GetTargetObj("BuildingPlace_0").transform.position, 0.9f);
+            Hands.Tap(Hands.Control("Open"));
+            World.Frames(45);
+            Hands.Tap(Hands.Control("Foundation"));
+            for (var i = 0; i < count; i++)
+            {
+                Hands.UntilLookingAtTheTarget();
+                Hands.Tap(Hands.Control("Build"));
+            }
+
+            Hands.Tap(Hands.Control("Open"));
+            World.Frames(45);
+        }
+
+        [Fact]
+        public void TheBuildStep_ResumedWithTwoFloorsBuilt_HasThemBack_AndItsLastTwoFloorsEndIt()
+        {
+            using (new World())
+            {
+                BootAt(TutorialStep.Build);
+                BuildFloors(2);
+                Engine.Quit();
+                World.Boot();
+                Assert.Equal(2, GameObject.FindWithTag("BuildingSite").GetComponentsInChildren<Core.Building.BuildUnit>().Length - 2);
+
+                BuildFloors(2);
+
+                Assert.Equal(TutorialStep.OpenCraftForBox, Tutorial.GetStep());
+                Assert.Equal(4, GameObject.FindWithTag("BuildingSite").GetComponentsInChildren<Core.Building.BuildUnit>().Length - 2);
             }
         }
 

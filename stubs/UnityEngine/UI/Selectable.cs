@@ -62,6 +62,10 @@ namespace UnityEngine.UI
         [SerializeField]
         private bool _isOn = true;
 
+        /// <summary>The group set in the inspector, which the toggle joins when it is enabled.</summary>
+        [SerializeField]
+        private ToggleGroup _group;
+
         /// <summary>The group the toggle was registered with (ToggleGroup.RegisterToggle).</summary>
         internal ToggleGroup Group;
 
@@ -83,6 +87,14 @@ namespace UnityEngine.UI
                 }
 
                 onValueChanged.Invoke(value);
+            }
+        }
+
+        private void OnEnable()
+        {
+            if (_group != null)
+            {
+                _group.RegisterToggle(this);
             }
         }
 

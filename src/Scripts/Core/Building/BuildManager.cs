@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using ConcreteSharedLogic.Modules;
 using ConcreteSharedLogic.src;
 using UnityEngine;
@@ -44,14 +45,22 @@ namespace Core.Building
                 return;
             }
 
-            var containers = new List<BuildContainer>();
-            foreach (var stability in building.GetComponentsInChildren<Stability>())
-            {
-                if (stability.GetIsPreBuild())
-                {
-                    continue;
-                }
+            var stabilities = building.GetComponentsInChildren<Stability>().Where(s => !s.GetIsPreBuild()).ToArray();
 
+            // У каждой части свой номер: новая часть с уже занятым номером (номер её префаба) получает следующий.
+            var ids = new HashSet<int>();
+            foreach (var stability in stabilities)
+            {
+                if (!ids.Add(stability.GetBuildID()))
+                {
+                    stability.SetBuildID(stabilities.Max(s => s.GetBuildID()) + 1);
+                    ids.Add(stability.GetBuildID());
+                }
+            }
+
+            var containers = new List<BuildContainer>();
+            foreach (var stability in stabilities)
+            {
                 var selfTrans = stability.transform;
                 var parentStability = selfTrans.parent != null ? selfTrans.parent.GetComponent<Stability>() : null;
                 var buildUnit = stability.GetComponent<BuildUnit>();

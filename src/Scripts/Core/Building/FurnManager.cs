@@ -26,16 +26,28 @@ namespace Core.Building
 
             foreach (var item in Definitions.GetAll<FurnituresItems>())
             {
-                if (_inventory.Count(item.Id) <= 0)
+                if (_inventory.Count(item.Id) > 0)
                 {
-                    continue;
+                    SetBuild(item.Id);
+                    return;
                 }
+            }
+        }
 
-                _furnObj = Instantiate(Resources.Load<GameObject>("Furnitures/" + item.Id), transform);
-                _furnUnit = _furnObj.GetComponentInChildren<FurnUnit>(true);
-                _furnUnit.SetID(item.Id);
+        /// <summary>
+        /// Показывает призрак выбранной в списке мебели, если она есть у игрока.
+        /// </summary>
+        public void SetBuild(string id)
+        {
+            RemoveAll();
+            if (_inventory.Count(id) <= 0)
+            {
                 return;
             }
+
+            _furnObj = Instantiate(Resources.Load<GameObject>("Furnitures/" + id), transform);
+            _furnUnit = _furnObj.GetComponentInChildren<FurnUnit>(true);
+            _furnUnit.SetID(id);
         }
 
         /// <summary>

@@ -146,6 +146,7 @@ namespace Core.Building
             var interaction = gameObject.AddComponent<BoxInteraction>();
             interaction.FurnitureType = Item.Type;
             interaction.Id = furnitureIdInt;
+            interaction._boxNameKey = Item.GetNameKey();
         }
 
         public static Action OnTutorBuild = () => { };
@@ -159,6 +160,7 @@ namespace Core.Building
             
             var interaction = gameObject.AddComponent<BoxInteraction>();
             interaction.FurnitureType = furnitureItem.Type;
+            interaction._boxNameKey = furnitureItem.GetNameKey();
 
             switch (furnitureItem.Type)
             {

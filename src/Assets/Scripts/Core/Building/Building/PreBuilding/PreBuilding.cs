@@ -190,6 +190,7 @@ namespace Core.Building
         private IEnumerator CalculateAfterFrame(GameObject nextBuilding) {
             yield return null;
             nextBuilding.GetComponentInParent<Building>().CalcStability();
+            BuildManager.SaveBuilds();
         }
     }
 }

@@ -54,7 +54,7 @@ namespace Core.Interactions.Concrete
             }
 
             removable.Remove();
-            StartCoroutine(SaveAfterFrame());
+            FindObjectOfType<Core.Building.Building>().StartCoroutine(SaveAfterFrame());
         }
 
         IEnumerator SaveAfterFrame()
