@@ -337,10 +337,11 @@ namespace Tests.WorldMap
         }
 
         [Fact]
-        public void TheIslandRaft_AsksToLeave_AndTheYesTakesThePlayerToTheWorldMap()
+        public void TheIslandRaft_AsksToLeave_NoStays_AndYesTakesThePlayerToTheWorldMap()
         {
             using (new World())
             {
+                Host.Scenes.Register();
                 SceneManager.LoadScene("ForestIsland");
                 World.Frames(1);
                 Logic.Get<IslandObjectsModule>().EnterIsland("ForestIsland");
@@ -352,16 +353,25 @@ namespace Tests.WorldMap
                 Assert.Null(global::SimpleUI.SimpleUI.Instance.Get<YesNoDialog>());
 
                 player.transform.position = new Vector3(0, 0, 9);
-                World.Frames(1);
+                World.Frames(8);
                 var dialog = global::SimpleUI.SimpleUI.Instance.Get<YesNoDialog>().gameObject;
                 Assert.Equal(GameLocalization.Localize("back_to_worldmap_title"), Text(dialog, "Panel/Title"));
-                Click(dialog, "Panel/Button1");
+                Tap(dialog, "Panel/Button2");
+                World.Frames(8);
+                Assert.False(dialog.activeSelf);
+                Assert.Equal("ForestIsland", SceneManager.GetActiveScene().name);
+
+                player.transform.position = Vector3.zero;
                 World.Frames(1);
+                player.transform.position = new Vector3(0, 0, 9);
+                World.Frames(8);
+                Tap(dialog, "Panel/Button1");
+                World.WhileLoading();
 
                 Assert.True(Logic.Get<IslandObjectsModule>().IsFirstIslandExitted());
                 Assert.True(Logic.Get<StatisticModule>().GetTempStats(TemporaryStats.LastIsland, "ForestIsland"));
                 Assert.Equal(1, Logic.Get<StatisticModule>().GetStatisticCount(ActionType.Travel, SceneNames.WorldMap));
-                Assert.Equal(SceneNames.LoadingScene, SceneManager.GetActiveScene().name);
+                Assert.Equal(SceneNames.WorldMap, SceneManager.GetActiveScene().name);
             }
         }
     }

@@ -34,6 +34,12 @@ namespace Tests.WorldMap
             Find(root, path).GetComponent<Button>().onClick.Invoke();
         }
 
+        /// <summary>A player's tap on the control, through the input module.</summary>
+        public static void Tap(GameObject root, string path)
+        {
+            Tests.Controls.Hud.Tap(Find(root, path).gameObject);
+        }
+
         public static T State<T>(object module)
         {
             return (T)module.GetType().GetProperty("State", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(module);
