@@ -153,12 +153,11 @@ namespace Tests.Equipment
                 Logic.Get<IslandObjectsModule>().EnterIsland("ForestIsland");
                 SpawnPlayer().GetComponent<SharedLogicPlayerStats>().ProceedDamage(150f, null);
                 var popUp = Windows.Instance.Get<DeadPopUp>();
-                World.Frames(1);
+                World.Frames(8);
                 Assert.Equal("Black marks: 1", Fields.Get<TextMeshProUGUI>(popUp, "_amountOfMarksText").text);
                 Assert.Matches("^00:(10:00|09:59)$", Fields.Get<TextMeshProUGUI>(popUp, "_timerText").text);
 
-                Fields.Get<Button>(popUp, button).onClick.Invoke();
-                World.Frames(1);
+                Controls.Hud.Tap(Fields.Get<Button>(popUp, button).gameObject);
 
                 Assert.False(Logic.Get<IslandObjectsModule>().GetDieInfo()?.NotFinished ?? false);
                 Assert.Equal(marksLeft, Logic.Get<BlackMarkModule>().GetMarksAmount());
