@@ -5,6 +5,7 @@ using UI.PlayerControls;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
+using Xunit;
 
 namespace Tests.Controls
 {
@@ -71,10 +72,11 @@ namespace Tests.Controls
             Input.SetTouches(phase == TouchPhase.Ended ? new Touch[0] : new[] { new Touch { position = at, phase = TouchPhase.Stationary } });
         }
 
-        /// <summary>A tap on a HUD control: a finger down on its centre in one frame, up in the next, and a frame that
-        /// sees the release.</summary>
+        /// <summary>A tap on a HUD control: a finger down on its centre (which must be on the screen) in one frame, up in
+        /// the next, and a frame that sees the release.</summary>
         public static void Tap(GameObject control)
         {
+            Assert.True(new Rect(0, 0, Screen.width, Screen.height).Contains(Centre(control.transform)), control.name + " is off the screen");
             Finger(Centre(control.transform));
             Finger(Centre(control.transform), TouchPhase.Ended);
             World.Frames(1);

@@ -54,7 +54,7 @@ namespace Tests.Shop
         }
 
         [Fact]
-        public void J61_OpeningAMailedChest_MailsTheRolledLoot_AndTakesOneChest()
+        public void J61_OpeningAMailedChest_MailsTheRolledLoot_AndTakesOneChest_ClosingItOpensNone()
         {
             using (new ShopWorld())
             {
@@ -64,8 +64,13 @@ namespace Tests.Shop
                 var card = Shop.ShowTab(shop, ShopType.Mail).GetChild(0);
                 Assert.False(Shop.Find(card, "Get").gameObject.activeSelf);
                 Shop.Click(card, "Open");
-
                 var window = Shop.Find(shop, "LootboxBuyWindow");
+                Shop.Click(window, "Panel/Close");
+                World.Frames(8);
+                Assert.False(window.gameObject.activeSelf);
+                Assert.Equal(2, Shop.Mail("lootbox_chest_wood"));
+
+                Shop.Click(card, "Open");
                 Shop.Click(window, "Panel/Open");
 
                 Assert.Equal(1, Shop.Mail("lootbox_chest_wood"));

@@ -73,12 +73,13 @@ namespace Tests.Shop
             return found;
         }
 
-        /// <summary>Clicks a visible button (the player cannot click a hidden one).</summary>
+        /// <summary>Taps a visible button once its window has slid in (the player cannot tap a hidden one).</summary>
         public static void Click(Component root, string path)
         {
+            World.Frames(8);
             var button = Find(root, path).GetComponent<Button>();
             Assert.True(button.gameObject.activeInHierarchy, path + " is hidden");
-            button.onClick.Invoke();
+            Tests.Controls.Hud.Tap(button.gameObject);
         }
 
         public static string Text(Component root, string path) => Find(root, path).GetComponent<global::TMPro.TMP_Text>().text;

@@ -11,7 +11,7 @@ namespace Tests.Shop
     public class ShopWindowTests
     {
         [Fact]
-        public void J48_TheShop_FillsEachTabWithItsCards_AndACardOpensItsBuyWindow()
+        public void J48_TheShop_FillsEachTabWithItsCards_AndACardOpensItsBuyWindow_WhoseCloseClosesIt()
         {
             using (new ShopWorld())
             {
@@ -27,6 +27,9 @@ namespace Tests.Shop
 
                 Shop.Click(pack, "Buy");
                 Assert.True(Shop.Find(shop, "BuyWindow").gameObject.activeSelf);
+                Shop.Click(shop, "BuyWindow/Panel/Close");
+                World.Frames(8);
+                Assert.False(Shop.Find(shop, "BuyWindow").gameObject.activeSelf);
                 Shop.Click(Shop.Tab(shop, ShopType.Best).GetChild(1), "Buy");
                 Assert.True(Shop.Find(shop, "LootboxBuyWindow").gameObject.activeSelf);
             }

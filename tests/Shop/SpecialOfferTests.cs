@@ -140,7 +140,8 @@ namespace Tests.Shop
             {
                 var offers = OfferOnShow(Starter);
                 offers.GetTimerObject(Starter).StartTime -= Hour + 1;
-                var badge = Object.Instantiate(Resources.Load<GameObject>("UI/Shop/SpecialOfferItemHUD")).GetComponent<SpecialOfferItemHUD>();
+                var badge = Object.Instantiate(Resources.Load<GameObject>("UI/Shop/SpecialOfferItemHUD"), global::SimpleUI.SimpleUI.Instance.GetCanvas().transform)
+                    .GetComponent<SpecialOfferItemHUD>();
                 badge.StartOnHUDOffer(Starter, () => { });
                 World.Frames(1);
 
