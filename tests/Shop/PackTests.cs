@@ -168,7 +168,7 @@ namespace Tests.Shop
         }
 
         [Fact]
-        public void J59_RunningShortOfCoins_OffersACoinPack_ThatCreditsOnceTheStoreReportsItPaid()
+        public void J59_RunningShortOfCoins_OffersACoinPack_ThatCloses_AndCreditsOnceTheStoreReportsItPaid()
         {
             using (new ShopWorld())
             {
@@ -179,6 +179,9 @@ namespace Tests.Shop
                 Assert.True(window.gameObject.activeSelf);
                 Shop.Click(window, "Panel/Buy");
                 Assert.Equal(30, Shop.Get<MoneyModule>().GetMoneyAmount());
+                Shop.Click(window, "Panel/Close");
+                World.Frames(8);
+                Assert.False(window.gameObject.activeSelf);
 
                 Shop.StorePays("com.raft.shopcoins500");
                 Assert.Equal(330, Shop.Get<MoneyModule>().GetMoneyAmount());
