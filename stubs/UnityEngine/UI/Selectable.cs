@@ -1,7 +1,9 @@
 // Engine stand-in: the uGUI controls (UnityEngine.UI): Selectable, Button, Toggle, ToggleGroup, Slider and Dropdown keep
 // their values. A pointer click (from the input module) on an active, interactable Button invokes onClick, and on a
-// Toggle flips isOn (a toggle of a group that is on stays on, as with Unity's allowSwitchOff false); setting
-// Toggle.isOn, Slider.value or Dropdown.value to a new value invokes onValueChanged, as in Unity.
+// Toggle flips isOn (a toggle of a group that is on stays on, as with Unity's allowSwitchOff false); a pointer down or a
+// drag on an active, interactable Slider sets it to where the pointer lies across its rect, left to right (Unity measures
+// across its fill's or handle's container, which are art here); setting Toggle.isOn, Slider.value or Dropdown.value to a
+// new value invokes onValueChanged, as in Unity.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -132,10 +134,16 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Slider : Selectable
+    public class Slider : Selectable, IPointerDownHandler, IDragHandler
     {
         [SerializeField]
         private SliderEvent _onValueChanged = new SliderEvent();
+
+        [SerializeField]
+        private float _minValue;
+
+        [SerializeField]
+        private float _maxValue = 1f;
 
         [SerializeField]
         private float _value;
@@ -146,21 +154,73 @@ namespace UnityEngine.UI
             set { _onValueChanged = value; }
         }
 
-        /// <summary>Kept in the default range 0..1; a new value invokes onValueChanged.</summary>
+        /// <summary>A new bound clamps the value again, as in Unity.</summary>
+        public float minValue
+        {
+            get { return _minValue; }
+            set
+            {
+                _minValue = value;
+                Set(_value);
+            }
+        }
+
+        public float maxValue
+        {
+            get { return _maxValue; }
+            set
+            {
+                _maxValue = value;
+                Set(_value);
+            }
+        }
+
+        /// <summary>Kept between minValue and maxValue (0..1 by default); a new value invokes onValueChanged.</summary>
         public float value
         {
             get { return _value; }
-            set
-            {
-                var clamped = Mathf.Clamp01(value);
-                if (_value == clamped)
-                {
-                    return;
-                }
+            set { Set(value); }
+        }
 
-                _value = clamped;
-                _onValueChanged.Invoke(clamped);
+        /// <summary>The value as a fraction of the range from minValue to maxValue (0 when they are equal).</summary>
+        public float normalizedValue
+        {
+            get { return Mathf.Approximately(_minValue, _maxValue) ? 0f : Mathf.InverseLerp(_minValue, _maxValue, _value); }
+            set { this.value = Mathf.Lerp(_minValue, _maxValue, value); }
+        }
+
+        public void OnPointerDown(PointerEventData eventData)
+        {
+            UpdateDrag(eventData);
+        }
+
+        public void OnDrag(PointerEventData eventData)
+        {
+            UpdateDrag(eventData);
+        }
+
+        private void UpdateDrag(PointerEventData eventData)
+        {
+            var rect = ((RectTransform)transform).rect;
+            if (!isActiveAndEnabled || !interactable || rect.width <= 0f)
+            {
+                return;
             }
+
+            var local = transform.InverseTransformPoint(eventData.position);
+            normalizedValue = Mathf.Clamp01((local.x - rect.x) / rect.width);
+        }
+
+        private void Set(float input)
+        {
+            var clamped = Mathf.Clamp(input, _minValue, _maxValue);
+            if (_value == clamped)
+            {
+                return;
+            }
+
+            _value = clamped;
+            _onValueChanged.Invoke(clamped);
         }
 
         [Serializable]
