@@ -1,6 +1,9 @@
 using System;
+using System.Linq;
+using System.Text.RegularExpressions;
 using Core.Settings;
 using DarkTonic.MasterAudio;
+using Tests.Controls;
 using Tests.Interface;
 using TMPro;
 using UnityEngine;
@@ -71,38 +74,51 @@ namespace Tests.Settings
             }
         }
 
+        /// <summary>A tap on the settings screen's control of that name.</summary>
+        private static void Tap(Component ui, string name) => Hud.Tap(Fields.Child<Transform>(ui, name).gameObject);
+
         // J175: the settings button opens the screen; its choices are applied when the player leaves it.
         [Fact]
-        public void SettingsScreen_ChangesGraphicsSoundAndLanguage_AndExitAppliesAndCloses()
+        public void SettingsScreen_ChangesGraphicsSoundSensitivityAndLanguage_AndExitAppliesAndCloses()
         {
             using (new World())
             {
                 try
                 {
                     SettingsController.SetDeafultOptions();
-                    var button = Fields.Child<Button>(Interactions.GameRig.Hud(), "Settings");
+                    var hud = Interactions.GameRig.Hud();
                     World.Frames(1);
 
-                    button.onClick.Invoke();
+                    Tap(hud, "Settings");
                     World.Frames(1);
                     var ui = SimpleUI.SimpleUI.Instance.Get<SettingsUI>();
                     Assert.True(ui.gameObject.activeInHierarchy);
                     var title = Fields.Child<TextMeshProUGUI>(ui, "GraphicsTitle");
                     Assert.Equal("Medium", title.text);
 
-                    Fields.Child<Button>(ui, "GraphicBetter").onClick.Invoke();
+                    Tap(ui, "GraphicBetter");
                     Assert.Equal("High", title.text);
-                    Fields.Child<Toggle>(ui, "Sound").isOn = true;
+                    Tap(ui, "Sound");
                     Assert.Equal(0f, MasterAudio.MasterVolumeLevel);
-                    Fields.Child<Slider>(ui, "Sensitivity").value = 0.5f;
+
+                    // The slider shows the sensitivity, 1 at its left end and 10 at its right; a finger sets and drags it.
+                    var slider = Fields.Child<Slider>(ui, "Sensitivity");
+                    Assert.Equal(5f, slider.value);
+                    var middle = Hud.Centre(slider);
+                    Hud.Finger(middle - new Vector2(300, 0));
+                    Assert.Equal(2.5f, slider.value, 3);
+                    Hud.Finger(middle - new Vector2(600, 0), TouchPhase.Moved);
+                    Assert.Equal(1f, slider.value);
+                    Hud.Finger(middle + new Vector2(600, 0), TouchPhase.Moved);
+                    Hud.Finger(middle + new Vector2(600, 0), TouchPhase.Ended);
                     Fields.Child<Dropdown>(ui, "Language").value = (int)GameLocalization.LanguageType.ru;
                     Assert.Equal("Высокое", title.text);
 
-                    Fields.Child<Button>(ui, "Exit").onClick.Invoke();
+                    Tap(ui, "Exit");
                     Assert.False(ui.gameObject.activeSelf);
                     Assert.Equal(3, QualityLevel);
                     Assert.Equal(3f, Get(Type.GlobalSettings));
-                    Assert.Equal(0.5f, Get(Type.Sensetivity));
+                    Assert.Equal(10f, Get(Type.Sensetivity));
                     Assert.Equal(0f, Get(Type.SoundLevel));
                     Assert.Equal((float)GameLocalization.LanguageType.ru, Get(Type.LanguageNumber));
                 }
@@ -125,18 +141,41 @@ namespace Tests.Settings
 
                 for (var i = 0; i < 8; i++)
                 {
-                    Fields.Child<Button>(ui, "GraphicBetter").onClick.Invoke();
+                    Tap(ui, "GraphicBetter");
                 }
 
                 Assert.Equal(GameLocalization.Localize("unbelivable_key"), title.text);
                 for (var i = 0; i < 8; i++)
                 {
-                    Fields.Child<Button>(ui, "GraphicLower").onClick.Invoke();
+                    Tap(ui, "GraphicLower");
                 }
 
                 Assert.Equal("Ultra low", title.text);
-                Fields.Child<Button>(ui, "Apply").onClick.Invoke();
+                Tap(ui, "Apply");
                 Assert.Equal(0, QualityLevel);
+            }
+        }
+
+        [Fact]
+        public void TheOtherToggles_AreSet_AndTheLinksOpen()
+        {
+            using (new World())
+            {
+                var log = Shop.Shop.Log();
+                SimpleUI.SimpleUI.Instance.Show<SettingsUI>();
+                var ui = SimpleUI.SimpleUI.Instance.Get<SettingsUI>();
+                World.Frames(1);
+
+                foreach (var name in new[] { "Music", "PostProcess", "FpsLock", "Rules", "Support", "Agreement", "Blog" })
+                {
+                    Tap(ui, name);
+                }
+
+                Assert.False(Fields.Child<Toggle>(ui, "Music").isOn);
+                Assert.Equal(1, PlayerPrefs.GetInt(Type.Postprocessing + "_preset", 0));
+                Assert.Equal(1, PlayerPrefs.GetInt(Type.FpsLock + "_preset", 0));
+                Assert.Equal(new[] { "privacy-policy", "mailto:", "privacy-policy", "facebook" },
+                    log.Where(line => line.StartsWith("Application.OpenURL")).Select(line => Regex.Match(line, "privacy-policy|mailto:|facebook").Value));
             }
         }
 
@@ -151,7 +190,7 @@ namespace Tests.Settings
                 SimpleUI.SimpleUI.Instance.Show<SettingsUI>();
                 World.Frames(1);
 
-                Fields.Child<Button>(SimpleUI.SimpleUI.Instance.Get<SettingsUI>(), "ResetProgress").onClick.Invoke();
+                Tap(SimpleUI.SimpleUI.Instance.Get<SettingsUI>(), "ResetProgress");
                 World.Frames(1);
 
                 Assert.Equal(SceneNames.LoadingScene, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
