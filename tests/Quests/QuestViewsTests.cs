@@ -8,7 +8,6 @@ using TMPro;
 using Tests.WorldMap;
 using static Tests.WorldMap.Scene;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 using P = ConcreteSharedLogic.Modules.QuestModule.QuestParameterType;
@@ -98,7 +97,7 @@ namespace Tests.Quests
         }
 
         [Fact]
-        public void QuestLog_TracksTheChosenQuest_AndCollectsItsRewardOnceDone()
+        public void QuestLog_TracksTheChosenQuest_CollectsItsRewardOnceDone_AndExits()
         {
             using (new World())
             {
@@ -109,12 +108,12 @@ namespace Tests.Quests
                 Assert.True(tracked.enabled);
                 Assert.Equal(GameLocalization.Localize("stop_track_quest"), Text(log, "Panel/Track/Text"));
 
-                Click(log, "Panel/Track");
+                Tap(log, "Panel/Track");
                 Assert.Null(quests.GetTrackedQuest());
                 Assert.False(tracked.enabled);
                 Assert.Equal(GameLocalization.Localize("track_quest"), Text(log, "Panel/Track/Text"));
 
-                Click(log, "Panel/Track");
+                Tap(log, "Panel/Track");
                 Assert.Equal("start_quest", quests.GetTrackedQuest().QuestId);
 
                 QuestModuleTests.FinishStartQuest();
@@ -123,13 +122,15 @@ namespace Tests.Quests
                 Assert.True(Find(log, "Panel/Collect").gameObject.activeSelf);
                 Assert.False(Find(log, "Panel/Track").gameObject.activeSelf);
 
-                Click(log, "Panel/Collect");
-                World.Frames(1);
+                Tap(log, "Panel/Collect");
 
                 Assert.True(quests.GetQuestState(P.IsRewardTaken, "start_quest"));
                 Assert.Equal(2, Logic.Get<PlayerInventoryModule>().Count("food_water"));
                 Assert.Equal("quest_craft_pickaxe", quests.GetTrackedQuest().QuestId);
                 Assert.Equal(1, Find(log, "Panel/List").childCount);
+
+                Tap(log, "Panel/Exit");
+                Assert.False(log.activeSelf);
             }
         }
 
@@ -161,7 +162,7 @@ namespace Tests.Quests
         }
 
         [Fact]
-        public void ConditionHint_ShowsTheConditionsHelpAboveACopyOfIt_AndASecondPressHidesIt()
+        public void ConditionHint_ShowsTheConditionsHelpAboveACopyOfIt_AndASecondTapHidesIt()
         {
             using (new World())
             {
@@ -169,14 +170,14 @@ namespace Tests.Quests
                 var condition = Find(log, "Panel/Info/Content/Conditions").GetChild(0).gameObject;
                 var tip = Find(condition, "Tip").GetComponent<global::SimpleUI.HintShower.QuestHintTouchHandler>();
 
-                tip.OnPointerDown(new PointerEventData(EventSystem.current));
+                Controls.Hud.Tap(tip.gameObject);
 
                 var hint = global::SimpleUI.SimpleUI.Instance.Get<QuestHintPanelUI>();
                 Assert.True(hint.gameObject.activeSelf);
                 Assert.Equal(GameLocalization.Localize("quest_cond_harvest_wood_help"), Text(hint.gameObject, "Text"));
                 Assert.NotNull(hint.GetComponentsInChildren<QuestConditionUI>(true).SingleOrDefault());
 
-                tip.OnPointerDown(new PointerEventData(EventSystem.current));
+                Controls.Hud.Tap(tip.gameObject);
                 Assert.False(hint.gameObject.activeSelf);
             }
         }
