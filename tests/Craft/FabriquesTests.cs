@@ -172,7 +172,7 @@ namespace Tests.Craft
         }
 
         [Fact]
-        public void PanelRecipesButton_ListsTheRecipesOfThatFabrique()
+        public void PanelRecipesButton_ListsTheRecipesOfThatFabrique_AndCloseClosesThem()
         {
             using (new World())
             using (new SyncedClock())
@@ -186,6 +186,10 @@ namespace Tests.Craft
                 var rows = recipes.GetComponentsInChildren<OneReciepeView>();
                 Assert.Equal(2, rows.Length);
                 Assert.Equal(new[] { "1", "1" }, new[] { Fields.Get<Text>(rows[0], "_fromCount").text, Fields.Get<Text>(rows[0], "_toCount").text });
+
+                World.Frames(1);
+                Controls.Hud.Tap(Fields.Get<Button>(recipes, "_closeButton").gameObject);
+                Assert.False(recipes.gameObject.activeSelf);
             }
         }
     }
