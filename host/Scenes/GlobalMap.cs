@@ -11,7 +11,7 @@ namespace Host
     public sealed class GlobalMap
     {
         private static string Island(string name, string key, string region, string icon, int x, int z, string extra = "",
-            string type = "AreaIsland", string components = "", bool shown = true)
+            string type = "AreaIsland", string components = "", bool shown = true, string model = "")
         {
             return $$"""
                 { "name": "{{name}}", "tag": "Island", "position": [{{x}}, 0, {{z}}], "components": [
@@ -19,22 +19,34 @@ namespace Host
                   { "type": "{{type}}", "fields": { "nameKey": "{{key}}", "_region": "{{region}}",
                     "_onIslandIcon": { "ref": "Canvas/Templates/{{icon}}" }, "_islandModel": { "ref": "Islands/{{name}}/Model" } } }{{components}} ],
                   "children": [ { "name": "Model", "active": {{(shown ? "true" : "false")}},
-                    "components": [ { "type": "UnityEngine.MeshRenderer" } ] }{{extra}} ] }
+                    "components": [ { "type": "UnityEngine.MeshRenderer" } ], "children": [ {{model}} ] }{{extra}} ] }
                 """;
         }
 
-        private static string Text(string name)
+        private static string Text(string name, string fields = "")
         {
-            return $$"""{ "name": "{{name}}", "rect": true, "components": [ { "type": "TMPro.TextMeshProUGUI" } ] }""";
+            return $$"""{ "name": "{{name}}", "rect": true, "components": [ { "type": "TMPro.TextMeshProUGUI"{{fields}} } ] }""";
         }
 
-        private static string Button(string name, string children = "")
+        /// <summary>A button; rect is its RectTransform entry, or empty for the default one.</summary>
+        private static string Button(string name, string children = "", string rect = "")
         {
             return $$"""
-                { "name": "{{name}}", "rect": true, "components": [ { "type": "UnityEngine.UI.Image" },
+                { "name": "{{name}}", "rect": true, "components": [ {{(rect == "" ? "" : rect + ",")}} { "type": "UnityEngine.UI.Image" },
                   { "type": "UnityEngine.UI.Button" } ], "children": [ {{children}} ] }
                 """;
         }
+
+        /// <summary>A RectTransform entry at a place from its parent's centre, and one that stretches over the parent.</summary>
+        private static string Rect(int x, int y, int width, int height)
+        {
+            return $$"""{ "type": "UnityEngine.RectTransform", "fields": { "anchoredPosition": [{{x}}, {{y}}], "sizeDelta": [{{width}}, {{height}}] } }""";
+        }
+
+        /// <summary>Fields of a text that a touch passes through (a label over a button).</summary>
+        private const string NotTouched = """, "fields": { "_raycastTarget": false }""";
+
+        private const string Stretch = """{ "type": "UnityEngine.RectTransform", "fields": { "anchorMin": [0, 0], "anchorMax": [1, 1], "sizeDelta": [0, 0] } }""";
 
         private const string Pip = """{ "name": "Pip", "rect": true, "components": [ { "type": "UnityEngine.UI.Image" }, { "type": "DifficultImage" } ] }""";
 
@@ -59,7 +71,7 @@ namespace Host
                       "_energyRecoveryPanel": { "ref": "Canvas/EnergyRecovery" } } } ],
                     "children": [ {{Button("Button", Text("Energy") + ", " + Text("Enter"))}} ] },
                   { "name": "StartTrip", "rect": true,
-                    "components": [ { "type": "StartTripUI", "fields": {
+                    "components": [ {{Stretch}}, { "type": "StartTripUI", "fields": {
                       "_startTripPanel": { "ref": "Canvas/StartTrip/Panel" }, "_closeTripButton": { "ref": "Canvas/StartTrip/Panel/Close" },
                       "_backgroundCloseTripButton": { "ref": "Canvas/StartTrip/Panel/Background" },
                       "_startTripButton": { "ref": "Canvas/StartTrip/Panel/Start" }, "_startFastTripButton": { "ref": "Canvas/StartTrip/Panel/Fast" },
@@ -71,26 +83,31 @@ namespace Host
                       "_islandRequirementPrefab": { "asset": "UI/Shop/ResourceUIElement" }, "_energyRecoveryPanel": { "ref": "Canvas/EnergyRecovery" },
                       "_islandName": { "ref": "Canvas/StartTrip/Panel/Name" }, "_islandDescription": { "ref": "Canvas/StartTrip/Panel/Description" },
                       "_islandImage": { "ref": "Canvas/StartTrip/Panel/Image" }, "_neededTextKey": { "ref": "Canvas/StartTrip/Panel/Needed" } } } ],
-                    "children": [ { "name": "Panel", "rect": true, "children": [
-                      {{Button("Close")}}, {{Button("Background")}}, {{Button("Start")}}, {{Button("Fast")}},
+                    "children": [ { "name": "Panel", "rect": true, "components": [ {{Stretch}} ], "children": [
+                      {{Button("Background", rect: Stretch)}}, {{Button("Close", rect: Rect(440, 300, 100, 100))}},
+                      {{Button("Start", rect: Rect(-160, -280, 280, 100))}}, {{Button("Fast", rect: Rect(160, -280, 280, 100))}},
                       {{Text("Time")}}, {{Text("FastTime")}}, {{Text("Energy")}}, {{Text("Name")}}, {{Text("Description")}}, {{Text("Needed")}},
                       { "name": "Image", "rect": true, "components": [ { "type": "UnityEngine.UI.Image" } ] },
                       { "name": "Resources", "rect": true },
                       { "name": "Difficulty", "rect": true, "children": [ {{Pip}}, {{Pip}}, {{Pip}} ] },
-                      { "name": "Requirements", "rect": true, "children": [ { "name": "Content", "rect": true } ] } ] } ] },
+                      { "name": "Requirements", "rect": true, "components": [ {{Rect(0, -150, 600, 100)}} ], "children": [
+                        { "name": "Content", "rect": true, "components": [ {{Stretch}}, { "type": "UnityEngine.UI.GridLayoutGroup", "fields": { "_spacing": [20, 0] } } ] } ] } ] } ] },
                   { "name": "EnergyRecovery", "rect": true, "active": false,
-                    "components": [ { "type": "EnergyRecovery", "fields": {
+                    "components": [ {{Stretch}}, { "type": "EnergyRecovery", "fields": {
                       "_popUpSettings": { "PanelToMove": { "ref": "Canvas/EnergyRecovery/Panel" }, "DisableAtEnd": true, "HidePos": [0, -1500] },
                       "_watchAdObject": { "ref": "Canvas/EnergyRecovery/Panel/WatchAd" }, "_buyButton": { "ref": "Canvas/EnergyRecovery/Panel/Buy" },
                       "_watchAdButton": { "ref": "Canvas/EnergyRecovery/Panel/WatchAd" }, "_modalBlockerButton": { "ref": "Canvas/EnergyRecovery/Panel/Blocker" },
                       "_closeButton": { "ref": "Canvas/EnergyRecovery/Panel/Close" },
                       "_watchAdButtonActiveIndicator": { "ref": "Canvas/EnergyRecovery/Panel/WatchAd" } } } ],
-                    "children": [ { "name": "Panel", "rect": true, "children": [ {{Button("Buy")}}, {{Button("Blocker")}}, {{Button("Close")}},
-                      { "name": "WatchAd", "rect": true, "components": [ { "type": "UnityEngine.UI.Image" }, { "type": "UnityEngine.UI.Button" },
+                    "children": [ { "name": "Panel", "rect": true, "components": [ {{Stretch}} ], "children": [
+                      {{Button("Blocker", rect: Stretch)}}, {{Button("Buy", rect: Rect(-160, -100, 280, 100))}}, {{Button("Close", rect: Rect(400, 250, 100, 100))}},
+                      { "name": "WatchAd", "rect": true, "components": [ {{Rect(160, -100, 280, 100)}}, { "type": "UnityEngine.UI.Image" }, { "type": "UnityEngine.UI.Button" },
                         { "type": "StartTripButtonUI", "fields": { "_cover": { "ref": "Canvas/EnergyRecovery/Panel/WatchAd" } } } ] } ] } ] },
                   { "name": "BoatTimer", "rect": true, "components": [ { "type": "OnPlayerBoatUI", "fields": { "_timerText": { "ref": "Canvas/BoatTimer/Text" } } } ],
-                    "children": [ {{Text("Text")}} ] },
-                  { "name": "Destination", "rect": true, "components": [ { "type": "DestinationTitleUI", "fields": {
+                    "children": [ {{Text("Text", NotTouched)}} ] },
+                  { "name": "Destination", "rect": true, "components": [
+                    { "type": "UnityEngine.RectTransform", "fields": { "anchorMin": [0.5, 1], "anchorMax": [0.5, 1], "anchoredPosition": [0, -150] } },
+                    { "type": "DestinationTitleUI", "fields": {
                       "_destinationTitle": { "ref": "Canvas/Destination/Title" }, "_destinationName": { "ref": "Canvas/Destination/Name" } } } ],
                     "children": [ {{Text("Title")}}, {{Text("Name")}} ] },
                   { "name": "DeathIndicator", "rect": true, "components": [ { "type": "Core.GlobalMap.DeathIndicator", "fields": {
@@ -116,12 +133,11 @@ namespace Host
                 {{Island("Home", "region1_home", "FirstRegion", "SpecialIcon", 0, 0,
                     """, { "name": "Pointer", "components": [ { "type": "GlobalMapPointerReciever", "fields": { "_targetWorldOffset": [0, 3, 0] } } ] }""",
                     components: """, { "type": "Core.GlobalMap.IslandPointerModifier" }""")}},
-                {{Island("Forest", "region1_forest", "FirstRegion", "IslandIcon", 60, 40)}},
+                {{Island("Forest", "region1_forest", "FirstRegion", "IslandIcon", 50, 40)}},
                 {{Island("Rocks", "region1_rocks", "FirstRegion", "IslandIcon", 120, -20)}},
                 {{Island("Lighthouse", "region1_lighthouse", "FirstRegion", "SpecialIcon", 40, -60)}},
-                {{Island("Trader", "region1_trader", "FirstRegion", "SpecialIcon", -50, 50,
-                    """, { "name": "Timer", "components": [ { "type": "RandomIslandTimer", "fields": { "_timerPrefab": { "ref": "Canvas/Templates/IslandTimer" } } } ] }""",
-                    "AreaIslandRandom", shown: false)}},
+                {{Island("Trader", "region1_trader", "FirstRegion", "SpecialIcon", -50, 50, type: "AreaIslandRandom", shown: false,
+                    model: """{ "name": "Timer", "components": [ { "type": "RandomIslandTimer", "fields": { "_timerPrefab": { "ref": "Canvas/Templates/IslandTimer" } } } ] }""")}},
                 {{Island("Volcano", "region2_volcano", "SecondRegion", "IslandIcon", 200, 0)}} ] },
               { "name": "TravelManager", "components": [ { "type": "TravelManager", "fields": { "_allIslands": [
                 { "ref": "Islands/Home" }, { "ref": "Islands/Forest" }, { "ref": "Islands/Rocks" }, { "ref": "Islands/Lighthouse" },

@@ -115,14 +115,16 @@ namespace Tests.Energy
 
                 popUp.Show();
                 Assert.False(Fields.Get<GameObject>(popUp, "_watchAdObject").activeSelf);
-                buy.onClick.Invoke();
+                World.Frames(8);
+                Controls.Hud.Tap(buy.gameObject);
 
                 Assert.Equal(100, Energy.GetCurrentEnergy());
                 Assert.Equal(5, money.GetMoneyAmount());
 
                 Energy.SpendEnergy(50);
                 popUp.Show();
-                buy.onClick.Invoke();
+                World.Frames(8);
+                Controls.Hud.Tap(buy.gameObject);
                 Assert.Equal(50, Energy.GetCurrentEnergy());
                 Assert.Equal(5, money.GetMoneyAmount());
             }

@@ -154,7 +154,7 @@ namespace Tests.WorldMap
         }
 
         [Fact]
-        public void TheEventIslandsTimer_CountsDown_AndTheIslandSinksWhenItEnds()
+        public void TheEventIslandsTimer_CountsDown_AndTheIslandSinksWithItWhenItEnds()
         {
             using (new World())
             {
@@ -176,6 +176,7 @@ namespace Tests.WorldMap
 
                 World.Frames(60);
                 Assert.False(model.gameObject.activeSelf);
+                Assert.True(timer == null);
             }
         }
     }

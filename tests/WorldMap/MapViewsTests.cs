@@ -5,6 +5,7 @@ using ConcreteSharedLogic.src.Modules;
 using Core.GlobalMap;
 using SharedLogic.ConcreteSharedLogic.src.Modules;
 using SharedLogic.Core;
+using Tests.Controls;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -27,25 +28,34 @@ namespace Tests.WorldMap
         }
 
         [Fact]
-        public void TheMap_ShowsAnIconOverEachIslandThePlayerCanSailTo_AndAClickPreviewsTheTrip()
+        public void TheMap_ShowsAnIconOverEachIslandThePlayerCanSailTo_AndATapPreviewsTheTrip_TillCloseOrTheBackgroundIsTapped()
         {
             using (new World())
             {
                 var scene = WorldMapScene.Load();
                 var onMap = Find(scene, "Canvas/OnMap");
+                var panel = Find(scene, "Canvas/StartTrip/Panel").gameObject;
                 Assert.Equal(new[] { "region1_forest", "region1_rocks" },
                     onMap.GetComponentsInChildren<OnIslandIcon>().Select(i => Fields.Get<AreaIsland>(i, "_currentIsland").nameKey).OrderBy(n => n));
                 Assert.Equal(2, onMap.GetComponentsInChildren<OnSpecialIslandIcon>().Length);
-                var rocks = IconOf(scene, "region1_rocks");
-                Assert.Same(Fields.Get<Sprite[]>(rocks, "_images")[1], rocks.GetComponent<Image>().sprite);
-                Assert.True(Vector3.Distance(UnityEngine.Camera.main.WorldToScreenPoint(new Vector3(120, -10, -20)), rocks.transform.position) < 0.01f);
+                var forest = IconOf(scene, "region1_forest");
+                Assert.Same(Fields.Get<Sprite[]>(forest, "_images")[0], forest.GetComponent<Image>().sprite);
+                Assert.True(Vector3.Distance(UnityEngine.Camera.main.WorldToScreenPoint(new Vector3(50, -10, 40)), forest.transform.position) < 0.01f);
 
-                rocks.GetComponent<Button>().onClick.Invoke();
+                Hud.Tap(forest.gameObject);
                 World.Frames(30);
 
-                Assert.True(Find(scene, "Canvas/StartTrip/Panel").gameObject.activeSelf);
-                Assert.Equal(GameLocalization.Localize("region1_rocks_key"), Text(scene, "Canvas/StartTrip/Panel/Name"));
-                Assert.True(Vector3.Distance(Camera.position, new Vector3(120, 0, -20) + CamOffset) < 60);
+                Assert.True(panel.activeSelf);
+                Assert.Equal(GameLocalization.Localize("region1_forest_key"), Text(scene, "Canvas/StartTrip/Panel/Name"));
+                Assert.True(Vector3.Distance(Camera.position, new Vector3(50, 0, 40) + CamOffset) < 60);
+                Tap(scene, "Canvas/StartTrip/Panel/Close");
+                Assert.False(panel.activeSelf);
+
+                Hud.Tap(forest.gameObject);
+                Assert.True(panel.activeSelf);
+                Hud.Finger(new Vector2(1800, 100));
+                Hud.Finger(new Vector2(1800, 100), TouchPhase.Ended);
+                Assert.False(panel.activeSelf);
             }
         }
 

@@ -30,6 +30,13 @@ namespace Tests.WorldMap
             TravelManager.instance.StartNewTrip(destination, fast, energy);
         }
 
+        /// <summary>The player pans the map until the island is in view.</summary>
+        private static void PanTo(string island)
+        {
+            CameraMover.Instance.SetPositionToMove(TravelManager.instance.GetIslandTrans(island).position);
+            World.Frames(60);
+        }
+
         private static void AssertNear(Vector3 expected, Vector3 actual, float tolerance = 0.5f)
         {
             Assert.True(Vector3.Distance(expected, actual) < tolerance, $"expected {expected}, got {actual}");
@@ -66,7 +73,7 @@ namespace Tests.WorldMap
 
                 WorldMapScene.Load();
 
-                AssertNear(new Vector3(30, 0, 20), Raft);
+                AssertNear(new Vector3(25, 0, 20), Raft);
                 Assert.Equal(2, RaftMover.instance.GetComponent<LineRenderer>().positionCount);
             }
         }
@@ -84,7 +91,7 @@ namespace Tests.WorldMap
                 WorldMapScene.Load();
 
                 // 3 s of the fast trip's 6 s are left: the raft is halfway, and still travelling.
-                AssertNear(new Vector3(30, 0, 20), Raft, 2f);
+                AssertNear(new Vector3(25, 0, 20), Raft, 2f);
                 Assert.True(Travel.GetIsTravel());
                 Assert.Equal("region1_home", Travel.GetFromTravel());
             }
@@ -102,13 +109,13 @@ namespace Tests.WorldMap
 
                 StartTrip("region1_forest", true, 10);
                 World.Frames(30 * 3);
-                AssertNear(new Vector3(30, 0, 20), Raft, 4f);
+                AssertNear(new Vector3(25, 0, 20), Raft, 4f);
                 Assert.Null(reached);
 
                 World.Frames(30 * 4);
 
                 Assert.Equal("region1_forest", reached);
-                AssertNear(new Vector3(60, 0, 40), Raft);
+                AssertNear(new Vector3(50, 0, 40), Raft);
                 Assert.Equal(0, RaftMover.instance.GetComponent<LineRenderer>().positionCount);
             }
         }
@@ -225,7 +232,7 @@ namespace Tests.WorldMap
                 Logic.Get<PlayerInventoryModule>().Add("food_water", 1);
                 TravelManager.instance.ShowStartTripInformationCanvas("region1_forest");
 
-                Click(scene, "Canvas/StartTrip/Panel/Start");
+                Tap(scene, "Canvas/StartTrip/Panel/Start");
 
                 Assert.True(Travel.GetIsTravel());
                 Assert.Equal("region1_forest", Travel.GetToTravel());
@@ -244,7 +251,7 @@ namespace Tests.WorldMap
                 var scene = WorldMapScene.Load();
                 TravelManager.instance.ShowStartTripInformationCanvas("region1_forest");
 
-                Click(scene, "Canvas/StartTrip/Panel/Start");
+                Tap(scene, "Canvas/StartTrip/Panel/Start");
 
                 Assert.False(Travel.GetIsTravel());
                 var dialog = global::SimpleUI.SimpleUI.Instance.Get<YesNoDialog>();
@@ -265,7 +272,7 @@ namespace Tests.WorldMap
                 Logic.Get<PlayerInventoryModule>().Add("food_meat_cooked", 1);
                 TravelManager.instance.ShowStartTripInformationCanvas("region1_forest");
 
-                Click(scene, "Canvas/StartTrip/Panel/Fast");
+                Tap(scene, "Canvas/StartTrip/Panel/Fast");
 
                 Assert.True(Travel.GetIsFastTravel());
                 Assert.Equal(10, energy.GetCurrentEnergy());
@@ -273,7 +280,7 @@ namespace Tests.WorldMap
                 energy.SpendEnergy(3);
                 TravelManager.instance.ShowStartTripInformationCanvas("region1_rocks");
 
-                Click(scene, "Canvas/StartTrip/Panel/Fast");
+                Tap(scene, "Canvas/StartTrip/Panel/Fast");
 
                 Assert.False(Travel.GetIsTravel());
                 Assert.True(Find(scene, "Canvas/EnergyRecovery").gameObject.activeSelf);
@@ -287,22 +294,24 @@ namespace Tests.WorldMap
             {
                 var scene = WorldMapScene.Load();
                 Logic.Get<PlayerInventoryModule>().Add("food_water", 1);
-                StartTrip("region1_forest");
+                TravelManager.instance.ShowStartTripInformationCanvas("region1_forest");
+                Tap(scene, "Canvas/StartTrip/Panel/Start");
                 RaftTravelModuleTests.Elapse(Travel, 300);
-                World.Frames(1);
+                PanTo("region1_forest");
 
                 Assert.True(Find(scene, "Canvas/IslandButton/Button/Energy").gameObject.activeSelf);
                 Assert.Equal("5", Text(scene, "Canvas/IslandButton/Button/Energy"));
 
-                Click(scene, "Canvas/IslandButton/Button");
+                Tap(scene, "Canvas/IslandButton/Button");
 
                 Assert.True(Travel.GetIsFastTravel());
                 Assert.Equal(95, Logic.Get<EnergyModule>().GetCurrentEnergy());
 
-                Travel.EndTravel();
-                World.Frames(1);
+                // The raft reaches the island, its timer's text over the island button.
+                World.Frames(30 * 8);
+                Assert.False(Travel.GetIsTravel());
                 Assert.Equal(GameLocalization.Localize("enter"), Text(scene, "Canvas/IslandButton/Button/Enter"));
-                Click(scene, "Canvas/IslandButton/Button");
+                Tap(scene, "Canvas/IslandButton/Button");
                 World.Frames(1);
 
                 var stats = Logic.Get<StatisticModule>();
@@ -320,10 +329,11 @@ namespace Tests.WorldMap
                 var scene = WorldMapScene.Load();
                 Logic.Get<EnergyModule>().SpendEnergy(98);
                 Logic.Get<PlayerInventoryModule>().Add("food_water", 1);
-                StartTrip("region1_forest");
-                World.Frames(1);
+                TravelManager.instance.ShowStartTripInformationCanvas("region1_forest");
+                Tap(scene, "Canvas/StartTrip/Panel/Start");
+                PanTo("region1_forest");
 
-                Click(scene, "Canvas/IslandButton/Button");
+                Tap(scene, "Canvas/IslandButton/Button");
 
                 Assert.False(Travel.GetIsFastTravel());
                 Assert.True(Find(scene, "Canvas/EnergyRecovery").gameObject.activeSelf);
