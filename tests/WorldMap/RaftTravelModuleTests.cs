@@ -154,7 +154,7 @@ namespace Tests.WorldMap
                 Assert.Equal(480, travel.GetRoute("region1_forest", "region1_rocks").Distance);
                 Assert.Equal(480, travel.GetRoute("region1_rocks", "region1_forest").Distance);
                 Assert.Equal(12, travel.TravelRoute("region1_trader").EnergyNeeded);
-                Assert.Null(travel.GetRoute("region1_forest", "region2_volcano"));
+                Assert.Null(travel.GetRoute("region1_forest", "region1_nowhere"));
             }
         }
     }

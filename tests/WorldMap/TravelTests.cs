@@ -164,13 +164,52 @@ namespace Tests.WorldMap
                 Assert.Equal(new Vector3(120, 0, -20), map.GetIslandTrans("region1_rocks").position);
                 Assert.Equal(900, map.GetRouteTo("region1_rocks").Distance);
                 Assert.Equal("region1_home", map.GetAllRoutesFromTo("region1_trader", "region1_home")[0].From);
-                Assert.Empty(map.GetAllRoutesFromTo("region1_forest", "region2_volcano"));
                 Assert.Equal("ForestIsland", AreaIsland.SceneNamesToIslandMap["region1_forest"]);
                 Assert.Equal("region1_forest", AreaIsland.IslandNamesToSceneMap["ForestIsland"]);
                 Assert.False(AreaIsland.SceneNamesToIslandMap.ContainsKey("region1_lighthouse"));
                 Assert.True(map.GetIslandByName("region1_forest").CanTravel());
                 Assert.True(map.GetIslandByName("region1_lighthouse").CanTravel());
                 Assert.False(map.GetIslandByName("region2_volcano").CanTravel());
+            }
+        }
+
+        [Fact]
+        public void FromTheLighthouse_EveryIslandTheMapOffers_HasATrip()
+        {
+            using (new World())
+            {
+                Travel.StartTravelTo("region1_lighthouse");
+                Travel.EndTravel();
+                Logic.Get<GlobalMapRegionModule>().ActivateDeactivateRegion("SecondRegion", true);
+                Logic.Get<RandomIslandsGeneratorModule>().SetIsland("region1_trader");
+                Logic.Get<RandomIslandsGeneratorModule>().StartRandomIsland("region1_trader", 3600, 0);
+                Logic.Get<PlayerInventoryModule>().Add("food_water", 1);
+                var scene = WorldMapScene.Load();
+                using var log = new ErrorLog();
+                var icons = Find(scene, "Canvas/OnMap").GetComponentsInChildren<MonoBehaviour>().Where(c => c is IIslandIcon || c is OnIslandTimer)
+                    .ToDictionary(icon => Fields.Get<AreaIsland>(icon, "_currentIsland").nameKey);
+                Assert.Equal(new[] { "region1_forest", "region1_home", "region1_lighthouse", "region1_rocks", "region1_trader", "region2_volcano" },
+                    icons.Keys.OrderBy(key => key));
+
+                // The player taps an island's icon (or the event island's timer) and reads the trip.
+                void Open(string island)
+                {
+                    PanTo(island);
+                    Hud.Tap(icons[island].gameObject);
+                    Assert.Equal(GameLocalization.Localize(island + "_key"), Text(scene, "Canvas/StartTrip/Panel/Name"));
+                    Assert.Equal($"{TravelManager.instance.GetRouteTo(island).EnergyNeeded}", Text(scene, "Canvas/StartTrip/Panel/Energy"));
+                }
+
+                foreach (var island in icons.Keys.Where(key => key != "region1_lighthouse"))
+                {
+                    Open(island);
+                    Tap(scene, "Canvas/StartTrip/Panel/Close");
+                }
+
+                Open("region1_forest");
+                Tap(scene, "Canvas/StartTrip/Panel/Start");
+                Assert.Equal("region1_forest", Travel.GetToTravel());
+                Assert.Empty(log.Errors);
             }
         }
 
