@@ -55,6 +55,23 @@ namespace Tests.Interface
         }
 
         [Fact]
+        public void TheHudsMap_DrawsABoarsMarkerWhereTheBoarIs()
+        {
+            using (new World())
+            {
+                var map = Interactions.GameRig.Hud().GetComponentInChildren<MiniMapMain>();
+                new GameObject("Camera", typeof(Camera)).tag = "MainCamera";
+                var boar = Object.Instantiate(Resources.Load<GameObject>("Mobs/mob_boar"), new Vector3(10f, 0f, 0f), Quaternion.identity);
+                boar.SetActive(true);
+                World.Frames(2);
+
+                // 10 m to the right of the player is 50 px to the right of the map's centre.
+                var offset = (Vector2)Rect(boar.GetComponentInChildren<MiniMapReceiver>()).position - Controls.Hud.Centre(map);
+                Assert.True(Vector2.Distance(new Vector2(50f, 0f), offset) < 1f, offset.ToString());
+            }
+        }
+
+        [Fact]
         public void Marker_OutOfRangeIsHidden_AndADisabledMarkerLeavesTheMap()
         {
             using (new World())
