@@ -48,6 +48,10 @@ namespace Tests.TutorialFlow
                 var steps = new List<TutorialStep> { Step };
                 Module<TutorialModule>().OnSetStep += steps.Add;
 
+                // The Shop is locked in the first step, its mail count too.
+                Hands.Tap(Hands.Control("Shop"));
+                Assert.False(Ui.Get<ShopManagerUI>()?.gameObject.activeSelf ?? false);
+
                 // Look around, walk, and on to the start chest: open it, take all, close it.
                 Hands.Look(Hands.Player.position + new Vector3(1, 0, 1));
                 Hands.WalkTo(Target("StartChest"), 3.5f);
