@@ -17,20 +17,13 @@ namespace Tests.Interactions
                 var player = GameRig.Player(Vector3.zero);
                 var crate = new GameObject("crate", typeof(BoxCollider)).AddComponent<UseEventInteraction>();
                 crate.transform.position = new Vector3(0, 0, 2);
-                crate._currentIconInteraction = (IconInteractionType)1;
-                var icon = new GameObject("Icon").AddComponent<Image>();
-                var switcher = icon.gameObject.AddComponent<InteractionImageSwitcher>();
-                var useSprite = Resources.Load<Sprite>("Atlasses/GameItems/use");
-                var use = new InteractionImage { _interactionSprite = useSprite, _InteractionType = (IconInteractionType)1 };
-                Fields.Set(switcher, "_interactionImages", new global::System.Collections.Generic.List<InteractionImage> { use });
-                Fields.Set(switcher, "_defaultInteraction", new InteractionImage());
-                Fields.Set(switcher, "_interactionImage", icon);
+                var icon = Fields.Child<Image>(GameRig.Hud(), "Interact");
                 World.Frames(2);
 
                 Assert.Same(crate, AbstractInteraction.Interactions[(int)InteractionType.Default][crate.transform]);
                 var detector = player.GetComponent<InteractionDetector>();
                 Assert.Same(crate, AbstractInteraction.CurrentSelected);
-                Assert.Same(useSprite, icon.sprite);
+                Assert.Same(Resources.Load<Sprite>("Atlasses/interaction_use"), icon.sprite);
                 var buttons = Object.FindObjectOfType<HUDCrutch>().transform;
                 Assert.True(buttons.GetChild(1).GetComponent<Image>().raycastTarget);
                 Assert.False(buttons.GetChild(0).GetComponent<Image>().raycastTarget);
@@ -38,7 +31,7 @@ namespace Tests.Interactions
                 detector.SetInteractionType(InteractionType.Destroy);
                 World.Frames(1);
                 Assert.Null(AbstractInteraction.CurrentSelected);
-                Assert.Null(icon.sprite);
+                Assert.Same(Resources.Load<Sprite>("Atlasses/interaction_none"), icon.sprite);
                 Assert.True(crate.CanInteract(InteractionType.Default));
                 Assert.False(crate.CanInteract(InteractionType.Destroy));
 
