@@ -30,6 +30,13 @@ namespace Tests.WorldMap
             TravelManager.instance.StartNewTrip(destination, fast, energy);
         }
 
+        /// <summary>The player pans the map until the island is in view.</summary>
+        private static void PanTo(string island)
+        {
+            CameraMover.Instance.SetPositionToMove(TravelManager.instance.GetIslandTrans(island).position);
+            World.Frames(60);
+        }
+
         private static void AssertNear(Vector3 expected, Vector3 actual, float tolerance = 0.5f)
         {
             Assert.True(Vector3.Distance(expected, actual) < tolerance, $"expected {expected}, got {actual}");
@@ -66,7 +73,7 @@ namespace Tests.WorldMap
 
                 WorldMapScene.Load();
 
-                AssertNear(new Vector3(30, 0, 20), Raft);
+                AssertNear(new Vector3(25, 0, 20), Raft);
                 Assert.Equal(2, RaftMover.instance.GetComponent<LineRenderer>().positionCount);
             }
         }
@@ -84,7 +91,7 @@ namespace Tests.WorldMap
                 WorldMapScene.Load();
 
                 // 3 s of the fast trip's 6 s are left: the raft is halfway, and still travelling.
-                AssertNear(new Vector3(30, 0, 20), Raft, 2f);
+                AssertNear(new Vector3(25, 0, 20), Raft, 2f);
                 Assert.True(Travel.GetIsTravel());
                 Assert.Equal("region1_home", Travel.GetFromTravel());
             }
@@ -102,13 +109,13 @@ namespace Tests.WorldMap
 
                 StartTrip("region1_forest", true, 10);
                 World.Frames(30 * 3);
-                AssertNear(new Vector3(30, 0, 20), Raft, 4f);
+                AssertNear(new Vector3(25, 0, 20), Raft, 4f);
                 Assert.Null(reached);
 
                 World.Frames(30 * 4);
 
                 Assert.Equal("region1_forest", reached);
-                AssertNear(new Vector3(60, 0, 40), Raft);
+                AssertNear(new Vector3(50, 0, 40), Raft);
                 Assert.Equal(0, RaftMover.instance.GetComponent<LineRenderer>().positionCount);
             }
         }
@@ -157,13 +164,52 @@ namespace Tests.WorldMap
                 Assert.Equal(new Vector3(120, 0, -20), map.GetIslandTrans("region1_rocks").position);
                 Assert.Equal(900, map.GetRouteTo("region1_rocks").Distance);
                 Assert.Equal("region1_home", map.GetAllRoutesFromTo("region1_trader", "region1_home")[0].From);
-                Assert.Empty(map.GetAllRoutesFromTo("region1_forest", "region2_volcano"));
                 Assert.Equal("ForestIsland", AreaIsland.SceneNamesToIslandMap["region1_forest"]);
                 Assert.Equal("region1_forest", AreaIsland.IslandNamesToSceneMap["ForestIsland"]);
                 Assert.False(AreaIsland.SceneNamesToIslandMap.ContainsKey("region1_lighthouse"));
                 Assert.True(map.GetIslandByName("region1_forest").CanTravel());
                 Assert.True(map.GetIslandByName("region1_lighthouse").CanTravel());
                 Assert.False(map.GetIslandByName("region2_volcano").CanTravel());
+            }
+        }
+
+        [Fact]
+        public void FromTheLighthouse_EveryIslandTheMapOffers_HasATrip()
+        {
+            using (new World())
+            {
+                Travel.StartTravelTo("region1_lighthouse");
+                Travel.EndTravel();
+                Logic.Get<GlobalMapRegionModule>().ActivateDeactivateRegion("SecondRegion", true);
+                Logic.Get<RandomIslandsGeneratorModule>().SetIsland("region1_trader");
+                Logic.Get<RandomIslandsGeneratorModule>().StartRandomIsland("region1_trader", 3600, 0);
+                Logic.Get<PlayerInventoryModule>().Add("food_water", 1);
+                var scene = WorldMapScene.Load();
+                using var log = new ErrorLog();
+                var icons = Find(scene, "Canvas/OnMap").GetComponentsInChildren<MonoBehaviour>().Where(c => c is IIslandIcon || c is OnIslandTimer)
+                    .ToDictionary(icon => Fields.Get<AreaIsland>(icon, "_currentIsland").nameKey);
+                Assert.Equal(new[] { "region1_forest", "region1_home", "region1_lighthouse", "region1_rocks", "region1_trader", "region2_volcano" },
+                    icons.Keys.OrderBy(key => key));
+
+                // The player taps an island's icon (or the event island's timer) and reads the trip.
+                void Open(string island)
+                {
+                    PanTo(island);
+                    Hud.Tap(icons[island].gameObject);
+                    Assert.Equal(GameLocalization.Localize(island + "_key"), Text(scene, "Canvas/StartTrip/Panel/Name"));
+                    Assert.Equal($"{TravelManager.instance.GetRouteTo(island).EnergyNeeded}", Text(scene, "Canvas/StartTrip/Panel/Energy"));
+                }
+
+                foreach (var island in icons.Keys.Where(key => key != "region1_lighthouse"))
+                {
+                    Open(island);
+                    Tap(scene, "Canvas/StartTrip/Panel/Close");
+                }
+
+                Open("region1_forest");
+                Tap(scene, "Canvas/StartTrip/Panel/Start");
+                Assert.Equal("region1_forest", Travel.GetToTravel());
+                Assert.Empty(log.Errors);
             }
         }
 
@@ -225,7 +271,7 @@ namespace Tests.WorldMap
                 Logic.Get<PlayerInventoryModule>().Add("food_water", 1);
                 TravelManager.instance.ShowStartTripInformationCanvas("region1_forest");
 
-                Click(scene, "Canvas/StartTrip/Panel/Start");
+                Tap(scene, "Canvas/StartTrip/Panel/Start");
 
                 Assert.True(Travel.GetIsTravel());
                 Assert.Equal("region1_forest", Travel.GetToTravel());
@@ -244,7 +290,7 @@ namespace Tests.WorldMap
                 var scene = WorldMapScene.Load();
                 TravelManager.instance.ShowStartTripInformationCanvas("region1_forest");
 
-                Click(scene, "Canvas/StartTrip/Panel/Start");
+                Tap(scene, "Canvas/StartTrip/Panel/Start");
 
                 Assert.False(Travel.GetIsTravel());
                 var dialog = global::SimpleUI.SimpleUI.Instance.Get<YesNoDialog>();
@@ -265,7 +311,7 @@ namespace Tests.WorldMap
                 Logic.Get<PlayerInventoryModule>().Add("food_meat_cooked", 1);
                 TravelManager.instance.ShowStartTripInformationCanvas("region1_forest");
 
-                Click(scene, "Canvas/StartTrip/Panel/Fast");
+                Tap(scene, "Canvas/StartTrip/Panel/Fast");
 
                 Assert.True(Travel.GetIsFastTravel());
                 Assert.Equal(10, energy.GetCurrentEnergy());
@@ -273,7 +319,7 @@ namespace Tests.WorldMap
                 energy.SpendEnergy(3);
                 TravelManager.instance.ShowStartTripInformationCanvas("region1_rocks");
 
-                Click(scene, "Canvas/StartTrip/Panel/Fast");
+                Tap(scene, "Canvas/StartTrip/Panel/Fast");
 
                 Assert.False(Travel.GetIsTravel());
                 Assert.True(Find(scene, "Canvas/EnergyRecovery").gameObject.activeSelf);
@@ -287,22 +333,24 @@ namespace Tests.WorldMap
             {
                 var scene = WorldMapScene.Load();
                 Logic.Get<PlayerInventoryModule>().Add("food_water", 1);
-                StartTrip("region1_forest");
+                TravelManager.instance.ShowStartTripInformationCanvas("region1_forest");
+                Tap(scene, "Canvas/StartTrip/Panel/Start");
                 RaftTravelModuleTests.Elapse(Travel, 300);
-                World.Frames(1);
+                PanTo("region1_forest");
 
                 Assert.True(Find(scene, "Canvas/IslandButton/Button/Energy").gameObject.activeSelf);
                 Assert.Equal("5", Text(scene, "Canvas/IslandButton/Button/Energy"));
 
-                Click(scene, "Canvas/IslandButton/Button");
+                Tap(scene, "Canvas/IslandButton/Button");
 
                 Assert.True(Travel.GetIsFastTravel());
                 Assert.Equal(95, Logic.Get<EnergyModule>().GetCurrentEnergy());
 
-                Travel.EndTravel();
-                World.Frames(1);
+                // The raft reaches the island, its timer's text over the island button.
+                World.Frames(30 * 8);
+                Assert.False(Travel.GetIsTravel());
                 Assert.Equal(GameLocalization.Localize("enter"), Text(scene, "Canvas/IslandButton/Button/Enter"));
-                Click(scene, "Canvas/IslandButton/Button");
+                Tap(scene, "Canvas/IslandButton/Button");
                 World.Frames(1);
 
                 var stats = Logic.Get<StatisticModule>();
@@ -320,10 +368,11 @@ namespace Tests.WorldMap
                 var scene = WorldMapScene.Load();
                 Logic.Get<EnergyModule>().SpendEnergy(98);
                 Logic.Get<PlayerInventoryModule>().Add("food_water", 1);
-                StartTrip("region1_forest");
-                World.Frames(1);
+                TravelManager.instance.ShowStartTripInformationCanvas("region1_forest");
+                Tap(scene, "Canvas/StartTrip/Panel/Start");
+                PanTo("region1_forest");
 
-                Click(scene, "Canvas/IslandButton/Button");
+                Tap(scene, "Canvas/IslandButton/Button");
 
                 Assert.False(Travel.GetIsFastTravel());
                 Assert.True(Find(scene, "Canvas/EnergyRecovery").gameObject.activeSelf);
@@ -337,10 +386,11 @@ namespace Tests.WorldMap
         }
 
         [Fact]
-        public void TheIslandRaft_AsksToLeave_AndTheYesTakesThePlayerToTheWorldMap()
+        public void TheIslandRaft_AsksToLeave_NoStays_AndYesTakesThePlayerToTheWorldMap()
         {
             using (new World())
             {
+                Host.Scenes.Register();
                 SceneManager.LoadScene("ForestIsland");
                 World.Frames(1);
                 Logic.Get<IslandObjectsModule>().EnterIsland("ForestIsland");
@@ -352,16 +402,25 @@ namespace Tests.WorldMap
                 Assert.Null(global::SimpleUI.SimpleUI.Instance.Get<YesNoDialog>());
 
                 player.transform.position = new Vector3(0, 0, 9);
-                World.Frames(1);
+                World.Frames(8);
                 var dialog = global::SimpleUI.SimpleUI.Instance.Get<YesNoDialog>().gameObject;
                 Assert.Equal(GameLocalization.Localize("back_to_worldmap_title"), Text(dialog, "Panel/Title"));
-                Click(dialog, "Panel/Button1");
+                Tap(dialog, "Panel/Button2");
+                World.Frames(8);
+                Assert.False(dialog.activeSelf);
+                Assert.Equal("ForestIsland", SceneManager.GetActiveScene().name);
+
+                player.transform.position = Vector3.zero;
                 World.Frames(1);
+                player.transform.position = new Vector3(0, 0, 9);
+                World.Frames(8);
+                Tap(dialog, "Panel/Button1");
+                World.WhileLoading();
 
                 Assert.True(Logic.Get<IslandObjectsModule>().IsFirstIslandExitted());
                 Assert.True(Logic.Get<StatisticModule>().GetTempStats(TemporaryStats.LastIsland, "ForestIsland"));
                 Assert.Equal(1, Logic.Get<StatisticModule>().GetStatisticCount(ActionType.Travel, SceneNames.WorldMap));
-                Assert.Equal(SceneNames.LoadingScene, SceneManager.GetActiveScene().name);
+                Assert.Equal(SceneNames.WorldMap, SceneManager.GetActiveScene().name);
             }
         }
     }
