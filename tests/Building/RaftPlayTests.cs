@@ -54,7 +54,8 @@ namespace Tests.Building
                     inventory.Add(id, 1);
                 }
 
-                // Three frames: on the foundation's anchor, then on either side of the first.
+                // Three frames, on the foundation's anchor and on either side of the first; the first, upgraded to a wooden floor
+                // for a wood (what start_quest counts), removed with the two it holds.
                 Hands.WalkTo(new Vector3(0.5f, 0f, -4f), 0.2f);
                 Tap("Open");
                 World.Frames(45);
@@ -63,15 +64,25 @@ namespace Tests.Building
                 At(new Vector3(1, 0, -2), "Build");
                 var floors = Floors;
                 Assert.Equal(new[] { 0, 0, 0 }, floors.Select(f => f.GetLevel()));
-
-                // Each upgraded to a wooden floor, for a wood each: what start_quest counts.
                 Tap("UpgradeTab");
                 At(floors[1].transform.position, "Build");
                 Assert.Equal(2, inventory.Count("res_wood"));
+                Assert.Equal(1, floors[1].GetLevel());
+                Assert.Equal(1, Module<StatisticModule>().GetStatisticCount(ActionType.Build, "build_floor_1"));
+                Tap("RemoveTab");
+                At(floors[1].transform.position, "Delete");
+                World.Frames(3);
+                Assert.All(floors, f => Assert.True(f == null));
+
+                // Built again, the side ones upgraded.
+                Tap("Floor");
+                At(new Vector3(0, 0, -1), "Build");
+                At(new Vector3(-1, 0, -2), "Build");
+                floors = Floors;
+                Tap("UpgradeTab");
                 At(floors[0].transform.position, "Build");
-                At(floors[2].transform.position, "Build");
-                Assert.Equal(new[] { 1, 1, 1 }, floors.Select(f => f.GetLevel()));
-                Assert.Equal(3, Module<StatisticModule>().GetStatisticCount(ActionType.Build, "build_floor_1"));
+                At(floors[1].transform.position, "Build");
+                Assert.Equal(new[] { 1, 1 }, floors.Select(f => f.GetLevel()));
 
                 // The box chosen for the middle floor, the campfire for the left one; the sawmill, the one left, on the foundation.
                 Tap("FurnTab");
@@ -85,13 +96,11 @@ namespace Tests.Building
                 Assert.Equal(new[] { "furniture_box_wood", "furniture_campfire", "furniture_sawmill" }, placed.Select(f => f.GetID()).OrderBy(i => i));
                 Assert.Same(floors[1].transform, placed.Single(f => f.GetID() == "furniture_box_wood").transform.parent);
 
-                // A floor holding the campfire (aimed at beside it) stays; the empty one goes.
+                // A floor holding the campfire (aimed at beside it) is not removed.
                 Tap("RemoveTab");
                 At(floors[0].transform.position + new Vector3(0, 0.1f, -0.8f), "Delete");
                 Assert.Equal(GameLocalization.Localize("buildingUI_CantRemoveBuild"), BuildModeTests.Notice(NotifType.Small));
-                At(floors[2].transform.position, "Delete");
-                World.Frames(3);
-                Assert.True(floors[2] == null && floors[0] != null);
+                Assert.True(floors[0] != null);
                 Tap("Open");
                 World.Frames(45);
                 var kept = new[] { floors[0].transform.position, floors[1].transform.position };
