@@ -1,9 +1,9 @@
 // Engine stand-in: the uGUI controls (UnityEngine.UI): Selectable, Button, Toggle, ToggleGroup, Slider and Dropdown keep
 // their values. A pointer click (from the input module) on an active, interactable Button invokes onClick, and on a
-// Toggle flips isOn (a toggle of a group that is on stays on, as with Unity's allowSwitchOff false); a pointer down or a
-// drag on an active, interactable Slider sets it to where the pointer lies across its rect, left to right (Unity measures
-// across its fill's or handle's container, which are art here); setting Toggle.isOn, Slider.value or Dropdown.value to a
-// new value invokes onValueChanged, as in Unity.
+// Toggle flips isOn (a toggle joins the group its inspector sets when enabled; one of a group that is on stays on, as
+// with Unity's allowSwitchOff false); a pointer down or a drag on an active, interactable Slider sets it to where the
+// pointer lies across its rect, left to right (Unity measures across its fill's or handle's container, which are art
+// here); setting Toggle.isOn, Slider.value or Dropdown.value to a new value invokes onValueChanged, as in Unity.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
