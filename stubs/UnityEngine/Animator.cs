@@ -130,7 +130,8 @@ namespace UnityEngine
         [NonSerialized]
         private Quaternion? _headPose;
 
-        /// <summary>How fast the body falls, while root motion moves it through a CharacterController with no ground under it.</summary>
+        /// <summary>How fast the body falls, while root motion moves it through a CharacterController with no ground
+        /// under it.</summary>
         [NonSerialized]
         private float _fallSpeed;
 

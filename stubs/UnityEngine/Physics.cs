@@ -1,10 +1,11 @@
 // Engine stand-in: UnityEngine.Physics queries the enabled colliders of active objects as their shapes (see Shapes.cs),
 // filtered by the layer mask (1 << gameObject.layer) and QueryTriggerInteraction (UseGlobal hits triggers, as Unity's
 // default queriesHitTriggers does); hits come nearest first, one a collider. Nothing moves by itself: there are no
-// forces and no collisions (a humanoid's root motion falls, see Animator). After each FixedUpdate the physics step sends OnTriggerEnter/OnTriggerExit(other)
-// to the scripts of both objects (and of a Rigidbody's object) when a trigger collider and another collider start or stop
-// overlapping, one of the two being a CharacterController or moved by a Rigidbody (on its object or a parent); a collider
-// that is disabled, deactivated or destroyed leaves its pairs without OnTriggerExit, as in Unity.
+// forces and no collisions (a humanoid's root motion falls, see Animator). After each FixedUpdate the physics step sends
+// OnTriggerEnter/OnTriggerExit(other) to the scripts of both objects (and of a Rigidbody's object) when a trigger collider
+// and another collider start or stop overlapping, one of the two being a CharacterController or moved by a Rigidbody (on
+// its object or a parent); a collider that is disabled, deactivated or destroyed leaves its pairs without OnTriggerExit,
+// as in Unity.
 // CharacterController.Move moves its object by the motion and stands it on the ground under it.
 using System;
 using System.Collections.Generic;
@@ -300,14 +301,17 @@ namespace UnityEngine
         /// </summary>
         public CollisionFlags Move(Vector3 motion)
         {
-            var inTheWay = Under(transform.position).Where(h => h.point.y > Feet(transform.position) + stepOffset).Select(h => h.collider).ToArray();
+            var inTheWay = Under(transform.position).Where(h => h.point.y > Feet(transform.position) + stepOffset)
+                .Select(h => h.collider).ToArray();
             var position = transform.position;
             RaycastHit[] under = null;
-            foreach (var move in new[] { motion, new Vector3(motion.x, motion.y, 0f), new Vector3(0f, motion.y, motion.z), Vector3.up * motion.y })
+            var moves = new[] { motion, new Vector3(motion.x, motion.y, 0f), new Vector3(0f, motion.y, motion.z), Vector3.up * motion.y };
+            foreach (var move in moves)
             {
                 position = transform.position + move;
                 under = Under(position);
-                if (move.x == 0f && move.z == 0f || !under.Any(h => h.point.y > Feet(position) + stepOffset && !inTheWay.Contains(h.collider)))
+                if (move.x == 0f && move.z == 0f
+                    || !under.Any(h => h.point.y > Feet(position) + stepOffset && !inTheWay.Contains(h.collider)))
                 {
                     break;
                 }

@@ -59,8 +59,8 @@ namespace UnityEngine.AI
     }
 
     /// <summary>Each frame (Engine's AI step), while enabled and not stopped, walks straight towards its destination at
-    /// its speed, on the navmesh under it, stops stoppingDistance short of it, and turns about the up axis to face where it goes at its angular
-    /// speed. Velocity is the last frame's move.</summary>
+    /// its speed, on the navmesh under it, stops stoppingDistance short of it, and turns about the up axis to face where
+    /// it goes at its angular speed. Velocity is the last frame's move.</summary>
     public class NavMeshAgent : Behaviour
     {
         public float speed { get; set; } = 3.5f;
