@@ -111,7 +111,8 @@ namespace Tests.Settings
                     Assert.Equal(1f, slider.value);
                     Hud.Finger(middle + new Vector2(600, 0), TouchPhase.Moved);
                     Hud.Finger(middle + new Vector2(600, 0), TouchPhase.Ended);
-                    Fields.Child<Dropdown>(ui, "Language").value = (int)GameLocalization.LanguageType.ru;
+                    Hud.Tap(Fields.Child<Dropdown>(ui, "Language").gameObject);
+                    Hud.Tap(UnityEngine.Object.FindObjectsOfType<Image>().Single(i => i.name == "Item " + (int)GameLocalization.LanguageType.ru).gameObject);
                     Assert.Equal("Высокое", title.text);
 
                     Tap(ui, "Exit");

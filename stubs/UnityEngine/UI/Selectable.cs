@@ -3,7 +3,8 @@
 // Toggle flips isOn (a toggle joins the group its inspector sets when enabled; one of a group that is on stays on, as
 // with Unity's allowSwitchOff false); a pointer down or a drag on an active, interactable Slider sets it to where the
 // pointer lies across its rect, left to right (Unity measures across its fill's or handle's container, which are art
-// here); setting Toggle.isOn, Slider.value or Dropdown.value to a new value invokes onValueChanged, as in Unity.
+// here); a tap on a Dropdown shows its options, an item each, and a tap on one chooses it; setting Toggle.isOn,
+// Slider.value or Dropdown.value to a new value invokes onValueChanged, as in Unity.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
@@ -241,10 +242,14 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Dropdown : Selectable
+    public class Dropdown : Selectable, IPointerClickHandler
     {
         [SerializeField]
         private List<OptionData> _options = new List<OptionData>();
+
+        /// <summary>The list of options a tap showed, until one is chosen.</summary>
+        [NonSerialized]
+        private GameObject _list;
 
         [SerializeField]
         private DropdownEvent _onValueChanged = new DropdownEvent();
@@ -294,6 +299,72 @@ namespace UnityEngine.UI
         /// <summary>Nothing is shown.</summary>
         public void RefreshShownValue()
         {
+        }
+
+        /// <summary>A tap shows the options, or hides them when they are shown.</summary>
+        public void OnPointerClick(PointerEventData eventData)
+        {
+            if (!isActiveAndEnabled || !interactable)
+            {
+                return;
+            }
+
+            if (_list != null)
+            {
+                Hide();
+                return;
+            }
+
+            Show();
+        }
+
+        /// <summary>As Unity's Dropdown does from its template: on a canvas over the others, an item an option, each of the
+        /// dropdown's size, stacked down from under it (up from over it where the screen would end); a tap on an item
+        /// chooses that option and hides the list.</summary>
+        public void Show()
+        {
+            var corners = new Vector3[4];
+            ((RectTransform)transform).GetWorldCorners(corners);
+            var size = (Vector2)(corners[2] - corners[0]);
+            var down = corners[0].y - _options.Count * size.y >= 0f;
+            _list = new GameObject("Dropdown List", true, false);
+            _list.AddComponent<Canvas>();
+            for (var i = 0; i < _options.Count; i++)
+            {
+                var item = new GameObject("Item " + i, true, false);
+                var rect = (RectTransform)item.transform;
+                rect.SetParent(_list.transform, false);
+                rect.anchorMin = rect.anchorMax = rect.pivot = Vector2.zero;
+                rect.sizeDelta = size;
+                rect.anchoredPosition = new Vector2(corners[0].x, down ? corners[0].y - (i + 1) * size.y : corners[1].y + i * size.y);
+                item.AddComponent<Image>();
+                var option = i;
+                item.AddComponent<DropdownItem>().Choose = () =>
+                {
+                    value = option;
+                    Hide();
+                };
+            }
+        }
+
+        public void Hide()
+        {
+            if (_list != null)
+            {
+                Destroy(_list);
+                _list = null;
+            }
+        }
+
+        /// <summary>An item of the list: a tap chooses its option and hides the list.</summary>
+        private sealed class DropdownItem : MonoBehaviour, IPointerClickHandler
+        {
+            public Action Choose;
+
+            public void OnPointerClick(PointerEventData eventData)
+            {
+                Choose();
+            }
         }
 
         [Serializable]
