@@ -301,17 +301,23 @@ namespace UnityEngine
         /// </summary>
         public CollisionFlags Move(Vector3 motion)
         {
-            var inTheWay = Under(transform.position).Where(h => h.point.y > Feet(transform.position) + stepOffset)
-                .Select(h => h.collider).ToArray();
             var position = transform.position;
             RaycastHit[] under = null;
+            Collider[] inTheWay = null;
             var moves = new[] { motion, new Vector3(motion.x, motion.y, 0f), new Vector3(0f, motion.y, motion.z), Vector3.up * motion.y };
             foreach (var move in moves)
             {
                 position = transform.position + move;
                 under = Under(position);
-                if (move.x == 0f && move.z == 0f
-                    || !under.Any(h => h.point.y > Feet(position) + stepOffset && !inTheWay.Contains(h.collider)))
+                var higher = Higher(under, position);
+                if (move.x == 0f && move.z == 0f || higher.Length == 0)
+                {
+                    break;
+                }
+
+                // Only looked for when something is in the way: what is in the body where it stands now.
+                inTheWay ??= Higher(Under(transform.position), transform.position);
+                if (higher.All(inTheWay.Contains))
                 {
                     break;
                 }
@@ -326,6 +332,12 @@ namespace UnityEngine
 
             transform.position = position;
             return isGrounded ? CollisionFlags.Below : CollisionFlags.None;
+        }
+
+        /// <summary>The colliders of the hits that stand higher than a step over the feet at the position.</summary>
+        private Collider[] Higher(RaycastHit[] under, Vector3 position)
+        {
+            return under.Where(h => h.point.y > Feet(position) + stepOffset).Select(h => h.collider).ToArray();
         }
 
         private float Feet(Vector3 position)
