@@ -29,8 +29,8 @@ namespace Core.Building
             var onTutorBuild = BuildUnit.OnTutorBuild;
             BuildUnit.OnTutorBuild = () => { };
 
-            for (var next = saved.FirstOrDefault(c => pieces.ContainsKey(c.BuildParentID)); next != null;
-                 next = saved.FirstOrDefault(c => pieces.ContainsKey(c.BuildParentID)))
+            BuildContainer next;
+            while ((next = saved.FirstOrDefault(c => pieces.ContainsKey(c.BuildParentID))) != null)
             {
                 saved.Remove(next);
                 var piece = Instantiate(Resources.Load<GameObject>(PiecePath), pieces[next.BuildParentID]);
