@@ -22,10 +22,13 @@ namespace Tests.Islands
         }
 
         [Fact]
-        public void OnTheForest_ThePlayerWalksTheGroundToTheChestAndOpensIt_AndWalkingOntoTheRaftAsksToLeave()
+        public void OnTheForest_ReachedFromHome_ThePlayerWalksTheGroundToTheChestAndOpensIt_AndWalkingOntoTheRaftAsksToLeave()
         {
             using (new World())
             {
+                // Home first: the HUD lives on, and the Interact button answers the player of the next scene.
+                GameRig.CompleteTutorial();
+                World.Load(SceneNames.HomeScene);
                 World.Load("ForestIsland");
                 var chest = Object.FindObjectOfType<IslandBox>().transform;
 

@@ -20,7 +20,12 @@ public class HUDCrutch : MonoBehaviour
     private Color _attackTargetColor = Color.white;
     private Color _interactionTargetColor = Color.gray;
 
-    private IEnumerator Start()
+    private void OnEnable()
+    {
+        StartCoroutine(HookDetector());
+    }
+
+    private IEnumerator HookDetector()
     {
         _attackImages = _attackButton.GetComponentsInChildren<Image>();
         _interactionImages = _interactionButton.GetComponentsInChildren<Image>();
