@@ -54,8 +54,8 @@ namespace Tests.Building
                     inventory.Add(id, 1);
                 }
 
-                // Three frames, on the foundation's anchor and on either side of the first; the first, upgraded to a wooden floor
-                // for a wood (what start_quest counts), removed with the two it holds.
+                // Three frames, on the foundation's anchor and on either side of the first; a side one, selected by its name and
+                // removed alone; the first, upgraded to a wooden floor for a wood (what start_quest counts), removed with the other.
                 Hands.WalkTo(new Vector3(0.5f, 0f, -4f), 0.2f);
                 Tap("Open");
                 World.Frames(45);
@@ -70,6 +70,17 @@ namespace Tests.Building
                 Assert.Equal(1, floors[1].GetLevel());
                 Assert.Equal(1, Module<StatisticModule>().GetStatisticCount(ActionType.Build, "build_floor_1"));
                 Tap("RemoveTab");
+                using (var log = new Controls.ErrorLog())
+                {
+                    Hands.Look(floors[2].transform.position);
+                    World.Frames(1);
+                    Assert.Equal(GameLocalization.Localize("build_floor_0_key"), WorldMap.Scene.Text(Hands.Control("DeleteInfo").gameObject, "Label"));
+                    Tap("Delete");
+                    Assert.Empty(log.Errors);
+                }
+
+                World.Frames(3);
+                Assert.True(floors[2] == null && floors[0] != null);
                 At(floors[1].transform.position, "Delete");
                 World.Frames(3);
                 Assert.All(floors, f => Assert.True(f == null));
@@ -84,13 +95,14 @@ namespace Tests.Building
                 At(floors[1].transform.position, "Build");
                 Assert.Equal(new[] { 1, 1 }, floors.Select(f => f.GetLevel()));
 
-                // The box chosen for the middle floor, the campfire for the left one; the sawmill, the one left, on the foundation.
+                // Each chosen by its toggle: the box for the middle floor, the sawmill for the foundation, the campfire for the left floor.
                 Tap("FurnTab");
                 Tap("Box");
                 At(floors[1].transform.position + Vector3.up * 0.15f, "Build");
+                Tap("Sawmill");
+                At(new Vector3(0.5f, 0.15f, 0.5f), "Build");
                 Tap("Campfire");
                 At(floors[0].transform.position + Vector3.up * 0.15f, "Build");
-                At(new Vector3(0.5f, 0.15f, 0.5f), "Build");
                 World.Frames(3);
                 var placed = GameObject.FindGameObjectsWithTag("Furniture").Select(f => f.GetComponent<FurnUnit>()).ToArray();
                 Assert.Equal(new[] { "furniture_box_wood", "furniture_campfire", "furniture_sawmill" }, placed.Select(f => f.GetID()).OrderBy(i => i));
@@ -114,6 +126,18 @@ namespace Tests.Building
                 Assert.Same(again[0].transform.parent, again[1].transform);
                 var furniture = GameObject.FindGameObjectsWithTag("Furniture").Select(f => f.GetComponent<FurnUnit>()).ToDictionary(f => f.GetID());
                 Assert.Equal(furnished, furniture.Values.Select(f => f.transform.position).OrderBy(p => p.x));
+
+                // The floor holding the campfire is still refused, and the campfire stays on it.
+                Hands.WalkTo(new Vector3(0.5f, 0f, -4f), 0.2f);
+                Tap("Open");
+                World.Frames(45);
+                Tap("RemoveTab");
+                At(again[0].transform.position + new Vector3(0, 0.1f, -0.8f), "Delete");
+                World.Frames(3);
+                Assert.Equal(GameLocalization.Localize("buildingUI_CantRemoveBuild"), BuildModeTests.Notice(NotifType.Small));
+                Assert.Same(again[0].transform, furniture["furniture_campfire"].transform.parent);
+                Tap("Open");
+                World.Frames(45);
 
                 // The box opens and keeps the stones dragged into it; the campfire and the sawmill open their workshops.
                 var box = furniture["furniture_box_wood"].GetComponent<BoxInteraction>();

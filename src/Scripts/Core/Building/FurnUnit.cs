@@ -147,6 +147,7 @@ namespace Core.Building
             interaction.FurnitureType = Item.Type;
             interaction.Id = furnitureIdInt;
             interaction._boxNameKey = Item.GetNameKey();
+            _placer.enabled = true;
         }
 
         public static Action OnTutorBuild = () => { };
