@@ -113,8 +113,9 @@ namespace Host
                   { "name": "DeathIndicator", "rect": true, "components": [ { "type": "Core.GlobalMap.DeathIndicator", "fields": {
                       "_content": { "ref": "Canvas/DeathIndicator/Content" }, "_timer": { "ref": "Canvas/DeathIndicator/Content/Timer" },
                       "_deathIcon": { "asset": "Atlasses/death_icon" } } } ],
-                    "children": [ { "name": "Content", "rect": true, "children": [ {{Text("Timer")}} ] } ] },
-                  { "name": "AimOnPlayer", "rect": true, "components": [ { "type": "UnityEngine.UI.Button" },
+                    "children": [ { "name": "Content", "rect": true, "children": [ {{Text("Timer", NotTouched)}} ] } ] },
+                  { "name": "AimOnPlayer", "rect": true, "components": [ { "type": "UnityEngine.RectTransform", "fields": { "anchorMin": [1, 0],
+                      "anchorMax": [1, 0], "anchoredPosition": [-200, 200], "sizeDelta": [120, 120] } }, { "type": "UnityEngine.UI.Image" }, { "type": "UnityEngine.UI.Button" },
                       { "type": "AimOnPlayerUI", "fields": { "_button": { "ref": "Canvas/AimOnPlayer" } } } ] },
                   { "name": "Offers", "rect": true },
                   { "name": "Templates", "rect": true, "active": false, "children": [

@@ -85,13 +85,17 @@ namespace UnityEngine
 
         public float scaleFactor { get; set; } = 1f;
 
-        /// <summary>The enabled canvases on active objects with no canvas above them, in the order made: a later one is
-        /// drawn over an earlier one.</summary>
+        /// <summary>A root canvas with a higher order is drawn over one with a lower order.</summary>
+        public int sortingOrder { get; set; }
+
+        /// <summary>The enabled canvases on active objects with no canvas above them, by sortingOrder, then in the order
+        /// made: a later one is drawn over an earlier one.</summary>
         internal static Canvas[] RootCanvases()
         {
             _canvases.RemoveAll(c => c.IsDestroyed);
             return _canvases.Where(c => c.gameObject != null && c.isActiveAndEnabled
-                && (c.transform.parent == null || c.transform.parent.GetComponentInParent<Canvas>() == null)).ToArray();
+                && (c.transform.parent == null || c.transform.parent.GetComponentInParent<Canvas>() == null))
+                .OrderBy(c => c.sortingOrder).ToArray();
         }
     }
 

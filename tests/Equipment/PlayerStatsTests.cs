@@ -166,6 +166,31 @@ namespace Tests.Equipment
         }
 
         [Fact]
+        public void DeadPopUp_WithNoBlackMarks_BuyOpensTheirPanel_WhoseCloseLeadsBackToTheFreeRespawn()
+        {
+            using (new World())
+            {
+                FinishTutorial();
+                Logic.Get<BlackMarkModule>().SpendMarks(1);
+                Logic.Get<IslandObjectsModule>().EnterIsland("ForestIsland");
+                SpawnPlayer().GetComponent<SharedLogicPlayerStats>().ProceedDamage(150f, null);
+                var popUp = Windows.Instance.Get<DeadPopUp>();
+                World.Frames(30);
+
+                Controls.Hud.Tap(Fields.Get<Button>(popUp, "_buyButton").gameObject);
+                World.Frames(30);
+                var panel = Windows.Instance.Get<BlackMarkPanel>();
+                Assert.True(panel.gameObject.activeSelf);
+                Controls.Hud.Tap(Tests.WorldMap.Scene.Find(panel.gameObject, "Panel/Close").gameObject);
+                World.Frames(30);
+                Assert.False(panel.gameObject.activeSelf);
+                Controls.Hud.Tap(Fields.Get<Button>(popUp, "_freeButton").gameObject);
+
+                Assert.Equal(SceneNames.LoadingScene, SceneManager.GetActiveScene().name);
+            }
+        }
+
+        [Fact]
         public void AnUnfinishedDeath_OnTheNextStart_LeavesACorpseWithAllThePlayerCarried_ForTenMinutes()
         {
             using (new World())

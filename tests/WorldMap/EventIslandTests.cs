@@ -128,9 +128,42 @@ namespace Tests.WorldMap
                 Assert.True(popup.activeSelf);
                 Assert.Equal(GameLocalization.Localize("region1_trader_key"), Text(popup, "Panel/Name"));
 
-                Click(popup, "Panel/Show");
+                World.Frames(30);
+                Tap(popup, "Panel/Show");
                 World.Frames(60);
                 Assert.True(Vector3.Distance(Camera.main.transform.position, new Vector3(-40, 102.1f, -85)) < 20);
+                Assert.False(popup.activeSelf);
+            }
+        }
+
+        [Fact]
+        public void TheTraderPopupsClose_ClosesIt_AndTheMapPansAndTakesTapsAgain()
+        {
+            using (new World())
+            {
+                Logic.Get<ExperienceModule>().AddExp(100);
+                Logic.Get<StatisticModule>().StoreTempStats(TemporaryStats.LastIsland, "HomeLocation");
+                var scene = WorldMapScene.Load();
+                var popup = global::SimpleUI.SimpleUI.Instance.Get<EventIslandShow>().gameObject;
+                World.Frames(30);
+
+                Tap(popup, "Panel/Close");
+                World.Frames(30);
+                Assert.False(popup.activeSelf);
+
+                // A finger drags the map towards the trader's island until its timer is well on the screen, and taps it.
+                var start = Camera.main.transform.position;
+                var timer = Find(scene, "Canvas/OnMap").GetComponentInChildren<OnIslandTimer>().transform;
+                Input.SetTouches(new Touch { deltaPosition = new Vector2(20, -20) });
+                for (var frame = 0; frame < 200 && !new Rect(200, 200, Screen.width - 400, Screen.height - 400).Contains(timer.position); frame++)
+                {
+                    World.Frames(1);
+                }
+
+                Input.SetTouches();
+                Assert.True(Camera.main.transform.position.x < start.x - 10);
+                Controls.Hud.Tap(timer.gameObject);
+                Assert.Equal(GameLocalization.Localize("region1_trader_key"), Text(scene, "Canvas/StartTrip/Panel/Name"));
             }
         }
 

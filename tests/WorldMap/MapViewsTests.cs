@@ -174,7 +174,7 @@ namespace Tests.WorldMap
                 var scene = WorldMapScene.Load();
                 Camera.position = new Vector3(100, 102.1f, -100);
 
-                Click(scene, "Canvas/AimOnPlayer");
+                Tap(scene, "Canvas/AimOnPlayer");
                 World.Frames(90);
 
                 Assert.True(Vector3.Distance(Camera.position, CamOffset) < 3);
@@ -198,6 +198,17 @@ namespace Tests.WorldMap
                 Assert.Equal($"{seconds / 60}:{seconds % 60:00}", Text(scene, "Canvas/DeathIndicator/Content/Timer"));
                 Assert.Equal(Find(scene, "Islands/Forest"), DeathIndicator.Pointer.GetTarget());
                 Assert.True(Find(scene, "Islands/Home/Pointer").GetComponent<GlobalMapPointerReciever>().enabled);
+
+                // The forest just past the pointers' top edge: its pointer there, under the timer, takes the tap.
+                var forest = Find(scene, "Islands/Forest").position;
+                for (var z = 0f; z < 200 && UnityEngine.Camera.main.WorldToScreenPoint(forest + Vector3.up * 3).y < Screen.height - 58; z += 0.1f)
+                {
+                    Camera.position = forest + CamOffset - new Vector3(0, 0, z);
+                }
+
+                Tests.Controls.Hud.Tap(DeathIndicator.Pointer.transform.GetChild(0).gameObject);
+                World.Frames(90);
+                Assert.True(Vector3.Distance(Camera.position, forest + CamOffset) < 3);
 
                 islands.SetDieInfoNull();
                 World.Frames(1);

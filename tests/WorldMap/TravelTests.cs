@@ -287,7 +287,8 @@ namespace Tests.WorldMap
         {
             using (new World())
             {
-                var scene = WorldMapScene.Load();
+                World.Load(SceneNames.WorldMap);
+                var scene = Host.Scenes.Map.Root;
                 TravelManager.instance.ShowStartTripInformationCanvas("region1_forest");
 
                 Tap(scene, "Canvas/StartTrip/Panel/Start");
@@ -296,6 +297,13 @@ namespace Tests.WorldMap
                 var dialog = global::SimpleUI.SimpleUI.Instance.Get<YesNoDialog>();
                 Assert.True(dialog.gameObject.activeSelf);
                 Assert.Equal(GameLocalization.Localize("not_enough_resources"), Text(dialog.gameObject, "Panel/Text"));
+
+                // The dialog lies over the map's canvas: its OK takes the first tap, and the trip panel stays.
+                World.Frames(30);
+                Tap(dialog.gameObject, "Panel/Button1");
+                World.Frames(30);
+                Assert.False(dialog.gameObject.activeSelf);
+                Assert.True(Find(scene, "Canvas/StartTrip/Panel").gameObject.activeSelf);
             }
         }
 

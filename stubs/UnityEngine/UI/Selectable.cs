@@ -328,7 +328,7 @@ namespace UnityEngine.UI
             var size = (Vector2)(corners[2] - corners[0]);
             var down = corners[0].y - _options.Count * size.y >= 0f;
             _list = new GameObject("Dropdown List", true, false);
-            _list.AddComponent<Canvas>();
+            _list.AddComponent<Canvas>().sortingOrder = 30000;
             for (var i = 0; i < _options.Count; i++)
             {
                 var item = new GameObject("Item " + i, true, false);
