@@ -65,7 +65,8 @@ namespace UnityEngine
     /// A placeholder for a missing clip, kept in Animator._clips. It starts when its parameter holds (a bool true, a
     /// trigger set, which starting consumes, a float or an int not 0) and plays through its length, again while the
     /// parameter still holds. Play time crossing an event's time sends the event; rootMotion is a velocity in the
-    /// object's local axes, times the parameter's value when that is a float.
+    /// object's local axes, times the parameter's value when that is a float. The objects under the animator named in
+    /// activates are set active when it starts, as a clip's curve on their active state does, and stay so.
     /// </summary>
     [Serializable]
     internal sealed class AnimatorClip
@@ -77,6 +78,7 @@ namespace UnityEngine
         public string tag;
         public Vector3 rootMotion;
         public AnimatorClipEvent[] events = new AnimatorClipEvent[0];
+        public string[] activates = new string[0];
     }
 
     /// <summary>An event of a clip placeholder: the method called at the time, with an optional fixed argument.</summary>
@@ -270,6 +272,10 @@ namespace UnityEngine
                     }
 
                     time = 0f;
+                    foreach (var child in GetComponentsInChildren<Transform>(true).Where(t => t != transform && clip.activates.Contains(t.name)))
+                    {
+                        child.gameObject.SetActive(true);
+                    }
                 }
 
                 motion += clip.rootMotion * (_values.TryGetValue(StringToHash(clip.parameter), out var value) && value is float f ? f : 1f);

@@ -30,7 +30,8 @@ namespace UnityEngine
 
         public float distance { get; set; }
 
-        public Transform transform => collider != null ? collider.transform : null;
+        /// <summary>The Rigidbody's transform when the collider is under one, as in Unity, else the collider's.</summary>
+        public Transform transform => collider == null ? null : collider.GetComponentInParent<Rigidbody>()?.transform ?? collider.transform;
     }
 
     public static class Physics

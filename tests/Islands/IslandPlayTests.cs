@@ -97,6 +97,17 @@ namespace Tests.Islands
                 Assert.True(fled);
                 Assert.True(boar.IsDead);
                 Assert.True(OnTheGround(boar.transform));
+
+                // The corpse looted by Interact: its raw meat and leather all taken; emptied, it is gone 30 s later.
+                Hands.Look(boar.transform.position + Vector3.up * 0.3f);
+                Hands.Tap(Hands.Control("Interact"));
+                var view = SimpleUI.SimpleUI.Instance.Get<InventoryView>();
+                Assert.Equal(InventoryViewContext.OtherStorage, view.CurrentContext);
+                Hands.Tap(view.GetTakeAllBtnRect());
+                Hands.Tap(view.GetCloseBtnRect());
+                Assert.Equal(new[] { 1, 1 }, new[] { "res_raw_meat", "res_leather" }.Select(id => System.Math.Sign(inventory.Count(id))));
+                World.Frames(31 * 30);
+                Assert.True(boar == null);
             }
         }
     }

@@ -88,7 +88,8 @@ namespace Tests.Mobs
                 Assert.True(corpse.IsDead);
                 Assert.Equal(new Vector3(7f, 1f, 2f), corpse.transform.position);
                 Assert.Equal(storage, corpse.GetComponent<BoxInteraction>().Id);
-                Assert.Equal(true, GameRig.Param(corpse.GetComponent<Animator>(), "IsDeath"));
+                // The death clip played: the corpse's collider is on.
+                Assert.True(corpse.GetComponentsInChildren<Transform>(true).Single(t => t.name == "Corpse").gameObject.activeSelf);
                 Assert.True(looted == null);
             }
         }
