@@ -63,17 +63,17 @@ namespace Tests.Islands
                     .OrderBy(m => Vector3.Distance(m.transform.position, Hands.Player.position)).First();
                 var ai = boar.GetComponent<SafetyInput>();
 
-                // Twenty seconds of waiting, then a stroll, on the ground.
+                // Twenty seconds of waiting, then strolls (to a point drawn within 5 m, so one may be short) on the ground.
                 var start = boar.transform.position;
-                World.Frames(2);
-                for (var frame = 0; frame < 700 && Mobs.MobRig.State<SafetyInput, SafetyInput.States>(ai) != SafetyInput.States.Walk; frame++)
+                var walked = false;
+                for (var frame = 0; frame < 3000 && Vector3.Distance(start, boar.transform.position) < 0.5f; frame++)
                 {
                     World.Frames(1);
+                    walked |= Mobs.MobRig.State<SafetyInput, SafetyInput.States>(ai) == SafetyInput.States.Walk;
                 }
 
-                World.Frames(30);
-                Assert.Equal(SafetyInput.States.Walk, Mobs.MobRig.State<SafetyInput, SafetyInput.States>(ai));
-                Assert.NotEqual(start, boar.transform.position);
+                Assert.True(walked);
+                Assert.True(Vector3.Distance(start, boar.transform.position) >= 0.5f);
                 Assert.True(OnTheGround(boar.transform));
 
                 // The aim on, a thumb on the joystick towards the boar and a finger held on Attack.
