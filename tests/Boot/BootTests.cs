@@ -56,7 +56,9 @@ namespace Tests.Boot
                 Until(() => island.material.HasProperty("_BlendTex"));
                 Assert.Equal(256 * 256, island.GetComponent<MeshCollider>().sharedMesh.vertices.Length);
                 var spawn = GameObject.FindWithTag("PlayerSpawn").transform.position;
-                Assert.True(Vector3.Distance(new Vector3(spawn.x, GameRig.Ground(spawn).y, spawn.z), GameObject.FindWithTag("Player").transform.position) < 0.001f);
+                // The player, let fall from the spawn point whatever frame the textures came in, lands on the ground under it.
+                var player = GameObject.FindWithTag("Player").transform;
+                Until(() => Vector3.Distance(new Vector3(spawn.x, GameRig.Ground(spawn).y, spawn.z), player.position) < 0.001f);
 
                 // Two seconds after its textures, the island scatters its decorations on the ground.
                 var generator = Object.FindObjectOfType<IslandObjectsGenerator>();
