@@ -69,7 +69,12 @@ namespace Tests.Mobs
                 var agent = ai.GetComponent<NavMeshAgent>();
                 World.Frames(2);
 
-                Engine.RunFrame(21f);
+                // A point drawn under the water height (the ground here lies at it) is refused: the animal waits twenty seconds more.
+                for (var wait = 0; wait < 5 && State(ai) != SafetyInput.States.Walk; wait++)
+                {
+                    Engine.RunFrame(21f);
+                }
+
                 Assert.Equal(SafetyInput.States.Walk, State(ai));
                 Assert.InRange(Vector3.Distance(MobRig.Destination(agent).Value, ai.transform.position), 0f, 5f);
                 Assert.False(agent.isStopped);
