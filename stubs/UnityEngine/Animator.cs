@@ -272,9 +272,9 @@ namespace UnityEngine
                     }
 
                     time = 0f;
-                    foreach (var child in GetComponentsInChildren<Transform>(true).Where(t => t != transform && clip.activates.Contains(t.name)))
+                    foreach (var name in clip.activates)
                     {
-                        child.gameObject.SetActive(true);
+                        Below(name)?.gameObject.SetActive(true);
                     }
                 }
 
@@ -307,7 +307,12 @@ namespace UnityEngine
         /// <summary>The object of the prefab, below the animator, named as the bone.</summary>
         private Transform Bone(HumanBodyBones bone)
         {
-            var name = bone.ToString();
+            return Below(bone.ToString());
+        }
+
+        /// <summary>The first object of the prefab, below the animator, of that name.</summary>
+        private Transform Below(string name)
+        {
             return GetComponentsInChildren<Transform>(true).FirstOrDefault(t => t != transform && t.name == name);
         }
 
