@@ -24,6 +24,14 @@ namespace Tests.WorldMap
             }
         }
 
+        /// <summary>The map loaded at level 2 with home the island last left: the conditions that raise the trader's island.</summary>
+        private static GameObject LoadTheMapAtLevel2FromHome()
+        {
+            Logic.Get<ExperienceModule>().AddExp(100);
+            Logic.Get<StatisticModule>().StoreTempStats(TemporaryStats.LastIsland, "HomeLocation");
+            return WorldMapScene.Load();
+        }
+
         [Fact]
         public void AnEventIsland_LivesItsLifetime_ThenGoesAndWaitsOutItsCooldown()
         {
@@ -116,10 +124,7 @@ namespace Tests.WorldMap
         {
             using (new World())
             {
-                Logic.Get<ExperienceModule>().AddExp(100);
-                Logic.Get<StatisticModule>().StoreTempStats(TemporaryStats.LastIsland, "HomeLocation");
-
-                var scene = WorldMapScene.Load();
+                var scene = LoadTheMapAtLevel2FromHome();
 
                 Assert.True(Events.GetIslandActive("region1_trader"));
                 Assert.InRange(Events.GetTimeLeft("region1_trader"), 3599, 3600);
@@ -141,9 +146,7 @@ namespace Tests.WorldMap
         {
             using (new World())
             {
-                Logic.Get<ExperienceModule>().AddExp(100);
-                Logic.Get<StatisticModule>().StoreTempStats(TemporaryStats.LastIsland, "HomeLocation");
-                var scene = WorldMapScene.Load();
+                var scene = LoadTheMapAtLevel2FromHome();
                 var popup = global::SimpleUI.SimpleUI.Instance.Get<EventIslandShow>().gameObject;
                 World.Frames(30);
 
