@@ -66,6 +66,7 @@ public class QuestManagerUI : MonoBehaviour
             }
         }
         _noQuestPanel.SetActive(_allQuestsList.Count == 0);
+        _initialized = true;
         if (_allQuestsList.Count == 0)
         {
             _questInfo.DisableInfoPanel();
@@ -73,7 +74,6 @@ public class QuestManagerUI : MonoBehaviour
             _collectRewardButton.gameObject.SetActive(false);
             return;
         }
-        _initialized = true;
         var currentQuest = _questModule.GetTrackedQuest() != null ? _questModule.GetTrackedQuest() : _allQuestsList.First().Key;
         ChooseQuest(currentQuest);
     }
