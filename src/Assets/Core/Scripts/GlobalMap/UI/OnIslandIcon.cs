@@ -39,7 +39,7 @@ public class OnIslandIcon : MonoBehaviour, IIslandIcon
 		_ourTransform = GetComponent<RectTransform>();
 		_buttonTarget = target;
 		_currentSprite = (Image ? Image : _images[difficult - 1]);
-		GetComponent<Image>().sprite = _images[difficult - 1];
+		GetComponent<Image>().sprite = _currentSprite;
 		_initialized = true;
 		_currentIsland = currentIsland;
 		_offset += addedOffset;
