@@ -153,6 +153,7 @@ namespace IslandGeneration
                     go.transform.SetParent(transform);
 
                     positions.RemoveAt(posId);
+                    normals.RemoveAt(posId);
                     if (sphereInfo != null)
                     {
                         var component = go.GetComponent<IIslandObject>();                        
