@@ -185,7 +185,7 @@ namespace Tests.Equipment
         }
 
         [Fact]
-        public void ABag_WidensTheInventory_ButNotFromTheBagItself()
+        public void ABag_WidensTheInventory_ButNotFromTheBagItself_NorLeavesWhileItHoldsItems()
         {
             using (new World())
             {
@@ -207,6 +207,11 @@ namespace Tests.Equipment
                 Logic.Get<StoragesModule>().Swap(PlayerInventoryModule.PlayerInventoryId, PlayerInventoryModule.PlayerInventoryId, PlayerInventoryModule.PocketSize, 1);
                 equipment.EquipBug(PlayerInventoryModule.PlayerInventoryId, 1);
                 Assert.Equal("bag_leather", inventory.GetAt(1).ItemId);
+
+                inventory.SetAt(PlayerInventoryModule.PocketSize, "res_wood", 1, 1);
+                equipment.EquipBug(PlayerInventoryModule.PlayerInventoryId, 2);
+                Assert.True(equipment.IsBugEquiped("bag_leather"));
+                Assert.Equal("res_wood", inventory.GetAt(PlayerInventoryModule.PocketSize).ItemId);
             }
         }
     }

@@ -66,6 +66,9 @@ namespace SharedLogic.ConcreteSharedLogic.src.Modules
         internal void EquipWeapon(int inventorySource, int slotIndex)
         {
             var _storageModule = SharedLogic.Get<StoragesModule>();
+            var weaponStack = _storageModule.GetAt(inventorySource, slotIndex);
+            if (!weaponStack.IsEmpty() && Definitions.TryGet<ToolsGameItem>(weaponStack.ItemId) == null)
+                return;
             _storageModule.Swap(inventorySource, 1, slotIndex, (byte)EquipType.weapon);
             RecalcStats();
             OnWeaponChange();
@@ -132,10 +135,10 @@ namespace SharedLogic.ConcreteSharedLogic.src.Modules
             var bugStack = _storageModule.GetAt(inventorySource, slotIndex);
             var bugDef = Definitions.TryGet<BagDef>(bugStack.ItemId);
 
-            if (!State.GetEquip(EquipType.bag).IsEmpty() && bugDef != null)
+            if (!State.GetEquip(EquipType.bag).IsEmpty())
             {
                 var hasItems = _playaInventoryModule.GetBagElements().Any(c => !c.IsEmpty());
-                var hasMoreSpace = ((BagDef)State.GetEquip(EquipType.bag).Item).Capacity < bugDef.Capacity;
+                var hasMoreSpace = bugDef == null || ((BagDef)State.GetEquip(EquipType.bag).Item).Capacity < bugDef.Capacity;
                 if (hasItems || !hasMoreSpace)
                     return;
             }
