@@ -27,6 +27,8 @@ public class GlobalMapUI : MonoBehaviour
 	[SerializeField]
 	private RectTransform _onMapUi;
 
+	private bool _started;
+
 	public RectTransform GetOnMapUiTransform()
 	{
 		return _onMapUi;
@@ -35,6 +37,10 @@ public class GlobalMapUI : MonoBehaviour
 	private void OnEnable()
 	{
 		Instance = this;
+		if (_started)
+		{
+			TravelManager.instance.onTripCanStart += ShowTripPanel;
+		}
 	}
 
 	private void Start()
@@ -42,6 +48,7 @@ public class GlobalMapUI : MonoBehaviour
 		Debug.Log($"#################################GLOBALMAP");
 		SingletonMonoBehaviour<Store.StoreManager>.Instance.RestorePurchase();
 		TravelManager.instance.onTripCanStart += ShowTripPanel;
+		_started = true;
 		_backpackButton.onClick.AddListener(delegate
 		{
 			SingletonMonoBehaviour<SimpleUI.SimpleUI>.Instance.GetOrCreate<SimpleUI.Inventory.InventoryView>().ShowWtihPlayerDoll();
