@@ -36,6 +36,7 @@ public class AreaIslandRandom : AreaIsland
     {
         if (islandName == nameKey)
         {
+            _islandModel.transform.localPosition = _showPos;
             _islandModel.SetActive(true);
         }
     }
