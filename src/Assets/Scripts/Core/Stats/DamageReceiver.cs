@@ -18,7 +18,7 @@ namespace Core.Stats
 
         public virtual void Damage(float value, GameObject sender)
         {
-            if (_sharedLogicStats.IsDied())
+            if (_sharedLogicStats != null && _sharedLogicStats.IsDied())
                 return;
 
             _showDamage = SingletonMonoBehaviour<SimpleUI.SimpleUI>.Instance.Get<ShowDamageUI>();
