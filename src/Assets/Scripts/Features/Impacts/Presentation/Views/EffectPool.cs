@@ -75,7 +75,13 @@ namespace Effects
         {
             var go = Object.Instantiate(_prefab);
 
-            return go.GetComponent<EffectPoolObject>() ?? go.AddComponent<EffectPoolObject>();
+            var obj = go.GetComponent<EffectPoolObject>();
+            if (obj == null)
+            {
+                obj = go.AddComponent<EffectPoolObject>();
+            }
+
+            return obj;
         }
     }
 }
