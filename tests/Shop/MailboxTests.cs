@@ -60,7 +60,7 @@ namespace Tests.Shop
         }
 
         [Fact]
-        public void RemoveItemById_TakesPartOfAMail_OrTheWholeMail()
+        public void RemoveItemById_TakesPartOfAMail_OrTheWholeMail_AndGoesOnToTheNext()
         {
             using (new ShopWorld())
             {
@@ -72,19 +72,25 @@ namespace Tests.Shop
                 Assert.DoesNotContain(mail.GetAllItems(), m => m.ItemId == "res_wood");
                 mail.RemoveItem("res_wood", 1);
                 Assert.Single(mail.GetAllItems());
+
+                mail.AddItem("res_wood", 2, "test");
+                mail.AddItem("res_wood", 3, "test");
+                mail.RemoveItem("res_wood", 4);
+                Assert.Equal(1, mail.GetItemCountByID("res_wood"));
             }
         }
 
         [Fact]
-        public void AddLootbox_StacksOntoTheMailedLootbox()
+        public void AddLootbox_StacksOntoTheMailedLootbox_NotOntoAPlainMailOfIt()
         {
             using (new ShopWorld())
             {
                 var mail = Shop.Get<MailStorageModule>();
+                mail.AddItem("lootbox_chest_wood", 2, "test");
                 mail.AddLootbox("lootbox_chest_wood", 1, "test", true, -1);
                 mail.AddLootbox("lootbox_chest_wood", 5, "test", true, -1);
 
-                var box = mail.GetAllItems().Single(m => m.ItemId == "lootbox_chest_wood");
+                var box = mail.GetAllItems().Single(m => m.ItemId == "lootbox_chest_wood" && m.IsLootBox);
                 Assert.True(box.IsLootBox);
                 Assert.True(box.IsFromShop);
                 Assert.Equal(6, box.Count.Value);

@@ -103,16 +103,22 @@ namespace ConcreteSharedLogic.Modules
         public void RemoveItem(string itemId, int count)
         {
             var itemToDelte = State.MailObjects.FirstOrDefault(x => x.ItemId == itemId);
-            if (itemToDelte != null)
+            while (itemToDelte != null)
             {
                 if (itemToDelte.Count.Value - count <= 0)
                 {
+                    count -= itemToDelte.Count.Value;
                     RemoveItem(itemToDelte);
-                    return;
+                    if (count <= 0)
+                    {
+                        return;
+                    }
+                    itemToDelte = State.MailObjects.FirstOrDefault(x => x.ItemId == itemId);
                 }
                 else
                 {
                     itemToDelte.Count.Value -= count;
+                    break;
                 }
             }
 
@@ -133,7 +139,7 @@ namespace ConcreteSharedLogic.Modules
 
         public void AddLootbox(string itemId, int count, string source, bool isLootbox, long lifeTime = 2592000)
         {
-            if (State.MailObjects.Exists(x => x.ItemId == itemId))
+            if (State.MailObjects.Exists(x => x.ItemId == itemId && x.IsLootBox))
             {
                 var addItem = State.MailObjects.First(x => x.ItemId == itemId && x.IsLootBox);
                 addItem.Count.Value += count;
