@@ -74,7 +74,8 @@ namespace Tutorial
             }
 
             _playerObj.GetComponent<PlayerTargetFinder>().enabled = false;
-            InitWay(targetTransform);
+            if (targetTransform != null)
+                InitWay(targetTransform);
             _playerObj.GetComponent<PlayerInput>().SetLookAtTarget(targetTransform);
             _entity.StartCoroutine(SetNullTarget());
         }
