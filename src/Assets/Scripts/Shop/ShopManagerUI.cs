@@ -148,7 +148,11 @@ public class ShopManagerUI : MonoBehaviour
         foreach (var offer in activeOffersIds)
         {
             var specialOffer    = allSpecialOfferIds.FirstOrDefault(x => x.Id == offer);
+            if (specialOffer == null)
+                continue;
             var currentPack     = allAvailabkePackIds.FirstOrDefault(x => x.InappID == specialOffer.InappID);
+            if (currentPack == null)
+                continue;
             var shop            = (ShopType)Enum.Parse(typeof(ShopType), currentPack.ShopType);
             var parent          = _shopContents.GetShopContent(shop);
             if (!_allProducts.Exists(x => x.definition.id == $"{currentPack.InappID}".ToLower()) || !specialOffer.InShop)
@@ -209,7 +213,8 @@ public class ShopManagerUI : MonoBehaviour
             _shopRes2 = null;
             for (int j = i + 1; j < notPackShopItems.Count; j++)
             {
-                if (notPackShopItems[j].ShopType == _shopRes1.ShopType)
+                if (notPackShopItems[j].ShopType == _shopRes1.ShopType && notPackShopItems[j].Enabled
+                    && (notPackShopItems[j].Ads || _allProducts.Exists(x => x.definition.id == $"{notPackShopItems[j].InappID}".ToLower())))
                 {
                     _shopRes2 = notPackShopItems[j];
                     break;
