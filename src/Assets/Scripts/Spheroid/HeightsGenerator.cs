@@ -48,7 +48,7 @@ namespace IslandGeneration
             worker.Start();
             while (true)
             {
-                if(worker.ThreadState == System.Threading.ThreadState.Running)
+                if(worker.IsAlive)
                 {
                     
                     yield return null;                   
@@ -61,7 +61,7 @@ namespace IslandGeneration
             worker1.Start();
             while (true)
             {
-                if (worker1.ThreadState == System.Threading.ThreadState.Running)                
+                if (worker1.IsAlive)
                     yield return null;                
                 else
                     break;
