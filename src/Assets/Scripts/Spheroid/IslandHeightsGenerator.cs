@@ -42,7 +42,7 @@ namespace IslandGeneration
             worker.Start();
             while (true)
             {
-                if (worker.ThreadState == System.Threading.ThreadState.Running)
+                if (worker.IsAlive)
                 {
 
                     yield return null;
