@@ -17,6 +17,7 @@ namespace SimpleUI.Inventory {
         public int ElementsOffset { get; }
         public int StorageId { get; }
         private StoragesModule _storageModule;
+        private Action _onStorageChange;
 
         public InventoryStorage(int storageId, int elementsOffset = 0,
             Func<List<GameItemsStack>> getElements = null) {
@@ -24,7 +25,8 @@ namespace SimpleUI.Inventory {
                 UnitySharedLogic.Instance.SharedLogic.Get<StoragesModule>();
             StorageId = storageId;
             OnUpdate = delegate { };
-            _storageModule.SubscribeToChange(() => { OnUpdate(); }, StorageId);
+            _onStorageChange = () => { OnUpdate(); };
+            _storageModule.SubscribeToChange(_onStorageChange, StorageId);
             ElementsOffset = elementsOffset;
             _getElements = getElements;
         }
@@ -56,7 +58,7 @@ namespace SimpleUI.Inventory {
         }
         ~InventoryStorage() {
             if (_storageModule.Contains(StorageId))
-                _storageModule.UnsubscribeToChange(() => { OnUpdate(); }, StorageId);
+                _storageModule.UnsubscribeToChange(_onStorageChange, StorageId);
         }
     }
 }
