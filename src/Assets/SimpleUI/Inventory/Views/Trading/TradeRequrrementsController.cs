@@ -46,6 +46,10 @@ namespace SimpleUI.Inventory.Trading
             {
                 return;
             }
+            if (_elements.Count != _tradeIslandModule.GetInfo().Count)
+            {
+                OnEnable();
+            }
             int i = 0;
             foreach (var infoForTrade in _tradeIslandModule.GetInfo())
             {
