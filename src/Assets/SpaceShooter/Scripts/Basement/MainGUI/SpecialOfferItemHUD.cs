@@ -73,6 +73,7 @@ public class SpecialOfferItemHUD : MonoBehaviour
 			_endAction();
 			_specialOfferModule.StopOffer(_offerId);
 			Destroy(this.gameObject);
+			return;
 		}
 
 		if (!_specialOfferModule.IsOfferActive(_offerId))
