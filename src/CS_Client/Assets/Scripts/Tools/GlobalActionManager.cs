@@ -59,7 +59,7 @@ public class DelayedActionManager : SingletonMonoBehaviour<DelayedActionManager>
     private void CheckDelayedAction()
     {
         List<DelayedAction> removeList = new List<DelayedAction>();
-        foreach (var action in _actionsToDelay)
+        foreach (var action in new List<DelayedAction>(_actionsToDelay))
         {
             if (action.StartTime + action.DelayTimer * 1000 <= SharedTime.GetTimestamp())
             {
