@@ -124,6 +124,11 @@ namespace SharedLogic.ConcreteSharedLogic.src.Modules
                 return;
             }
             
+            if (!IsRecipeOpened(recipeId))
+            {
+                return;
+            }
+
             CraftRecipe receipe = GetDefinitionById(recipeId);
             if (!CanPlaceInInventory(receipe))
             {
