@@ -83,11 +83,11 @@ namespace Core.Interactions.Concrete
                 break;
             }
 
-            if (_deleteUnitUI != null && isSelected)
+            if (_deleteUnitUI != null && isSelected && _buildItem != null)
             {
                 _deleteUnitUI.Init(_buildItem.LoadIcon(), GameLocalization.Localize(_buildItem.GetNameKey()));
             }
-            else if (_deleteUnitUI != null && !isSelected)
+            else if (_deleteUnitUI != null)
             {
                 _deleteUnitUI.Init(null,  GameLocalization.Localize("delete_object_not_selected_key"));
             }
