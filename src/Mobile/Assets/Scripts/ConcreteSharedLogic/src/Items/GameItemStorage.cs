@@ -42,6 +42,10 @@ namespace ConcreteSharedLogic.src.Items
             {
                 Stacks.RemoveRange(newSize, Stacks.Count - newSize);
             }
+            while (Stacks.Count < MaxCapacity)
+            {
+                Stacks.Add(new GameItemsStack());
+            }
         }
 
         internal void ClearAt(int index)
