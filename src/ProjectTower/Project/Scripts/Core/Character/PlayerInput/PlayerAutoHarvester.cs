@@ -47,6 +47,7 @@ namespace Core.Character.InputSpace
                 _target = FindTarget();
                 if (_target == null)
                 {
+                    _playerInput.SetLookAtTarget(null);
                     return;
                 }
             }
