@@ -144,10 +144,9 @@ namespace Core.Character.AI
 
             bool update = Vector3.SqrMagnitude(_selfTrans.position - _targetTrans.position) < _activateDistance * _activateDistance || _isAgressive;
 
-            _anim.enabled = false;
+            _anim.enabled = update;
             if (!update)
                 return;
-            _anim.enabled = true;
 
             _navMeshAgent.speed = _isAgressive ? _runSpeed : _walkSpeed;
             _anim.SetFloat(AnimatorHashes.MoveSpeed, _navMeshAgent.speed * (_isAgressive ? _runKoef : _walkKoef));
