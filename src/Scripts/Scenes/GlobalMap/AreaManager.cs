@@ -78,7 +78,6 @@ public class AreaManager : MonoBehaviour
         }
         CalculateMoveArea();
         _globalMapRegionModule.ActivateDeactivateRegion(area.AreaName.ToString(), area.AreaEnabled);
-        StopAllCoroutines();
     }
 
     [ContextMenu("Calculate Area")]
