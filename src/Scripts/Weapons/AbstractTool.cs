@@ -166,6 +166,11 @@ namespace Core.Weapons
 
         public virtual void OnDisable()
         {
+            if (_charAttacker == null)
+            {
+                return;
+            }
+
             switch (_mainHand)
             {
                 case HumanBodyBones.LeftHand:
