@@ -27,14 +27,13 @@ namespace Core.Weapons.Bullets
         private void Start()
         {
             _selfTrans = transform;
-            _speed *= Time.deltaTime;
         }
 
         private void LateUpdate()
         {
             _ray.origin = _selfTrans.position;
             _ray.direction = _selfTrans.forward;
-            if (Physics.Raycast(_ray, out _hit, _speed, _attackLayers, 
+            if (Physics.Raycast(_ray, out _hit, _speed * Time.deltaTime, _attackLayers, 
                 QueryTriggerInteraction.Ignore))
             {
                 IDamageable damageable = _hit.collider.GetComponentInParent<IDamageable>();
@@ -51,9 +50,10 @@ namespace Core.Weapons.Bullets
             {
                 Vector3 pos = _selfTrans.forward * _speed;
                 Vector3 grav = _gravityForce * Time.deltaTime;
-                Vector3 shootTo = _selfTrans.position + pos + grav;
+                Vector3 velocity = pos + grav;
+                Vector3 shootTo = _selfTrans.position + velocity * Time.deltaTime;
                 _selfTrans.LookAt(shootTo);
-                _speed = Vector3.Distance(_selfTrans.position, shootTo);
+                _speed = velocity.magnitude;
                 _selfTrans.position = shootTo;
             }
 
