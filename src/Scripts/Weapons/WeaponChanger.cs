@@ -80,6 +80,10 @@ namespace Core.Weapons
                     {
                         _anim.SetBool("IsRightChange", true);
                     }
+                    else
+                    {
+                        ChangeWeapon();
+                    }
 
                     break;
                 case HumanBodyBones.LeftHand:
@@ -88,6 +92,10 @@ namespace Core.Weapons
                     {
                         _anim.SetBool("IsLeftChange", true);
                     }
+                    else
+                    {
+                        ChangeWeapon();
+                    }
                     break;
             }
 
@@ -95,6 +103,7 @@ namespace Core.Weapons
 
         public void SetNewWeapon(string weaponName)
         {
+            _item = null;
             _weaponName = weaponName;
             GameObject weaponObj = GetObj(weaponName);
             if (weaponObj == null)
