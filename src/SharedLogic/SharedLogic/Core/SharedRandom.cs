@@ -25,7 +25,6 @@ namespace SharedLogic.SharedLogic.src.Core
 
         public override int Next(int minValue, int maxValue)
         {
-            this.Step++;
             return base.Next(minValue, maxValue);
         }
 
@@ -38,7 +37,6 @@ namespace SharedLogic.SharedLogic.src.Core
 
         public override int Next(int maxValue)
         {
-            this.Step++;
             return base.Next(maxValue);
         }
 
@@ -56,7 +54,6 @@ namespace SharedLogic.SharedLogic.src.Core
 
         public override double NextDouble()
         {
-            this.Step++;
             return base.NextDouble();
         }
     }
