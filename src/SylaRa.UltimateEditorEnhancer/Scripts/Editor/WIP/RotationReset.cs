@@ -219,7 +219,8 @@ namespace ConcreteSharedLogic.Modules
             var questiIdHash = questId.ComputeHash();
             var targetQuest = State.AllQuests.First(x => x.QuestId == questiIdHash);
 
-            return targetQuest.StartCounters[conditionId];
+            int startCounter;
+            return targetQuest.StartCounters.TryGetValue(conditionId, out startCounter) ? startCounter : 0;
         }
 
         public bool CheckQuestCompleted(Quest quest)
