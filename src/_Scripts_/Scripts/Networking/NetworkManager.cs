@@ -56,6 +56,13 @@ namespace Networking
 
         public void Send(CmdRequest request, Action<byte[]> onResult, Action<CommandResponseException> onError = null)
         {
+            var state = GetConnectionState();
+            if (state == ConnectionState.Disconnected || state == ConnectionState.ShutdownRequested)
+            {
+                onError?.Invoke(new CommandResponseException(request.Command, ResponseStatus.Error));
+                return;
+            }
+
             _pendingCommands.Enqueue(new PendingCommand(request.Command, onResult, onError));
             _server.Send(Serializer.Serialize(request), DeliveryMethod.ReliableOrdered);
         }
