@@ -30,10 +30,11 @@ namespace IslandGeneration
             thread.Priority = System.Threading.ThreadPriority.Lowest;
             thread.Start();
 
-            while (thread.ThreadState == System.Threading.ThreadState.Running)
+            while (thread.IsAlive)
             {
                 yield return null;
             }
+            thread.Join();
 
             Vector3[] meshVertsPlaner = new Vector3[islandWidth * islandWidth];
             for (int i = 0; i < meshVerts.Count; i++)
