@@ -96,7 +96,11 @@ public class ShopDropObject : MonoBehaviour
 
     void AddDescrHint(GameItem item)
     {
-        var hintTouch = GetComponent<HintTouchHandler>() ?? gameObject.AddComponent<HintTouchHandler>();
+        var hintTouch = GetComponent<HintTouchHandler>();
+        if (hintTouch == null)
+        {
+            hintTouch = gameObject.AddComponent<HintTouchHandler>();
+        }
         hintTouch.Setup(item);
     }
 }
