@@ -22,7 +22,11 @@ public class OnIslandTimer : MonoBehaviour
 
 	private void Awake()
 	{
-		_button = (GetComponent<Button>() ?? gameObject.AddComponent<Button>());
+		_button = GetComponent<Button>();
+		if (_button == null)
+		{
+			_button = gameObject.AddComponent<Button>();
+		}
 		_button.onClick.AddListener(OnButtonClick);
 	}
 
