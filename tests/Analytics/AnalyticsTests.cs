@@ -9,7 +9,7 @@ namespace Tests.Analytics
     public class AnalyticsTests
     {
         [Fact]
-        public void J194_AMailedItem_IsReportedWithThePlayersLevel_UnlessItComesFromAChest()
+        public void AMailedItem_IsReportedWithThePlayersLevel_UnlessItComesFromAChest()
         {
             using (new World())
             {

@@ -16,7 +16,7 @@ namespace Tests.Analytics
         }
 
         [Fact]
-        public void J195_TheLogFile_HoldsTheSessionsDeviceAndLogLines_AndThePreviousSessionIsKeptAsOld()
+        public void TheLogFile_HoldsTheSessionsDeviceAndLogLines_AndThePreviousSessionIsKeptAsOld()
         {
             using (new World())
             {

@@ -22,7 +22,7 @@ namespace Tests.DebugTools
                 .Invoke(component, null);
         }
 
-        // J196: every new save gets a debug box of 15 slots, a campfire and a sawmill.
+        // Every new save gets a debug box of 15 slots, a campfire and a sawmill.
         [Fact]
         public void NewSave_HoldsTheDebugStorageAndWorkshops()
         {
@@ -37,7 +37,7 @@ namespace Tests.DebugTools
             }
         }
 
-        // J197: the developers' context-menu actions.
+        // The developers' context-menu actions.
         [Fact]
         public void ContextMenus_SaveGiveExperienceSpendEnergyAndDamage()
         {
@@ -64,7 +64,7 @@ namespace Tests.DebugTools
             }
         }
 
-        // J199: a pirate assembled on an empty object from its generator's settings.
+        // A pirate assembled on an empty object from its generator's settings.
         [Fact]
         public void PirateGenerator_AddsAndConfiguresThePiratesParts()
         {
@@ -87,7 +87,7 @@ namespace Tests.DebugTools
             }
         }
 
-        // J200: the command wrappers written for each module: one method and one code per command.
+        // The command wrappers written for each module: one method and one code per command.
         [Fact]
         public void GenerateCodeForSharedCommands_WritesAWrapperPerCommandWithItsCode()
         {

@@ -51,7 +51,7 @@ namespace Tests.Interface
             return Definitions.Get<GameItem>(id) is ToolsGameItem tool ? tool.Durability : 0;
         }
 
-        // J179: the HUD's inventory button opens the inventory with the player's doll.
+        // The HUD's inventory button opens the inventory with the player's doll.
         [Fact]
         public void HudInventoryButton_OpensTheInventoryWithThePlayerDoll()
         {
@@ -69,7 +69,7 @@ namespace Tests.Interface
             }
         }
 
-        // J180: a notice posted through HUDView.Notify slides in, stays and fades out.
+        // A notice posted through HUDView.Notify slides in, stays and fades out.
         [Fact]
         public void Notify_ShowsTheTextOnTheSmallNotice_ThenFadesItOut()
         {
@@ -111,7 +111,7 @@ namespace Tests.Interface
             }
         }
 
-        // J181: health, thirst and hunger on the HUD.
+        // Health, thirst and hunger on the HUD.
         [Fact]
         public void HealthIndicator_FillsToTheHealth_AndFloatsTheDamage()
         {
@@ -166,7 +166,7 @@ namespace Tests.Interface
             }
         }
 
-        // J182: the weapon with its durability ring, and worn-out gear coloured.
+        // The weapon with its durability ring, and worn-out gear coloured.
         [Fact]
         public void MainWeaponView_ShowsTheDurabilityRingOfAWeapon_AndNoRingForBareHands()
         {

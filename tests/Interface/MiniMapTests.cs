@@ -33,7 +33,7 @@ namespace Tests.Interface
 
         private static RectTransform Rect(MiniMapReceiver marker) => Fields.Get<RectTransform>(marker._mapUnit, "_rectTrans");
 
-        // J183: a marker sits at its offset from the player, turned by the player's yaw and scaled.
+        // A marker sits at its offset from the player, turned by the player's yaw and scaled.
         [Theory]
         [InlineData(0f, -50f, -100f)]
         [InlineData(90f, -100f, -50f)]
@@ -89,7 +89,7 @@ namespace Tests.Interface
             }
         }
 
-        // J185: a guide path grows from the start to the end, fades out and, when not looping, goes away.
+        // A guide path grows from the start to the end, fades out and, when not looping, goes away.
         [Fact]
         public void WayNotifier_GrowsThePathToTheEnd_ThenFadesAndGoesAway()
         {

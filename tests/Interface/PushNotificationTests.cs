@@ -36,7 +36,7 @@ namespace Tests.Interface
             return device;
         }
 
-        // J184: leaving the game schedules the first-day pushes once; coming back cancels them.
+        // Leaving the game schedules the first-day pushes once; coming back cancels them.
         [Fact]
         public void Pause_SchedulesTheFirstDayPushesOnce_AndResumeCancelsThem()
         {

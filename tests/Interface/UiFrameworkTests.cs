@@ -14,7 +14,7 @@ namespace Tests.Interface
     {
         private static SimpleUI.SimpleUI Ui => SimpleUI.SimpleUI.Instance;
 
-        // J186: screens are made once from Resources/UI, shown on top, hidden, closed and destroyed.
+        // Screens are made once from Resources/UI, shown on top, hidden, closed and destroyed.
         [Fact]
         public void SimpleUI_ShowsEachScreenOnTop_AndHidesClosesAndDestroysThem()
         {
@@ -54,7 +54,7 @@ namespace Tests.Interface
             }
         }
 
-        // J187 and the yes/no dialog: the panel slides in along its curve; a button closes it and runs its action.
+        // Popups and the yes/no dialog: the panel slides in along its curve; a button closes it and runs its action.
         [Fact]
         public void YesNoDialog_SlidesIn_AndAButtonSlidesItOutAndRunsItsAction()
         {
@@ -108,7 +108,7 @@ namespace Tests.Interface
             }
         }
 
-        // J188: counters reuse one string per number.
+        // Counters reuse one string per number.
         [Fact]
         public void IntToStringCacher_GivesTheNumberAsText_CachedAndTruncatedForFloats()
         {
@@ -119,7 +119,7 @@ namespace Tests.Interface
             Assert.Equal("-3", IntToStringCacher.GetString(-3));
         }
 
-        // J189: the version label.
+        // The version label.
         [Fact]
         public void AppInfo_ShowsTheVersionAndTheDevice()
         {
@@ -133,7 +133,7 @@ namespace Tests.Interface
             }
         }
 
-        // J190: the list of an opened dropdown scrolls to the selected option one frame later.
+        // The list of an opened dropdown scrolls to the selected option one frame later.
         [Fact]
         public void ScrollRectMover_ScrollsTheOpenedListToTheSelectedOption()
         {

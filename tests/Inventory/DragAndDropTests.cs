@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Tests.Inventory
 {
-    /// <summary>J19 (pointer gestures on item slots) and J20 (what a slot does with an item dropped on it).</summary>
+    /// <summary>Pointer gestures on item slots, and what a slot does with an item dropped on it.</summary>
     public class DragAndDropTests
     {
         private const int Player = PlayerInventoryModule.PlayerInventoryId;

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests.Inventory
 {
-    /// <summary>J14: a storage of slots adds with stacking, removes the worst items first and splits stacks.</summary>
+    /// <summary>A storage of slots adds with stacking, removes the worst items first and splits stacks.</summary>
     public class GameItemStorageTests
     {
         private static int[] Counts(GameItemStorage storage)

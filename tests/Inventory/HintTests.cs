@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests.Inventory
 {
-    /// <summary>J22: the item tooltip, its text, its place on the screen and the touches that show it.</summary>
+    /// <summary>The item tooltip, its text, its place on the screen and the touches that show it.</summary>
     public class HintTests
     {
         private static HintView Shown()

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Tests.Inventory
 {
-    /// <summary>J18 (the inventory window and its cells) and J21 (a foreign storage and its "take all" button).</summary>
+    /// <summary>The inventory window and its cells, and a foreign storage and its "take all" button.</summary>
     public class InventoryViewTests
     {
         internal static InventoryElement[] Cells(InventoryView view, string controller)

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests.Inventory
 {
-    /// <summary>J13: one stack keeps its count within the item's stack size, its collected count and a protected durability.</summary>
+    /// <summary>One stack keeps its count within the item's stack size, its collected count and a protected durability.</summary>
     public class ItemStackTests
     {
         private static IGameItemStackInternal Stack(string id, int durability = 0)

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests.Inventory
 {
-    /// <summary>J16 (pocket and bag slots) and J17 (the generic "use" of an inventory item).</summary>
+    /// <summary>Pocket and bag slots, and the generic "use" of an inventory item.</summary>
     public class PlayerInventoryTests
     {
         private const int Player = PlayerInventoryModule.PlayerInventoryId;

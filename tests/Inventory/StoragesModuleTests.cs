@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Tests.Inventory
 {
-    /// <summary>J15: storages by id (0 the player, 1 the equipment, 2+ chests), moves between them and "take all".</summary>
+    /// <summary>Storages by id (0 the player, 1 the equipment, 2+ chests), moves between them and "take all".</summary>
     public class StoragesModuleTests
     {
         private const int Player = PlayerInventoryModule.PlayerInventoryId;

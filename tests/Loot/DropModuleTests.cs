@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests.Loot
 {
-    /// <summary>J40: a drop rolls one block per tier slot, never the same block twice for one tier, and lists what it can give.</summary>
+    /// <summary>A drop rolls one block per tier slot, never the same block twice for one tier, and lists what it can give.</summary>
     public class DropModuleTests
     {
         private static string BlockOf(string tierId, string itemId)

@@ -16,7 +16,7 @@ using Xunit;
 
 namespace Tests.Loot
 {
-    /// <summary>J41 (an island chest is made, filled, kept and glows) and J42 (opening a container).</summary>
+    /// <summary>An island chest is made, filled, kept and glows, and opening a container.</summary>
     public class IslandChestTests
     {
         private const int Sphere = 0;

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests.Plumbing
 {
-    /// <summary>J11: the definitions loaded from Resources/Def/Export and their lookups.</summary>
+    /// <summary>The definitions loaded from Resources/Def/Export and their lookups.</summary>
     public class DefinitionsTests
     {
         [Fact]

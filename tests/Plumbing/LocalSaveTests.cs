@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Tests.Plumbing
 {
-    /// <summary>J5 beyond the boot round trip: saving on pause and the cheat dialog.</summary>
+    /// <summary>Saving beyond the boot round trip: saving on pause and the cheat dialog.</summary>
     public class LocalSaveTests
     {
         [Fact]

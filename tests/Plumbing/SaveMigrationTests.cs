@@ -10,7 +10,7 @@ using static SharedLogic.ConcreteSharedLogic.src.Modules.SavesMigrationsData.Ver
 
 namespace Tests.Plumbing
 {
-    /// <summary>J9: saves of older versions are migrated when the core is built; newer ones are refused.</summary>
+    /// <summary>Saves of older versions are migrated when the core is built; newer ones are refused.</summary>
     public class SaveMigrationTests
     {
         private static int Hash<TModule>()

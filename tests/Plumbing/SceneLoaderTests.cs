@@ -16,8 +16,8 @@ using Xunit;
 
 namespace Tests.Plumbing
 {
-    /// <summary>J1–J4: the loader's choice of scene, travel through the loader, the full restart (also after a reset of
-    /// the progress, J5) and the new scene's objects.</summary>
+    /// <summary>The loader's choice of scene, travel through the loader, the full restart (also after a reset of
+    /// the progress) and the new scene's objects.</summary>
     public class SceneLoaderTests
     {
         /// <summary>Boots a new player into the home island.</summary>

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Tests.Plumbing
 {
-    /// <summary>J10 (module states through the generated formatters) and J12 (numbers kept against memory cheats).</summary>
+    /// <summary>Module states through the generated formatters, and numbers kept against memory cheats.</summary>
     public class SerializationTests
     {
         private static byte[] RoundTrip<T>(byte[] bytes)

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests.Plumbing
 {
-    /// <summary>J6: the core, its module registry and its state bytes.</summary>
+    /// <summary>The core, its module registry and its state bytes.</summary>
     public class SharedLogicCoreTests
     {
         [Fact]

@@ -14,7 +14,7 @@ namespace Tests.Settings
 {
     public class LocalizationTests
     {
-        // J177: a key gives the text of the chosen language; a change of language is announced.
+        // A key gives the text of the chosen language; a change of language is announced.
         [Fact]
         public void Localize_GivesTheTextOfTheChosenLanguage_AndAChangeIsAnnounced()
         {
@@ -78,7 +78,7 @@ namespace Tests.Settings
             return string.Join(" ", Regex.Matches(text, @"\{\d\}|\\n").Select(match => match.Value).OrderBy(value => value));
         }
 
-        // J178: a label's text is its key; it shows the localized text and follows a change of language.
+        // A label's text is its key; it shows the localized text and follows a change of language.
         [Fact]
         public void LocalizedLabel_ShowsTheTextOfItsKey_WithLineBreaks_AndFollowsTheLanguage()
         {

@@ -19,7 +19,7 @@ namespace Tests.Settings
 
         private static float Get(Type type) => SettingsController.GetSettingsByType(type);
 
-        // J174: the loader sets the defaults once: the preset the device's power picks, applied.
+        // The loader sets the defaults once: the preset the device's power picks, applied.
         [Fact]
         public void SetDeafultOptions_AppliesThePresetOfTheDevice_OnlyOnce()
         {
@@ -77,7 +77,7 @@ namespace Tests.Settings
         /// <summary>A tap on the settings screen's control of that name.</summary>
         private static void Tap(Component ui, string name) => Hud.Tap(Fields.Child<Transform>(ui, name).gameObject);
 
-        // J175: the settings button opens the screen; its choices are applied when the player leaves it.
+        // The settings button opens the screen; its choices are applied when the player leaves it.
         [Fact]
         public void SettingsScreen_ChangesGraphicsSoundSensitivityAndLanguage_AndExitAppliesAndCloses()
         {
@@ -200,7 +200,7 @@ namespace Tests.Settings
             }
         }
 
-        // J176: components switched on and off by the applied quality level.
+        // Components switched on and off by the applied quality level.
         [Fact]
         public void SettingsLimiter_EnablesOnlyTheComponentsTheQualityAllows()
         {

@@ -7,7 +7,7 @@ namespace Tests.Shop
     public class AdsTests
     {
         [Fact]
-        public void J53_WithoutAnAdNetwork_NoAdIsReady_AndAskingForOneGrantsNothing()
+        public void WithoutAnAdNetwork_NoAdIsReady_AndAskingForOneGrantsNothing()
         {
             using (new ShopWorld())
             {

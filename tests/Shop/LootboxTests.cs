@@ -24,7 +24,7 @@ namespace Tests.Shop
         private static Dictionary<string, int> MailedLoot() => PossibleLoot.Where(id => Shop.Mail(id) > 0).ToDictionary(id => id, Shop.Mail);
 
         [Fact]
-        public void J60_AChestPack_MailsItsChests_OnceTheStoreReportsItPaid_AndTheChestCanBeOpened()
+        public void AChestPack_MailsItsChests_OnceTheStoreReportsItPaid_AndTheChestCanBeOpened()
         {
             using (new ShopWorld())
             {
@@ -54,7 +54,7 @@ namespace Tests.Shop
         }
 
         [Fact]
-        public void J61_OpeningAMailedChest_MailsTheRolledLoot_AndTakesOneChest_ClosingItOpensNone()
+        public void OpeningAMailedChest_MailsTheRolledLoot_AndTakesOneChest_ClosingItOpensNone()
         {
             using (new ShopWorld())
             {

@@ -14,7 +14,7 @@ namespace Tests.Shop
         private const long Day = 24 * 60 * 60;
 
         [Fact]
-        public void J45_Mailbox_DeliversItemsForThirtyDays_AndCoinsToTheWallet()
+        public void Mailbox_DeliversItemsForThirtyDays_AndCoinsToTheWallet()
         {
             using (new ShopWorld())
             {
@@ -98,7 +98,7 @@ namespace Tests.Shop
         }
 
         [Fact]
-        public void J46_TakingAMail_MovesItIntoTheInventory()
+        public void TakingAMail_MovesItIntoTheInventory()
         {
             using (new ShopWorld())
             {

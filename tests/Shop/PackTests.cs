@@ -14,7 +14,7 @@ namespace Tests.Shop
         private static int Bought(string shopResourceId) => Shop.Get<StatisticModule>().GetStatisticCount(ActionType.ItemBought, shopResourceId);
 
         [Fact]
-        public void J54_APackBoughtInItsWindow_MailsEveryItem_OnceTheStoreReportsItPaid()
+        public void APackBoughtInItsWindow_MailsEveryItem_OnceTheStoreReportsItPaid()
         {
             using (new ShopWorld())
             {
@@ -59,7 +59,7 @@ namespace Tests.Shop
         }
 
         [Fact]
-        public void J55_AResourceCard_MailsItsResourceForKeeps_OnceTheStoreReportsItPaid()
+        public void AResourceCard_MailsItsResourceForKeeps_OnceTheStoreReportsItPaid()
         {
             using (new ShopWorld())
             {
@@ -79,7 +79,7 @@ namespace Tests.Shop
         }
 
         [Fact]
-        public void J56_AGoldPack_CreditsItsCoins_OnceTheStoreReportsItPaid()
+        public void AGoldPack_CreditsItsCoins_OnceTheStoreReportsItPaid()
         {
             using (new ShopWorld())
             {
@@ -95,7 +95,7 @@ namespace Tests.Shop
         }
 
         [Fact]
-        public void J57_AnExperiencePack_AddsItsExperience_OnceTheStoreReportsItPaid()
+        public void AnExperiencePack_AddsItsExperience_OnceTheStoreReportsItPaid()
         {
             using (new ShopWorld())
             {
@@ -112,7 +112,7 @@ namespace Tests.Shop
         }
 
         [Fact]
-        public void J58_BlackMarks_BoughtInTheShopTab_AreAdded_OnceTheStoreReportsItPaid()
+        public void BlackMarks_BoughtInTheShopTab_AreAdded_OnceTheStoreReportsItPaid()
         {
             using (new ShopWorld())
             {
@@ -168,7 +168,7 @@ namespace Tests.Shop
         }
 
         [Fact]
-        public void J59_RunningShortOfCoins_OffersACoinPack_ThatCloses_AndCreditsOnceTheStoreReportsItPaid()
+        public void RunningShortOfCoins_OffersACoinPack_ThatCloses_AndCreditsOnceTheStoreReportsItPaid()
         {
             using (new ShopWorld())
             {

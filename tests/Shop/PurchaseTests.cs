@@ -11,7 +11,7 @@ namespace Tests.Shop
     public class PurchaseTests
     {
         [Fact]
-        public void J50_APurchase_GrantsNothingUntilTheStoreReportsItPaid_ThenOnce()
+        public void APurchase_GrantsNothingUntilTheStoreReportsItPaid_ThenOnce()
         {
             using (new ShopWorld())
             {
@@ -48,7 +48,7 @@ namespace Tests.Shop
         }
 
         [Fact]
-        public void J51_TheCatalogue_HoldsEveryInAppId_OnceAndLowercase_WithoutAdsWhenNoAdIsReady()
+        public void TheCatalogue_HoldsEveryInAppId_OnceAndLowercase_WithoutAdsWhenNoAdIsReady()
         {
             using (new ShopWorld())
             {
@@ -78,7 +78,7 @@ namespace Tests.Shop
         }
 
         [Fact]
-        public void J52_RestoringAGoldPack_AsksTheStoreOnce_AndCreditsTheCoins()
+        public void RestoringAGoldPack_AsksTheStoreOnce_AndCreditsTheCoins()
         {
             using (new ShopWorld())
             {

@@ -12,7 +12,7 @@ namespace Tests.Shop
     public class ShopModuleTests
     {
         [Fact]
-        public void J47_Purchases_CountAgainstThePacksLimit()
+        public void Purchases_CountAgainstThePacksLimit()
         {
             using (new ShopWorld())
             {

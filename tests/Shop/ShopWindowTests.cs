@@ -11,7 +11,7 @@ namespace Tests.Shop
     public class ShopWindowTests
     {
         [Fact]
-        public void J48_TheShop_FillsEachTabWithItsCards_AndACardOpensItsBuyWindow_WhoseCloseClosesIt()
+        public void TheShop_FillsEachTabWithItsCards_AndACardOpensItsBuyWindow_WhoseCloseClosesIt()
         {
             using (new ShopWorld())
             {
@@ -74,7 +74,7 @@ namespace Tests.Shop
         }
 
         [Fact]
-        public void J49_TheShopButtonsBadge_CountsTheMail_AndOpensTheShop()
+        public void TheShopButtonsBadge_CountsTheMail_AndOpensTheShop()
         {
             using (new ShopWorld())
             {

@@ -30,7 +30,7 @@ namespace Tests.Shop
         }
 
         [Fact]
-        public void J62_AnOffer_StartsWaitsItsDelay_ShowsForItsTime_AndEndsWhenBought()
+        public void AnOffer_StartsWaitsItsDelay_ShowsForItsTime_AndEndsWhenBought()
         {
             using (new ShopWorld())
             {
@@ -70,7 +70,7 @@ namespace Tests.Shop
         }
 
         [Fact]
-        public void J63_AtLevelTwo_TheStarterOfferStarts_WithABadgeAndItsPopup()
+        public void AtLevelTwo_TheStarterOfferStarts_WithABadgeAndItsPopup()
         {
             using (new ShopWorld())
             {
@@ -134,7 +134,7 @@ namespace Tests.Shop
         }
 
         [Fact]
-        public void J64_TheOffersBadge_CountsDown_OpensTheOffer_AndGoesWhenTheTimeIsUp()
+        public void TheOffersBadge_CountsDown_OpensTheOffer_AndGoesWhenTheTimeIsUp()
         {
             using (new ShopWorld())
             {
@@ -158,7 +158,7 @@ namespace Tests.Shop
         }
 
         [Fact]
-        public void J65_TheOfferPopup_ShowsThePack_AndMailsIt_OnceTheStoreReportsItPaid()
+        public void TheOfferPopup_ShowsThePack_AndMailsIt_OnceTheStoreReportsItPaid()
         {
             using (new ShopWorld())
             {
@@ -188,7 +188,7 @@ namespace Tests.Shop
         }
 
         [Fact]
-        public void J66_TheProStarterGift_MailsTheStarterPack_OnlyOnce()
+        public void TheProStarterGift_MailsTheStarterPack_OnlyOnce()
         {
             using (new ShopWorld())
             {

@@ -8,7 +8,7 @@ namespace Tests.Shop
     public class WalletTests
     {
         [Fact]
-        public void J43_Wallet_StartsWith30Coins_AddsAndSpends()
+        public void Wallet_StartsWith30Coins_AddsAndSpends()
         {
             using (new ShopWorld())
             {
@@ -37,7 +37,7 @@ namespace Tests.Shop
         }
 
         [Fact]
-        public void J44_BlackMarks_StartAtOne_AddSpendAndShowOnTheHud()
+        public void BlackMarks_StartAtOne_AddSpendAndShowOnTheHud()
         {
             using (new ShopWorld())
             {

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Tests.TutorialFlow
 {
-    /// <summary>J158 and J173: the tutorial resumes at the step saved when the player quit, and removes itself once done or
+    /// <summary>The tutorial resumes at the step saved when the player quit, and removes itself once done or
     /// away from home.</summary>
     public class TutorialFlowTests
     {

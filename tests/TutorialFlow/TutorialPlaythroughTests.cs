@@ -19,7 +19,7 @@ using Object = UnityEngine.Object;
 
 namespace Tests.TutorialFlow
 {
-    /// <summary>J158–J173: the first-session tutorial, played from a new save on the host's home island by touches only.</summary>
+    /// <summary>The first-session tutorial, played from a new save on the host's home island by touches only.</summary>
     public class TutorialPlaythroughTests
     {
         private static T Module<T>() where T : class, SharedLogic.Core.ISharedModule => UnitySharedLogic.Instance.SharedLogic.Get<T>();

@@ -14,7 +14,7 @@ namespace Tests.Vfx
 {
     public class EffectsTests
     {
-        // J191: a billboard turns to the camera's rotation every frame.
+        // A billboard turns to the camera's rotation every frame.
         [Fact]
         public void Billboard_TurnsToFaceTheCamera()
         {
@@ -41,7 +41,7 @@ namespace Tests.Vfx
             Assert.True(Vector3.Distance(camera.up, label.up) < 0.001f);
         }
 
-        // J129: the axe's blow on a palm shows the palm's impact effect where it hit, back in its pool a second later.
+        // The axe's blow on a palm shows the palm's impact effect where it hit, back in its pool a second later.
         [Fact]
         public void AnImpact_ShowsItsEffectWhereItHit_AndPoolsItAgainASecondLater()
         {
@@ -67,7 +67,7 @@ namespace Tests.Vfx
             }
         }
 
-        // J192: the mesh is turned inside out and given to the collider.
+        // The mesh is turned inside out and given to the collider.
         [Fact]
         public void ReverseNormals_FlipsTheNormalsAndTheWinding_AndGivesTheMeshToTheCollider()
         {
@@ -93,7 +93,7 @@ namespace Tests.Vfx
             }
         }
 
-        // J193: a stored sound plays its clip where it is asked to, in 3D unless stereo, and a one-shot goes away.
+        // A stored sound plays its clip where it is asked to, in 3D unless stereo, and a one-shot goes away.
         [Theory]
         [InlineData(false, 1f)]
         [InlineData(true, 0f)]
