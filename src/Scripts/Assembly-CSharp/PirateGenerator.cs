@@ -38,8 +38,8 @@ public class PirateGenerator : MonoBehaviour
         agent.avoidancePriority = 50;
         agent.enabled = true;
 
-        var FSM = gameObject.AddComponent<CharacterMover>();
-        var membersMover = gameObject.AddComponent<Core.Stats.MobStats>();
+        var mover = gameObject.AddComponent<CharacterMover>();
+        var stats = gameObject.AddComponent<Core.Stats.MobStats>();
         var attacker = gameObject.AddComponent<CharacterAttacker>();
 
         var humanoidInput = gameObject.AddComponent<HumanoidInput>();
