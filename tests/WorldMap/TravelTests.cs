@@ -164,9 +164,9 @@ namespace Tests.WorldMap
                 Assert.Equal(new Vector3(120, 0, -20), map.GetIslandTrans("region1_rocks").position);
                 Assert.Equal(900, map.GetRouteTo("region1_rocks").Distance);
                 Assert.Equal("region1_home", map.GetAllRoutesFromTo("region1_trader", "region1_home")[0].From);
-                Assert.Equal("ForestIsland", AreaIsland.SceneNamesToIslandMap["region1_forest"]);
-                Assert.Equal("region1_forest", AreaIsland.IslandNamesToSceneMap["ForestIsland"]);
-                Assert.False(AreaIsland.SceneNamesToIslandMap.ContainsKey("region1_lighthouse"));
+                Assert.Equal("ForestIsland", AreaIsland.IslandNamesToSceneMap["region1_forest"]);
+                Assert.Equal("region1_forest", AreaIsland.SceneNamesToIslandMap["ForestIsland"]);
+                Assert.False(AreaIsland.IslandNamesToSceneMap.ContainsKey("region1_lighthouse"));
                 Assert.True(map.GetIslandByName("region1_forest").CanTravel());
                 Assert.True(map.GetIslandByName("region1_lighthouse").CanTravel());
                 Assert.False(map.GetIslandByName("region2_volcano").CanTravel());

@@ -104,8 +104,8 @@ public class AreaIsland : MonoBehaviour
                 if (island.SceneName == "UnderConstr")
                     continue;
                 
-                SceneNamesToIslandMap.Add(island.Id, island.SceneName);
-                IslandNamesToSceneMap.Add(island.SceneName, island.Id);
+                IslandNamesToSceneMap.Add(island.Id, island.SceneName);
+                SceneNamesToIslandMap.Add(island.SceneName, island.Id);
             }
         }
     }

@@ -58,12 +58,12 @@ namespace Core.GlobalMap
 
             if (_followTransform == null)
             {
-                _followTransform = TravelManager.instance.GetIslandByName(AreaIsland.IslandNamesToSceneMap[dieInfo.IslandName]).transform;
+                _followTransform = TravelManager.instance.GetIslandByName(AreaIsland.SceneNamesToIslandMap[dieInfo.IslandName]).transform;
             }
             if (Pointer == null)
             {
                 Pointer = GlobalMapObjectPointer.Get();
-                Pointer.SetPointer(TravelManager.instance.GetIslandByName(AreaIsland.IslandNamesToSceneMap[dieInfo.IslandName]).transform, _deathIcon, new Vector3(0,3f, 0));
+                Pointer.SetPointer(TravelManager.instance.GetIslandByName(AreaIsland.SceneNamesToIslandMap[dieInfo.IslandName]).transform, _deathIcon, new Vector3(0,3f, 0));
             }
 
             if(_followTransform != null)
