@@ -49,7 +49,7 @@ namespace Tutorial
 			PickupInteraction.OnTutorPickup = PickUp;
 			float dist = float.PositiveInfinity;
 			Transform obj = null;
-			foreach (var interaction in AbstractInteraction.Interactions[0])
+			foreach (var interaction in AbstractInteraction.Interactions[(int)InteractionType.Default])
 			{
 				PickupInteraction pickupInteract = interaction.Value as PickupInteraction;
 				if (pickupInteract == null)

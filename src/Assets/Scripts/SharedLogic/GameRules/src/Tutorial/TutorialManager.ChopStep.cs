@@ -45,7 +45,7 @@ namespace Tutorial
             _playerObj = GameObject.FindGameObjectWithTag("Player");
 
             ChopInteraction.OnTutorChop += Chop;
-            _interArray = AbstractInteraction.Interactions[0].Select(c => c.Value).ToArray();
+            _interArray = AbstractInteraction.Interactions[(int)InteractionType.Default].Select(c => c.Value).ToArray();
 
             //Target is nearest chop interaction
             float shortestDistance = float.PositiveInfinity;
