@@ -193,6 +193,12 @@ public class ShopManagerUI : MonoBehaviour
 
     private ShopResource _shopRes1;
     private ShopResource _shopRes2;
+
+    private bool IsOffered(ShopResource item)
+    {
+        return item.Ads || _allProducts.Exists(x => x.definition.id == $"{item.InappID}".ToLower());
+    }
+
     private void InitSingleResourceInShop(List<ShopResource> definitions)
     {
         var notPackShopItems = definitions.Where(x => !x.IsPack).ToList();
@@ -201,7 +207,7 @@ public class ShopManagerUI : MonoBehaviour
         {
             if (canceledObjects.Contains(notPackShopItems[i]))
                 continue;
-            if (!_allProducts.Exists(x => x.definition.id == $"{notPackShopItems[i].InappID}".ToLower()) && !notPackShopItems[i].Ads)
+            if (!IsOffered(notPackShopItems[i]))
                 continue;
 
             if(!notPackShopItems[i].Enabled)
@@ -213,8 +219,7 @@ public class ShopManagerUI : MonoBehaviour
             _shopRes2 = null;
             for (int j = i + 1; j < notPackShopItems.Count; j++)
             {
-                if (notPackShopItems[j].ShopType == _shopRes1.ShopType && notPackShopItems[j].Enabled
-                    && (notPackShopItems[j].Ads || _allProducts.Exists(x => x.definition.id == $"{notPackShopItems[j].InappID}".ToLower())))
+                if (notPackShopItems[j].ShopType == _shopRes1.ShopType && notPackShopItems[j].Enabled && IsOffered(notPackShopItems[j]))
                 {
                     _shopRes2 = notPackShopItems[j];
                     break;
@@ -257,7 +262,7 @@ public class ShopManagerUI : MonoBehaviour
             ShopType shop   = (ShopType) Enum.Parse(typeof(ShopType), shopItem.ShopType);
             var      parent = _shopContents.GetShopContent(shop);
 
-            if (!_allProducts.Exists(x => x.definition.id == $"{shopItem.InappID}".ToLower()) && !shopItem.Ads)
+            if (!IsOffered(shopItem))
                 continue;
 
             if(!shopItem.Enabled)
