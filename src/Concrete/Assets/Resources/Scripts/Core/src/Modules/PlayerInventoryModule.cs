@@ -48,10 +48,6 @@ namespace ConcreteSharedLogic.src.Modules
             else
             {
                 State.Items.Resize(((BagDef)equip.Item).Capacity + PocketSize);
-                while (State.Items.Stacks.Count < State.Items.MaxCapacity)
-                {
-                    State.Items.Stacks.Add(new GameItemsStack());
-                }
             }
 
             State.Items.OnStorageChange();
