@@ -29,6 +29,8 @@ namespace Core.Weapons
         public override void OnEnable()
         {
             base.OnEnable();
+            _attacker = GetComponentInParent<CharacterAttacker>();
+            _rightHandDot = _attacker.GetRHDot();
 
             _boltsGO = new GameObject[_boltNames.Length];
             for (int i = 0; i < _boltNames.Length; i++)
@@ -45,8 +47,6 @@ namespace Core.Weapons
                 _bolts[i] = _boltsGO[i].GetComponent<Bolt>();
             }
             _actualBoltGO = GetDamagestBolt(_boltsGO, _bolts);
-            _attacker = GetComponentInParent<CharacterAttacker>();
-            _rightHandDot = _attacker.GetRHDot();
         }
 
         public override void OnDisable()
