@@ -22,7 +22,7 @@ namespace Core.Building
         /// </summary>
         private void Start()
         {
-            var pieces = GetComponentsInChildren<Stability>().ToDictionary(s => s.GetBuildID(), s => s.transform);
+            var pieces = GetComponentsInChildren<Stability>().Where(s => !s.GetIsPreBuild()).ToDictionary(s => s.GetBuildID(), s => s.transform);
             pieces[-1] = transform;
             var saved = UnitySharedLogic.Instance.SharedLogic.Get<BuildModule>().GetContainers()
                 .Where(c => !pieces.ContainsKey(c.BuildID)).ToList();
